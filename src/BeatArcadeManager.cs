@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class BeatArcadeManager : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

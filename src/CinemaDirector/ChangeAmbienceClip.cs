@@ -1,0 +1,58 @@
+using UnityEngine;
+using CrossingSouls.Audio;
+using CinemaDirector.Helpers;
+
+namespace CinemaDirector {
+
+	[CutsceneItem ("CrossingSouls/Audio", "Change Ambient Audio", CutsceneItemGenre.GlobalItem)]
+	public class ChangeAmbienceClip : CinemaGlobalEvent, IRevertable {
+
+		public AudioClip newAudio;
+
+		[SerializeField]
+		private RevertMode editorRevertMode;
+		[SerializeField]
+		private RevertMode runtimeRevertMode;
+
+		private AudioClip cache;
+		
+
+		public override void Trigger() {
+			if (Cutscene.State != Cutscene.CutsceneState.Playing && Cutscene.State != Cutscene.CutsceneState.WaitingToStart) {
+				return;
+			}
+		}
+
+		#region IRevertable Implementation
+		
+		public RevertInfo[] CacheState() {
+			if (Cutscene.State != Cutscene.CutsceneState.Playing && Cutscene.State != Cutscene.CutsceneState.WaitingToStart) {
+				return new RevertInfo[0];
+			}
+
+			cache = AudioManager.Instance.AmbienceClip;
+			
+			if (cache != null)
+            {
+	            return new RevertInfo[] {
+		            new RevertInfo(this, AudioManager.Instance, "ChangeAmbience", cache) };
+            }
+            else
+            {
+	            return new RevertInfo[0];
+            }
+		}
+		
+		public RevertMode EditorRevertMode {
+			get { return editorRevertMode; }
+			set { editorRevertMode = value; }
+		}
+
+		public RevertMode RuntimeRevertMode {
+			get { return runtimeRevertMode; }
+			set { runtimeRevertMode = value; }
+		}
+		
+		#endregion
+	}
+}

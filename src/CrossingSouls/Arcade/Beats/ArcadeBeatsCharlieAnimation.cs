@@ -1,0 +1,10 @@
+using CrossingSouls.Player;
+using UnityEngine;
+
+namespace CrossingSouls.Arcade.Beats
+{
+    public class ArcadeBeatsCharlieAnimation : CharlieAnimation
+    {
+        private float _lastXValue;
+    }
+}

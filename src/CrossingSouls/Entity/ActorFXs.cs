@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace CrossingSouls.Entity
+{
+	public class ActorFXs : EntityFXs
+	{}
+}

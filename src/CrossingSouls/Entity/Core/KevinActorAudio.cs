@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CrossingSouls.Entity.Core
+{
+    public class KevinActorAudio : ActorAudio
+    {
+		
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace CrossingSouls.Entity.Core
+{
+    [CreateAssetMenu]
+    public class MathAudioContainer : CharacterAudioContainer
+    {
+		
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace CrossingSouls.GUI.Inventory
+{
+    public class ProfileItem : Item
+    {
+        public int databaseID;
+    }
+}

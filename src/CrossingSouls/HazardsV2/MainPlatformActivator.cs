@@ -1,0 +1,179 @@
+using UnityEngine;
+using System.Collections.Generic;
+using CrossingSouls.GUI.MainMenu;
+using CrossingSouls.SaveSystem;
+using VoxelBusters.RuntimeSerialization;
+
+namespace CrossingSouls.HazardsV2
+{
+
+    [RuntimeSerializable(false, false)]
+    public class MainPlatformActivator : Activator,IRuntimeSerializable
+    {
+        //Items: Orden[1,2,3,...n], Siendo el array ordenado
+        public List<ItemPlatformActivator> itemsToActivate;
+
+        /*Audio*/
+        [Header("Audio")]
+        public AudioClip onActived;
+        private AudioSource _audioSource;
+        private ItemPlatformActivator _currentItem;
+        private int index;
+        private Animator _animator;
+        private bool _isLauch;
+        [UniqueIdentifier]
+        [SerializeField]
+        private string _uniqueID;
+
+        #region MonoBehaviour Methods
+
+        void Awake()
+        {
+            SerializedManager.Add(UniqueID, this);
+            
+            _animator = GetComponent(typeof(Animator)) as Animator;
+            _audioSource = GetComponent(typeof(AudioSource)) as AudioSource;
+        }
+        #endregion
+
+        public void InitPlatform()
+        {
+            isActive = true;
+            _animator.SetTrigger("InitPlatform");
+        }
+
+        private void Next()
+        {
+            if (itemsToActivate.Count == index && !_isLauch)
+            {
+                _isLauch = true;
+                ActiveActivables();
+            }
+            else
+            {
+                _audioSource.Stop();
+                _audioSource.clip = onActived;
+                _audioSource.Play();
+                _currentItem = itemsToActivate[index];
+                index++;
+                _currentItem.OnFinish = Next;
+                _currentItem.InitItem();
+            }
+        }
+
+
+        public override void ActiveActivables()
+        {
+            isActive = true;
+
+            if (checkActivators)
+            {
+
+                if (cinematicActivable.cinematic != null)
+                {
+                    cinematicActivable.cinematic.OnCinematicStarted.AddListener(() =>
+                    {
+                        GameManager.ChangeState(GameManager.States.InGameCutscene);
+                    });
+          
+                    cinematicActivable.cinematic.OnCinematicFinished.AddListener(() =>
+                    {
+                        GameManager.ChangeState(GameManager.States.Playing);
+                    }
+                    );
+
+                    foreach (var item in cinematicActivable.activableObjects)
+                    {
+                        Com.LuisPedroFonseca.ProCamera2D.CinematicTarget ct = new Com.LuisPedroFonseca.ProCamera2D.CinematicTarget
+                        {
+                            TargetTransform = item.target.TargetTransform,
+                            EaseInDuration = item.target.EaseInDuration,
+                            HoldDuration = item.target.HoldDuration,
+                            EaseType = item.target.EaseType
+                        };
+
+                        cinematicActivable.cinematic.CinematicTargets.Add(ct);
+
+                        var _activables = new List<Activable>(item.activables);
+
+                        cinematicActivable.cinematic.OnCinematicTargetReached.AddListener((i) =>
+                        {
+                            if (i == cinematicActivable.cinematic.CinematicTargets.IndexOf(ct))
+                            {
+                                _activables.ForEach(x => { x.Active(); });
+                            }
+                        });
+                    }
+
+                    cinematicActivable.cinematic.Play();
+                }
+                else
+                {
+                    cinematicActivable.activableObjects.ForEach(x =>
+                    {
+                        x.activables.ForEach(y => 
+                        {
+                            if (y != null)
+                            {
+                                y.Active();
+                            }
+                        });
+                    });
+                }
+            }
+        }
+
+        public override void DisableActivables()
+        {
+        }
+
+        #region SerializerSystem
+        public string UniqueID
+        {
+            get
+            {
+                return _uniqueID;
+            }
+        }
+
+        public void WriteSerializationData(RuntimeSerializationInfo _info)
+        {
+            _info.AddValue("_isActive", isActive);
+            _info.AddValue("_isLaunch", _isLauch);
+
+            if (isActive)
+            {
+                _info.AddValue("_index", index);
+            }    
+        }
+
+        public object ReadSerializationData(RuntimeSerializationInfo _info)
+        {
+            isActive = _info.GetValue<bool>("_isActive");
+            _isLauch = _info.GetValue<bool>("_isLaunch");
+
+            if (isActive)
+            {
+                _animator.Play("PlatformIdle",-1,1);
+                _animator.SetTrigger("InitPlatform");
+                index = _info.GetValue<int>("_index");
+                for (int i = 0; i < index - 1; i++)
+                {
+                    itemsToActivate[i].RestoreItem();
+                }
+                _currentItem = itemsToActivate[index-1];
+                _currentItem.OnFinish = Next;
+                if (index != itemsToActivate.Count)
+                {
+                    _currentItem.InitItem();
+                }
+                else
+                {
+                    _currentItem.RestoreItem();
+                }
+            }
+            return this;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,7 @@
+namespace CrossingSouls.Player
+{
+  public class KevinAudio : CharacterAudio
+  {
+
+  }
+}
