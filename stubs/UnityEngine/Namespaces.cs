@@ -1,0 +1,2 @@
+// Stand-in for the engine (UnityEngine): see README.
+namespace UnityEngine { }
