@@ -56,7 +56,7 @@ public class BossDamage : EnemyDamage
     {
         DamageOptions damageOption = attackInfo.DamageOptions;
 
-        if (damageOption.damageType == DamageType.Direct)
+        if (damageOption.damageType == DamageTypes.Fixed)
         {
             CurrentHealth = CurrentHealth - attackInfo.DamageOptions.damageOnHit;
         }

@@ -168,7 +168,7 @@ public class EnemyDamage : MonoBehaviour
     //============================================================
     protected virtual void UpdateHealth(AttackInfo attackInfo)
     {
-        if (attackInfo.DamageOptions.damageType == DamageOptions.DamageType.Integer)
+        if (attackInfo.DamageOptions.damageType == DamageTypes.Fixed)
         {
             CurrentHealth -= attackInfo.DamageOptions.damageOnHit;
         }
