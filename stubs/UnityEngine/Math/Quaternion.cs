@@ -147,7 +147,7 @@ namespace UnityEngine
             angle = angle % 360f;
             if (angle < 0f) angle += 360f;
             if (angle >= 360f) angle -= 360f;
-            return angle;
+            return angle + 0f;
         }
 
         public static Quaternion Inverse(Quaternion rotation)
