@@ -1,0 +1,48 @@
+// Stand-in for the engine (UnityEngine): Debug (console log), LogType.
+using System;
+
+namespace UnityEngine
+{
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    public static class Debug
+    {
+        public static bool isDebugBuild { get { return true; } }
+
+        internal static void Write(LogType type, string message, string stackTrace)
+        {
+            if (type == LogType.Log) Console.Out.WriteLine(message);
+            else Console.Error.WriteLine("[" + type + "] " + message + (type == LogType.Exception && stackTrace != null ? "\n" + stackTrace : ""));
+            Application.RaiseLog(message, stackTrace ?? "", type);
+        }
+        static string Text(object message) { return message == null ? "Null" : message.ToString(); }
+
+        public static void Log(object message) { Write(LogType.Log, Text(message), null); }
+        public static void Log(object message, Object context) { Log(message); }
+        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+        public static void LogFormat(Object context, string format, params object[] args) { Log(string.Format(format, args)); }
+        public static void LogWarning(object message) { Write(LogType.Warning, Text(message), null); }
+        public static void LogWarning(object message, Object context) { LogWarning(message); }
+        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
+        public static void LogWarningFormat(Object context, string format, params object[] args) { LogWarning(string.Format(format, args)); }
+        public static void LogError(object message) { Write(LogType.Error, Text(message), null); }
+        public static void LogError(object message, Object context) { LogError(message); }
+        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
+        public static void LogErrorFormat(Object context, string format, params object[] args) { LogError(string.Format(format, args)); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace); }
+        public static void LogException(Exception exception, Object context) { LogException(exception); }
+        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
+        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, Text(message), null); }
+        public static void Assert(bool condition, object message, Object context) { Assert(condition, message); }
+
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
+        public static void Break() { }
+    }
+}
