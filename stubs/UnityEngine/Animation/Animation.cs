@@ -1,4 +1,5 @@
 // Stand-in for the engine (UnityEngine): the legacy Animation component and its AnimationStates (clip times, no poses).
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -6,6 +7,7 @@ namespace UnityEngine
 {
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
+    [Serializable]
     public class AnimationState
     {
         internal AnimationState(string name, AnimationClip clip)
@@ -41,14 +43,22 @@ namespace UnityEngine
         public Animation()
         {
             playAutomatically = true;
-            _all.Add(this);
+        }
+
+        // Advanced each frame while enabled on an active object; plays its clip when enabled if playAutomatically.
+        private void OnEnable()
+        {
+            if (!_all.Contains(this)) _all.Add(this);
             if (!_hooked)
             {
                 _hooked = true;
                 Engine.LateTick += Tick;
                 Engine.Resetting += () => _all.Clear();
             }
+            if (playAutomatically && clip != null) Play();
         }
+
+        private void OnDisable() { _all.Remove(this); }
 
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; }
@@ -83,7 +93,12 @@ namespace UnityEngine
             return s != null && s.enabled;
         }
 
-        public bool Play() { return clip != null && Play(clip.name); }
+        public bool Play()
+        {
+            if (clip == null) return false;
+            if (this[clip.name] == null) AddClip(clip, clip.name);
+            return Play(clip.name);
+        }
 
         public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
         {
@@ -131,10 +146,8 @@ namespace UnityEngine
 
         private static void Tick(float deltaTime)
         {
-            _all.RemoveAll(a => (Object)a == null);
             foreach (Animation a in _all.ToArray())
             {
-                if (!a.isActiveAndEnabled) continue;
                 foreach (AnimationState s in a._states)
                 {
                     if (!s.enabled) continue;

@@ -88,23 +88,23 @@ namespace UnityEngine
         private static bool _hooked;
 
         private RuntimeAnimatorController _controller;
-        private readonly List<LayerState> _layers = new List<LayerState>();
-        private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
-        private readonly Dictionary<int, int> _ints = new Dictionary<int, int>();
-        private readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
-        private readonly Dictionary<AvatarIKGoal, Vector3> _ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
-        private readonly Dictionary<AvatarIKGoal, Quaternion> _ikRotations = new Dictionary<AvatarIKGoal, Quaternion>();
-        private readonly Dictionary<AvatarIKGoal, float> _ikPositionWeights = new Dictionary<AvatarIKGoal, float>();
-        private readonly Dictionary<AvatarIKGoal, float> _ikRotationWeights = new Dictionary<AvatarIKGoal, float>();
-        private Vector3 _lookAtPosition;
-        private AvatarTarget _target;
-        private float _targetNormalizedTime;
-        private bool _resetOnEnable;
+        // Run-time state: not copied by Instantiate (a clone starts from its controller's default states).
+        [NonSerialized] private List<LayerState> _layers = new List<LayerState>();
+        [NonSerialized] private Dictionary<int, float> _floats = new Dictionary<int, float>();
+        [NonSerialized] private Dictionary<int, int> _ints = new Dictionary<int, int>();
+        [NonSerialized] private Dictionary<int, bool> _bools = new Dictionary<int, bool>();
+        [NonSerialized] private Dictionary<AvatarIKGoal, Vector3> _ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
+        [NonSerialized] private Dictionary<AvatarIKGoal, Quaternion> _ikRotations = new Dictionary<AvatarIKGoal, Quaternion>();
+        [NonSerialized] private Dictionary<AvatarIKGoal, float> _ikPositionWeights = new Dictionary<AvatarIKGoal, float>();
+        [NonSerialized] private Dictionary<AvatarIKGoal, float> _ikRotationWeights = new Dictionary<AvatarIKGoal, float>();
+        [NonSerialized] private Vector3 _lookAtPosition;
+        [NonSerialized] private AvatarTarget _target;
+        [NonSerialized] private float _targetNormalizedTime;
+        [NonSerialized] private bool _bound, _resetOnEnable;
 
         public Animator()
         {
             speed = 1f;
-            Track(this);
         }
 
         public float speed { get; set; }
@@ -273,12 +273,19 @@ namespace UnityEngine
         {
             _layers.Clear();
             _floats.Clear(); _ints.Clear(); _bools.Clear();
+            Bind();
+        }
+
+        // Layers without a current state enter their default state.
+        private void Bind()
+        {
+            _bound = true;
             int n = ControllerLayers();
             for (int i = 0; i < n; i++)
             {
                 LayerState ls = Layer(i);
                 RuntimeAnimatorController.State d = _controller.DefaultState(i);
-                if (d != null) { ls.decl = d; ls.stateName = d.name; }
+                if (d != null && ls.stateName == null) { ls.decl = d; ls.stateName = d.name; ls.time = 0f; }
             }
         }
 
@@ -305,14 +312,19 @@ namespace UnityEngine
         }
 
         // ---- life cycle ----
-        private void OnDisable()
-        {
-            _resetOnEnable = !keepAnimatorControllerStateOnDisable;
-        }
-
+        // Advanced each frame while enabled on an active object (the engine's life cycle calls these).
         private void OnEnable()
         {
             if (_resetOnEnable) { _resetOnEnable = false; Rebind(); }
+            else if (!_bound) Bind();
+            if (!_all.Contains(this)) _all.Add(this);
+            Hook();
+        }
+
+        private void OnDisable()
+        {
+            _resetOnEnable = !keepAnimatorControllerStateOnDisable;
+            _all.Remove(this);
         }
 
         // ---- internals ----
@@ -398,9 +410,8 @@ namespace UnityEngine
 
         private static float StateSpeed(LayerState ls) { return ls.decl != null ? ls.decl.speed : 1f; }
 
-        private static void Track(Animator a)
+        private static void Hook()
         {
-            _all.Add(a);
             if (_hooked) return;
             _hooked = true;
             Engine.LateTick += Tick;
@@ -409,8 +420,6 @@ namespace UnityEngine
 
         private static void Tick(float deltaTime)
         {
-            for (int i = _all.Count - 1; i >= 0; i--)
-                if ((Object)_all[i] == null) _all.RemoveAt(i);
             foreach (Animator a in _all.ToArray())
                 if ((Object)a != null && a.isActiveAndEnabled) a.Update(deltaTime);
         }

@@ -7,8 +7,6 @@ namespace UnityEngine
     // hierarchy. Shapes follow the transform's position and scale; rotation is not applied (boxes stay axis-aligned).
     public class Collider2D : Behaviour
     {
-        public Collider2D() { Physics2D.Track(this); }
-
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
 
@@ -37,7 +35,11 @@ namespace UnityEngine
 
         public bool OverlapPoint(Vector2 point) { return ClosestDistance(point) <= 0f; }
 
-        internal bool Live { get { return (Object)this != null && enabled && gameObject.activeInHierarchy; } }
+        internal bool Live { get { return isActiveAndEnabled; } }
+
+        // The registry of enabled colliders on active objects (the engine's life cycle calls these).
+        private void OnEnable() { Physics2D.Add(this); }
+        private void OnDisable() { Physics2D.Remove(this); }
 
         internal Vector2 Center
         {

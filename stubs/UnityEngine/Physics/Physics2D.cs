@@ -1,7 +1,6 @@
 // Stand-in for the engine (UnityEngine): Physics2D queries (plain geometry), the fixed step and trigger/collision messages.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -29,7 +28,6 @@ namespace UnityEngine
         private static readonly List<Rigidbody2D> _bodies = new List<Rigidbody2D>();
         private static readonly HashSet<Pair> _ignored = new HashSet<Pair>();
         private static Dictionary<Pair, bool> _contacts = new Dictionary<Pair, bool>();
-        private static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
 
         static Physics2D()
         {
@@ -49,8 +47,10 @@ namespace UnityEngine
             queriesStartInColliders = true;
         }
 
-        internal static void Track(Collider2D c) { _colliders.Add(c); }
-        internal static void Track(Rigidbody2D b) { _bodies.Add(b); }
+        internal static void Add(Collider2D c) { if (!_colliders.Contains(c)) _colliders.Add(c); }
+        internal static void Remove(Collider2D c) { _colliders.Remove(c); }
+        internal static void Add(Rigidbody2D b) { if (!_bodies.Contains(b)) _bodies.Add(b); }
+        internal static void Remove(Rigidbody2D b) { _bodies.Remove(b); }
 
         // ---- collision filtering ----
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
@@ -357,11 +357,9 @@ namespace UnityEngine
         // ---- fixed step ----
         private static void Step(float dt)
         {
-            _bodies.RemoveAll(b => (Object)b == null);
             foreach (Rigidbody2D b in _bodies.ToArray())
                 if ((Object)b != null) b.Step(dt);
 
-            _colliders.RemoveAll(c => (Object)c == null && !InContact(c));
             var live = new List<Collider2D>();
             foreach (Collider2D c in _colliders) if (c.Live) live.Add(c);
 
@@ -399,12 +397,6 @@ namespace UnityEngine
             }
         }
 
-        private static bool InContact(Collider2D c)
-        {
-            foreach (Pair p in _contacts.Keys) if (ReferenceEquals(p.a, c) || ReferenceEquals(p.b, c)) return true;
-            return false;
-        }
-
         private static bool Dynamic(Rigidbody2D rb)
         {
             return (Object)rb != null && rb.simulated && rb.bodyType == RigidbodyType2D.Dynamic;
@@ -438,39 +430,7 @@ namespace UnityEngine
 
         private static void SendTo(GameObject go, string message, object arg)
         {
-            if ((Object)go == null) return;
-            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-            {
-                if ((Object)mb == null) continue;
-                MethodInfo m = Find(mb.GetType(), message);
-                if (m == null) continue;
-                try
-                {
-                    m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : new object[0]);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException ?? e);
-                }
-            }
-        }
-
-        private static MethodInfo Find(Type type, string name)
-        {
-            string key = type.FullName + ":" + name;
-            MethodInfo found;
-            if (_methods.TryGetValue(key, out found)) return found;
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (Type t = type; t != null && found == null; t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(flags))
-                {
-                    if (m.Name != name) continue;
-                    ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length == 0 || (ps.Length == 1 && (ps[0].ParameterType == typeof(Collider2D)
-                        || ps[0].ParameterType == typeof(Collision2D)))) { found = m; break; }
-                }
-            _methods[key] = found;
-            return found;
+            if ((Object)go != null) Messages.Send(go, message, arg, true, SendMessageOptions.DontRequireReceiver);
         }
 
         // An unordered pair of colliders, compared by reference.

@@ -22,7 +22,6 @@ namespace UnityEngine
             gravityScale = 1f;
             angularDrag = 0.05f;
             simulated = true;
-            Physics2D.Track(this);
         }
 
         public Vector2 velocity { get; set; }
@@ -72,9 +71,13 @@ namespace UnityEngine
 
         private float Mass { get { return mass > 0f ? mass : 1f; } }
 
+        // Stepped while its object is active (the engine's life cycle calls these).
+        private void OnEnable() { Physics2D.Add(this); }
+        private void OnDisable() { Physics2D.Remove(this); }
+
         internal void Step(float dt)
         {
-            if (!simulated || !gameObject.activeInHierarchy || bodyType == RigidbodyType2D.Static)
+            if (!simulated || bodyType == RigidbodyType2D.Static)
             {
                 _force = Vector2.zero; _torque = 0f;
                 return;
