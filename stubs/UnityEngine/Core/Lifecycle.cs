@@ -314,6 +314,7 @@ namespace UnityEngine
         static bool SendTo(GameObject go, string name, object value, bool hasArg)
         {
             bool received = false;
+            if (!go.activeInHierarchy) return false;   // the engine sends no message to inactive objects
             foreach (var c in go.m_components.ToArray())
             {
                 if (!(c is MonoBehaviour) || c.m_destroyed) continue;

@@ -97,7 +97,6 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             s_loaded.Clear(); s_pending.Clear(); s_active = null; s_dontDestroy = null;
-            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
         }
 
         public static int sceneCount { get { var a = ActiveData; return s_loaded.Count; } }
