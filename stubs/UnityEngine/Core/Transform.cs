@@ -113,9 +113,10 @@ namespace UnityEngine
 
         // ---- hierarchy ----
         public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
-        public void SetParent(Transform p, bool worldPositionStays)
+        public void SetParent(Transform parent) { SetParent(parent, true); }
+        public void SetParent(Transform parent, bool worldPositionStays)
         {
+            var p = parent;
             if (ReferenceEquals(p, null) || p.m_destroyed) p = null;
             if (ReferenceEquals(p, m_parent)) return;
             for (var a = p; !ReferenceEquals(a, null); a = a.m_parent) if (ReferenceEquals(a, this)) return;
