@@ -95,6 +95,8 @@ namespace Steamworks
         static readonly Dictionary<Type, List<IDispatch>> s_Callbacks = new Dictionary<Type, List<IDispatch>>();
         static readonly Queue<object> s_Pending = new Queue<object>();
 
+        static SteamAPI() { UnityEngine.Engine.Resetting += () => s_Pending.Clear(); }
+
         internal static void Register(Type type, IDispatch callback)
         {
             List<IDispatch> list;
@@ -157,6 +159,8 @@ namespace Steamworks
         static readonly Dictionary<string, int> s_Stats = new Dictionary<string, int>();
         static readonly Dictionary<string, bool> s_Achievements = new Dictionary<string, bool>();
         static readonly HashSet<string> s_ChangedAchievements = new HashSet<string>();
+
+        static SteamUserStats() { UnityEngine.Engine.Resetting += () => ResetAllStats(true); }
 
         static ulong GameID { get { return (ulong)new CGameID(SteamUtils.GetAppID()); } }
 
