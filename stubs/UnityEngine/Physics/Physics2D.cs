@@ -362,16 +362,26 @@ namespace UnityEngine
 
             var live = new List<Collider2D>();
             foreach (Collider2D c in _colliders) if (c.Live) live.Add(c);
+            var min = new Vector2[live.Count];
+            var max = new Vector2[live.Count];
+            for (int i = 0; i < live.Count; i++)
+            {
+                Vector2 c = live[i].Center, h = live[i].HalfExtents;
+                min[i] = c - h; max[i] = c + h;
+            }
 
             var now = new Dictionary<Pair, bool>();
             for (int i = 0; i < live.Count; i++)
             {
                 Collider2D a = live[i];
-                Rigidbody2D ra = a.attachedRigidbody;
+                Rigidbody2D ra = null;
+                bool raKnown = false;
                 for (int j = i + 1; j < live.Count; j++)
                 {
+                    if (min[i].x > max[j].x || min[j].x > max[i].x || min[i].y > max[j].y || min[j].y > max[i].y) continue;
                     Collider2D b = live[j];
                     if (a.gameObject == b.gameObject) continue;
+                    if (!raKnown) { ra = a.attachedRigidbody; raKnown = true; }
                     Rigidbody2D rb = b.attachedRigidbody;
                     if ((Object)ra != null && ra == rb) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
