@@ -1,7 +1,6 @@
 // Stand-in for the engine (UnityEngine): Physics2D queries (plain geometry), the fixed step and trigger/collision messages.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -29,7 +28,6 @@ namespace UnityEngine
         private static readonly List<Rigidbody2D> _bodies = new List<Rigidbody2D>();
         private static readonly HashSet<Pair> _ignored = new HashSet<Pair>();
         private static Dictionary<Pair, bool> _contacts = new Dictionary<Pair, bool>();
-        private static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
 
         static Physics2D()
         {
@@ -49,8 +47,10 @@ namespace UnityEngine
             queriesStartInColliders = true;
         }
 
-        internal static void Track(Collider2D c) { _colliders.Add(c); }
-        internal static void Track(Rigidbody2D b) { _bodies.Add(b); }
+        internal static void Add(Collider2D c) { if (!_colliders.Contains(c)) _colliders.Add(c); }
+        internal static void Remove(Collider2D c) { _colliders.Remove(c); }
+        internal static void Add(Rigidbody2D b) { if (!_bodies.Contains(b)) _bodies.Add(b); }
+        internal static void Remove(Rigidbody2D b) { _bodies.Remove(b); }
 
         // ---- collision filtering ----
         public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
@@ -357,23 +357,31 @@ namespace UnityEngine
         // ---- fixed step ----
         private static void Step(float dt)
         {
-            _bodies.RemoveAll(b => (Object)b == null);
             foreach (Rigidbody2D b in _bodies.ToArray())
                 if ((Object)b != null) b.Step(dt);
 
-            _colliders.RemoveAll(c => (Object)c == null && !InContact(c));
             var live = new List<Collider2D>();
             foreach (Collider2D c in _colliders) if (c.Live) live.Add(c);
+            var min = new Vector2[live.Count];
+            var max = new Vector2[live.Count];
+            for (int i = 0; i < live.Count; i++)
+            {
+                Vector2 c = live[i].Center, h = live[i].HalfExtents;
+                min[i] = c - h; max[i] = c + h;
+            }
 
             var now = new Dictionary<Pair, bool>();
             for (int i = 0; i < live.Count; i++)
             {
                 Collider2D a = live[i];
-                Rigidbody2D ra = a.attachedRigidbody;
+                Rigidbody2D ra = null;
+                bool raKnown = false;
                 for (int j = i + 1; j < live.Count; j++)
                 {
+                    if (min[i].x > max[j].x || min[j].x > max[i].x || min[i].y > max[j].y || min[j].y > max[i].y) continue;
                     Collider2D b = live[j];
                     if (a.gameObject == b.gameObject) continue;
+                    if (!raKnown) { ra = a.attachedRigidbody; raKnown = true; }
                     Rigidbody2D rb = b.attachedRigidbody;
                     if ((Object)ra != null && ra == rb) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
@@ -397,12 +405,6 @@ namespace UnityEngine
                 bool isNow;
                 if (!now.TryGetValue(e.Key, out isNow) || isNow != e.Value) Dispatch(e.Key, e.Value, "Exit2D");
             }
-        }
-
-        private static bool InContact(Collider2D c)
-        {
-            foreach (Pair p in _contacts.Keys) if (ReferenceEquals(p.a, c) || ReferenceEquals(p.b, c)) return true;
-            return false;
         }
 
         private static bool Dynamic(Rigidbody2D rb)
@@ -438,39 +440,7 @@ namespace UnityEngine
 
         private static void SendTo(GameObject go, string message, object arg)
         {
-            if ((Object)go == null) return;
-            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-            {
-                if ((Object)mb == null) continue;
-                MethodInfo m = Find(mb.GetType(), message);
-                if (m == null) continue;
-                try
-                {
-                    m.Invoke(mb, m.GetParameters().Length == 1 ? new[] { arg } : new object[0]);
-                }
-                catch (TargetInvocationException e)
-                {
-                    Debug.LogException(e.InnerException ?? e);
-                }
-            }
-        }
-
-        private static MethodInfo Find(Type type, string name)
-        {
-            string key = type.FullName + ":" + name;
-            MethodInfo found;
-            if (_methods.TryGetValue(key, out found)) return found;
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            for (Type t = type; t != null && found == null; t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(flags))
-                {
-                    if (m.Name != name) continue;
-                    ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length == 0 || (ps.Length == 1 && (ps[0].ParameterType == typeof(Collider2D)
-                        || ps[0].ParameterType == typeof(Collision2D)))) { found = m; break; }
-                }
-            _methods[key] = found;
-            return found;
+            if ((Object)go != null) Messages.Send(go, message, arg, true, SendMessageOptions.DontRequireReceiver);
         }
 
         // An unordered pair of colliders, compared by reference.
