@@ -135,7 +135,7 @@ namespace UnityEngine.UI
     public class ToggleGroup : UIBehaviour
     {
         [SerializeField] private bool m_AllowSwitchOff;
-        private readonly List<Toggle> m_Toggles = new List<Toggle>();
+        [System.NonSerialized] private readonly List<Toggle> m_Toggles = new List<Toggle>();
 
         protected ToggleGroup() { }
 

@@ -26,7 +26,7 @@ namespace UnityEngine.UI
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;
 
-        private CanvasRenderer m_CanvasRenderer;
+        [System.NonSerialized] private CanvasRenderer m_CanvasRenderer;
 
         protected Graphic() { }
 

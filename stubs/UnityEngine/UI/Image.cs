@@ -16,7 +16,7 @@ namespace UnityEngine.UI
         [SerializeField] private float m_FillAmount = 1f;
         [SerializeField] private bool m_FillClockwise = true;
         [SerializeField] private int m_FillOrigin;
-        private Sprite m_OverrideSprite;
+        [System.NonSerialized] private Sprite m_OverrideSprite;
 
         protected Image() { }
 

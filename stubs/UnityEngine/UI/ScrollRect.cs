@@ -28,7 +28,7 @@ namespace UnityEngine.UI
         [SerializeField] private RectTransform m_Viewport;
         [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
-        private Vector2 m_Velocity;
+        [System.NonSerialized] private Vector2 m_Velocity;
 
         protected ScrollRect() { }
 

@@ -129,10 +129,10 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
 
-        private SelectionState m_CurrentSelectionState;
-        private bool isPointerInside;
-        private bool isPointerDown;
-        private bool hasSelection;
+        [System.NonSerialized] private SelectionState m_CurrentSelectionState;
+        [System.NonSerialized] private bool isPointerInside;
+        [System.NonSerialized] private bool isPointerDown;
+        [System.NonSerialized] private bool hasSelection;
 
         protected Selectable() { }
 

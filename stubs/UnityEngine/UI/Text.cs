@@ -17,8 +17,8 @@ namespace UnityEngine.UI
         [SerializeField] private float m_LineSpacing = 1f;
         [SerializeField] protected string m_Text = string.Empty;
 
-        private TextGenerator m_TextCache;
-        private TextGenerator m_TextCacheForLayout;
+        [System.NonSerialized] private TextGenerator m_TextCache;
+        [System.NonSerialized] private TextGenerator m_TextCacheForLayout;
 
         protected Text() { }
 

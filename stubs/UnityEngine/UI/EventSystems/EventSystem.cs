@@ -14,16 +14,16 @@ namespace UnityEngine.EventSystems
             Engine.Resetting += () => m_EventSystems.Clear();
         }
 
-        private readonly List<BaseInputModule> m_SystemInputModules = new List<BaseInputModule>();
-        private BaseInputModule m_CurrentInputModule;
+        [System.NonSerialized] private readonly List<BaseInputModule> m_SystemInputModules = new List<BaseInputModule>();
+        [System.NonSerialized] private BaseInputModule m_CurrentInputModule;
 
         [SerializeField] private GameObject m_FirstSelected;
         [SerializeField] private bool m_sendNavigationEvents = true;
         [SerializeField] private int m_DragThreshold = 5;
 
-        private GameObject m_CurrentSelected;
-        private bool m_SelectionGuard;
-        private BaseEventData m_DummyData;
+        [System.NonSerialized] private GameObject m_CurrentSelected;
+        [System.NonSerialized] private bool m_SelectionGuard;
+        [System.NonSerialized] private BaseEventData m_DummyData;
 
         protected EventSystem() { }
 
