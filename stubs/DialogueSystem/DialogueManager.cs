@@ -7,7 +7,7 @@ namespace PixelCrushers.DialogueSystem
     {
         private static DialogueSystemController instance;
 
-        /// <summary>The dialogue manager: the first DialogueSystemController awakened, else one found in the scene.</summary>
+        /// <summary>The dialogue manager: the DialogueSystemController that awakened first, else one found in the scene.</summary>
         public static DialogueSystemController Instance
         {
             get
@@ -17,9 +17,10 @@ namespace PixelCrushers.DialogueSystem
             }
         }
 
+        /// <summary>An awakened controller becomes the instance unless one already exists in the active scene tree.</summary>
         internal static void SetInstance(DialogueSystemController controller)
         {
-            if (instance == null) instance = controller;
+            if (instance == null || !instance.gameObject.activeInHierarchy) instance = controller;
         }
 
         public static bool HasInstance { get { return Instance != null; } }
