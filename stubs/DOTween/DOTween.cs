@@ -23,12 +23,6 @@ namespace DG.Tweening
             return Add(new TweenerCore<float>(getter, setter, endValue, duration, (a, b) => a - b, (s, c, t) => s + c * t));
         }
 
-        public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
-        {
-            return Add(new TweenerCore<int>(getter, setter, endValue, duration, (a, b) => a - b,
-                (s, c, t) => Mathf.RoundToInt(s + c * t)));
-        }
-
         internal static Tweener ToVector2(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration)
         {
             return Add(new TweenerCore<Vector2>(getter, setter, endValue, duration, (a, b) => a - b, (s, c, t) => s + c * t));

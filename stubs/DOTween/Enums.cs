@@ -28,8 +28,7 @@ namespace DG.Tweening
 
     public enum RotateMode
     {
-        Fast,
-        FastBeyond360
+        Fast
     }
 }
 

@@ -39,9 +39,8 @@ namespace DG.Tweening
         // Rotates to the euler angles `endValue`; Fast takes the shortest way round on each axis.
         public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
-            Func<Vector3, Vector3, Vector3> change = (end, start) => end - start;
-            if (mode == RotateMode.Fast)
-                change = (end, start) => new Vector3(Shortest(end.x - start.x), Shortest(end.y - start.y), Shortest(end.z - start.z));
+            Func<Vector3, Vector3, Vector3> change = (end, start) =>
+                new Vector3(Shortest(end.x - start.x), Shortest(end.y - start.y), Shortest(end.z - start.z));
             return DOTween.Add(new TweenerCore<Vector3>(() => target.eulerAngles, x => target.rotation = Quaternion.Euler(x),
                 endValue, duration, change, (s, c, t) => s + c * t)).SetTarget(target);
         }

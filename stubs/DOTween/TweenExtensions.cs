@@ -6,7 +6,7 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
-            if (t != null && !t.started)
+            if (t != null)
                 t.ease = ease;
             return t;
         }
@@ -21,14 +21,14 @@ namespace DG.Tweening
         // loops: -1 plays forever.
         public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
-            if (t != null && !t.started)
+            if (t != null)
                 t.loops = loops < -1 ? -1 : loops == 0 ? 1 : loops;
             return t;
         }
 
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
-            if (t != null && !t.started)
+            if (t != null)
                 t.loopType = loopType;
             return t.SetLoops(loops);
         }
