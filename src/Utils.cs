@@ -89,6 +89,9 @@ public static class Utils {
     public static Vector3 ToVector3(this Vector2 vector) {
         return vector;
     }
+    public static Vector2 With(this Vector2 vector, float? x = null, float? y = null) {
+        return new Vector2(x ?? vector.x, y ?? vector.y);
+    }
 
     public static bool CompareTagAndLayer(this Collider2D col, string tag, string layerMask) {
         if (tag == null || layerMask == null) return false;

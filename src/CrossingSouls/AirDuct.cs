@@ -72,7 +72,7 @@ public class AirDuct : InteractiveObject
 
     void OnRealmChanged(Realms newRealms)
     {
-        if (_isPlayerOverAirDuct && PlayerManager.IsActiveCharacterFromDuat() && newRealms == Realms.Alive)
+        if (_isPlayerOverAirDuct && PlayerManager.IsActiveCharacterFromDuat() && newRealms == Realms.Living)
         {
             if (PlayerManager.IsActiveCharacterFromDuat())
             {

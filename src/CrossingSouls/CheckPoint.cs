@@ -68,7 +68,7 @@ namespace CrossingSouls
                 && Utils.CompareTagAndLayer(other, "Player", "InteractiveArea")
                 && Singleton<PlayerManager>.Instance.ActiveCharacter.Parent.InteractiveArea == other)
             {
-                HUDController.ActionNotification.ShowNotification(this, InputImageController.InputImageType.Interact, Notifications.ActionText.Save);
+                HUDController.ActionNotification.ShowNotification(this, InputImageController.InputImageType.Interact, HUD.Notifications.ActionText.Save);
                 _animator.SetBool("IsInside", true);
                 ON.Play();
                 OFF.Stop();

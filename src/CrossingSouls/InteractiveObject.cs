@@ -51,7 +51,7 @@ namespace CrossingSouls
         protected void Update()
         {
             if (_isInside && (!_isUsed || !onlyOnce) && GameManager.State == GameManager.States.Playing && 
-                Singleton<Player.PlayerManager>.Instance.ActiveCharacter.CharacterController.State == Player.CharacterController.States.Nothing &&
+                Singleton<Player.PlayerManager>.Instance.ActiveCharacter.CharacterController.State == Player.CSCharacterController.States.Grounded &&
                 canInteract && GameManager.InputDeviceController.PlayerInputProfile.Interact.WasPressed)
             {
                 OnUse();

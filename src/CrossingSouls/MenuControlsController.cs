@@ -49,7 +49,7 @@ namespace CrossingSouls
         private void OnDeviceChanged(InputProfileController.DeviceTypeEnum newDeviceType)
         {
 
-            _desktop.SetActive(newDeviceType == InputProfileController.DeviceTypeEnum.Keyboard || newDeviceType == InputProfileController.DeviceTypeEnum.KeyboardMouse);
+            _desktop.SetActive(newDeviceType == InputProfileController.DeviceTypeEnum.KeyboardMouse);
             _playStation.SetActive(newDeviceType == InputProfileController.DeviceTypeEnum.PlayStation);
             _xbox.SetActive(newDeviceType == InputProfileController.DeviceTypeEnum.Xbox);
 

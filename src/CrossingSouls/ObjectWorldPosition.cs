@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using CrossingSouls.Player;
-using CrossingSouls.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityToolbag;

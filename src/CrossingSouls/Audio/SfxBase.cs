@@ -1,5 +1,4 @@
 using UnityEngine;
-using MarchingBytes;
 
 namespace CrossingSouls.Audio
 {

@@ -1,4 +1,3 @@
-using CrossingSouls.ArcadeManager;
 using System.Collections;
 using UnityEngine;
 

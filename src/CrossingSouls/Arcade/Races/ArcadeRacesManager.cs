@@ -172,7 +172,7 @@ namespace CrossingSouls.Arcade.Races
             gameOver.text = string.Empty;
             gameOver.gameObject.SetActive(false);
 
-			GameManager.SceneController.LoadLevelByID(exitScene.teleportDestination, exitScene.onlySceneName, async: false, overrideDelay: 0.25f, overrideTransition: 0.25f, callback: null);
+			GameManager.SceneController.LoadLevelByID(exitScene.teleportDestination, exitScene.onlySceneName, loadingScreen: false, fadeInTime: 0.25f, fadeOutTime: 0.25f, actionAfterLoad: null);
 		}
 
 		protected override IEnumerator FinishGame()
@@ -186,7 +186,7 @@ namespace CrossingSouls.Arcade.Races
             });
 
             yield return new WaitForSeconds(2f);
-			GameManager.SceneController.LoadLevel(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, async: false, nextState: GameManager.States.Arcade, overrideDelay: 0.000f, overrideTransition: 0.100f);
+			GameManager.SceneController.LoadLevel(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, loadingScreen: false, nextState: GameManager.States.Arcade, fadeInTime: 0.000f, fadeOutTime: 0.100f);
 
 			Destroy(gameObject);
 		}
