@@ -1,6 +1,7 @@
 // Stand-in for the engine (UnityEngine.SceneManagement): scenes made by builders (Engine.SceneBuilders).
 using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -77,9 +78,9 @@ namespace UnityEngine.SceneManagement
         static SceneData s_active;
         static SceneData s_dontDestroy;
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;   // UnityAction once engine-ui has it
-        public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityAction<Scene> sceneUnloaded;
+        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         internal static SceneData ActiveData
         {
