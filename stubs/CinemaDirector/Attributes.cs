@@ -6,7 +6,7 @@ namespace CinemaDirector
     public enum CutsceneItemGenre { GlobalItem, ActorItem, MecanimItem, CurveClipItem }
 
     // How a trigger starts its cutscene (the game's triggers name both OnStart and PlayOnStart).
-    public enum StartMethod { OnStart, PlayOnStart, OnTrigger, None }
+    public enum StartMethod { OnStart, OnTrigger, None }
 
     public enum RevertMode { Revert, Finalize }
 
