@@ -8,7 +8,6 @@ using CrossingSouls.Quest;
 using CrossingSouls.GUI;
 using CinemaDirector;
 using PixelCrushers.DialogueSystem;
-using DIALOGUE;
 
 
 namespace CinemaDirector

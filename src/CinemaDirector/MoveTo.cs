@@ -14,7 +14,6 @@ using CrossingSouls.Entity.Enemies;
 using CrossingSouls.Player;
 using Telnoro.PathFinding;
 using NodeCanvas.StateMachines;
-using CrossingSouls.World;
 
 namespace CinemaDirector
 {

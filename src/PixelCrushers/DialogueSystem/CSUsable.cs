@@ -8,8 +8,6 @@ using UnityEngine;
 using CrossingSouls;
 using CrossingSouls.Entity;
 using CrossingSouls.GUI;
-using CrossingSouls.Graphics;
-using CrossingSouls.Puzzle.Lever;
 using PixelCrushers.DialogueSystem;
 
 namespace PixelCrushers.DialogueSystem {

@@ -4,7 +4,6 @@
  * set they fail at once and nothing is spawned.
  */
 using UnityEngine;
-using CrossingSouls.GraphNodes;
 using NodeCanvas.Framework;
 using CrossingSouls.Entity;
 using CrossingSouls.Entity.Enemies;

@@ -4,7 +4,6 @@
  * again after each frame's velocity update. With stopAtEnd set, stopping or pausing cancels all
  * forces on the rigidbody.
  */
-using FullSerializer;
 using UnityEngine;
 using NodeCanvas.Framework;
 using CrossingSouls.Entity.Enemies;

@@ -3,7 +3,6 @@
  * current velocity, force and speed. It succeeds once within stoppingDistance; stopping or pausing
  * zeroes the velocity.
  */
-using FullSerializer;
 using UnityEngine;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;

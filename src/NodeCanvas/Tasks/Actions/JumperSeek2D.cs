@@ -3,11 +3,9 @@
  * error. It ends the action only when the target is null, with failure. Update, stop and pause do
  * nothing.
  */
-using FullSerializer;
 using UnityEngine;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using CrossingSouls.GraphNodes;
 using CrossingSouls;
 
 namespace NodeCanvas.Tasks.Actions

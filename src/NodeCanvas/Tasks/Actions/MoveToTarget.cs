@@ -2,11 +2,9 @@
  * Hands the target, speed and collision type to CSRigidbody.MoveToTarget and succeeds when its
  * completion callback runs.
  */
-using FullSerializer;
 using UnityEngine;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using CrossingSouls.GraphNodes;
 using CrossingSouls;
 
 

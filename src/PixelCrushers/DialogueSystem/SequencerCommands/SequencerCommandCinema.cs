@@ -16,7 +16,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
     public class SequencerCommandCinema : SequencerCommand
     {
 
-        private CinemaDirector.Cutscene cutscene;
+        private global::CinemaDirector.Cutscene cutscene;
         private bool wait;
         /// <summary>
         /// Set in Start from the directive, and cleared by LoadCutscene when the cutscene already
@@ -74,7 +74,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 
             // Check if the cutscene is already in the hierarchy:
             GameObject go = Tools.GameObjectHardFind(assetName);
-            cutscene = (go != null) ? go.GetComponent<CinemaDirector.Cutscene>() : null;
+            cutscene = (go != null) ? go.GetComponent<global::CinemaDirector.Cutscene>() : null;
             if (cutscene != null)
             {
                 // It's already in the hierarchy, so don't unload when done:
@@ -93,7 +93,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             go = Instantiate(prefab) as GameObject;
             // Searched in children because the Cutscene component may sit below the prefab's root.
             // If none is found, cutscene stays null and Start stops the command.
-            cutscene = (go != null) ? go.GetComponentInChildren<CinemaDirector.Cutscene>() : null;
+            cutscene = (go != null) ? go.GetComponentInChildren<global::CinemaDirector.Cutscene>() : null;
             if (cutscene == null)
             {
                 if (DialogueDebug.LogWarnings) Debug.LogWarning(string.Format("{0}: Sequencer: Cinema({1}): No Cutscene component found on prefab {2}.", new System.Object[] { DialogueDebug.Prefix, GetParameters(), assetName }));
@@ -141,7 +141,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // A missing group or ActorTrackGroup is skipped without a warning.
             Transform group = cutscene.transform.Find(groupName);
             if (group == null) return;
-            var actorTrackGroup = group.GetComponent<CinemaDirector.ActorTrackGroup>();
+            var actorTrackGroup = group.GetComponent<global::CinemaDirector.ActorTrackGroup>();
             if (actorTrackGroup == null) return;
             actorTrackGroup.Actor = actor;
         }
@@ -149,7 +149,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         /// <summary>
         /// Subscribed in Start only when waiting, so the command ends when the cutscene finishes.
         /// </summary>
-        public void OnCutsceneFinished(object sender, CinemaDirector.CutsceneEventArgs e)
+        public void OnCutsceneFinished(object sender, global::CinemaDirector.CutsceneEventArgs e)
         {
             Stop();
         }

@@ -4,7 +4,7 @@
  * non-empty origin loads by ID; otherwise the level loads with a States value.
  */
 using UnityEngine;
-using GameManager;
+using static GameManager;
 
 
 namespace PixelCrushers.DialogueSystem.SequencerCommands
@@ -48,11 +48,11 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // level plus state loads by state.
             if (!string.IsNullOrEmpty(origin))
             {
-                SceneController.LoadLevelByID(origin, level, false, fadeIn, fadeOut, null, string.Empty);
+                GameManager.SceneController.LoadLevelByID(origin, level, false, fadeIn, fadeOut, null, string.Empty);
             }
             else
             {
-                SceneController.LoadLevel(level, false, _state, fadeIn, fadeOut, null, string.Empty);
+                GameManager.SceneController.LoadLevel(level, false, _state, fadeIn, fadeOut, null, string.Empty);
             }
         }
     }
