@@ -44,7 +44,7 @@ namespace CinemaDirector
             if (this.Cutscene.State != Cutscene.CutsceneState.Playing) return;
             if (!Application.isPlaying) return;
 
-            RealmPlayer player = this.realmPlayer == Realms.living ?
+            RealmPlayer player = this.realmPlayer == Realms.Living ?
                                                     PlayerManager.Instance.LivingCharacters :
                                                     PlayerManager.Instance.DuatCharacters;
 
@@ -60,7 +60,7 @@ namespace CinemaDirector
             if (this.Cutscene.State != Cutscene.CutsceneState.Playing && !Application.isPlaying)
                 return new Helpers.RevertInfo[0];
 
-            RealmPlayer player = this.realmPlayer == Realms.living ?
+            RealmPlayer player = this.realmPlayer == Realms.Living ?
                                                     PlayerManager.Instance.LivingCharacters :
                                                     PlayerManager.Instance.DuatCharacters;
 
@@ -155,7 +155,7 @@ namespace CinemaDirector
 
             PlayerManager pm = PlayerManager.Instance;
 
-            if (realm == Realms.living)
+            if (realm == Realms.Living)
                 pm.CanSwitchLivings = canSwitch;
             else
                 pm.CanSwitchDuats = canSwitch;

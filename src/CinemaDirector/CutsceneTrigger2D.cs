@@ -81,7 +81,7 @@ namespace CinemaDirector
                         {
                             RealmPlayer rp = other.transform.parent.GetComponent<RealmPlayer>();
 
-                            if (rp == null || rp.Realm != Realms.living)
+                            if (rp == null || rp.Realm != Realms.Living)
                                 return;
 
                             hasTriggered = true;

@@ -64,7 +64,7 @@ namespace CinemaDirector
 
         void Start()
         {
-            if (startMethod == StartMethod.PlayOnStart && cutscene != null)
+            if (startMethod == StartMethod.OnStart && cutscene != null)
             {
                 //If this trigger only fires once and has not already fired, fire.
                 if (!hasTriggered || !onlyOnce)

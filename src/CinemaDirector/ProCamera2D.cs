@@ -175,8 +175,8 @@ namespace CinemaDirector
         /// </summary>
         public override void UpdateTime(float time, float deltaTime)
         {
-            target.position = new Vector3(Utils.EaseFromTo(initPosition.position.x, endPosition.position.x, time / duration, ease),
-                Utils.EaseFromTo(initPosition.position.y, endPosition.position.y, time / duration, ease), target.position.z);
+            target.position = new Vector3(Com.LuisPedroFonseca.ProCamera2D.Utils.EaseFromTo(initPosition.position.x, endPosition.position.x, time / duration, ease),
+                Com.LuisPedroFonseca.ProCamera2D.Utils.EaseFromTo(initPosition.position.y, endPosition.position.y, time / duration, ease), target.position.z);
         }
         public override void End() { }
         public override void Stop() { }

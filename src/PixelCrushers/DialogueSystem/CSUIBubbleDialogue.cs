@@ -79,14 +79,14 @@ namespace PixelCrushers.DialogueSystem
         {
             base.Open();
             continueButton.gameObject.SetActive(false);
-            GameManager.CSCamera.AddTarget(dialogue.panel.transform, timeToAddRemoveToCamera: timeToAddRemoveToCamera);
+            GameManager.CSCamera.AddTarget(dialogue.panel.transform, duration: timeToAddRemoveToCamera);
         }
 
         public override void Close()
         {
             GameManager.CSCamera.RemoveTarget(dialogue.panel.transform, timeToAddRemoveToCamera);
             continueButton.gameObject.SetActive(false);
-            StartCoroutine(new WaitForSecondsWithAction(seconds: timeToAddRemoveToCamera, action: () => { base.Close(); }));
+            StartCoroutine(new WaitForSecondsWithAction(timeToAddRemoveToCamera, () => { base.Close(); }));
         }
 
         #endregion
