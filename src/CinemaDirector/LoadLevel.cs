@@ -1,6 +1,5 @@
 using UnityEngine;
 using CinemaDirector;
-using CrossingSouls.SceneControl;
 using UnityEngine.Events;
 
 namespace CinemaDirector
