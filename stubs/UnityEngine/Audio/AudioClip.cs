@@ -6,7 +6,8 @@ namespace UnityEngine
         private int m_Samples, m_Channels, m_Frequency;
         private bool m_Stream;
 
-        private AudioClip() { }
+        // An empty clip (no samples, length 0): the engine version the game targets lets callers make one.
+        public AudioClip() { }
 
         // No sample data is kept: a clip is its length, channels and frequency.
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
