@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using CrossingSouls.Entity;
-using CrossingSouls.StateMachine;
-using CrossingSouls.StateMachine.EntityStates;
 using CrossingSouls.Player;
 
 namespace CrossingSouls.HazardsV2

@@ -3,7 +3,6 @@ using System.Collections;
 using CrossingSouls.HUD;
 using PixelCrushers.DialogueSystem;
 using CrossingSouls.SaveSystem;
-using CrossingSouls.Sound;
 using System.Security.Policy;
 using System.Collections.Generic;
 using Telnoro.PathFinding.Core;
@@ -50,7 +49,7 @@ namespace CrossingSouls.HazardsV2
             {
                 _keyType = value;
                 if (_keyType != KeysEnum.Bloqued)
-                    _keySlot = GUIController.InventaryController.GetSlot<KeySlot>((int)GUISlot.SlotCategory.KEYS, ((int)_keyType));
+                    _keySlot = GUIController.InventaryController.GetSlot<KeySlot>((int)ItemPosition.TabsEnum.Inventary, ((int)_keyType));
             }
         }
         
@@ -102,7 +101,7 @@ namespace CrossingSouls.HazardsV2
 
         private void Start()
         {
-            _keySlot = GUIController.InventaryController.GetSlot<KeySlot>((int)GUISlot.SlotCategory.KEYS, ((int)KeyType));
+            _keySlot = GUIController.InventaryController.GetSlot<KeySlot>((int)ItemPosition.TabsEnum.Inventary, ((int)KeyType));
             if (_lockerAnim.gameObject.activeSelf)
                 _lockerAnim.SetFloat("KeyType", (float)KeyType);
         }

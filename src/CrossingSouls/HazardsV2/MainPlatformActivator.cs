@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CrossingSouls.GUI.MainMenu;
 using CrossingSouls.SaveSystem;
 using VoxelBusters.RuntimeSerialization;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using VoxelBusters.RuntimeSerialization;
-using DarkTonic.MasterAudio;
 using UnityToolbag;
 using CrossingSouls.TileDev;
 using CrossingSouls.SaveSystem;

@@ -1,12 +1,8 @@
 using CrossingSouls.HUD;
-using Entity;
 using UnityEngine;
-using SoundType = GameManager.SoundType;
-using CrossingSouls.CutsceneSystem;
 using CrossingSouls.SaveSystem;
 using VoxelBusters.RuntimeSerialization;
 using System;
-using Entity.Shadow;
 
 namespace CrossingSouls.Entity.Enemies
 {

@@ -11,7 +11,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CrossingSouls.Combat;
 using CrossingSouls.Entity.Enemies;
-using PixelCrushers.DialogueSystem.Foundation;
 using PixelCrushers.DialogueSystem;
 
 namespace CrossingSouls.Entity.Enemies
