@@ -2,7 +2,7 @@
  * Drives the d-pad quick-item HUD. Each frame while the game is Playing and the character can act,
  * a d-pad press selects the right, up or left item slot. The UseItem button then uses the selected
  * slot and plays the use or fail sound. _current is the only selection state. It is cleared when
- * its slot runs empty or becomes non-interactable. When the active character leaves the Light
+ * its slot runs empty or becomes non-interactable. When the active character leaves the Living
  * realm, the left and right slots are switched off and only up stays usable. SetActive and Reset
  * are called by other code to show the panel or rebind every slot.
  */
@@ -65,7 +65,7 @@ namespace CrossingSouls.GUI
 
         void OnActiveCharacterChanged(CharacterManager activeCharacter)
         {
-            if (activeCharacter.Parent.Realm == Realms.Light)
+            if (activeCharacter.Parent.Realm == Realms.Living)
             {
                 // The Normal trigger is fired only when the slot was off, so repeated character
                 // changes do not retrigger it.
@@ -102,8 +102,8 @@ namespace CrossingSouls.GUI
             // PlayerManager.Instance.ActiveCharacter is read even when this is disabled.
             canUse &= isActiveAndEnabled; // Check if the gameObject is enabled
             canUse &= CanShowHUD; // Check if the Environment allows to do it
-            // Compound assignment binds loosest, so this is canUse & (Normal || Resting).
-            canUse &= PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.Normal
+            // Compound assignment binds loosest, so this is canUse & (Grounded || Resting).
+            canUse &= PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.Grounded
                 || PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.Resting;  // Check if the character is in certain state
             canUse &= PlayerManager.Instance.ActiveCharacter.CharacterHealth.State == CharacterHealth.States.Alive; // Check if the player character is dead because in SonAsuna script is used to revive
             canUse &= PlayerManager.Instance.ActiveCharacter.CharacterDamage.State == CharacterDamage.States.Normal;  // Check if the character is in certain state

@@ -48,7 +48,7 @@ namespace CrossingSouls.HazardsV2
             _duatMaterial.SetFloat("IsDuat", newRealm == Realms.Duat ? 1 : 0);
             _objectWorldPosition.SpriteRenderer.enabled = newRealm == Realms.Duat ? true : false;
 
-            if (isActive && newRealm == Realms.Alive)
+            if (isActive && newRealm == Realms.Living)
             {
                 _lastEnters.Clear();
 

@@ -133,7 +133,7 @@ namespace CrossingSouls.HazardsV2
 
             if (Utils.CompareTagAndLayer(other, "Player", "InteractiveArea"))
             {
-                if (Singleton<PlayerManager>.Instance.ActiveCharacter.Parent.PlayerWorldPosition.CurrentLevel == _objectWorldPosition.CurrentLevel && Singleton<PlayerManager>.Instance.ActiveCharacter.Parent.VisibleCharacter.CharacterController.State == CrossingSouls.PlayerController.States.Normal)
+                if (Singleton<PlayerManager>.Instance.ActiveCharacter.Parent.PlayerWorldPosition.CurrentLevel == _objectWorldPosition.CurrentLevel && Singleton<PlayerManager>.Instance.ActiveCharacter.Parent.VisibleCharacter.CharacterController.State == CSCharacterController.States.Grounded)
                 {
                     if (_spike != null)
                         StopCoroutine(_spike);

@@ -85,7 +85,7 @@ namespace CrossingSouls.HazardsV2
 					{
 						if (PlayerManager.Instance.ActiveCharacter.Parent.InteractiveArea == other)
 						{
-							if (PlayerManager.Instance.ActiveCharacter.Parent.Realm == Realms.Alive)
+							if (PlayerManager.Instance.ActiveCharacter.Parent.Realm == Realms.Living)
 							{
 								_isInside = true;
 								HUDController.ActionNotification.ShowNotification(this, InputImageController.InputImageType.Interact, isActive ? actionAtOff : actionAtOn);
@@ -113,7 +113,7 @@ namespace CrossingSouls.HazardsV2
 				{
 					if (PlayerManager.Instance.ActiveCharacter.Parent.InteractiveArea == other)
 					{
-						if (PlayerManager.Instance.ActiveCharacter.Parent.Realm == Realms.Alive)
+						if (PlayerManager.Instance.ActiveCharacter.Parent.Realm == Realms.Living)
 						{
 							_isInside = false;
 							HUDController.ActionNotification.HideNotification(this);

@@ -76,7 +76,7 @@ namespace CrossingSouls.Entity.Enemies
             UpdateViewDirection();
         }
 
-        public void ToggleAttacking(bool status, int attackNumber)
+        public void ToggleAttacking(bool status, int attackNumber = 0)
         {
             Animator.SetInteger("Attack number", attackNumber);
             Animator.SetBool("Attacking", status);
