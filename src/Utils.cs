@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 public static class Utils {
-    public static int Modulo(int x, int m) {
+    public static int Modulo(this int x, int m) {
         int r = x % m;
         return r >= 0 ? r : r + m;
     }
@@ -26,7 +26,7 @@ public static class Utils {
         }
     }
 
-    public static float Round(float value, int digits) {
+    public static float Round(this float value, int digits) {
         float mask = Mathf.Pow(10, digits);
         return Mathf.Round(value * mask) / mask;
     }
