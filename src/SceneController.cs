@@ -61,10 +61,10 @@ public class SceneController : MonoBehaviour
         string lvl,
         bool loadingScreen,
         GameManager.States nextState,
-        float fadeInTime,
-        float fadeOutTime,
-        Action afterload,
-        string conversation)
+        float fadeInTime = 1f,
+        float fadeOutTime = 1f,
+        Action afterload = null,
+        string conversation = "")
     {
         sceneLoader.LoadLevel(lvl, loadingScreen, nextState, fadeInTime, fadeOutTime, afterload, conversation, Color.black);
     }
@@ -201,7 +201,7 @@ public class SceneController : MonoBehaviour
     /// <param name="time">Fade in time.</param>
     /// <param name="actionAfter">Action after fade.</param>
     /// <returns></returns>
-    public IEnumerator FadeInIEnumerator(float time, Action actionAfter)
+    public IEnumerator FadeInIEnumerator(float time, Action actionAfter = null)
     {
         yield return StartCoroutine(sceneLoader.FadeInIEnumerator(time, Color.black, actionAfter));
     }
