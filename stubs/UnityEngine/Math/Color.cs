@@ -159,3 +159,28 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    public static class ColorUtility
+    {
+        // "#RGB", "#RGBA", "#RRGGBB" or "#RRGGBBAA".
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color(0f, 0f, 0f, 1f);
+            if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#') return false;
+            string hex = htmlString.Substring(1);
+            if (hex.Length == 3 || hex.Length == 4)
+            {
+                string doubled = "";
+                foreach (char ch in hex) doubled += new string(ch, 2);
+                hex = doubled;
+            }
+            if (hex.Length == 6) hex += "FF";
+            uint value;
+            if (hex.Length != 8 || !uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value)) return false;
+            color = new Color32((byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value);
+            return true;
+        }
+    }
+}
