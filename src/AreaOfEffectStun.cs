@@ -23,9 +23,9 @@ public class AreaOfEffectStun : AreaOfEffect
                     as CrossingSouls.Player.RealmPlayer;
             }
 
-            else if (_player.Realm == CrossingSouls.Player.RealmPlayer.Realms.Real &&
+            else if (_player.Realm == Realms.Living &&
             _player.VisibleCharacter != null &&
-            (_player.VisibleCharacter.CharacterController.State == CrossingSouls.Player.CharacterHub.States.None))
+            (_player.VisibleCharacter.CharacterController.State == CrossingSouls.Player.CSCharacterController.States.Grounded))
             {
                 _player.CSRigidbody.SetAccumulatedVelocity(-_player.CSRigidbody.Velocity * velocity,
                 CrossingSouls.CSRigidbody.CollisionTypes.Everything);

@@ -3,7 +3,6 @@ using Com.LuisPedroFonseca.ProCamera2D;
 using CrossingSouls;
 using CrossingSouls.Entity.Enemies;
 using CrossingSouls.Player;
-using CrossingSouls.PlayerCharacterization;
 using CrossingSouls.TileDev;
 using DG.Tweening;
 using UnityEngine;
@@ -128,7 +127,7 @@ public class Bomb : CacheBehaviour {
 		_csRigidbody.SetVelocity(Vector2.zero, CSRigidbody.CollisionTypes.Everything);
 		if( _worldPosition.SpriteRenderer.isVisible) {
 			if(blink) {
-				GameManager.SceneController.Blink (Color.white, 0.5f);
+				GameManager.SceneController.Blink (Color.white, 0.5f, 1);
 			}
 
 			if(cameraShakePreset != null) {

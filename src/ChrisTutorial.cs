@@ -1,7 +1,6 @@
 using ArcadeBeats.Pools;
 using System.Collections;
 using PixelCrushers.DialogueSystem;
-using PixelCrushers.DialogueSystem.UnityGUI;
 using UnityEngine;
 
 

@@ -85,7 +85,7 @@ public class DestructibleObject : MonoBehaviour, IDestructible, ITargetable, IRu
 		//Cria as pools de objetos para instanciar os prefabs
 		if (destroyFxPrefab != null)
 		{
-			Singleton<PrefabPoolingManager>.Instance.CreatePool(destroyFxPrefab);
+			Singleton<PrefabPoolingManager>.Instance.CreatePool(destroyFxPrefab, 1);
 		}
 
 		foreach (HitDebris debrisInfo in hitDebris)

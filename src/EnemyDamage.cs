@@ -1,16 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
-using GameStudio;
 using UnityEngine;
-using CrossingSouls.Entity.Player;
 using CrossingSouls.Entity.Enemies;
-using CrossingSouls.CutsceneSystem;
 using CrossingSouls.Combat;
 using DG.Tweening;
 using CrossingSouls.HUD;
-using SoundType = GameManager.SoundType;
 using UnityEngine.SceneManagement;
-using Entity;
 
 [RequireComponent(typeof(EnemyManager), typeof(NodeCanvas.StateMachines.FSMOwner))]
 public class EnemyDamage : MonoBehaviour

@@ -67,7 +67,7 @@ public class EnemyShooting : MonoBehaviour
 		this._lastCoroutine = null;
 		this._attackReady = true;
 		this._attackFinished = true;
-		this._enemyManager.EnemyAnimation.ToggleAttacking(false);
+		this._enemyManager.EnemyAnimation.ToggleAttacking(false, 0);
 	}
 
 	public IEnumerator Aim(Transform target, float preparationTime, int shootType = 0, int attackNumber = -1)

@@ -103,7 +103,7 @@ public class EnemySpawnArea: MonoBehaviour {
 		if(other.CompareTagAndLayer("Player", "InteractiveArea") && !_activated) {
 			RealmPlayer player = other.GetComponentInParent(typeof(RealmPlayer)) as RealmPlayer;
 			if(player.PlayerWorldPosition.ShadowLevel == _worldPosition.ShadowLevel
-			   && player.Realm == Realms.Earth) {
+			   && player.Realm == Realms.Living) {
 				OnPlayerEnterHandler();
 				_activated = true;
 			}
@@ -232,7 +232,7 @@ public class EnemySpawnArea: MonoBehaviour {
 	void OnPlayerEnterHandler() {
 		if(onPlayerEnterCinematic != null) {
 			PlayerManager.Instance.ActiveCharacter.ResetCharacterStatus();
-			onPlayerEnterCinematic.PlayCinematicsWithEvents(onPlayerEnterActions.Invoke, delegate {
+			Utils.PlayCinematicsWithEvents(onPlayerEnterCinematic, onPlayerEnterActions.Invoke, delegate {
 							StartCoroutine (SpawnEnemies ());
 			}, GameManager.States.InGameCutscene);
 		} else {
@@ -255,7 +255,7 @@ public class EnemySpawnArea: MonoBehaviour {
 				}
 				if(onAllEnemiesKilledCinematic != null) {
 					PlayerManager.Instance.ActiveCharacter.ResetCharacterStatus();
-					onAllEnemiesKilledCinematic.PlayCinematicsWithEvents(onAllEnemiesKilledActions.Invoke, null, GameManager.States.InGameCutscene);
+					Utils.PlayCinematicsWithEvents(onAllEnemiesKilledCinematic, onAllEnemiesKilledActions.Invoke, null, GameManager.States.InGameCutscene);
 				} else if (onAllEnemiesKilledActions != null) {
 					onAllEnemiesKilledActions.Invoke();
 				}
@@ -265,7 +265,7 @@ public class EnemySpawnArea: MonoBehaviour {
 
 	Vector2 GetRandomPosition(GameObject spawn) {
 		BoxCollider2D _spawnArea = spawn.GetComponent (typeof(BoxCollider2D)) as BoxCollider2D;
-		return _spawnArea.GetRandomPosition();
+		return Utils.GetRandomPosition(_spawnArea);
 
 	}
 	#endregion

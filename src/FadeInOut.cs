@@ -27,10 +27,10 @@ public class FadeInOut : CinemaGlobalAction
 				GameManager.SceneController.FadeNone(color);
 				break;
         case FadeType.In:
-					GameManager.SceneController.FadeIn(duration,color);
+					GameManager.SceneController.FadeIn(duration,color,null);
         break;
         case FadeType.Out:
-					GameManager.SceneController.FadeOut(duration,color);
+					GameManager.SceneController.FadeOut(duration,color,null);
         break;
       }
     }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using CrossingSouls.HazardsV2;
 using CrossingSouls.SaveSystem;
-using CrossingSouls.Sound;
 
 [VoxelBusters.RuntimeSerialization.RuntimeSerializable(false,false)]
 [RequireComponent(typeof(Animator))]

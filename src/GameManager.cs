@@ -9,7 +9,6 @@ using CrossingSouls;
 using CrossingSouls.Core;
 using PixelCrushers.DialogueSystem;
 using UnityEngine.SceneManagement;
-using Soltario;
 
 /**
  * GameManager handles all the important stuff related to the game as a state machine.

@@ -31,7 +31,7 @@ public class ImageByController : MonoBehaviour
 	{
 		switch (obj)
 		{
-			case InputProfileController.DeviceTypeEnum.Desktop:
+			case InputProfileController.DeviceTypeEnum.KeyboardMouse:
 				_sprite.sprite = desktop;
 				break;
 			case InputProfileController.DeviceTypeEnum.PlayStation:

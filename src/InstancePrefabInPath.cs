@@ -6,7 +6,6 @@
  * pooled prefab per distinct tile with a wait between each, and only then ends the action
  * successfully. tileSize and the TileManager found in OnInit are shared by both stages.
  */
-using FullSerializer;
 using NodeCanvas.Framework;
 using UnityEngine;
 using System.Collections.Generic;

@@ -55,7 +55,7 @@ public class InstantiatePrefabOverTime : MonoBehaviour {
         if (other.CompareTagAndLayer("Player", "InteractiveArea") && !_activated)
         {
             RealmPlayer character = other.GetComponentInParent(typeof(RealmPlayer)) as RealmPlayer;
-            if ((character.PlayerWorldPosition.ShadowLevel == _worldPosition.ShadowLevel) && (character.Realm == Realm.Earth))
+            if ((character.PlayerWorldPosition.ShadowLevel == _worldPosition.ShadowLevel) && (character.Realm == Realms.Living))
             {
                 _activated = true;
                 StartCoroutine(SpawnPrefabs());
@@ -68,7 +68,7 @@ public class InstantiatePrefabOverTime : MonoBehaviour {
         yield return new WaitForSeconds(spawnDelay);
         while (true)
         {
-            PrefabPoolingManager.Instance.GetPooledPrefab(prefab, _spawnArea.GetRandomPosition(), level);
+            PrefabPoolingManager.Instance.GetPooledPrefab(prefab, Utils.GetRandomPosition(_spawnArea), level);
             yield return new WaitForSeconds(UnityEngine.Random.Range(minSpawnWaitTime, maxSpawnWaitTime));
         }
     }

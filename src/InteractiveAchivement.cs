@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
-using CrossingSouls.Quests;
 using CrossingSouls.Player;
 using UnityEngine.SceneManagement;
-using CrossingSouls.AI;
 using DG.Tweening;
 using VoxelBusters.RuntimeSerialization;
 using CrossingSouls.Core;
@@ -38,7 +36,7 @@ public class InteractiveAchivement : MonoBehaviour, IRuntimeSerializable
 
     public object ReadSerializationData(RuntimeSerializationInfo _info)
     {
-        _activated = _info.GetValue("_activated", false);
+        _activated = _info.GetValue<bool>("_activated");
         return this;
     }
 }

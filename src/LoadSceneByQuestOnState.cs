@@ -18,10 +18,10 @@ public class LoadSceneByQuestOnState : BaseOnState
 
 	protected override void Execute()
 	{
-		if(_collider2D.CompareTag("Player") && GameManager.RealmManager.ActiveRealm == CrossingSouls.RealmManager.Realms.Light)
+		if(_collider2D.CompareTag("Player") && GameManager.RealmManager.ActiveRealm == Realms.Living)
 		{
 			string goToLevel = this.GetLevelByState(quest);
-			GameManager.SceneController.LoadLevel(goToLevel);
+			GameManager.SceneController.LoadLevel(goToLevel, false, GameManager.States.Playing);
 		}
 	}
 }
