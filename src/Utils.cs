@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 public static class Utils {
-    public static int Modulo(int x, int m) {
+    public static int Modulo(this int x, int m) {
         int r = x % m;
         return r >= 0 ? r : r + m;
     }
@@ -26,7 +26,7 @@ public static class Utils {
         }
     }
 
-    public static float Round(float value, int digits) {
+    public static float Round(this float value, int digits) {
         float mask = Mathf.Pow(10, digits);
         return Mathf.Round(value * mask) / mask;
     }
@@ -88,6 +88,9 @@ public static class Utils {
     }
     public static Vector3 ToVector3(this Vector2 vector) {
         return vector;
+    }
+    public static Vector2 With(this Vector2 vector, float? x = null, float? y = null) {
+        return new Vector2(x ?? vector.x, y ?? vector.y);
     }
 
     public static bool CompareTagAndLayer(this Collider2D col, string tag, string layerMask) {
