@@ -35,7 +35,7 @@ namespace CrossingSouls.Player
 		{
 			AnimateShadow();
 
-			bool grounded = _characterManager.CharacterController.State == CSCharacterController.States.OnGround || _characterManager.CharacterController.State == CSCharacterController.States.Resting || _characterManager.CharacterController.State == CSCharacterController.States.Special;
+			bool grounded = _characterManager.CharacterController.State == CSCharacterController.States.Grounded || _characterManager.CharacterController.State == CSCharacterController.States.Resting || _characterManager.CharacterController.State == CSCharacterController.States.Special;
 			animator.SetBool("Grounded", grounded);
 
 			// Control animator parameters

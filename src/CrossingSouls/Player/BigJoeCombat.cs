@@ -68,8 +68,8 @@ namespace CrossingSouls.Player
                 && _characterManager.canSpecialMove
                 && _characterManager.CharacterHealth.CurrentEnergy >= 0
                 && GameManager.State == GameManager.States.Playing
-                && _characterManager.CharacterController.State == CSCharacterController.States.OnGround
-                && _characterManager.CharacterHealth.State == CharacterHealth.States.Normal
+                && _characterManager.CharacterController.State == CSCharacterController.States.Grounded
+                && _characterManager.CharacterHealth.State == CharacterHealth.States.Alive
                 && _characterManager.CharacterDamage.State == CharacterDamage.States.Normal;
         }
 

@@ -1,4 +1,3 @@
-using CrossingSouls.Enumerations;
 using CrossingSouls.HazardsV2;
 using CrossingSouls.TileDev;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using CrossingSouls.Combat;
-using CrossingSouls.Enumerations;
 using Com.LuisPedroFonseca.ProCamera2D;
 using UnityEngine;
 using DG.Tweening;

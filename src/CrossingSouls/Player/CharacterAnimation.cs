@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using CrossingSouls.Entity.Core;
 using CrossingSouls.TileDev;
-using CrossingSouls.TilePerception;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -13,6 +12,7 @@ namespace CrossingSouls.Player
     public class CharacterAnimation : CacheBehaviour
     {
         public Animator Animator { get { return animator; } }
+        public Transform myTarget;
 
         ////
 
@@ -71,7 +71,7 @@ namespace CrossingSouls.Player
             AnimateShadow();
 
             // Grounded Animation Variables
-            bool isGrounded = _characterManager.CharacterController.State == CSCharacterController.States.Normal ||
+            bool isGrounded = _characterManager.CharacterController.State == CSCharacterController.States.Grounded ||
                 _characterManager.CharacterController.State == CSCharacterController.States.Resting ||
                 _characterManager.CharacterController.State == CSCharacterController.States.Special;
 
@@ -101,7 +101,7 @@ namespace CrossingSouls.Player
             can &= _characterManager.CharacterCombat.State != CharacterCombat.States.Attacking;
             can &= _characterManager.CharacterHealth.State == CharacterHealth.States.Alive;
             can &= _characterManager.CharacterDamage.State == CharacterDamage.States.Normal;
-            can &= _characterManager.CharacterController.State == CSCharacterController.States.Normal || _characterManager.CharacterController.State == CSCharacterController.States.InAir || _characterManager.CharacterController.State == CSCharacterController.States.Special;
+            can &= _characterManager.CharacterController.State == CSCharacterController.States.Grounded || _characterManager.CharacterController.State == CSCharacterController.States.InAir || _characterManager.CharacterController.State == CSCharacterController.States.Special;
             can &= !_characterManager.CharacterController.MovementForbidden;
 
             return can;
@@ -256,7 +256,7 @@ namespace CrossingSouls.Player
                 _realmPlayer.PlayerWorldPosition.ShadowTransform.localScale = new Vector3(Mathf.Clamp(1.35f - _characterManager.transform.localPosition.y, 0.7f, 1f), Mathf.Clamp(1.35f - _characterManager.transform.localPosition.y, 0.7f, 1f), _realmPlayer.PlayerWorldPosition.ShadowTransform.localScale.z);
                 _realmPlayer.PlayerWorldPosition.ShadowRenderer.color = new Color(1f, 1f, 1f, Mathf.Clamp(1f - _characterManager.transform.localPosition.y, 0.3f, 1f));
             }
-            else if (_characterManager.CharacterController.State == CSCharacterController.States.Normal && _realmPlayer.PlayerWorldPosition.ShadowTransform.localScale != Vector3.one)
+            else if (_characterManager.CharacterController.State == CSCharacterController.States.Grounded && _realmPlayer.PlayerWorldPosition.ShadowTransform.localScale != Vector3.one)
             {
                 _realmPlayer.PlayerWorldPosition.ShadowTransform.localScale = Vector3.one;
                 _realmPlayer.PlayerWorldPosition.ShadowRenderer.color = Color.white;

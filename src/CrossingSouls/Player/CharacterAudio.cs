@@ -1,7 +1,6 @@
 using System;
 using CrossingSouls.Entity.Core;
 using CrossingSouls.TileDev;
-using CrossingSouls.TilePerception;
 using UnityEngine;
 
 namespace CrossingSouls.Player

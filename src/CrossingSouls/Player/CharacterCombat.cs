@@ -89,7 +89,7 @@ namespace CrossingSouls.Player
 
         public virtual bool CharacterCanAttack()
         {
-            return Singleton<PlayerManager>.Instance.ActiveCharacter == _characterManager && _characterManager.canAttack && _characterManager.CharacterController.State == CSCharacterController.States.Normal && _characterManager.CharacterHealth.State == CharacterHealth.States.Alive && _characterManager.CharacterDamage.State == CharacterDamage.States.Normal;
+            return Singleton<PlayerManager>.Instance.ActiveCharacter == _characterManager && _characterManager.canAttack && _characterManager.CharacterController.State == CSCharacterController.States.Grounded && _characterManager.CharacterHealth.State == CharacterHealth.States.Alive && _characterManager.CharacterDamage.State == CharacterDamage.States.Normal;
         }
 
         public virtual void ChainAttack()

@@ -1,5 +1,4 @@
 using CrossingSouls.Combat;
-using CrossingSouls.Core.Time;
 using CrossingSouls.HUD;
 using CrossingSouls.TileDev;
 using DG.Tweening;
@@ -99,7 +98,7 @@ namespace CrossingSouls.Player
         {
             var result = true;
             result &= GameManager.State == GameManager.States.Playing;
-            result &= _realmPlayer.Realm == Realms.World ||
+            result &= _realmPlayer.Realm == Realms.Living ||
                       (_realmPlayer.Realm == Realms.Duat && attackInfo.Attacker.CompareTag("Hazard"));
             result &= (State == States.Normal || State == States.Stunned) && !_drownPending;
             result &= _characterManager.CharacterHealth.CurrentHealth > 0;
@@ -158,7 +157,7 @@ namespace CrossingSouls.Player
         protected void HandleCurrentTile(Tile tile)
         {
             // Check if character is not dodging or dying
-            if (_characterManager.CharacterController.State == CSCharacterController.States.Normal ||
+            if (_characterManager.CharacterController.State == CSCharacterController.States.Grounded ||
                 _characterManager.CharacterController.State == CSCharacterController.States.Evade)
             {
                 var tileType = tile.GetTileType(_realmPlayer.PlayerWorldPosition.ShadowLevel);
@@ -247,7 +246,7 @@ namespace CrossingSouls.Player
         }
         private void Normal_Update()
         {
-            if (GameManager.State == GameManager.States.Playing && _characterManager.CharacterHealth.State == CharacterHealth.States.Normal)
+            if (GameManager.State == GameManager.States.Playing && _characterManager.CharacterHealth.State == CharacterHealth.States.Alive)
                 HandleCurrentTile(_realmPlayer.CSRigidbody.CurrentTile);
         }
         private void Normal_Exit() { }

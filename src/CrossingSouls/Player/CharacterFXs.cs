@@ -1,4 +1,3 @@
-using CrossingSouls.Core.DevelopmentTools;
 using UnityEngine;
 
 namespace CrossingSouls.Player

@@ -213,7 +213,7 @@ namespace CrossingSouls.Player
 
       _characterManager.CharacterController.StopPlayer(0.05f);
 
-      if (GameManager.InputDeviceController.DeviceType == InputDevices.Keyboard)
+      if (GameManager.InputDeviceController.DeviceType == InputProfileController.DeviceTypeEnum.KeyboardMouse)
       {
         Vector2 mouseWorldPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         _characterManager.Parent.SetLastViewDirection(mouseWorldPosition - _characterManager.Parent.PlayerWorldPosition.CurrentPosition);

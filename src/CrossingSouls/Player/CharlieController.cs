@@ -302,7 +302,7 @@ namespace CrossingSouls.Player {
                                 _realmPlayer.PlayerWorldPosition.ShadowLevel, _realmPlayer.CSRigidbody.collisionLayer.value);
                             // If the tile is still not valid, look for a valid tile arround the edge of the area.
                             if(newTileSelected == null || newTileSelected.GetTileType(_realmPlayer.PlayerWorldPosition.ShadowLevel) != TileType.Floor) {
-                                List<Tile> neighbors = TileManager.GetExternalNeighborhoods(tileInDistance, _tileManager);
+                                Tile[] neighbors = TileManager.GetExternalNeighborhoods(tileInDistance, _tileManager);
                                 foreach(Tile t in neighbors) {
                                     if(t != null) {
                                         float startingDistance = (tileInDistance.WorldPosition - _realmPlayer.PlayerWorldPosition.CurrentPosition).magnitude;

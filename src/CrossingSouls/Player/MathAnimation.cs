@@ -8,7 +8,6 @@ using UnityEngine;
 namespace CrossingSouls.Player {
 	public class MathAnimation : CharacterAnimation {
 
-		public Transform myTarget;
 
 		// Methods
 		

@@ -2,8 +2,6 @@ using System;
 using CrossingSouls.HUD;
 using VoxelBusters.RuntimeSerialization;
 using UnityEngine;
-using CrossingSouls.UnityPrefabs;
-using CrossingSouls.Utils;
 using CrossingSouls.TileDev;
 using Com.LuisPedroFonseca.ProCamera2D;
 

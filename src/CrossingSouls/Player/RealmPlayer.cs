@@ -1,6 +1,5 @@
 namespace CrossingSouls.Player
 {
-  using AdvancedGenericSaveSystemNamespace;
   using VoxelBusters.RuntimeSerialization;
   using System.Collections.Generic;
   using UnityEngine;
@@ -54,7 +53,7 @@ namespace CrossingSouls.Player
         if (value != Vector2.zero)
           LastViewDirection = _movementVector;
 
-        if(GameManager.InputDeviceController.DeviceType == InputDevices.Keyboard)
+        if(GameManager.InputDeviceController.DeviceType == InputProfileController.DeviceTypeEnum.KeyboardMouse)
         {
           if(VisibleCharacter.CharacterCombat.State == CharacterCombat.States.Aiming || VisibleCharacter.CharacterCombat.State == CharacterCombat.States.Attacking)
           {

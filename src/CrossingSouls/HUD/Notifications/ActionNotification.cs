@@ -4,7 +4,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using static InputImageController;
+using static CrossingSouls.InputImageController;
 using static Utils;
 using CrossingSouls.HUD.Notifications;
 
