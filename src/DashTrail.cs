@@ -16,11 +16,11 @@ public class DashTrail : MonoBehaviour {
     private readonly List<SpriteRenderer> _ghosts = new List<SpriteRenderer>();
     private readonly List<float> _ghostAges = new List<float>();
 
-    public void SetEnabled(bool enabled) {
-        if (enabled && !_enabled) {
+    public void SetEnabled(bool value) {
+        if (value && !_enabled) {
             _spawnTimer = spawnInterval;
         }
-        _enabled = enabled;
+        _enabled = value;
     }
 
     private void Awake() {
