@@ -210,8 +210,9 @@ namespace UnityEngine.SceneManagement
                 s_loaded.Add(s);
                 s_active = s;
                 Time.s_levelLoadTime = Time.s_time;
-                if (activeSceneChanged != null) activeSceneChanged(new Scene(prev), new Scene(s));
                 Build(name);
+                // as the engine: the new scene's objects are awake when it becomes the active scene
+                if (activeSceneChanged != null) activeSceneChanged(new Scene(prev), new Scene(s));
             }
             else
             {
