@@ -7,7 +7,6 @@
 using System.Collections.Generic;
 
 using UnityEngine;
-using FullSerializer;
 using NodeCanvas.Framework;
 using CrossingSouls.Entity.Enemies;
 using CrossingSouls;

@@ -2,14 +2,11 @@ using UnityEngine;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using CrossingSouls.Player;
-using CrossingSouls.CameraPlus;
 using Com.LuisPedroFonseca.ProCamera2D;
 using CrossingSouls.Entity.Enemies;
-using Panda;
 using NodeCanvas.Framework;
 using NodeCanvas.Tasks.Actions;
 using NodeCanvas.Tasks.Conditions;
-using NodeCanvas.Tasks.Composites;
 using NodeCanvas.StateMachines;
 
 public class OnDestroyEnemiesAction : MonoBehaviour {

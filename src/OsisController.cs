@@ -6,7 +6,6 @@
  * teleport destination.
  */
 using CrossingSouls;
-using CrossingSouls.Input;
 using CrossingSouls.Player;
 using Com.LuisPedroFonseca.ProCamera2D;
 using DG.Tweening;

@@ -5,7 +5,6 @@ using CrossingSouls.TileDev;
 using ParadoxNotion.Design;
 using UnityEngine;
 using NodeCanvas.Framework;
-using CrossingSouls.GameLevel;
 
 [Category("✫ Crossing Souls")]
 [Description("Check if player is in my level and I'm seeing it (no walls)")]

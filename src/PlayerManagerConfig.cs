@@ -28,7 +28,7 @@ public class PlayerManagerConfig : ScriptableObject
 	{
         switch (realm)
         {
-            case Realms.World:
+            case Realms.Living:
                 {
                     livingCharacters.Add(newChar);
                     break;
@@ -47,7 +47,7 @@ public class PlayerManagerConfig : ScriptableObject
 	{
         switch (realm)
         {
-            case Realms.World:
+            case Realms.Living:
                 {
                     livingCharacters.Add(new CharacterConfig(name, canAttack, canSpecialMove, canEvade));
                     break;
@@ -66,7 +66,7 @@ public class PlayerManagerConfig : ScriptableObject
 	{
         switch (realm)
         {
-            case Realms.World:
+            case Realms.Living:
                 {
                     livingCharacters.RemoveAll((x => x.name == n));
                     break;

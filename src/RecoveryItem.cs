@@ -82,7 +82,7 @@ public class RecoveryItem : MonoBehaviour
 
                 // The sound goes to the first mixer group matching "Objects", so at least one such
                 // group must exist for the index to succeed.
-                AudioManager.PlayOneShotClip(sfx, 1f, output: Singleton<AudioManager>.Instance.SFXMixer.FindMatchingGroups("Objects")[0]);
+                AudioManager.PlayOneShotClip(sfx, 1f, group: Singleton<AudioManager>.Instance.SFXMixer.FindMatchingGroups("Objects")[0]);
                 if( particleEffect != null )
                     Instantiate( particleEffect, _worldPosition.SpriteTransform.position, transform.localRotation );
 

@@ -107,10 +107,10 @@ public class SceneController : MonoBehaviour
         string idToGo,
         string lvl,
         bool loadingScreen,
-        float fadeInTime,
-        float fadeOutTime,
-        Action actionAfterLoad,
-        string conversation)
+        float fadeInTime = 1f,
+        float fadeOutTime = 1f,
+        Action actionAfterLoad = null,
+        string conversation = "")
     {
         sceneLoader.LoadLevelByID(idToGo, lvl, loadingScreen, fadeInTime, fadeOutTime, actionAfterLoad, conversation, Color.black);
     }
@@ -157,7 +157,7 @@ public class SceneController : MonoBehaviour
     /// </summary>
     /// <param name="time">Fade out time.</param>
     /// <param name="actionAfter">Action after fade.</param>
-    public void FadeOut(float time, Action actionAfter)
+    public void FadeOut(float time, Action actionAfter = null)
     {
         sceneLoader.FadeOut(time, Color.black, actionAfter);
     }
@@ -245,7 +245,7 @@ public class SceneController : MonoBehaviour
     /// <param name="time">Blinking time.</param>
     /// <param name="loops">Loops.</param>
     /// <param name="alpha">Alpha.</param>
-    public void Blink(Color color, float time, int loops, float alpha = 1)
+    public void Blink(Color color, float time, int loops = 1, float alpha = 1)
     {
         sceneLoader.Blink(color, time, loops, alpha);
     }

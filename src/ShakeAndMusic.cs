@@ -56,7 +56,7 @@ public class ShakeAndMusic : MonoBehaviour, IRuntimeSerializable,
 		SceneManager.sceneLoaded -= OnSceneLoaded;
 	}
 
-	private void OnSceneLoaded(Scene newScene, LoadSceneMode loadMode)
+	private void OnSceneLoaded(UnityEngine.SceneManagement.Scene newScene, LoadSceneMode loadMode)
 	{
 		if(isActiveAndEnabled)
 		{

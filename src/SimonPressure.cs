@@ -90,7 +90,7 @@ public class SimonPressure : MonoBehaviour {
         canActive &= GameManager.State == GameManager.States.Playing;
         canActive &= other.CompareTagAndLayer("Player", "InteractiveArea");
         canActive &= PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.CurrentLevel == _objectWorldPosition.CurrentLevel;
-        canActive &= PlayerManager.Instance.ActiveCharacter.CharacterController.State == CrossingSouls.Player.CSCharacterController.States.Normal || PlayerManager.Instance.ActiveCharacter.CharacterController.State == CrossingSouls.Player.CSCharacterController.States.Resting;
+        canActive &= PlayerManager.Instance.ActiveCharacter.CharacterController.State == CrossingSouls.Player.CSCharacterController.States.Grounded || PlayerManager.Instance.ActiveCharacter.CharacterController.State == CrossingSouls.Player.CSCharacterController.States.Resting;
         canActive &= PlayerManager.IsActiveCharacterFromDuat();
         canActive &= other.transform.parent == player.transform;
         return canActive;

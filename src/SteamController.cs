@@ -77,7 +77,7 @@ public class SteamController : IAchivement
 
                     if (currAchi.currentAmount != -1)
                     {
-                        SteamUserStats.GetStat(currAchi.achivementType.ToString() + "_STATS", out currAchi.currentAmount);
+                        SteamUserStats.GetStat(currAchi.achivementID.ToString() + "_STATS", out currAchi.currentAmount);
                     }
 
                     SteamUserStats.GetAchievement(v.Key.ToString(), out currAchi.achive);

@@ -26,7 +26,7 @@ public class Teleport : TeleportObject
 
     /// <summary>
     /// Allowed only while the game is Playing, the collider matches tag "Player" and layer
-    /// "InteractiveArea", the active character is alive, and its controller is Idle, InAir or
+    /// "InteractiveArea", the active character is alive, and its controller is Grounded, InAir or
     /// Evade.
     /// </summary>
     private bool CanTelport()
@@ -34,7 +34,7 @@ public class Teleport : TeleportObject
         return GameManager.State == GameManager.States.Playing
                && _collider2D.CompareTagAndLayer("Player", "InteractiveArea")
                && PlayerManager.IsActiveCharacterFromAlive()
-               && (PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.Idle
+               && (PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.Grounded
                    || PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.InAir
                    || PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.Evade);
     }

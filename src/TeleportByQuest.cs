@@ -41,7 +41,7 @@ public class TeleportByQuest : TeleportObject
     }
 
     /// <summary>
-    /// Requires the Player/InteractiveArea collider match, the Living realm, and an Idle or InAir
+    /// Requires the Player/InteractiveArea collider match, the Living realm, and a Grounded or InAir
     /// controller. The right side of &amp;= is evaluated whole, so the || pair acts as one
     /// condition.
     /// </summary>
@@ -51,7 +51,7 @@ public class TeleportByQuest : TeleportObject
         value &= _collider2D.CompareTagAndLayer("Player", "InteractiveArea");
         value &= GameManager.RealmManager.ActiveRealm == Realms.Living;
         value &=
-        PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.Idle
+        PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.Grounded
         || PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.InAir;
         return value;
     }

@@ -46,7 +46,7 @@ public class TeleportByQuestNew : BaseOnState
 
     /// <summary>
     /// Passes only when the collider matches "Player" and "InteractiveArea", the active realm is
-    /// Living, and the controller is Idle or InAir. The right side of &amp;= is evaluated whole, so
+    /// Living, and the controller is Grounded or InAir. The right side of &amp;= is evaluated whole, so
     /// the || pair acts as one condition.
     /// </summary>
     private bool CanTelport()
@@ -55,7 +55,7 @@ public class TeleportByQuestNew : BaseOnState
         value &= _collider2D.CompareTagAndLayer("Player", "InteractiveArea");
         value &= GameManager.RealmManager.ActiveRealm == Realms.Living;
         value &=
-        PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.Idle
+        PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.Grounded
         || PlayerManager.Instance.ActiveCharacter.CharacterController.State == CSCharacterController.States.InAir;
         return value;
     }

@@ -4,11 +4,8 @@ using NodeCanvas.Framework;
 using CrossingSouls.HUD;
 
 
-using DialogueSystem;
-using DialogueSystem.Xml;
 using CrossingSouls;
 using CrossingSouls.Player;
-using CrossingSouls.GUI.DialogueItem;
 
 public class UpdateEnemyHealthBar : ActionTask {
 

@@ -283,7 +283,7 @@ public static class Utils {
     }
 
     // Viewing Direction
-    public static Vector2 GetViewingDirectionVector(ViewingDirections viewDirection) {
+    public static Vector2 GetViewingDirectionVector(this ViewingDirections viewDirection) {
         switch (viewDirection) {
             case ViewingDirections.Down: return Vector2.down;
             case ViewingDirections.Left: return Vector2.left;
@@ -318,7 +318,7 @@ public static class Utils {
         return area.bounds.center.ToVector2() + currentPostion;
     }
 
-    public static void PlayCinematicsWithEvents(ProCamera2DCinematics cinematic, System.Action onCinematicReachedTarget, System.Action onCinematicEnded, GameManager.States stateDuringCutscene) {
+    public static void PlayCinematicsWithEvents(ProCamera2DCinematics cinematic, System.Action onCinematicReachedTarget, System.Action onCinematicEnded = null, GameManager.States stateDuringCutscene = GameManager.States.InGameCutscene) {
         cinematic.OnCinematicTargetReached.AddListener((i) => {
             onCinematicReachedTarget();
         });
