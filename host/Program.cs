@@ -1,14 +1,16 @@
 // The start: does the engine's part (README, "Start").
 using System;
+using CrossingSouls.Player;
 using UnityEngine;
 
 public static class Program
 {
     public const int FramesPerLine = 60;
 
-    // Reads one key name a line from standard input (an engine KeyCode name: Return, DownArrow, D, ...). Each line
-    // is one second of frames with that key held in its first frame; an empty line lets the second pass without a
-    // key. Ends at the end of input or when the game quits.
+    // Reads one key name a line from standard input (an engine KeyCode name: Return, Space, DownArrow, D, ...). Each
+    // line is one second of frames, the key held in its first frame; an empty line lets the second pass without a
+    // key. Prints what the game logs, its state changes and where the active hero moves. Ends at the end of input or
+    // when the game quits.
     public static int Main(string[] args)
     {
         Boot.Prepare();
@@ -16,6 +18,7 @@ public static class Program
         Boot.Start();
 
         string line;
+        string lastHero = null;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
             KeyCode key = KeyCode.None;
@@ -27,8 +30,20 @@ public static class Program
                 if (key != KeyCode.None) Engine.SetKey(key, i == 0);
                 Engine.Frame();
             }
-            if (key != KeyCode.None) Engine.SetKey(key, false);
+            string hero = Hero();
+            if (hero != null && hero != lastHero) Console.WriteLine("[host] " + hero);
+            lastHero = hero;
         }
         return 0;
+    }
+
+    // The active hero and where it stands, while the game is playing.
+    static string Hero()
+    {
+        if (!GameManager.IsAwake || GameManager.State != GameManager.States.Playing) return null;
+        var hero = PlayerManager.Instance.ActiveCharacter;
+        if (hero == null || !hero.gameObject.activeInHierarchy) return null;
+        Vector3 p = hero.Parent.PlayerWorldPosition.ShadowTransform.position;
+        return hero.CharacterName + " in " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " at (" + p.x.ToString("F2") + ", " + p.y.ToString("F2") + ")";
     }
 }
