@@ -1,0 +1,78 @@
+using System;
+using CrossingSouls;
+using CrossingSouls.Player;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.Start
+{
+    /// <summary>The start: the host's prefabs and scenes, booted and run the way the host runs them.</summary>
+    public class StartTests : EngineTest
+    {
+        // Runs frames until the condition holds (at most the given seconds of game time).
+        static bool RunUntil(Func<bool> condition, float seconds = 30f)
+        {
+            for (int i = 0; i < seconds * 60 && !condition(); i++) Engine.Frame();
+            return condition();
+        }
+
+        static void Press(KeyCode key)
+        {
+            Engine.SetKey(key, true);
+            Engine.Frame();
+            Engine.SetKey(key, false);
+        }
+
+        static void BootToMainMenu()
+        {
+            Boot.Prepare();
+            Boot.Start();
+            Assert.True(RunUntil(() => GameManager.IsAwake && GameManager.State == GameManager.States.MainMenu));
+        }
+
+        [Fact]
+        public void BootPlaysTheSplashAndReachesTheMainMenu()
+        {
+            Boot.Prepare();
+            Boot.Start();
+            Engine.Frame();
+            Assert.Equal(GameManager.States.Initializing, GameManager.State);
+            Assert.Equal(Boot.BootScene, SceneManager.GetActiveScene().name);
+
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.MainMenu));
+            Assert.Equal(Boot.MainMenuScene, SceneManager.GetActiveScene().name);
+            var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
+            Assert.True(RunUntil(() => menu.allowInteraction, 5f));
+            // No save yet: Continue is off and the first selectable button is New Game.
+            Assert.Equal("New Game", EventSystem.current.currentSelectedGameObject.name);
+        }
+
+        [Fact]
+        public void NewGameLoadsTheFirstLevelAndPlaysWithTheHeroThere()
+        {
+            BootToMainMenu();
+            var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
+            Assert.True(RunUntil(() => menu.allowInteraction, 5f));
+
+            Press(KeyCode.Return); // submits New Game; Charlie's loading line comes up
+            Assert.True(RunUntil(() => PixelCrushers.DialogueSystem.DialogueManager.IsConversationActive, 10f));
+            Engine.Frames(120);
+            Press(KeyCode.Space); // the line is read: the level's load goes on
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.Playing));
+
+            Assert.Equal(Boot.FirstLevel, SceneManager.GetActiveScene().name);
+            var hero = PlayerManager.Instance.ActiveCharacter;
+            Assert.Equal(CharacterNames.Chris, hero.CharacterName);
+            Assert.True(hero.gameObject.activeInHierarchy);
+            Vector3 start = GameObject.Find("StartingPoint").transform.position;
+            Assert.True(Vector2.Distance(start, hero.Parent.PlayerWorldPosition.ShadowTransform.position) < 0.01f);
+
+            Engine.SetKey(KeyCode.D, true);
+            Engine.Frames(30);
+            Engine.SetKey(KeyCode.D, false);
+            Assert.True(hero.Parent.PlayerWorldPosition.ShadowTransform.position.x > start.x + 1f);
+        }
+    }
+}
