@@ -40,9 +40,12 @@ namespace Tests.Start
             Engine.Frame();
             Assert.Equal(GameManager.States.Initializing, GameManager.State);
             Assert.Equal(Boot.BootScene, SceneManager.GetActiveScene().name);
+            Engine.Frame();
+            Assert.NotNull(GameManager.Instance.GetComponentInChildren<MovieScreen>()); // the splash is playing
 
             Assert.True(RunUntil(() => GameManager.State == GameManager.States.MainMenu));
             Assert.Equal(Boot.MainMenuScene, SceneManager.GetActiveScene().name);
+            Assert.Null(GameManager.Instance.GetComponentInChildren<MovieScreen>());
             var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
             Assert.True(RunUntil(() => menu.allowInteraction, 5f));
             // No save yet: Continue is off and the first selectable button is New Game.
