@@ -67,7 +67,7 @@ namespace CrossingSouls.TileDev
             var _layer = Mathf.Clamp(layer, 0, map.Layers.Length - 1);
             map.SetTile(x, y, _layer, id);
             tk2dTileMap.TilemapPrefabInstance tilemapPrefabInstance;
-            for (int i = 0; i < map.TilePrefabsList.Count; i++)
+            for (int i = map.TilePrefabsList.Count - 1; i >= 0; i--)
             {
                 tilemapPrefabInstance = map.TilePrefabsList[i];
                 if (tilemapPrefabInstance.x == x && tilemapPrefabInstance.y == y && tilemapPrefabInstance.layer == layer)
@@ -206,7 +206,10 @@ namespace CrossingSouls.TileDev
             {
                 if (next.GetTileType(layer) != ignore)
                 {
-                    next = _tm.GetTile(next.X + (int)dir.x, next.Y + (int)dir.y);
+                    Tile after = _tm.GetTile(next.X + (int)dir.x, next.Y + (int)dir.y);
+                    if (after == next)
+                        return next;
+                    next = after;
                 }
                 else
                 {
