@@ -113,7 +113,11 @@ namespace CrossingSouls.HazardsV2
             }
         }
 
-        public abstract void DisableActivables();
+        public virtual void DisableActivables()
+        {
+            if (OnDisableActivator != null)
+                OnDisableActivator(this);
+        }
 
         protected void LaunchCinematics()
         {

@@ -19,7 +19,7 @@ namespace CrossingSouls.HazardsV2
         {
             if (CheckActivator())
             {
-                if (current.cinematicActivable.cinematic.IsPlaying)
+                if (current.cinematicActivable.cinematic != null && current.cinematicActivable.cinematic.IsPlaying)
                 {
                     foreach (var information in cinematicActivable.activableObjects)
                     {

@@ -72,6 +72,8 @@ namespace CrossingSouls.HazardsV2
             {
                 LaunchCinematics();
             }
+
+            base.ActiveActivables();
         }
 
         public override void DisableActivables()
@@ -87,6 +89,8 @@ namespace CrossingSouls.HazardsV2
 
             if (UpdateStatus != null)
                 UpdateStatus(WorldPosition);
+
+            base.DisableActivables();
         }
 
         public void DisableSwitcher(bool disableSwitcher)
@@ -107,12 +111,12 @@ namespace CrossingSouls.HazardsV2
             if (deactiveTime == 0)
                 _info.AddValue<bool>("_isActive", isActive);
 
-            _info.AddValue<bool>("isCinematicViewed", isCinematicViewed);
+            _info.AddValue<bool>("isCinematicViewed", cinematicActivable.IsCinemactiLaunched);
         }
 
         public object ReadSerializationData(RuntimeSerializationInfo _info)
         {
-            isCinematicViewed = _info.GetValue<bool>("isCinematicViewed");
+            cinematicActivable.IsCinemactiLaunched = _info.GetValue<bool>("isCinematicViewed");
             if (deactiveTime == 0)
                 isActive = _info.GetValue<bool>("_isActive");
 

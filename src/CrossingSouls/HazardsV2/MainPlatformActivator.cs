@@ -120,6 +120,8 @@ namespace CrossingSouls.HazardsV2
                     });
                 }
             }
+
+            base.ActiveActivables();
         }
 
         public override void DisableActivables()

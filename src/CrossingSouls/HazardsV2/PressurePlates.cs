@@ -83,6 +83,8 @@ namespace CrossingSouls.HazardsV2
             {
                 LaunchCinematics();
             }
+
+            base.ActiveActivables();
         }
         public override void DisableActivables()
         {
@@ -105,6 +107,8 @@ namespace CrossingSouls.HazardsV2
                         }
                     }));
             }
+
+            base.DisableActivables();
         }
         #endregion
 

@@ -69,6 +69,8 @@ namespace CrossingSouls.HazardsV2
             {
                 LaunchCinematics();
             }
+
+            base.ActiveActivables();
         }
         public override void DisableActivables()
         {
@@ -87,18 +89,20 @@ namespace CrossingSouls.HazardsV2
                         }
                     }));
             }
+
+            base.DisableActivables();
         }
         #endregion  
         #region Serializable Implementation
         public string UniqueID { get { return _uniqueID; } }
         public void WriteSerializationData(RuntimeSerializationInfo _info)
         {
-            _info.AddValue<bool>("isCinematicViewed", isCinematicViewed);
+            _info.AddValue<bool>("isCinematicViewed", cinematicActivable.IsCinemactiLaunched);
             _info.AddValue<bool>("_isActive", isActive);
         }
         public object ReadSerializationData(RuntimeSerializationInfo _info)
         {
-            isCinematicViewed = _info.GetValue<bool>("isCinematicViewed");
+            cinematicActivable.IsCinemactiLaunched = _info.GetValue<bool>("isCinematicViewed");
             isActive = _info.GetValue<bool>("_isActive");
 
             if (checkActivators)

@@ -170,6 +170,8 @@ namespace CrossingSouls.HazardsV2
 						}
 					}));
 			}
+
+			base.DisableActivables();
 		}
 		#endregion
 

@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CrossingSouls;
+using CrossingSouls.HazardsV2;
+using CrossingSouls.Player;
+using MonsterLove.StateMachine;
+using UnityEngine;
+using Activator = CrossingSouls.HazardsV2.Activator;
+
+namespace Tests.World
+{
+    /// <summary>
+    /// Small builders for the world's tests: the game state, a minimal hero (only what the world's code looks up),
+    /// and objects as a scene would hold them.
+    /// </summary>
+    static class WorldKit
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>Sets a field or auto-property (any access level) the way the inspector or a prefab would.</summary>
+        public static void Set(object target, string name, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Any) ?? t.GetField("<" + name + ">k__BackingField", Any);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        public static object Get(object target, string name)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Any);
+                if (f != null) return f.GetValue(target);
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        /// <summary>A GameManager in the given state, as the boot leaves it (state entered earlier).</summary>
+        public static void GameState(GameManager.States state)
+        {
+            GameManager gm = GameManager.Instance;
+            if (!gm.IsInitialize)
+                typeof(StateBehaviour).GetMethod("Initialize", Any).MakeGenericMethod(typeof(GameManager.States)).Invoke(gm, null);
+            StateEngine engine = (StateEngine)Get(gm, "_stateEngine");
+            Set(engine, "_current", state);
+        }
+
+        /// <summary>
+        /// A minimal hero: PlayerManager → RealmPlayer (realm, world position with "Shadow", child "InteractiveArea"
+        /// tagged Player on layer InteractiveArea) → active CharacterManager.
+        /// </summary>
+        public static RealmPlayer Hero(Vector2 at, Realms realm = Realms.Living, int level = 0)
+        {
+            var pmGo = new GameObject("PlayerManager");
+            var pm = pmGo.AddComponent<PlayerManager>();
+            pm.enabled = false;
+
+            var rpGo = new GameObject("Living");
+            rpGo.transform.SetParent(pmGo.transform);
+            rpGo.transform.position = at;
+            new GameObject("Shadow").transform.SetParent(rpGo.transform, false);
+            var area = new GameObject("InteractiveArea");
+            area.tag = "Player";
+            area.layer = LayerMask.NameToLayer("InteractiveArea");
+            area.transform.SetParent(rpGo.transform, false);
+            var box = area.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(0.5f, 0.5f);
+            var pwp = rpGo.AddComponent<PlayerWorldPosition>();
+            Set(pwp, "_currentLevel", level);
+            Set(pwp, "_shadowLevel", level);
+            var rp = rpGo.AddComponent<RealmPlayer>();
+            rp.enabled = false;
+            rp.Realm = realm;
+            Set(rp, "PlayerWorldPosition", pwp);
+            Set(rp, "InteractiveArea", box);
+
+            var chGo = new GameObject("Character");
+            chGo.transform.SetParent(rpGo.transform, false);
+            var ch = chGo.AddComponent<CharacterManager>();
+            Set(ch, "Parent", rp);
+            Set(pm, "_activeCharacter", ch);
+            return rp;
+        }
+
+        /// <summary>Moves the hero's interactive area so that the engine's trigger messages fire on the next fixed step.</summary>
+        public static void MoveHero(RealmPlayer hero, Vector2 to)
+        {
+            hero.transform.position = to;
+        }
+
+        /// <summary>An inactive object with "Shadow" and an ObjectWorldPosition, a trigger box of the given size.</summary>
+        public static GameObject Placed(string name, Vector2 at, Vector2 size, int level = 0)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = at;
+            new GameObject("Shadow").transform.SetParent(go.transform, false);
+            var owp = go.AddComponent<ObjectWorldPosition>();
+            Set(owp, "_currentLevel", level);
+            Set(owp, "_shadowLevel", level);
+            var box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = size;
+            return go;
+        }
+
+        /// <summary>The inspector's view of an activator: no cinematic, its activables, its source activators.</summary>
+        public static void Wire(Activator activator, IEnumerable<Activable> activables, params Activator[] sources)
+        {
+            activator.activators = new List<Activator>(sources);
+            activator.cinematicActivable = new CinematicActivable
+            {
+                activableObjects = new List<ActivabableObject>
+                {
+                    new ActivabableObject { activables = new List<Activable>(activables), target = new Com.LuisPedroFonseca.ProCamera2D.CinematicTarget() }
+                }
+            };
+        }
+
+        public static Furniture Furniture(string name)
+        {
+            var go = new GameObject(name);
+            return go.AddComponent<Furniture>();
+        }
+    }
+}
