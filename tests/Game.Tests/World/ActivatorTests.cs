@@ -1,5 +1,7 @@
 using CrossingSouls;
 using CrossingSouls.HazardsV2;
+using CrossingSouls.Combat;
+using Activator = CrossingSouls.HazardsV2.Activator;
 using UnityEngine;
 using Xunit;
 using static Tests.World.WorldKit;
@@ -78,6 +80,92 @@ namespace Tests.World
             Engine.Frames(2);
             Assert.False(plateA.isActive);
             Assert.False(door.isActive);
+        }
+
+        static ObjectWorldPosition Attacker(string tag, int level)
+        {
+            GameObject go = Placed("Attacker", new Vector2(20, 20), new Vector2(0.1f, 0.1f), level);
+            go.tag = tag;
+            go.SetActive(true);
+            return go.GetComponent<ObjectWorldPosition>();
+        }
+
+        static T Switch<T>(params Activable[] activables) where T : Activator
+        {
+            GameObject go = Placed(typeof(T).Name, Vector2.zero, new Vector2(1, 1));
+            go.AddComponent<Animator>();
+            T sw = go.AddComponent<T>();
+            Wire(sw, activables);
+            go.SetActive(true);
+            return sw;
+        }
+
+        [Fact]
+        public void Floor_switch_toggles_on_hits_from_its_level_and_tells_the_attacker()
+        {
+            GameState(GameManager.States.Playing);
+            Furniture door = Furniture("Door");
+            var sw = Switch<SwitcherFloor>(door);
+            Engine.Frame();
+            int accepted = 0;
+            var hit = new AttackInfo();
+            hit.ConfigureAttack(Attacker("Player", 0), Vector2.right, (r, a) => accepted++, null);
+
+            sw.gameObject.SendMessageUpwards("TakeDamage", hit);
+            Assert.True(door.isActive);
+            Assert.Equal(1, accepted);
+
+            var high = new AttackInfo();
+            high.ConfigureAttack(Attacker("Player", 2), Vector2.right);
+            sw.gameObject.SendMessageUpwards("TakeDamage", high);
+            Assert.True(door.isActive);
+
+            sw.gameObject.SendMessageUpwards("TakeDamage", hit);
+            Assert.False(door.isActive);
+        }
+
+        [Fact]
+        public void Energy_switch_shot_by_a_projectile_turns_off_after_its_time()
+        {
+            GameState(GameManager.States.Playing);
+            Furniture door = Furniture("Door");
+            var sw = Switch<EnergySwitcherWall>(door);
+            sw.deactiveTime = 1f;
+            Engine.Frame();
+
+            var punch = new AttackInfo();
+            punch.ConfigureAttack(Attacker("Player", 0), Vector2.right);
+            sw.gameObject.SendMessage("TakeInteraction", punch);
+            Assert.False(door.isActive);
+
+            var shot = new AttackInfo();
+            shot.ConfigureAttack(Attacker("Projectile", 0), Vector2.right);
+            sw.gameObject.SendMessage("TakeInteraction", shot);
+            Assert.True(door.isActive);
+            Assert.True(sw.UnableToTarget);
+
+            Engine.Frames(70);
+            Assert.False(sw.isActive);
+            Assert.False(door.isActive);
+        }
+
+        [Fact]
+        public void Switches_keep_their_played_cinematic_across_a_save()
+        {
+            GameState(GameManager.States.Playing);
+            var floor = Switch<SwitcherFloor>();
+            var energy = Switch<EnergySwitcherWall>();
+            floor.cinematicActivable.IsCinemactiLaunched = true;
+            energy.cinematicActivable.IsCinemactiLaunched = true;
+            string floorData = VoxelBusters.RuntimeSerialization.RSManager.Serialize(floor);
+            string energyData = VoxelBusters.RuntimeSerialization.RSManager.Serialize(energy);
+
+            var floor2 = Switch<SwitcherFloor>();
+            var energy2 = Switch<EnergySwitcherWall>();
+            VoxelBusters.RuntimeSerialization.RSManager.DeserializeData(floorData, null, floor2);
+            VoxelBusters.RuntimeSerialization.RSManager.DeserializeData(energyData, null, energy2);
+            Assert.True(floor2.cinematicActivable.IsCinemactiLaunched);
+            Assert.True(energy2.cinematicActivable.IsCinemactiLaunched);
         }
     }
 }
