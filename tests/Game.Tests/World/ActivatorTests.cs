@@ -167,5 +167,46 @@ namespace Tests.World
             Assert.True(floor2.cinematicActivable.IsCinemactiLaunched);
             Assert.True(energy2.cinematicActivable.IsCinemactiLaunched);
         }
+    
+        [Fact]
+        public void Wall_lever_toggles_on_interact_and_its_chain_listener_follows()
+        {
+            GameState(GameManager.States.Playing);
+            PlayerInput();
+            Hud();
+            var hero = Hero(new Vector2(10, 10));
+            Furniture door = Furniture("Door");
+            Furniture gate = Furniture("Gate");
+            GameObject go = Placed("Lever", Vector2.zero, new Vector2(1, 1));
+            go.AddComponent<Animator>();
+            var area = new GameObject("InteractiveArea");
+            area.AddComponent<BoxCollider2D>().isTrigger = true;
+            area.transform.SetParent(go.transform, false);
+            var lever = go.AddComponent<SwitcherWall>();
+            Wire(lever, new Activable[] { door });
+            lever.cinematicActivable.onlyOnce = false;
+            go.SetActive(true);
+            var listenerGo = new GameObject("Listener");
+            listenerGo.SetActive(false);
+            var listener = listenerGo.AddComponent<ActivatorListener>();
+            Wire(listener, new Activable[] { gate }, lever);
+            listenerGo.SetActive(true);
+            Engine.Frame();
+
+            Interact();
+            Assert.False(door.isActive);
+
+            MoveHero(hero, Vector2.zero);
+            Engine.Frames(2);
+            Assert.True(lever.canInteract);
+            Interact();
+            Assert.True(door.isActive);
+            Assert.True(gate.isActive);
+
+            Engine.Frames(2);
+            Interact();
+            Assert.False(door.isActive);
+            Assert.False(gate.isActive);
+        }
     }
 }

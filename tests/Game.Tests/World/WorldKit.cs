@@ -6,6 +6,9 @@ using CrossingSouls.HazardsV2;
 using CrossingSouls.Player;
 using MonsterLove.StateMachine;
 using UnityEngine;
+using UnityEngine.UI;
+using CrossingSouls.HUD;
+using CrossingSouls.HUD.Notifications;
 using Activator = CrossingSouls.HazardsV2.Activator;
 
 namespace Tests.World
@@ -126,6 +129,53 @@ namespace Tests.World
         {
             var go = new GameObject(name);
             return go.AddComponent<Furniture>();
+        }
+    
+        /// <summary>The player's input profile attached, as GameManager's Playing state does (Interact is key E).</summary>
+        public static void PlayerInput()
+        {
+            GameManager gm = GameManager.Instance;
+            Set(gm, "_settingsController", new SettingsController(null));
+            var ic = new GameObject("InControl");
+            ic.AddComponent<InControl.InControlManager>();
+            var module = ic.AddComponent<InControl.InControlInputModule>();
+            var controller = new InputProfileController(module);
+            Set(gm, "_inputDeviceController", controller);
+            controller.AttachPlayerInputProfile();
+        }
+
+        /// <summary>Presses Interact for one frame.</summary>
+        public static void Interact()
+        {
+            Engine.SetKey(KeyCode.E, true);
+            Engine.Frame();
+            Engine.SetKey(KeyCode.E, false);
+            Engine.Frame();
+        }
+
+        /// <summary>The HUD's action prompt (what the "UI/HUD" prefab holds for it) and the scene controller it asks.</summary>
+        public static ActionNotification Hud()
+        {
+            GameManager gm = GameManager.Instance;
+            Set(gm, "_sceneController", new GameObject("SceneController").AddComponent<SceneController>());
+            typeof(InputImageController).GetField("_currentInputImageObject", Any).SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
+            var hudGo = new GameObject("HUD");
+            hudGo.SetActive(false);
+            var hud = hudGo.AddComponent<HUDController>();
+            var anGo = new GameObject("ActionNotification");
+            anGo.transform.SetParent(hudGo.transform);
+            anGo.AddComponent<AudioSource>();
+            var panel = new GameObject("Panel");
+            panel.AddComponent<RectTransform>();
+            panel.transform.SetParent(anGo.transform);
+            var an = anGo.AddComponent<ActionNotification>();
+            Set(an, "panel", panel);
+            Set(an, "iconImage", new GameObject("Icon").AddComponent<Image>());
+            Set(an, "buttonAction", new GameObject("Button").AddComponent<InputImage>());
+            Set(an, "actionText", new GameObject("Text").AddComponent<Text>());
+            Set(hud, "_actionNotification", an);
+            hudGo.SetActive(true);
+            return an;
         }
     }
 }
