@@ -14,6 +14,11 @@ public class InteractiveAchivement : MonoBehaviour, IRuntimeSerializable
 
     [SerializeField][UniqueIdentifier] private string _uniqueID;
 
+    void Awake()
+    {
+        CrossingSouls.SaveSystem.SerializedManager.Add(UniqueID, this);
+    }
+
     public void UnlockAchivement()
     {
         if (!_activated && string.IsNullOrEmpty(PlayerPrefs.GetString(transform.name)))

@@ -86,6 +86,13 @@ namespace Tests.World
             chGo.transform.SetParent(rpGo.transform, false);
             var ch = chGo.AddComponent<CharacterManager>();
             Set(ch, "Parent", rp);
+            var ctrlGo = new GameObject("Controller");
+            ctrlGo.SetActive(false);
+            ctrlGo.transform.SetParent(chGo.transform, false);
+            var ctrl = ctrlGo.AddComponent<CSCharacterController>();
+            typeof(StateBehaviour).GetMethod("Initialize", Any).MakeGenericMethod(typeof(CSCharacterController.States)).Invoke(ctrl, null);
+            Set((StateEngine)Get(ctrl, "_stateEngine"), "_current", CSCharacterController.States.Grounded);
+            Set(ch, "CharacterController", ctrl);
             Set(pm, "_activeCharacter", ch);
             return rp;
         }
