@@ -6,10 +6,13 @@ public class OnStateUnityEvent : MonoBehaviour
     public bool onlyOnce;
     public UnityEvent events;
 
+    bool _done;
+
     void OnTriggerEnter2D(Collider2D other)
     {
-        if (!onlyOnce && events != null)
+        if (!_done && events != null)
         {
+            _done = onlyOnce;
             events.Invoke();
         }
     }

@@ -101,6 +101,7 @@ namespace CrossingSouls.HazardsV2
             _animator.SetTrigger("Spike_Deactivation");
             yield return new WaitForEndOfFrame();
             yield return new WaitForSeconds(_animator.GetCurrentAnimatorClipInfo(1)[0].clip.length);
+            _spike = null;
         }
 
         private void InternalActive(SpikeType spike)
@@ -144,7 +145,7 @@ namespace CrossingSouls.HazardsV2
 
         private void OnTriggerStay2D(Collider2D other)
         {
-            if (!isActive)
+            if (!isActive && _spike == null)
             {
                 OnTriggerEnter2D(other);
             }

@@ -94,6 +94,7 @@ namespace Tests.World
             Set((StateEngine)Get(ctrl, "_stateEngine"), "_current", CSCharacterController.States.Grounded);
             Set(ch, "CharacterController", ctrl);
             Set(pm, "_activeCharacter", ch);
+            rp.VisibleCharacter = ch;
             return rp;
         }
 

@@ -1,0 +1,91 @@
+using CrossingSouls;
+using CrossingSouls.HazardsV2;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+using static Tests.World.WorldKit;
+
+namespace Tests.World
+{
+    public class HazardTests : EngineTest
+    {
+        [Fact]
+        public void Spike_floor_runs_its_whole_sequence_while_the_hero_stands_on_it()
+        {
+            GameState(GameManager.States.Playing);
+            var hero = Hero(new Vector2(10, 10));
+            GameObject go = Placed("Spikes", Vector2.zero, new Vector2(1, 1));
+            foreach (string child in new[] { "InteractiveArea", "AttackArea", "Spikes" })
+                new GameObject(child).transform.SetParent(go.transform, false);
+            go.transform.Find("InteractiveArea").gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.transform.Find("AttackArea").gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.transform.Find("Spikes").gameObject.AddComponent<AudioSource>();
+            var controller = new RuntimeAnimatorController();
+            controller.AddLayer("Base Layer");
+            controller.AddLayer("Spikes");
+            controller.AddState("Deactive", new AnimationClip { length = 0.25f }, null, 1);
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            animator.Play("Deactive", 1, 0);
+            go.AddComponent<Spikes>();
+            go.SetActive(true);
+            Engine.Frame();
+
+            MoveHero(hero, Vector2.zero);
+            Engine.Frames(30);
+            Assert.True(animator.GetBool("Activation"));
+            Assert.True(animator.GetBool("Spike_Activation"));
+            Engine.Frames(30);
+            Assert.True(animator.GetBool("Spike_Deactivation"));
+        }
+
+        [Fact]
+        public void Trigger_event_fires_on_each_entry_or_once_with_onlyOnce()
+        {
+            int every = 0, once = 0;
+            var a = new GameObject("Every").AddComponent<OnStateUnityEvent>();
+            a.events = new UnityEvent();
+            a.events.AddListener(() => every++);
+            a.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            var b = new GameObject("Once").AddComponent<OnStateUnityEvent>();
+            b.onlyOnce = true;
+            b.events = new UnityEvent();
+            b.events.AddListener(() => once++);
+            b.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            b.transform.position = new Vector2(5, 0);
+            var visitor = new GameObject("Visitor").AddComponent<BoxCollider2D>();
+
+            foreach (var at in new[] { Vector2.zero, new Vector2(5, 0), new Vector2(20, 0), Vector2.zero, new Vector2(5, 0) })
+            {
+                visitor.transform.position = at;
+                Engine.Frames(3);
+            }
+            Assert.Equal((2, 1), (every, once));
+            Assert.Equal(1, once);
+        }
+
+        [Fact]
+        public void UnityEvent_activable_fires_its_events_after_their_delays()
+        {
+            int on = 0, off = 0;
+            var act = new GameObject("Act").AddComponent<UnityEventActivable>();
+            act.onActivedelay = 0.5f;
+            act.onActiveAction = new UnityEvent();
+            act.onActiveAction.AddListener(() => on++);
+            act.onDisableAction = new UnityEvent();
+            act.onDisableAction.AddListener(() => off++);
+
+            act.Active();
+            Engine.Frames(15);
+            Assert.Equal(0, on);
+            Engine.Frames(20);
+            Assert.Equal(1, on);
+            act.Disable();
+            Engine.Frame();
+            Assert.Equal(1, off);
+            act.Restore();
+            Assert.Equal(2, on);
+            Assert.True(act.isActive);
+        }
+    }
+}
