@@ -101,7 +101,6 @@ public class DestructibleObject : MonoBehaviour, IDestructible, ITargetable, IRu
 
 	protected virtual void OnDisable()
 	{
-		OnDestroy = null;
 		Destroy(_material); //Destroi pois estamos editando a cor do shader
 	}
 
