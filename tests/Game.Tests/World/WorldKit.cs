@@ -90,8 +90,7 @@ namespace Tests.World
             ctrlGo.SetActive(false);
             ctrlGo.transform.SetParent(chGo.transform, false);
             var ctrl = ctrlGo.AddComponent<CSCharacterController>();
-            typeof(StateBehaviour).GetMethod("Initialize", Any).MakeGenericMethod(typeof(CSCharacterController.States)).Invoke(ctrl, null);
-            Set((StateEngine)Get(ctrl, "_stateEngine"), "_current", CSCharacterController.States.Grounded);
+            InState(ctrl, CSCharacterController.States.Grounded);
             Set(ch, "CharacterController", ctrl);
             Set(pm, "_activeCharacter", ch);
             rp.VisibleCharacter = ch;
@@ -184,6 +183,47 @@ namespace Tests.World
             Set(hud, "_actionNotification", an);
             hudGo.SetActive(true);
             return an;
+        }
+    
+        /// <summary>Puts a behaviour with states (kept inactive: its messages need the whole character) in a state.</summary>
+        public static void InState<T>(StateBehaviour behaviour, T state) where T : struct
+        {
+            typeof(StateBehaviour).GetMethod("Initialize", Any).MakeGenericMethod(typeof(T)).Invoke(behaviour, null);
+            Set((StateEngine)Get(behaviour, "_stateEngine"), "_current", state);
+        }
+
+        /// <summary>The hero's health ("Health", "Health/DamageArea") with its healing particles holder.</summary>
+        public static CharacterHealth HeroHealth(RealmPlayer hero, float current, float total,
+            CharacterHealth.States state = CharacterHealth.States.Alive, CharacterDamage.States damage = CharacterDamage.States.Normal)
+        {
+            CharacterManager ch = PlayerManager.Instance.ActiveCharacter;
+            var healthGo = new GameObject("Health");
+            healthGo.SetActive(false);
+            healthGo.transform.SetParent(ch.transform, false);
+            var health = healthGo.AddComponent<CharacterHealth>();
+            Set(health, "_totalHealth", total);
+            Set(health, "_currentHealth", current);
+            Set(health, "_healingParticles", new GameObject("Healing"));
+            InState(health, state);
+            var damageGo = new GameObject("DamageArea");
+            damageGo.transform.SetParent(healthGo.transform, false);
+            var dmg = damageGo.AddComponent<CharacterDamage>();
+            InState(dmg, damage);
+            Set(ch, "CharacterHealth", health);
+            Set(ch, "CharacterDamage", dmg);
+            return health;
+        }
+
+        /// <summary>The audio manager's SFX mixer with its "Objects" group (what the "Managers" prefab holds).</summary>
+        public static void Audio()
+        {
+            var go = new GameObject("AudioManager");
+            go.SetActive(false);
+            var am = go.AddComponent<CrossingSouls.Audio.AudioManager>();
+            var sfx = new UnityEngine.Audio.AudioMixer("SFX");
+            sfx.AddGroup("Objects");
+            Set(am, "_sfxMixer", sfx);
+            typeof(Singleton<CrossingSouls.Audio.AudioManager>).GetField("_instance", Any).SetValue(null, am);
         }
     }
 }

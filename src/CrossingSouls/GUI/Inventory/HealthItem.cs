@@ -10,6 +10,7 @@ namespace CrossingSouls.GUI.Inventory
 
         public override bool UseItem()
         {
+            _usedItem = false;
             if (ItemCanBeUsed())
             {
                 float currentHealth = PlayerManager.Instance.ActiveCharacter.CharacterHealth.CurrentHealth;
