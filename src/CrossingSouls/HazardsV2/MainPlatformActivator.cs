@@ -162,9 +162,10 @@ namespace CrossingSouls.HazardsV2
                 {
                     itemsToActivate[i].RestoreItem();
                 }
+                if (index == 0) return this; // Saved before the first item was armed: the "InitPlatform" animation event arms it.
                 _currentItem = itemsToActivate[index-1];
                 _currentItem.OnFinish = Next;
-                if (index != itemsToActivate.Count)
+                if (index != itemsToActivate.Count || !_isLauch)
                 {
                     _currentItem.InitItem();
                 }

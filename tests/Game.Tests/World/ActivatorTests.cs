@@ -208,5 +208,59 @@ namespace Tests.World
             Assert.False(door.isActive);
             Assert.False(gate.isActive);
         }
+    
+        static MainPlatformActivator Altar(int items)
+        {
+            var go = new GameObject("Altar");
+            go.SetActive(false);
+            go.AddComponent<Animator>();
+            go.AddComponent<AudioSource>();
+            var altar = go.AddComponent<MainPlatformActivator>();
+            Wire(altar, new Activable[0]);
+            altar.itemsToActivate = new System.Collections.Generic.List<ItemPlatformActivator>();
+            for (int i = 0; i < items; i++)
+            {
+                GameObject item = Placed("Offering" + i, new Vector2(3 * i, 5), new Vector2(1, 1));
+                item.AddComponent<Animator>();
+                item.AddComponent<AudioSource>();
+                var area = new GameObject("InteractiveArea");
+                area.AddComponent<BoxCollider2D>().isTrigger = true;
+                area.transform.SetParent(item.transform, false);
+                altar.itemsToActivate.Add(item.AddComponent<ItemPlatformActivator>());
+                item.SetActive(true);
+            }
+            go.SetActive(true);
+            return altar;
+        }
+
+        static bool Armed(ItemPlatformActivator item)
+        {
+            return item.transform.Find("InteractiveArea").GetComponent<Collider2D>().enabled;
+        }
+
+        [Fact]
+        public void Altar_loads_a_save_made_before_its_first_offering_or_with_its_last_one_pending()
+        {
+            GameState(GameManager.States.Playing);
+            var altar = Altar(2);
+            altar.InitPlatform();
+            string beforeFirst = VoxelBusters.RuntimeSerialization.RSManager.Serialize(altar);
+            altar.SendMessage("Next");
+            Assert.True(Armed(altar.itemsToActivate[0]));
+            altar.SendMessage("Next");
+            Assert.True(Armed(altar.itemsToActivate[1]));
+            string lastPending = VoxelBusters.RuntimeSerialization.RSManager.Serialize(altar);
+
+            var loaded = Altar(2);
+            VoxelBusters.RuntimeSerialization.RSManager.DeserializeData(beforeFirst, null, loaded);
+            Assert.False(Armed(loaded.itemsToActivate[0]));
+            loaded.SendMessage("Next");
+            Assert.True(Armed(loaded.itemsToActivate[0]));
+
+            var pending = Altar(2);
+            VoxelBusters.RuntimeSerialization.RSManager.DeserializeData(lastPending, null, pending);
+            Assert.True(Armed(pending.itemsToActivate[1]));
+            Assert.False(Armed(pending.itemsToActivate[0]));
+        }
     }
 }
