@@ -52,7 +52,7 @@ public class OsisController : MonoBehaviour
 		Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake.Instance.ConstantShake(shakePreset);
 	}
 
-	private void Disable() 
+	private void OnDisable() 
 	{
 		Singleton<PlayerManager>.Instance.ActiveCharacter.Parent.PlayerWorldPosition.OnObjectCurrentLevelChanged -= OnPlayerChangeLevel;
 	}
