@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CrossingSouls;
+using CrossingSouls.HazardsV2;
+using CrossingSouls.Player;
+using MonsterLove.StateMachine;
+using UnityEngine;
+using UnityEngine.UI;
+using CrossingSouls.HUD;
+using CrossingSouls.HUD.Notifications;
+using Activator = CrossingSouls.HazardsV2.Activator;
+
+namespace Tests.World
+{
+    /// <summary>
+    /// Small builders for the world's tests: the game state, a minimal hero (only what the world's code looks up),
+    /// and objects as a scene would hold them.
+    /// </summary>
+    static class WorldKit
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>Sets a field or auto-property (any access level) the way the inspector or a prefab would.</summary>
+        public static void Set(object target, string name, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Any) ?? t.GetField("<" + name + ">k__BackingField", Any);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        public static object Get(object target, string name)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Any);
+                if (f != null) return f.GetValue(target);
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        /// <summary>A GameManager in the given state, as the boot leaves it (state entered earlier).</summary>
+        public static void GameState(GameManager.States state)
+        {
+            GameManager gm = GameManager.Instance;
+            if (!gm.IsInitialize)
+                typeof(StateBehaviour).GetMethod("Initialize", Any).MakeGenericMethod(typeof(GameManager.States)).Invoke(gm, null);
+            StateEngine engine = (StateEngine)Get(gm, "_stateEngine");
+            Set(engine, "_current", state);
+        }
+
+        /// <summary>
+        /// A minimal hero: PlayerManager → RealmPlayer (realm, world position with "Shadow", child "InteractiveArea"
+        /// tagged Player on layer InteractiveArea) → active CharacterManager.
+        /// </summary>
+        public static RealmPlayer Hero(Vector2 at, Realms realm = Realms.Living, int level = 0)
+        {
+            var pmGo = new GameObject("PlayerManager");
+            var pm = pmGo.AddComponent<PlayerManager>();
+            pm.enabled = false;
+
+            var rpGo = new GameObject("Living");
+            rpGo.transform.SetParent(pmGo.transform);
+            rpGo.transform.position = at;
+            new GameObject("Shadow").transform.SetParent(rpGo.transform, false);
+            var area = new GameObject("InteractiveArea");
+            area.tag = "Player";
+            area.layer = LayerMask.NameToLayer("InteractiveArea");
+            area.transform.SetParent(rpGo.transform, false);
+            var box = area.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(0.5f, 0.5f);
+            var pwp = rpGo.AddComponent<PlayerWorldPosition>();
+            Set(pwp, "_currentLevel", level);
+            Set(pwp, "_shadowLevel", level);
+            var rp = rpGo.AddComponent<RealmPlayer>();
+            rp.enabled = false;
+            rp.Realm = realm;
+            Set(rp, "PlayerWorldPosition", pwp);
+            Set(rp, "InteractiveArea", box);
+
+            var chGo = new GameObject("Character");
+            chGo.transform.SetParent(rpGo.transform, false);
+            var ch = chGo.AddComponent<CharacterManager>();
+            Set(ch, "Parent", rp);
+            var ctrlGo = new GameObject("Controller");
+            ctrlGo.SetActive(false);
+            ctrlGo.transform.SetParent(chGo.transform, false);
+            var ctrl = ctrlGo.AddComponent<CSCharacterController>();
+            InState(ctrl, CSCharacterController.States.Grounded);
+            Set(ch, "CharacterController", ctrl);
+            Set(pm, "_activeCharacter", ch);
+            rp.VisibleCharacter = ch;
+            return rp;
+        }
+
+        /// <summary>Moves the hero's interactive area so that the engine's trigger messages fire on the next fixed step.</summary>
+        public static void MoveHero(RealmPlayer hero, Vector2 to)
+        {
+            hero.transform.position = to;
+        }
+
+        /// <summary>An inactive object with "Shadow" and an ObjectWorldPosition, a trigger box of the given size.</summary>
+        public static GameObject Placed(string name, Vector2 at, Vector2 size, int level = 0)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = at;
+            new GameObject("Shadow").transform.SetParent(go.transform, false);
+            var owp = go.AddComponent<ObjectWorldPosition>();
+            Set(owp, "_currentLevel", level);
+            Set(owp, "_shadowLevel", level);
+            var box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = size;
+            return go;
+        }
+
+        /// <summary>The inspector's view of an activator: no cinematic, its activables, its source activators.</summary>
+        public static void Wire(Activator activator, IEnumerable<Activable> activables, params Activator[] sources)
+        {
+            activator.activators = new List<Activator>(sources);
+            activator.cinematicActivable = new CinematicActivable
+            {
+                activableObjects = new List<ActivabableObject>
+                {
+                    new ActivabableObject { activables = new List<Activable>(activables), target = new Com.LuisPedroFonseca.ProCamera2D.CinematicTarget() }
+                }
+            };
+        }
+
+        public static Furniture Furniture(string name)
+        {
+            var go = new GameObject(name);
+            return go.AddComponent<Furniture>();
+        }
+    
+        /// <summary>The player's input profile attached, as GameManager's Playing state does (Interact is key E).</summary>
+        public static void PlayerInput()
+        {
+            GameManager gm = GameManager.Instance;
+            Set(gm, "_settingsController", new SettingsController(null));
+            var ic = new GameObject("InControl");
+            ic.AddComponent<InControl.InControlManager>();
+            var module = ic.AddComponent<InControl.InControlInputModule>();
+            var controller = new InputProfileController(module);
+            Set(gm, "_inputDeviceController", controller);
+            controller.AttachPlayerInputProfile();
+        }
+
+        /// <summary>Presses Interact for one frame.</summary>
+        public static void Interact()
+        {
+            Engine.SetKey(KeyCode.E, true);
+            Engine.Frame();
+            Engine.SetKey(KeyCode.E, false);
+            Engine.Frame();
+        }
+
+        /// <summary>The HUD's action prompt (what the "UI/HUD" prefab holds for it) and the scene controller it asks.</summary>
+        public static ActionNotification Hud()
+        {
+            GameManager gm = GameManager.Instance;
+            Set(gm, "_sceneController", new GameObject("SceneController").AddComponent<SceneController>());
+            typeof(InputImageController).GetField("_currentInputImageObject", Any).SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
+            var hudGo = new GameObject("HUD");
+            hudGo.SetActive(false);
+            var hud = hudGo.AddComponent<HUDController>();
+            var anGo = new GameObject("ActionNotification");
+            anGo.transform.SetParent(hudGo.transform);
+            anGo.AddComponent<AudioSource>();
+            var panel = new GameObject("Panel");
+            panel.AddComponent<RectTransform>();
+            panel.transform.SetParent(anGo.transform);
+            var an = anGo.AddComponent<ActionNotification>();
+            Set(an, "panel", panel);
+            Set(an, "iconImage", new GameObject("Icon").AddComponent<Image>());
+            Set(an, "buttonAction", new GameObject("Button").AddComponent<InputImage>());
+            Set(an, "actionText", new GameObject("Text").AddComponent<Text>());
+            Set(hud, "_actionNotification", an);
+            hudGo.SetActive(true);
+            return an;
+        }
+    
+        /// <summary>Puts a behaviour with states (kept inactive: its messages need the whole character) in a state.</summary>
+        public static void InState<T>(StateBehaviour behaviour, T state) where T : struct
+        {
+            typeof(StateBehaviour).GetMethod("Initialize", Any).MakeGenericMethod(typeof(T)).Invoke(behaviour, null);
+            Set((StateEngine)Get(behaviour, "_stateEngine"), "_current", state);
+        }
+
+        /// <summary>The hero's health ("Health", "Health/DamageArea") with its healing particles holder.</summary>
+        public static CharacterHealth HeroHealth(RealmPlayer hero, float current, float total,
+            CharacterHealth.States state = CharacterHealth.States.Alive, CharacterDamage.States damage = CharacterDamage.States.Normal)
+        {
+            CharacterManager ch = PlayerManager.Instance.ActiveCharacter;
+            var healthGo = new GameObject("Health");
+            healthGo.SetActive(false);
+            healthGo.transform.SetParent(ch.transform, false);
+            var health = healthGo.AddComponent<CharacterHealth>();
+            Set(health, "_totalHealth", total);
+            Set(health, "_currentHealth", current);
+            Set(health, "_healingParticles", new GameObject("Healing"));
+            InState(health, state);
+            var damageGo = new GameObject("DamageArea");
+            damageGo.transform.SetParent(healthGo.transform, false);
+            var dmg = damageGo.AddComponent<CharacterDamage>();
+            InState(dmg, damage);
+            Set(ch, "CharacterHealth", health);
+            Set(ch, "CharacterDamage", dmg);
+            return health;
+        }
+
+        /// <summary>The audio manager's SFX mixer with its "Objects" group (what the "Managers" prefab holds).</summary>
+        public static void Audio()
+        {
+            var go = new GameObject("AudioManager");
+            go.SetActive(false);
+            var am = go.AddComponent<CrossingSouls.Audio.AudioManager>();
+            var sfx = new UnityEngine.Audio.AudioMixer("SFX");
+            sfx.AddGroup("Objects");
+            Set(am, "_sfxMixer", sfx);
+            typeof(Singleton<CrossingSouls.Audio.AudioManager>).GetField("_instance", Any).SetValue(null, am);
+        }
+    }
+}
