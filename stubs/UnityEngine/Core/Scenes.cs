@@ -210,8 +210,9 @@ namespace UnityEngine.SceneManagement
                 s_loaded.Add(s);
                 s_active = s;
                 Time.s_levelLoadTime = Time.s_time;
-                if (activeSceneChanged != null) activeSceneChanged(new Scene(prev), new Scene(s));
                 Build(name);
+                // As in the engine: the new scene's objects have awakened when the active scene changes.
+                if (activeSceneChanged != null) activeSceneChanged(new Scene(prev), new Scene(s));
             }
             else
             {
