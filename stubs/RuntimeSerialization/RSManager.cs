@@ -12,8 +12,8 @@ namespace VoxelBusters.RuntimeSerialization
 {
     // Objects to text and back. The text is JSON: an object whose runtime type differs from the declared one is
     // written as {"$type": name, "$value": data}; lists and arrays as arrays; dictionaries as arrays of [key, value];
-    // enums by name; DateTime in round-trip form; engine objects (UnityEngine.Object) that are not
-    // IRuntimeSerializable are not data and are left out. Values are written in full (no shared references).
+    // enums by name; DateTime in round-trip form; a Sprite as its rectangle, pivot, scale and texture (pixels as PNG);
+    // other engine objects (UnityEngine.Object) that are not IRuntimeSerializable are not data and are left out. Values are written in full (no shared references).
     public static class RSManager
     {
         public static string Serialize(object value)
@@ -116,6 +116,7 @@ namespace VoxelBusters.RuntimeSerialization
 
         internal static bool IsEngineObject(Type type)
         {
+            if (type == typeof(UnityEngine.Sprite)) return false;
             for (Type t = type; t != null; t = t.BaseType)
                 if (t.FullName == "UnityEngine.Object") return true;
             return false;
@@ -209,6 +210,17 @@ namespace VoxelBusters.RuntimeSerialization
             if (type == typeof(DateTime)) return new JValue(((DateTime)value).ToString("o", CultureInfo.InvariantCulture));
             if (Members.IsSimple(type)) return new JValue(value);
 
+            UnityEngine.Sprite sprite = value as UnityEngine.Sprite;
+            if (sprite != null)
+            {
+                UnityEngine.Rect r = sprite.rect;
+                return new JObject(
+                    new JProperty("rect", new JArray(r.x, r.y, r.width, r.height)),
+                    new JProperty("pivot", new JArray(sprite.pivot.x / r.width, sprite.pivot.y / r.height)),
+                    new JProperty("pixelsPerUnit", sprite.pixelsPerUnit),
+                    new JProperty("texture", sprite.texture != null ? Convert.ToBase64String(sprite.texture.EncodeToPNG()) : null));
+            }
+
             IRuntimeSerializable serializable = value as IRuntimeSerializable;
             if (serializable != null)
             {
@@ -277,6 +289,19 @@ namespace VoxelBusters.RuntimeSerialization
             if (type.IsEnum) return Enum.Parse(type, (string)data);
             if (type == typeof(DateTime)) return DateTime.Parse((string)data, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             if (Members.IsSimple(type)) return data.ToObject(type);
+
+            if (type == typeof(UnityEngine.Sprite))
+            {
+                JArray r = (JArray)data["rect"], pivot = (JArray)data["pivot"];
+                UnityEngine.Texture2D texture = null;
+                if (data["texture"].Type != JTokenType.Null)
+                {
+                    texture = new UnityEngine.Texture2D(2, 2);
+                    texture.LoadImage(Convert.FromBase64String((string)data["texture"]));
+                }
+                return UnityEngine.Sprite.Create(texture, new UnityEngine.Rect((float)r[0], (float)r[1], (float)r[2], (float)r[3]),
+                    new UnityEngine.Vector2((float)pivot[0], (float)pivot[1]), (float)data["pixelsPerUnit"]);
+            }
 
             if (typeof(IRuntimeSerializable).IsAssignableFrom(type))
             {
