@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using InControl;
+using MonsterLove.StateMachine;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+using UnityEngine.UI;
+using CrossingSouls.GUI;
+using CrossingSouls.GUI.Inventory;
+using CrossingSouls.HUD;
+using CrossingSouls.HUD.Notifications;
+using CrossingSouls;
+using CrossingSouls.Player;
+using Object = UnityEngine.Object;
+
+namespace Tests.Save
+{
+    /// <summary>
+    /// Small builders for the save tests: the managers' object tree as the GameManager prefab holds it,
+    /// the scene's SceneInfo and main camera.
+    /// </summary>
+    static class SaveKit
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>Sets a field or auto-property (any access level) the way the inspector or a prefab would.</summary>
+        public static void Set(object target, string name, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Any) ?? t.GetField("<" + name + ">k__BackingField", Any);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        public static object Get(object target, string name)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Any) ?? t.GetField("<" + name + ">k__BackingField", Any);
+                if (f != null) return f.GetValue(target);
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// The "Managers/GameManager" prefab's tree (input, camera effects, realm, scenes, dialogue manager with its
+        /// Lua registration), booted as the Starter does: Init into the Initializing state.
+        /// </summary>
+        public static GameManager Managers()
+        {
+            var root = new GameObject("GameManager");
+            Object.DontDestroyOnLoad(root);
+            root.SetActive(false);
+            root.AddComponent<StateEngine>();
+            var gm = root.AddComponent<GameManager>();
+            var input = Child(root, "InControl");
+            input.AddComponent<InControlManager>();
+            input.AddComponent<InControlInputModule>();
+            Child(root, "Effects").AddComponent<Colorful.BrightnessContrastGamma>();
+            Child(root, "RealmManager").AddComponent<RealmManager>();
+            Child(root, "SceneController").AddComponent<SceneController>();
+            var dialogue = Child(root, "DialogueManager");
+            dialogue.AddComponent<DialogueSystemController>();
+            dialogue.AddComponent<CrossingSouls.Quest.QuestTrackerController>();
+            dialogue.AddComponent<LuaRegisterFunctionsManager>();
+            root.SetActive(true);
+            gm.Init(false, GameManager.States.Initializing);
+            return gm;
+        }
+
+        /// <summary>The scene's SceneInfo and its main camera.</summary>
+        public static SceneInfo SceneObjects(int chapter)
+        {
+            var info = new GameObject("SceneInfo").AddComponent<SceneInfo>();
+            info.chapterNum = chapter;
+            var cam = new GameObject("Main Camera");
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>();
+            return info;
+        }
+
+        /// <summary>Gives the scene a builder (its asset), loads it and runs the frame that finishes the load.</summary>
+        public static void Scene(string name, Action build)
+        {
+            Engine.SceneBuilders[name] = build;
+            UnityEngine.SceneManagement.SceneManager.LoadScene(name);
+            Engine.Frame();
+        }
+
+        /// <summary>
+        /// The party as PlayerManager.Init leaves it, built plainly: a living and a duat RealmPlayer (world position
+        /// with "Shadow", an "InteractiveArea" tagged Player), the living one holding Chris, active. Only the parts the
+        /// save code reads are linked; the behaviours that need the rest of the hero are left disabled.
+        /// </summary>
+        public static PlayerManager Hero(Vector2 at, int level = 0)
+        {
+            LayerMask.SetLayerName(9, "InteractiveArea");
+            var pmGo = new GameObject("PlayerManager");
+            Object.DontDestroyOnLoad(pmGo);
+            var pm = pmGo.AddComponent<PlayerManager>();
+            pm.enabled = false;
+            var living = Realm(pmGo, "LivingCharacter", Realms.Living, at, level);
+            var duat = Realm(pmGo, "DuatCharacters", Realms.Duat, at, level);
+            Set(pm, "_livingCharacters", living);
+            Set(pm, "_duatCharacters", duat);
+
+            var chGo = Child(living.gameObject, "Chris");
+            chGo.SetActive(false);
+            var ch = chGo.AddComponent<CharacterManager>();
+            Set(ch, "name", CharacterNames.Chris);
+            var animator = chGo.AddComponent<Animator>();
+            var controller = new RuntimeAnimatorController();
+            controller.name = "Chris AC";
+            animator.runtimeAnimatorController = controller;
+            var anim = chGo.AddComponent<ChrisAnimation>();
+            anim.enabled = false;
+            var moveGo = Child(chGo, "Controller");
+            var move = moveGo.AddComponent<ChrisController>();
+            move.enabled = false;
+            move.movementSpeed = 4f;
+            var healthGo = Child(chGo, "Health");
+            var health = healthGo.AddComponent<CharacterHealth>();
+            health.enabled = false;
+            Set(health, "_currentHealth", 75f);
+            Set(ch, "Parent", living);
+            Set(ch, "CharacterController", move);
+            Set(ch, "CharacterHealth", health);
+            Set(ch, "CharacterAnimation", anim);
+            chGo.SetActive(true);
+            Set(living, "_availableCharacters", new List<CharacterManager> { ch });
+            Set(duat, "_availableCharacters", new List<CharacterManager>());
+            Set(pm, "_activeCharacter", ch);
+            return pm;
+        }
+
+        static RealmPlayer Realm(GameObject pm, string name, Realms realm, Vector2 at, int level)
+        {
+            var go = Child(pm, name);
+            go.transform.position = at;
+            Child(go, "Shadow");
+            var area = Child(go, "InteractiveArea");
+            area.tag = "Player";
+            area.layer = LayerMask.NameToLayer("InteractiveArea");
+            var box = area.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(0.5f, 0.5f);
+            var pwp = go.AddComponent<PlayerWorldPosition>();
+            Set(pwp, "_currentLevel", level);
+            Set(pwp, "_shadowLevel", level);
+            var rp = go.AddComponent<RealmPlayer>();
+            rp.enabled = false;
+            rp.Realm = realm;
+            Set(rp, "PlayerWorldPosition", pwp);
+            Set(rp, "InteractiveArea", box);
+            return rp;
+        }
+
+        /// <summary>
+        /// The "UI/GUI" prefab: GUIController with an inventory of four tabs (items, 28 collectibles, diary,
+        /// profiles) whose item slots have their icon and quantity children, and a d-pad.
+        /// </summary>
+        public static GUIController Gui(int items = 4)
+        {
+            var root = new GameObject("GUI");
+            Object.DontDestroyOnLoad(root);
+            root.SetActive(false);
+            var gui = root.AddComponent<GUIController>();
+            var invGo = Child(root, "Inventory");
+            invGo.AddComponent<AudioSource>();
+            var inv = invGo.AddComponent<InventoryController>();
+            inv.panel = Child(invGo, "Panel");
+            inv.panel.AddComponent<CanvasGroup>();
+            inv.panel.SetActive(false);
+            inv.legend = Child(invGo, "Legend").AddComponent<Candlelight.UI.HyperText>();
+            inv.tabs = new Tab[]
+            {
+                ItemTab<ItemTab>(invGo, "Items", items),
+                ItemTab<ItemTab>(invGo, "Collections", 28),
+                ItemTab<DiaryTab>(invGo, "Diary", 0),
+                ItemTab<ProfileTab>(invGo, "Profiles", 0),
+            };
+            Set(gui, "_inventaryController", inv);
+            root.SetActive(true);
+            return gui;
+        }
+
+        static Tab ItemTab<T>(GameObject inv, string name, int slots) where T : Tab
+        {
+            var go = Child(inv, name);
+            go.AddComponent<AudioSource>();
+            var tab = go.AddComponent<T>();
+            tab.panel = Child(go, "Panel");
+            tab.panel.SetActive(false);
+            var button = Child(go, "Button");
+            tab.tabButton = button.AddComponent<Button>();
+            Child(button, "alertIconImage").AddComponent<Image>();
+            tab.slots = new CrossingSouls.GUI.Inventory.Slot[slots];
+            for (int i = 0; i < slots; i++)
+            {
+                var s = Child(tab.panel, "Slot " + i);
+                s.SetActive(false);
+                s.AddComponent<Image>();
+                Child(s, "iconImage").AddComponent<Image>();
+                Child(s, "quantityText").AddComponent<Text>();
+                tab.slots[i] = s.AddComponent<ItemSlot>();
+                s.SetActive(true);
+            }
+            tab.initSelectable = slots > 0 ? (Selectable)tab.slots[0] : tab.tabButton;
+            return tab;
+        }
+
+        /// <summary>The "UI/HUD" prefab's event toasts: a panel and the toast prefab (Panel/Image, Panel/Text).</summary>
+        public static HUDController Hud()
+        {
+            var root = new GameObject("HUD");
+            Object.DontDestroyOnLoad(root);
+            root.SetActive(false);
+            var hud = root.AddComponent<HUDController>();
+            var evGo = Child(root, "Events");
+            evGo.AddComponent<AudioSource>();
+            var ev = evGo.AddComponent<EventNotification>();
+            ev.panel = Child(evGo, "Panel").transform;
+            var toast = Engine.Prefab("Notification");
+            toast.AddComponent<RectTransform>();
+            var panel = Child(toast, "Panel");
+            Child(panel, "Image").AddComponent<Image>();
+            Child(panel, "Text").AddComponent<Text>();
+            ev.notificationPrefab = toast.GetComponent<RectTransform>();
+            ev.saveIcon = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
+            Set(hud, "_eventNotification", ev);
+            root.SetActive(true);
+            return hud;
+        }
+
+        /// <summary>
+        /// A game in play in scene "Street" (chapter 1): the managers, the party at `at`, the GUI and HUD, a loaded
+        /// dialogue database "Chapter1" (a variable, a quest, a conversation), and the game's Lua functions registered
+        /// as ConfigureGame does.
+        /// </summary>
+        public static PlayerManager Game(Vector2 at)
+        {
+            Managers();
+            var hero = Hero(at);
+            Gui();
+            Hud();
+            Scene("Street", () => SceneObjects(1));
+            var db = ScriptableObject.CreateInstance<DialogueDatabase>();
+            db.name = "Chapter1";
+            db.variables.Add(new Variable(1, "MetKevin", "false", FieldType.Boolean));
+            db.variables.Add(new Variable(2, "Coins", "0", FieldType.Number));
+            var quest = new Asset(1, "LT_01_TheGang");
+            Field.SetValue(quest.fields, "State", "unassigned");
+            Field.SetValue(quest.fields, "Is Item", "false", FieldType.Boolean);
+            db.items.Add(quest);
+            var conv = new Conversation { id = 1 };
+            conv.Title = "Checkpoint";
+            db.conversations.Add(conv);
+            Engine.Assets["DialogueDatabases/Chapter1"] = db;
+            DialogueManager.AddDatabase(db);
+            GameManager.DialogueSystem.GetComponent<LuaRegisterFunctionsManager>().Registration();
+            return hero;
+        }
+
+        /// <summary>The game state as the boot's earlier state changes left it (the state's Enter has run before).</summary>
+        public static void State(GameManager.States state)
+        {
+            Set(Get(GameManager.Instance, "_stateEngine"), "_current", state);
+        }
+
+        public static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+    }
+}
