@@ -57,6 +57,7 @@ namespace Tests.Save
             root.AddComponent<StateEngine>();
             var gm = root.AddComponent<GameManager>();
             var input = Child(root, "InControl");
+            input.AddComponent<UnityEngine.EventSystems.EventSystem>();
             input.AddComponent<InControlManager>();
             input.AddComponent<InControlInputModule>();
             Child(root, "Effects").AddComponent<Colorful.BrightnessContrastGamma>();
