@@ -178,17 +178,46 @@ namespace Tests.Save
             inv.legend = Child(invGo, "Legend").AddComponent<Candlelight.UI.HyperText>();
             inv.tabs = new Tab[]
             {
-                ItemTab<ItemTab>(invGo, "Items", items),
+                ItemTab<ItemTab>(invGo, "Items", items, 2),
                 ItemTab<ItemTab>(invGo, "Collections", 28),
                 ItemTab<DiaryTab>(invGo, "Diary", 0),
                 ItemTab<ProfileTab>(invGo, "Profiles", 0),
             };
             Set(gui, "_inventaryController", inv);
+            var dpadGo = Child(root, "Dpad");
+            dpadGo.AddComponent<AudioSource>();
+            Child(dpadGo, "Panel");
+            var dpad = dpadGo.AddComponent<DpadManager>();
+            dpad.up = DpadSlot<DpadItemSlot>(dpadGo, "Up", 0);
+            dpad.right = DpadSlot<DpadItemSlot>(dpadGo, "Right", 1);
+            dpad.left = DpadSlot<DpadItemSlot>(dpadGo, "Left", 2);
+            dpad.gold = DpadSlot<DpadKeySlot>(dpadGo, "Gold", items);
+            dpad.silver = DpadSlot<DpadKeySlot>(dpadGo, "Silver", items + 1);
+            Set(gui, "_dpad", dpad);
             root.SetActive(true);
+            WakeDpad(dpad);
             return gui;
         }
 
-        static Tab ItemTab<T>(GameObject inv, string name, int slots) where T : Tab
+        static T DpadSlot<T>(GameObject dpad, string name, int itemSlot) where T : Selectable
+        {
+            var go = Child(dpad, name);
+            go.SetActive(false);
+            go.AddComponent<Animator>();
+            Child(go, "iconImage").AddComponent<Image>();
+            Child(go, "quantityText").AddComponent<Text>();
+            var slot = go.AddComponent<T>();
+            Set(slot, "itemSlotNum", itemSlot);
+            return slot;
+        }
+
+        /// <summary>Activates the d-pad's slots once the inventory they mirror exists (the prefab's order).</summary>
+        static void WakeDpad(DpadManager dpad)
+        {
+            foreach (var s in new Selectable[] { dpad.up, dpad.right, dpad.left, dpad.gold, dpad.silver }) s.gameObject.SetActive(true);
+        }
+
+        static Tab ItemTab<T>(GameObject inv, string name, int slots, int keys = 0) where T : Tab
         {
             var go = Child(inv, name);
             go.AddComponent<AudioSource>();
@@ -198,15 +227,17 @@ namespace Tests.Save
             var button = Child(go, "Button");
             tab.tabButton = button.AddComponent<Button>();
             Child(button, "alertIconImage").AddComponent<Image>();
-            tab.slots = new CrossingSouls.GUI.Inventory.Slot[slots];
-            for (int i = 0; i < slots; i++)
+            tab.slots = new CrossingSouls.GUI.Inventory.Slot[slots + keys];
+            for (int i = 0; i < slots + keys; i++)
             {
                 var s = Child(tab.panel, "Slot " + i);
                 s.SetActive(false);
                 s.AddComponent<Image>();
                 Child(s, "iconImage").AddComponent<Image>();
                 Child(s, "quantityText").AddComponent<Text>();
-                tab.slots[i] = s.AddComponent<ItemSlot>();
+                Child(s, "alertIconImage").AddComponent<Image>();
+                tab.slots[i] = i < slots ? (CrossingSouls.GUI.Inventory.Slot)s.AddComponent<ItemSlot>() : s.AddComponent<KeySlot>();
+                tab.slots[i].image = s.GetComponent<Image>();
                 s.SetActive(true);
             }
             tab.initSelectable = slots > 0 ? (Selectable)tab.slots[0] : tab.tabButton;
