@@ -1,0 +1,164 @@
+using System;
+using System.Reflection;
+using CrossingSouls.Quest;
+using InControl;
+using MonsterLove.StateMachine;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using HyperText = Candlelight.UI.HyperText;
+
+namespace Tests.Dialogue
+{
+    /// <summary>
+    /// Builders for the dialogue tests: the managers' prefab (GameManager with its InControl and Dialogue Manager
+    /// children), a dialogue window as its prefab holds it, and a dialogue database as its asset holds it.
+    /// </summary>
+    static class DialogueKit
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        public static void Set(object target, string name, object value)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Any) ?? t.GetField("<" + name + ">k__BackingField", Any);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new MissingMemberException(target.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// The managers' object tree as the GameManager prefab holds it, initialised (Init with Initializing), then
+        /// put in the given state the way the game enters it, or, for a state whose Enter needs a running game,
+        /// as it stands once entered.
+        /// </summary>
+        public static DialogueSystemController Game(GameManager.States state)
+        {
+            var root = new GameObject("GameManager");
+            root.SetActive(false);
+            root.AddComponent<GameManager>();
+            var input = new GameObject("InControl");
+            input.transform.SetParent(root.transform);
+            input.AddComponent<InControlManager>();
+            input.AddComponent<InControlInputModule>();
+            var dm = new GameObject("Dialogue Manager");
+            dm.transform.SetParent(root.transform);
+            var controller = dm.AddComponent<DialogueSystemController>();
+            dm.AddComponent<QuestTrackerController>();
+            dm.AddComponent<LuaRegisterFunctionsManager>();
+            dm.AddComponent<DialogueSelector>();
+            root.SetActive(true);
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+
+            GameManager.Instance.Init(false, GameManager.States.Initializing);
+            if (state == GameManager.States.InGameCutscene || state == GameManager.States.MainMenu)
+                GameManager.ChangeState(state);
+            else
+                Set(GameManager.Instance.GetComponent<StateEngine>(), "_current", state);
+            return controller;
+        }
+
+        /// <summary>
+        /// A dialogue window of type T as the managers' prefab holds it, under the Dialogue Manager: panel, NPC line
+        /// with typewriter, response menu.
+        /// </summary>
+        public static T Window<T>(string name) where T : CSUIDialogue
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.SetParent(DialogueManager.Instance.transform, false);
+            var ui = go.AddComponent<T>();
+            ui.unityUIRoot = new UnityUIRoot();
+            ui.typewritterClip = new TypewritterClip { Default = new AudioClip(), Kevin = new AudioClip() };
+            ui.alert = new UnityUIAlertControls();
+
+            var panel = Child<Image>(go, "Panel");
+            var line = Child<HyperText>(panel.gameObject, "Line");
+            line.fontSize = 10;
+            line.rectTransform.sizeDelta = new Vector2(100, 200);
+            var typewriter = line.gameObject.AddComponent<UnityUITypewriterEffect>();
+            typewriter.charactersPerSecond = 1000f;
+            var name_ = Child<Text>(panel.gameObject, "Name");
+
+            var menu = Child<Image>(go, "Responses");
+            var template = Child<Button>(menu.gameObject, "Response");
+            var label = Child<Text>(template.gameObject, "Label");
+            var button = template.gameObject.AddComponent<UnityUIResponseButton>();
+            button.button = template;
+            button.label = label;
+
+            ui.dialogue = new UnityUIDialogueControls
+            {
+                panel = panel,
+                npcSubtitle = new UnityUISubtitleControls { panel = panel, line = line, portraitName = name_ },
+                responseMenu = new UnityUIResponseMenuControls { panel = menu, buttonTemplate = button },
+            };
+            go.SetActive(true);
+            return ui;
+        }
+
+        static C Child<C>(GameObject parent, string name) where C : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<C>();
+        }
+
+        // --- the dialogue database asset ---
+
+        public static DialogueDatabase Database(string name)
+        {
+            var db = ScriptableObject.CreateInstance<DialogueDatabase>();
+            db.name = name;
+            db.actors.Add(new Actor(1, "Player", true));
+            db.actors.Add(new Actor(2, "Kevin", false));
+            return db;
+        }
+
+        /// <summary>A conversation with a START entry (id 0); its Count field is one the game's database gives each conversation.</summary>
+        public static Conversation Conversation(DialogueDatabase db, int id, string title)
+        {
+            var c = new Conversation { id = id };
+            c.Name = title;
+            c.Title = title;
+            c.ActorID = 1;
+            c.ConversantID = 2;
+            Field.SetValue(c.fields, "Count", "0", FieldType.Number);
+            c.dialogueEntries.Add(new DialogueEntry { id = 0, conversationID = id, isRoot = true, fields = { new Field("Actor", "1", FieldType.Actor), new Field("Conversant", "2", FieldType.Actor) } });
+            db.conversations.Add(c);
+            return c;
+        }
+
+        /// <summary>An entry spoken by actor (1 player, 2 NPC), linked from the given entries.</summary>
+        public static DialogueEntry Entry(Conversation c, int id, int actor, string text, params int[] from)
+        {
+            var e = new DialogueEntry { id = id, conversationID = c.id };
+            e.ActorID = actor;
+            e.ConversantID = actor == 1 ? 2 : 1;
+            e.DialogueText = text;
+            c.dialogueEntries.Add(e);
+            foreach (int f in from) c.GetDialogueEntry(f).outgoingLinks.Add(new Link(c.id, f, c.id, id));
+            return e;
+        }
+
+        /// <summary>A quest as the database's items hold it.</summary>
+        public static void Quest(DialogueDatabase db, int id, string name, string state)
+        {
+            var q = new Asset(id, name);
+            Field.SetValue(q.fields, "State", state);
+            Field.SetValue(q.fields, "Is Item", "False", FieldType.Boolean);
+            db.items.Add(q);
+        }
+
+        /// <summary>Presses and releases the dialogue's Continue key (Space) over two frames.</summary>
+        public static void PressContinue()
+        {
+            Engine.SetKey(KeyCode.Space, true);
+            Engine.Frame();
+            Engine.SetKey(KeyCode.Space, false);
+            Engine.Frame();
+        }
+    }
+}
