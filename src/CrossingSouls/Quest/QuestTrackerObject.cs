@@ -13,6 +13,8 @@ namespace CrossingSouls.Quest{
 			QuestTrackerController.OnQuestStateChangeHandler += OnQuestStateChange;
 		}
 		void OnEnable(){
+			QuestTrackerController.OnQuestStateChangeHandler -= OnQuestStateChange;
+			QuestTrackerController.OnQuestStateChangeHandler += OnQuestStateChange;
 			StartCoroutine(OnEnableCO());
 		}
 
