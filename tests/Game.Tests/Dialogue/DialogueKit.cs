@@ -152,6 +152,27 @@ namespace Tests.Dialogue
             db.items.Add(q);
         }
 
+        /// <summary>What the engine logs from now on (errors and exceptions included).</summary>
+        public static System.Collections.Generic.List<string> Logs()
+        {
+            var logs = new System.Collections.Generic.List<string>();
+            Application.logMessageReceived += (condition, stack, type) => logs.Add(type + ": " + condition);
+            return logs;
+        }
+
+        /// <summary>A one-line conversation whose line runs the given sequence; started at once.</summary>
+        public static CSUIDialogue Say(string sequence, string title = "Test/Sequence")
+        {
+            var ui = Window<CSUIDialogue>("Cutscene UI");
+            DialogueManager.UseDialogueUI(ui.gameObject);
+            var db = Database("Sequences");
+            var c = Conversation(db, 20, title);
+            Entry(c, 1, 2, "Watch this.", 0).Sequence = sequence;
+            DialogueManager.AddDatabase(db);
+            DialogueManager.StartConversation(title);
+            return ui;
+        }
+
         /// <summary>Presses and releases the dialogue's Continue key (Space) over two frames.</summary>
         public static void PressContinue()
         {
