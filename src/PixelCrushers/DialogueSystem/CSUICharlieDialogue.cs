@@ -84,7 +84,9 @@ namespace PixelCrushers.DialogueSystem
             }
             if (OnClickAction != null)
             {
-                OnClickAction();
+                System.Action onClick = OnClickAction;
+                OnClickAction = null;
+                onClick();
             }
           
         }
