@@ -1,0 +1,101 @@
+using System;
+using System.Reflection;
+using CinemaDirector;
+using CrossingSouls.Quest;
+using InControl;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+
+namespace Tests.Cutscenes
+{
+    /// <summary>
+    /// What a scene or a cutscene asset would hold, built in code: the managers' tree, cutscenes
+    /// (cutscene, track group, track, item objects) and inspector values.
+    /// </summary>
+    static class CutsceneBuild
+    {
+        // An inspector value (serialized field, any access level, declared on the type or a base).
+        public static void Set(object target, string field, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new ArgumentException(field);
+        }
+
+        public static T Get<T>(object target, string field)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null) return (T)f.GetValue(target);
+            }
+            throw new ArgumentException(field);
+        }
+
+        // The managers' prefab as the boot scene holds it, started in state Initializing.
+        public static GameManager Managers()
+        {
+            var root = new GameObject("GameManager");
+            root.SetActive(false);
+            var gm = root.AddComponent<GameManager>();
+            var input = Child(root.transform, "InControl");
+            input.AddComponent<InControlManager>();
+            input.AddComponent<InControlInputModule>();
+            Child(root.transform, "RealmManager").AddComponent<RealmManager>();
+            Child(root.transform, "SceneController").AddComponent<SceneController>();
+            var dialogue = Child(root.transform, "DialogueManager");
+            dialogue.AddComponent<DialogueSystemController>();
+            dialogue.AddComponent<QuestTrackerController>();
+            root.SetActive(true);
+            gm.Init(false, GameManager.States.Initializing);
+            return gm;
+        }
+
+        public static GameObject Child(Transform parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        // A cutscene object (inactive until the caller activates it, as its scene would load it).
+        public static Cutscene NewCutscene(string name, float duration)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            var cutscene = go.AddComponent<Cutscene>();
+            cutscene.Duration = duration;
+            return cutscene;
+        }
+
+        // An item on a global track of the cutscene's director group.
+        public static T Global<T>(Cutscene cutscene, float firetime, float duration = 0f) where T : TimelineItem
+        {
+            var group = cutscene.GetComponentInChildren<DirectorGroup>(true);
+            if (group == null) group = Child(cutscene.transform, "Director Group").AddComponent<DirectorGroup>();
+            return Item<T, GlobalItemTrack>(group.transform, firetime, duration);
+        }
+
+        // An item on an actor track of a new actor group for `actor`.
+        public static T ForActor<T>(Cutscene cutscene, Transform actor, float firetime, float duration = 0f) where T : TimelineItem
+        {
+            var group = Child(cutscene.transform, "Actor Group").AddComponent<ActorTrackGroup>();
+            group.Actor = actor;
+            return Item<T, ActorItemTrack>(group.transform, firetime, duration);
+        }
+
+        static T Item<T, TTrack>(Transform group, float firetime, float duration) where T : TimelineItem where TTrack : TimelineTrack
+        {
+            var track = group.GetComponentInChildren<TTrack>(true);
+            if (track == null) track = Child(group, typeof(TTrack).Name).AddComponent<TTrack>();
+            var item = Child(track.transform, typeof(T).Name).AddComponent<T>();
+            item.Firetime = firetime;
+            var action = item as TimelineAction;
+            if (action != null) action.Duration = duration;
+            return item;
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using CinemaDirector;
+using CrossingSouls.Player;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+using Xunit;
+using static Tests.Cutscenes.CutsceneBuild;
+
+namespace Tests.Cutscenes
+{
+    public class CutsceneTriggerTests : EngineTest
+    {
+        // The cutscene object of a scene: the cutscene, its start/finish lists and its trigger zone at the origin.
+        static T Zone<T>(out Cutscene cutscene, out Transform shownOnStart) where T : MonoBehaviour
+        {
+            cutscene = NewCutscene("Cutscene", 0.5f);
+            var go = cutscene.gameObject;
+            shownOnStart = new GameObject("Actor").transform;
+            shownOnStart.gameObject.SetActive(false);
+            var ccs = go.AddComponent<CutsceneCrossingSouls>();
+            Set(ccs, "enableOnStart", new[] { shownOnStart });
+            Set(ccs, "disableOnFinish", new[] { shownOnStart });
+            var trigger = go.AddComponent<T>();
+            go.GetComponent<BoxCollider2D>().isTrigger = true;
+            go.GetComponent<BoxCollider2D>().size = new Vector2(2f, 2f);
+            Set(trigger, "startMethod", StartMethod.OnTrigger);
+            Set(trigger, "cutscene", cutscene);
+            Set(trigger, "questName", "Enter the house");
+            Set(trigger, "onFinished", GameManager.States.Saving);
+            Set(trigger, "_uniqueID", "trigger-" + typeof(T).Name);
+            go.SetActive(true);
+            return trigger;
+        }
+
+        // A realm player whose interactive area (tag Player, layer InteractiveArea) starts away from the zone.
+        static Transform Player(Realms realm)
+        {
+            var player = new GameObject("Chris");
+            player.AddComponent<RealmPlayer>().Realm = realm;
+            var area = Child(player.transform, "InteractiveArea");
+            area.tag = "Player";
+            area.layer = LayerMask.NameToLayer("InteractiveArea");
+            area.AddComponent<CircleCollider2D>().isTrigger = true;
+            player.transform.position = new Vector3(10f, 0f, 0f);
+            return player.transform;
+        }
+
+        [Fact]
+        public void LivingPlayerEnteringTheZonePlaysTheCutsceneOnceAndFinishesInItsState()
+        {
+            Managers();
+            Zone<CutsceneTrigger2D>(out var cutscene, out var actor);
+            var player = Player(Realms.Living);
+            Engine.Frames(2);
+
+            player.position = Vector3.zero;
+            Engine.Frames(3);
+
+            Assert.Equal(GameManager.States.InGameCutscene, GameManager.State);
+            Assert.Equal(Cutscene.CutsceneState.Playing, cutscene.State);
+            Assert.Equal(QuestState.Success, QuestLog.GetQuestState("Enter the house"));
+            Assert.True(actor.gameObject.activeSelf);
+
+            Engine.Frames(40);
+            Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
+            Assert.Equal(GameManager.States.Saving, GameManager.State);
+            Assert.False(actor.gameObject.activeSelf);
+
+            // only once: leaving and entering again does not replay it
+            player.position = new Vector3(10f, 0f, 0f);
+            Engine.Frames(3);
+            player.position = Vector3.zero;
+            Engine.Frames(3);
+            Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
+            Assert.Equal(GameManager.States.Saving, GameManager.State);
+        }
+
+        [Fact]
+        public void EachZonePlaysForItsOwnRealmOnly()
+        {
+            Managers();
+            Zone<CutsceneTrigger2D>(out var living, out _);
+            var duatPlayer = Player(Realms.Duat);
+            Engine.Frames(2);
+            duatPlayer.position = Vector3.zero;
+            Engine.Frames(3);
+            Assert.Equal(Cutscene.CutsceneState.Inactive, living.State);
+
+            Zone<CutsceneTrigger2DDuat>(out var duat, out var actor);
+            Engine.Frames(3);
+            Assert.Equal(Cutscene.CutsceneState.Playing, duat.State);
+            Assert.Equal(Cutscene.CutsceneState.Inactive, living.State);
+            Assert.Equal(GameManager.States.InGameCutscene, GameManager.State);
+            Assert.True(actor.gameObject.activeSelf);
+        }
+    }
+}
