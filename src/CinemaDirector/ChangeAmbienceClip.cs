@@ -21,6 +21,7 @@ namespace CinemaDirector {
 			if (Cutscene.State != Cutscene.CutsceneState.Playing && Cutscene.State != Cutscene.CutsceneState.WaitingToStart) {
 				return;
 			}
+			AudioManager.Instance.ChangeAmbientClip(newAudio);
 		}
 
 		#region IRevertable Implementation
@@ -35,7 +36,7 @@ namespace CinemaDirector {
 			if (cache != null)
             {
 	            return new RevertInfo[] {
-		            new RevertInfo(this, AudioManager.Instance, "ChangeAmbience", cache) };
+		            new RevertInfo(this, AudioManager.Instance, "ChangeAmbientClip", new object[] { cache, 0, 1f }) };
             }
             else
             {

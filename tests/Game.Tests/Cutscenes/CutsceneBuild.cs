@@ -1,10 +1,12 @@
 using System;
 using System.Reflection;
 using CinemaDirector;
+using CrossingSouls.Audio;
 using CrossingSouls.Quest;
 using InControl;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
+using UnityEngine.Audio;
 
 namespace Tests.Cutscenes
 {
@@ -52,6 +54,36 @@ namespace Tests.Cutscenes
             root.SetActive(true);
             gm.Init(false, GameManager.States.Initializing);
             return gm;
+        }
+
+        // The audio manager's prefab: music and ambience sources and the three mixers with their snapshots.
+        public static AudioManager Audio()
+        {
+            var go = new GameObject("AudioManager");
+            go.SetActive(false);
+            var audio = go.AddComponent<AudioManager>();
+            Set(audio, "_musicAudioSource", Child(go.transform, "Music").AddComponent<AudioSource>());
+            Set(audio, "_ambientAudioSource", Child(go.transform, "Ambience").AddComponent<AudioSource>());
+            Set(audio, "_musicAmbienceMixer", Mixer("MusicAmbience", "Default", AudioManager.MUSICAMBIENCE_MUTE_ALL));
+            Set(audio, "_sfxMixer", Mixer("SFX", "Default", "Mute"));
+            Set(audio, "_moviesMixer", Mixer("Movies", "Default", "Mute"));
+            go.SetActive(true);
+            Engine.Frames(10); // its start-up mute has run
+            return audio;
+        }
+
+        public static AudioMixer Mixer(string name, params string[] snapshots)
+        {
+            var mixer = new AudioMixer(name);
+            foreach (var s in snapshots) mixer.AddSnapshot(s);
+            return mixer;
+        }
+
+        public static AudioClip Clip(string name, float seconds = 10f)
+        {
+            var clip = AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
+            clip.name = name;
+            return clip;
         }
 
         public static GameObject Child(Transform parent, string name)
