@@ -62,9 +62,9 @@ namespace CinemaDirector
             foreach (var item in targets)
             {                
 
-                // A target already on the camera that Equals the entry only has its influences
+                // A target already on the camera that follows the entry's transform only has its influences
                 // re-tweened, so triggering the event twice does not stack duplicate targets.
-                var _target = ProCamera2D.Instance.CameraTargets.Find(x => x.Equals(item));
+                var _target = ProCamera2D.Instance.CameraTargets.Find(x => x.TargetTransform == item.TargetTransform);
                 if (_target != null)
                 {
                     ProCamera2D.Instance.AdjustCameraTargetInfluence(_target, item.TargetInfluenceH, item.TargetInfluenceV, duration);

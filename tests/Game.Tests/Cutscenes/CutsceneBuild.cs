@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using CinemaDirector;
+using Com.LuisPedroFonseca.ProCamera2D;
 using CrossingSouls.Audio;
 using CrossingSouls.Quest;
 using InControl;
@@ -84,6 +85,25 @@ namespace Tests.Cutscenes
             var clip = AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false);
             clip.name = name;
             return clip;
+        }
+
+        // The scene's main camera with the 2D camera, its shake and pixel-perfect extensions.
+        public static ProCamera2D MainCamera()
+        {
+            var go = new GameObject("Main Camera");
+            go.tag = "MainCamera";
+            go.AddComponent<Camera>().orthographic = true;
+            go.transform.position = new Vector3(0f, 0f, -10f);
+            go.AddComponent<ProCamera2DShake>();
+            go.AddComponent<ProCamera2DPixelPerfect>();
+            return go.AddComponent<ProCamera2D>();
+        }
+
+        public static Transform Point(string name, float x, float y)
+        {
+            var t = new GameObject(name).transform;
+            t.position = new Vector3(x, y, 0f);
+            return t;
         }
 
         public static GameObject Child(Transform parent, string name)

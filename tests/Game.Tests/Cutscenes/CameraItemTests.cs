@@ -1,0 +1,88 @@
+using CinemaDirector;
+using Com.LuisPedroFonseca.ProCamera2D;
+using UnityEngine;
+using Xunit;
+using static Tests.Cutscenes.CutsceneBuild;
+
+namespace Tests.Cutscenes
+{
+    public class CameraItemTests : EngineTest
+    {
+        [Fact]
+        public void AddCameraTargetsAddsEachTargetOnceAndReweightsItWhenListedAgainThenTheCutsceneRevertsThem()
+        {
+            var camera = MainCamera();
+            var a = Point("A", 4f, 0f);
+            var b = Point("B", 0f, 4f);
+            var cutscene = NewCutscene("Cutscene", 1f);
+            Global<AddCameraTargets>(cutscene, 0.1f).targets = new[] { new CameraTarget { TargetTransform = a }, new CameraTarget { TargetTransform = b } };
+            Global<AddCameraTargets>(cutscene, 0.3f).targets = new[] { new CameraTarget { TargetTransform = a, TargetInfluenceH = 0.5f, TargetInfluenceV = 0.5f }, new CameraTarget { TargetTransform = b } };
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(30);
+            Assert.Equal(2, camera.CameraTargets.Count);
+            Assert.Equal(0.5f, camera.GetCameraTarget(a).TargetInfluenceH);
+            Assert.Equal(1f, camera.GetCameraTarget(b).TargetInfluenceH);
+
+            Engine.Frames(40);
+            Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
+            Assert.Empty(camera.CameraTargets);
+        }
+
+        [Fact]
+        public void TargetEventsAddSnapRemoveAndZoomTheCamera()
+        {
+            var camera = MainCamera();
+            var npc = Point("Npc", 6f, 2f);
+            var door = Point("Door", -3f, 1f);
+            var cutscene = NewCutscene("Cutscene", 1f);
+            var snap = Global<AddCameraTargetInstantly>(cutscene, 0.1f);
+            snap.targetTransform = npc;
+            snap.destroyCameraTargets = true;
+            snap.runtimeRevertMode = CinemaDirector.RevertMode.Finalize;
+            var add = Global<AddCameraTarget>(cutscene, 0.3f);
+            add.targetTransform = door;
+            add.runtimeRevertMode = CinemaDirector.RevertMode.Finalize;
+            var remove = Global<RemoveCameraTarget>(cutscene, 0.4f);
+            remove.targetTransform = npc;
+            remove.runtimeRevertMode = CinemaDirector.RevertMode.Finalize;
+            var zoom = Global<ChangeCameraZoom>(cutscene, 0.1f);
+            zoom.zoom = 2;
+            camera.AddCameraTarget(Point("Player", 0f, 0f));
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(12);
+            Assert.Same(npc, Assert.Single(camera.CameraTargets).TargetTransform);
+            Assert.Equal(6f, camera.transform.position.x, 1);
+            Assert.Equal(2, camera.GetComponent<ProCamera2DPixelPerfect>().Zoom);
+
+            Engine.Frames(24);
+            Assert.Same(door, Assert.Single(camera.CameraTargets).TargetTransform);
+
+            Engine.Frames(40);
+            Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
+            Assert.Equal(1, camera.GetComponent<ProCamera2DPixelPerfect>().Zoom); // the zoom is reverted
+            Assert.Same(door, Assert.Single(camera.CameraTargets).TargetTransform); // finalized targets stay
+        }
+
+        [Fact]
+        public void PanMovesItsTargetAlongTheEasedPathOverTheSpan()
+        {
+            var point = Point("CameraPoint", 9f, 9f);
+            var cutscene = NewCutscene("Cutscene", 2f);
+            var pan = Global<Pan>(cutscene, 0f, 1f);
+            pan.target = point;
+            pan.initPosition = Point("From", 0f, 0f);
+            pan.endPosition = Point("To", 10f, -4f);
+            pan.ease = EaseType.Linear;
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(31);
+            Assert.InRange(point.position.x, 4.5f, 5.5f);
+            Assert.InRange(point.position.y, -2.2f, -1.8f);
+        }
+    }
+}
