@@ -1,6 +1,5 @@
 using CrossingSouls;
 using CrossingSouls.Entity;
-using CrossingSouls.Player.Behaviour;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -2,7 +2,9 @@ using System;
 using System.Reflection;
 using CinemaDirector;
 using Com.LuisPedroFonseca.ProCamera2D;
+using CrossingSouls;
 using CrossingSouls.Audio;
+using CrossingSouls.Entity;
 using CrossingSouls.Quest;
 using InControl;
 using PixelCrushers.DialogueSystem;
@@ -104,6 +106,23 @@ namespace Tests.Cutscenes
             var t = new GameObject(name).transform;
             t.position = new Vector3(x, y, 0f);
             return t;
+        }
+
+        // An NPC as its prefab holds it: controller, world position with "Sprite" and "Shadow" (feet 0.5 below), animation.
+        public static NPCController Npc(string name, float x, float y)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            Child(go.transform, "Sprite").AddComponent<SpriteRenderer>();
+            var shadow = Child(go.transform, "Shadow");
+            shadow.AddComponent<SpriteRenderer>();
+            shadow.transform.localPosition = new Vector3(0f, -0.5f, 0f);
+            var npc = go.AddComponent<NPCController>();
+            go.AddComponent<ObjectWorldPosition>();
+            Set(go.AddComponent<NPCAnimation>(), "_uniqueID", name);
+            go.transform.position = new Vector3(x, y, 0f);
+            go.SetActive(true);
+            return npc;
         }
 
         public static GameObject Child(Transform parent, string name)
