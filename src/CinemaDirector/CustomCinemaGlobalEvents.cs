@@ -221,7 +221,7 @@ namespace CinemaDirector
             if (!Application.isPlaying || this.Cutscene.State != Cutscene.CutsceneState.Playing)
                 return;
 
-            PlayerManager.Instance.ActiveCharacter.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().material.SetFloat("IsDuat", 1);
+            PlayerManager.Instance.ActiveCharacter.transform.FindChild("Sprite").GetComponent<SpriteRenderer>().material.SetFloat("IsDuat", Duat ? 1 : 0);
         }
     }
 }

@@ -5,6 +5,7 @@ using Com.LuisPedroFonseca.ProCamera2D;
 using CrossingSouls;
 using CrossingSouls.Audio;
 using CrossingSouls.Entity;
+using CrossingSouls.Player;
 using CrossingSouls.Quest;
 using InControl;
 using PixelCrushers.DialogueSystem;
@@ -123,6 +124,20 @@ namespace Tests.Cutscenes
             go.transform.position = new Vector3(x, y, 0f);
             go.SetActive(true);
             return npc;
+        }
+
+        // A game in state Playing with Chris in the living realm: the host's prefabs (managers, GUI, HUD, party),
+        // the boot's start and the player's configuration.
+        public static GameManager PlayingGame()
+        {
+            Boot.Prepare();
+            var config = ScriptableObject.CreateInstance<PlayerManagerConfig>();
+            config.Add(new CharacterConfig(CharacterNames.Chris, false, true, true), Realms.Living);
+            var gm = GameManager.Instance;
+            gm.Init(false, GameManager.States.Initializing, config);
+            GameManager.ChangeState(GameManager.States.Playing);
+            Engine.Frames(2);
+            return gm;
         }
 
         public static GameObject Child(Transform parent, string name)
