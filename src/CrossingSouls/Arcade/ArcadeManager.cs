@@ -49,6 +49,7 @@ namespace CrossingSouls.Arcade
             set 
             {
                 _gameState = value;
+                statedChanged.Invoke(_gameState);
                 switch (_gameState)
                 {
                     case States.StartSequence:
@@ -84,7 +85,7 @@ namespace CrossingSouls.Arcade
                     }
                     case States.EndSequence:
                     {
-                        FinishGame();
+                        StartCoroutine(FinishGame());
                         break;
                     }
                     case States.FinalStretch:
@@ -101,7 +102,6 @@ namespace CrossingSouls.Arcade
                     default:
                         break;
                 }
-                statedChanged.Invoke(_gameState);
             } 
         }
 

@@ -50,7 +50,7 @@ namespace CrossingSouls.Arcade.Bikes {
 		}
 
 		protected override IEnumerator WinGame () {
-			gameOver.text = wellDone;
+			gameOver.text = i18n.GetLocalizedText(i18n.LocalizedDatabaseEnum.Menu, wellDone);
 			gameOver.gameObject.SetActive (true);
 			yield return new WaitForSeconds (2);
 			State = States.Won;

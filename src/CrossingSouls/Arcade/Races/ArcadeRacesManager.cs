@@ -140,7 +140,7 @@ namespace CrossingSouls.Arcade.Races
 		protected override IEnumerator WinGame()
         {
 			_audioSource.Stop();
-            gameOver.text = ArcadeManager.wellDone;
+            gameOver.text = i18n.GetLocalizedText(i18n.LocalizedDatabaseEnum.Menu, ArcadeManager.wellDone);
             gameOver.gameObject.SetActive(true);
 
 			float timer = 1.5f;

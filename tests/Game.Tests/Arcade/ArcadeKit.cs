@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using CrossingSouls.Arcade;
+using CrossingSouls.Audio;
+using CrossingSouls.Quest;
+using InControl;
+using MonsterLove.StateMachine;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+
+namespace Tests.Arcade
+{
+    /// <summary>
+    /// What the arcade scenes and the managers' prefab would hold, built in code, and the player's input.
+    /// </summary>
+    static class ArcadeKit
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        // An inspector value (serialized field, any access level, declared on the type or a base).
+        public static void Set(object target, string field, object value)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, Any);
+                if (f != null) { f.SetValue(target, value); return; }
+            }
+            throw new ArgumentException(field);
+        }
+
+        public static T Get<T>(object target, string field)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(field, Any);
+                if (f != null) return (T)f.GetValue(target);
+            }
+            throw new ArgumentException(field);
+        }
+
+        public static GameObject Child(Transform parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        /// <summary>
+        /// The managers' prefab (input, realm, scene controller with its loader and movie screen, dialogue), booted,
+        /// then the GameManager in state Arcade with the arcade input profile attached, as a retry reload leaves it.
+        /// An audio manager with an empty scene-audio table, and the countdown texts of the Menu table.
+        /// </summary>
+        public static GameManager Managers()
+        {
+            var root = new GameObject("GameManager");
+            root.SetActive(false);
+            var gm = root.AddComponent<GameManager>();
+            var input = Child(root.transform, "InControl");
+            input.AddComponent<InControlManager>();
+            input.AddComponent<InControlInputModule>();
+            Child(root.transform, "RealmManager").AddComponent<RealmManager>();
+            var sc = Child(root.transform, "SceneController").AddComponent<SceneController>();
+            var loaderGo = Child(sc.transform, "SceneLoader");
+            loaderGo.AddComponent<Canvas>();
+            Child(loaderGo.transform, "Fade").AddComponent<Image>();
+            var loader = loaderGo.AddComponent<SceneLoader>();
+            loader.loadingPiramid = Child(root.transform, "Piramid").AddComponent<Image>();
+            Set(sc, "sceneLoader", loader);
+            var movieGo = Child(sc.transform, "MovieScreen");
+            movieGo.AddComponent<AudioSource>();
+            Set(sc, "movieScreen", movieGo.AddComponent<MovieScreen>());
+            var dialogue = Child(root.transform, "DialogueManager");
+            dialogue.AddComponent<DialogueSystemController>();
+            dialogue.AddComponent<QuestTrackerController>();
+            root.SetActive(true);
+            gm.Init(false, GameManager.States.Initializing);
+
+            // The arcade state as the reload into the minigame leaves it: arcade input attached.
+            var engine = Get<StateEngine>(gm, "_stateEngine");
+            Set(engine, "_current", GameManager.States.Arcade);
+            GameManager.InputDeviceController.AttachArcadeInputProfile();
+
+            Audio();
+            Texts();
+            return gm;
+        }
+
+        static void Audio()
+        {
+            var go = new GameObject("AudioManager");
+            go.SetActive(false);
+            var audio = go.AddComponent<AudioManager>();
+            Set(audio, "sceneAudiosData", ScriptableObject.CreateInstance<SceneAudiosData>());
+            Set(audio, "_musicAudioSource", Child(go.transform, "Music").AddComponent<AudioSource>());
+            Set(audio, "_ambientAudioSource", Child(go.transform, "Ambience").AddComponent<AudioSource>());
+            Set(audio, "_musicAmbienceMixer", Mixer("MusicAmbience", "Default", AudioManager.MUSICAMBIENCE_MUTE_ALL));
+            Set(audio, "_sfxMixer", Mixer("SFX", "Default", "Mute"));
+            Set(audio, "_moviesMixer", Mixer("Movies", "Default", "Mute"));
+            go.SetActive(true);
+        }
+
+        static AudioMixer Mixer(string name, params string[] snapshots)
+        {
+            var mixer = new AudioMixer(name);
+            foreach (var s in snapshots) mixer.AddSnapshot(s);
+            return mixer;
+        }
+
+        public static readonly Dictionary<string, string> Words = new Dictionary<string, string>
+        {
+            { "_Ready", "Ready?" }, { "_Steady", "Steady..." }, { "_Run", "Run!" }, { "_Fly", "Fly!" },
+            { "_Drive", "Drive!" }, { "_Fight", "Fight!" }, { "_WellDone", "Well done!" },
+        };
+
+        static void Texts()
+        {
+            var table = ScriptableObject.CreateInstance<LocalizedTextTable>();
+            table.languages.Add("en");
+            foreach (var w in Words)
+                table.fields.Add(new LocalizedTextTable.LocalizedTextField { name = w.Key, values = new List<string> { w.Value } });
+            Engine.Assets["Localization/Menu"] = table;
+        }
+
+        /// <summary>The arcade HUD the scene holds: tutorial panel, countdown and game-over texts, set on the manager.</summary>
+        public static void Hud(ArcadeManager manager)
+        {
+            var ui = new GameObject("UI");
+            var tutorial = Child(ui.transform, "Tutorial").AddComponent<RectTransform>();
+            tutorial.gameObject.SetActive(false);
+            var countDown = Child(ui.transform, "CountDown").AddComponent<Text>();
+            countDown.gameObject.SetActive(false);
+            var gameOver = Child(ui.transform, "GameOver").AddComponent<Text>();
+            gameOver.gameObject.SetActive(false);
+            Set(manager, "tutorial", tutorial);
+            Set(manager, "countDown", countDown);
+            Set(manager, "gameOver", gameOver);
+        }
+
+        public static GameObject Tutorial(ArcadeManager m) { return Get<RectTransform>(m, "tutorial").gameObject; }
+        public static Text CountDown(ArcadeManager m) { return Get<Text>(m, "countDown"); }
+        public static Text GameOver(ArcadeManager m) { return Get<Text>(m, "gameOver"); }
+
+        /// <summary>A key pressed for one frame, then released for one.</summary>
+        public static void Press(KeyCode key)
+        {
+            Engine.SetKey(key, true);
+            Engine.Frame();
+            Engine.SetKey(key, false);
+            Engine.Frame();
+        }
+
+        public static void Seconds(float seconds)
+        {
+            Engine.Frames(Mathf.CeilToInt(seconds * 60f) + 1);
+        }
+
+        /// <summary>The scene loader's order: the scene name, exit id and state it was asked to load.</summary>
+        public static string LoadOrder()
+        {
+            var loader = Get<SceneLoader>(GameManager.SceneController, "sceneLoader");
+            object info = Get<object>(loader, "_sharedInfo");
+            var t = info.GetType();
+            return t.GetField("SceneName").GetValue(info) + "|" + t.GetField("IdOfNextScene").GetValue(info) + "|" + t.GetField("NextStateAfterLoad").GetValue(info);
+        }
+
+        /// <summary>Records every arcade state change until disposed.</summary>
+        public sealed class StateLog : IDisposable
+        {
+            public readonly List<ArcadeManager.States> States = new List<ArcadeManager.States>();
+            public StateLog() { ArcadeManager.statedChanged += Add; }
+            void Add(ArcadeManager.States s) { States.Add(s); }
+            public void Dispose() { ArcadeManager.statedChanged -= Add; }
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using CrossingSouls.Arcade;
+using CrossingSouls.Arcade.Bikes;
+using CrossingSouls.Core;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+using static Tests.Arcade.ArcadeKit;
+
+namespace Tests.Arcade
+{
+    public class RoundFlowTests : EngineTest
+    {
+        static ArcadeBikesManager BikeScene(float gameOverSeconds = 1f)
+        {
+            var go = new GameObject("ArcadeManager");
+            go.SetActive(false);
+            var m = go.AddComponent<ArcadeBikesManager>();
+            Hud(m);
+            Set(m, "exitScene", new TeleportInfo { sceneName = "Levels/lv09_bikes_exit", teleportDestination = "FromBikes" });
+            m.gameOverSecondsLength = gameOverSeconds;
+            m.achivement = AchivementEnum.ACHI_HIS_5;
+            go.SetActive(true);
+            return m;
+        }
+
+        [Fact]
+        public void A_bike_round_goes_from_tutorial_through_the_countdown_to_play_and_a_win_that_leaves_for_the_exit_scene()
+        {
+            Managers();
+            using (var log = new StateLog())
+            {
+                var m = BikeScene();
+                Engine.Frame();
+                Assert.Equal(new[] { ArcadeManager.States.StartSequence, ArcadeManager.States.Tutorial }, log.States);
+                Assert.True(Tutorial(m).activeSelf);
+                Assert.Empty(GameManager.InputDeviceController.ArcadeInputProfile.Pause.Bindings);
+
+                Press(KeyCode.Space); // Interact
+                Assert.False(Tutorial(m).activeSelf);
+                Assert.Equal(ArcadeManager.States.Starting, m.State);
+                Assert.True(CountDown(m).gameObject.activeSelf);
+                Assert.Equal("Ready?", CountDown(m).text);
+                Seconds(1f);
+                Assert.Equal("Steady...", CountDown(m).text);
+                Seconds(1f);
+                Assert.Equal("Run!", CountDown(m).text);
+                Seconds(1f);
+                Assert.Equal(ArcadeManager.States.Playing, m.State);
+                Assert.False(CountDown(m).gameObject.activeSelf);
+                Assert.NotEmpty(GameManager.InputDeviceController.ArcadeInputProfile.Pause.Bindings);
+
+                m.State = ArcadeManager.States.FinalStretch;
+                Assert.Equal("Well done!", GameOver(m).text);
+                Assert.True(GameOver(m).gameObject.activeSelf);
+                Seconds(2f);
+                Assert.Equal(ArcadeManager.States.Won, m.State);
+                Seconds(1f);
+                Assert.False(GameOver(m).gameObject.activeSelf);
+                Assert.Equal("lv09_bikes_exit|FromBikes|Playing", LoadOrder());
+                bool unlocked;
+                SteamUserStats.GetAchievement("ACHI_HIS_5", out unlocked);
+                Assert.True(unlocked);
+            }
+        }
+    }
+}
