@@ -62,5 +62,33 @@ namespace Tests.Arcade
                 Assert.True(unlocked);
             }
         }
+    
+        [Fact]
+        public void A_lost_bike_round_winds_the_speed_down_then_reloads_the_scene_in_arcade_and_the_end_sequence_runs_the_same_ending()
+        {
+            Managers();
+            var m = BikeScene(gameOverSeconds: 1f);
+            Engine.Frame();
+            m.State = ArcadeManager.States.GameOver;
+            Assert.True(GameOver(m).gameObject.activeSelf);
+            Assert.Empty(GameManager.InputDeviceController.ArcadeInputProfile.Pause.Bindings);
+            Seconds(0.5f);
+            Assert.InRange(m.speedMultiplier, 0.01f, 0.99f);
+            Seconds(0.6f);
+            Assert.Equal(0f, m.speedMultiplier);
+            Assert.True(m);
+            Seconds(2f);
+            Assert.Equal(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "||Arcade", LoadOrder());
+            Assert.False(m);
+
+            Engine.Reset();
+            Managers();
+            var ending = BikeScene(gameOverSeconds: 0.5f);
+            Engine.Frame();
+            ending.State = ArcadeManager.States.EndSequence;
+            Assert.True(GameOver(ending).gameObject.activeSelf);
+            Seconds(3f);
+            Assert.False(ending);
+        }
     }
 }
