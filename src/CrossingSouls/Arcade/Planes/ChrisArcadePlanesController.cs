@@ -47,7 +47,7 @@ namespace CrossingSouls.Arcade.Planes
         {
             get
             {
-                return _state;
+                return (States)GetState();
             }
             private set
             {
