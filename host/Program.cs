@@ -9,8 +9,8 @@ public static class Program
 
     // Reads one key name a line from standard input (an engine KeyCode name: Return, Space, DownArrow, D, ...). Each
     // line is one second of frames, the key held in its first frame; an empty line lets the second pass without a
-    // key. Prints what the game logs, its state changes and where the active hero moves. Ends at the end of input or
-    // when the game quits.
+    // key. Prints what the game logs, its state changes, the conversation's lines and where the active hero moves.
+    // Ends at the end of input or when the game quits.
     public static int Main(string[] args)
     {
         Boot.Prepare();
@@ -18,7 +18,7 @@ public static class Program
         Boot.Start();
 
         string line;
-        string lastHero = null;
+        string lastHero = null, lastLine = null;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
             KeyCode key = KeyCode.None;
@@ -30,11 +30,22 @@ public static class Program
                 if (key != KeyCode.None) Engine.SetKey(key, i == 0);
                 Engine.Frame();
             }
+            string said = Line();
+            if (said != null && said != lastLine) Console.WriteLine("[host] " + said);
+            lastLine = said;
             string hero = Hero();
             if (hero != null && hero != lastHero) Console.WriteLine("[host] " + hero);
             lastHero = hero;
         }
         return 0;
+    }
+
+    // The line a conversation shows (Space reads on).
+    static string Line()
+    {
+        var state = PixelCrushers.DialogueSystem.DialogueManager.IsConversationActive ? PixelCrushers.DialogueSystem.DialogueManager.CurrentConversationState : null;
+        if (state == null || state.subtitle == null || string.IsNullOrEmpty(state.subtitle.dialogueEntry.DialogueText)) return null;
+        return state.subtitle.speakerInfo.Name + ": " + state.subtitle.dialogueEntry.DialogueText;
     }
 
     // The active hero and where it stands, while the game is playing.
