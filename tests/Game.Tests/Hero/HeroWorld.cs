@@ -100,7 +100,8 @@ namespace Tests.Hero
             root.AddComponent<RealmPlayer>();
             var pwp = root.AddComponent<PlayerWorldPosition>();
             var shadow = Child(root, "Shadow");
-            shadow.AddComponent<SpriteRenderer>();
+            shadow.AddComponent<SpriteRenderer>().sprite =
+                Sprite.Create(new Texture2D(12, 6), new Rect(0, 0, 12, 6), new Vector2(0.5f, 0.5f), 25f); // 0.48 x 0.24
             shadow.transform.localPosition = new Vector3(0, -0.2f, 0);
             var col = Child(shadow, "Collider").AddComponent<CircleCollider2D>();
             col.radius = 0.15f;
@@ -112,6 +113,7 @@ namespace Tests.Hero
             spot.AddComponent<SpotlightMovement>();
             var rb = root.AddComponent<CSRigidbody>();
             Set(rb, "collisionTiles", TileType.Wall);
+            root.GetComponent<Rigidbody2D>().gravityScale = 0f;   // the pseudo-3D height is CSRigidbody's own
 
             var hero = Child(root, name.ToString());
             hero.SetActive(false);
