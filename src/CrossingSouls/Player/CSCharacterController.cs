@@ -78,6 +78,7 @@ namespace CrossingSouls.Player
             set
             {
                 _movementForbidden = value;
+                forbiddenBackup = value;
             }
         }
 
@@ -229,10 +230,7 @@ namespace CrossingSouls.Player
             canMove &= _characterManager.CharacterHealth.State == CharacterHealth.States.Alive;
             canMove &= _characterManager.CharacterDamage.State == CharacterDamage.States.Normal;
 
-            canMove &= State == States.Grounded;
-
-            canMove |= State == States.InAir;
-            canMove |= State == States.Special;
+            canMove &= State == States.Grounded || State == States.InAir || State == States.Special;
 
             canMove &= _characterManager.CharacterCombat.State == CharacterCombat.States.Idle;
 
@@ -555,10 +553,9 @@ namespace CrossingSouls.Player
             StopPlayerImmediately();
 
             forbiddenBackup = MovementForbidden;
-            MovementForbidden = true;
+            _movementForbidden = true;
 
             yield return new WaitForSeconds(seconds);
-            MovementForbidden = false;
 
             if (!forbiddenBackup)
             {

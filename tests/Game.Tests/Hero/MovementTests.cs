@@ -31,5 +31,96 @@ namespace Tests.Hero
             Engine.Frames(2);
             Assert.Equal(Vector2.zero, rb.Velocity);
         }
+
+        [Fact]
+        public void SpaceJumpsPayingEnergyAndTheHeroLandsGrounded()
+        {
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            var pwp = hero.Parent.PlayerWorldPosition;
+            Engine.Frame();
+
+            Engine.SetKey(KeyCode.Space, true);
+            Engine.Frames(2);
+            Engine.SetKey(KeyCode.Space, false);
+            Assert.Equal(90f, hero.CharacterHealth.CurrentEnergy);
+            Assert.True(pwp.SpriteHeight > 0f);
+            Assert.Equal(CSCharacterController.States.InAir, hero.CharacterController.State);
+
+            Engine.Frames(120);
+            Assert.Equal(0f, pwp.SpriteHeight);
+            Assert.Equal(CSCharacterController.States.Grounded, hero.CharacterController.State);
+        }
+
+        [Fact]
+        public void EvadeDashesInvulnerableAndEndsWithItsAnimation()
+        {
+            LayerMask.SetLayerName(9, "Enemy");
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            var rb = hero.Parent.CSRigidbody;
+            rb.collisionLayer = 1 << 9;
+            Engine.Frame();
+            float x0 = rb.CurrentPosition.x;
+
+            Engine.SetKey(KeyCode.LeftAlt, true);
+            Engine.SetKey(KeyCode.D, true);
+            Engine.Frames(2);
+            Engine.SetKey(KeyCode.LeftAlt, false);
+            Engine.SetKey(KeyCode.D, false);
+            Assert.Equal(CSCharacterController.States.Evade, hero.CharacterController.State);
+            Assert.Equal(80f, hero.CharacterHealth.CurrentEnergy);
+            Assert.True(hero.CharacterDamage.Invulnerability);
+            Assert.Equal(0, rb.collisionLayer.value);
+
+            Engine.Frames(30);                                          // past 70% of the 0.5 s "Evade" clip
+            Assert.Equal(0.6f, rb.CurrentPosition.x - x0, 2);           // the three chained pushes
+            Assert.False(hero.CharacterDamage.Invulnerability);
+            Assert.Equal(1 << 9, rb.collisionLayer.value);
+
+            hero.CharacterAnimation.Animator.Play("Idle");              // the animator leaves "Evade"
+            Engine.Frames(2);
+            Assert.Equal(CSCharacterController.States.Grounded, hero.CharacterController.State);
+        }
+
+        [Fact]
+        public void StopPlayerForbidsMovingForItsTimeAndKeepsAFreezeSetMeanwhile()
+        {
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            Engine.Frames(10);
+
+            hero.CharacterController.StopPlayer(0.5f);
+            Assert.True(hero.CharacterController.MovementForbidden);
+            Engine.Frames(40);
+            Assert.False(hero.CharacterController.MovementForbidden);
+
+            hero.CharacterController.StopPlayer(0.5f);
+            hero.Freeze(true);
+            Engine.Frames(40);
+            Assert.True(hero.CharacterController.MovementForbidden);
+        }
+
+        [Fact]
+        public void OnlyAnAliveUndamagedActiveHeroMovesEvenInTheAir()
+        {
+            var game = Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            Engine.Frame();
+            hero.Parent.CSRigidbody.AddVerticalForce(4f);
+            Engine.Frames(2);
+            Assert.Equal(CSCharacterController.States.InAir, hero.CharacterController.State);
+            Assert.True(hero.CharacterController.CharacterCanMove());
+
+            SetState(game, GameManager.States.Dialogue);
+            Assert.False(hero.CharacterController.CharacterCanMove());
+            SetState(game, GameManager.States.Playing);
+            SetState(hero.CharacterDamage, CharacterDamage.States.Damaged);
+            Assert.False(hero.CharacterController.CharacterCanMove());
+        }
     }
 }
