@@ -66,7 +66,7 @@ namespace CrossingSouls.Player
             return
                 PlayerManager.Instance.ActiveCharacter == _characterManager
                 && _characterManager.canSpecialMove
-                && _characterManager.CharacterHealth.CurrentEnergy >= 0
+                && _characterManager.CharacterHealth.CurrentEnergy > 0
                 && GameManager.State == GameManager.States.Playing
                 && _characterManager.CharacterController.State == CSCharacterController.States.Grounded
                 && _characterManager.CharacterHealth.State == CharacterHealth.States.Alive

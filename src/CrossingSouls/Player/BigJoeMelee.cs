@@ -116,7 +116,8 @@ namespace CrossingSouls.Player
 
         protected override void ProjectileAttack_Enter()
         {
-            _currentAttackInfo = GetNewAttackInfo();
+            _currentAttackInfo = blockingAttackInfo;
+            _currentAttackInfo.ConfigureAttack(_characterManager.Parent.PlayerWorldPosition, _combatViewDirection, OnAttackAccepted, OnAttackFinished);
             _currentHitbox = blockingAttackHitboxOptions;
             ((BigJoeAnimation)_characterManager.CharacterAnimation).BlockingCharge();
             StartCoroutine(new WaitForSecondsWithAction(0.15f, () => GameManager.CSCamera.Shake(shakePreset)));

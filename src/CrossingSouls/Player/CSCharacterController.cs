@@ -170,7 +170,7 @@ namespace CrossingSouls.Player
                 {
                     if (_climbingTile.GetTileType(_tileManager.ClimbingLayer()) == TileType.Climb)
                     {
-                        if (_characterManager.CharacterName == CharacterNames.NULL)
+                        if (_characterManager.CharacterName == CharacterNames.Chris)
                         {
                             HUDController.ActionNotification.ShowNotification(_interactiveClimbing, InputImageController.InputImageType.Interact, ActionText.Climb);
                         }

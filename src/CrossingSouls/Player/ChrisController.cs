@@ -90,10 +90,10 @@ namespace CrossingSouls.Player
             // Climbing_Start on the climbing layer, and a Climb tile sits under the grab zone and
             // overlaps it. Special moves must also be enabled.
             return CharacterCanMove()
-                & (_realmPlayer.CSRigidbody.CurrentTile.GetTileSubtype(_tileManager.ClimbingLayer()) == TileDev.TileSubtype.Climbing_Start)
-                & (_climbingTile.GetTileType(_tileManager.ClimbingLayer()) == TileDev.TileType.Climb)
-                & (_climbingTile.Bounds.Intersects(_grabZone))
-                & _characterManager.canSpecialMove;
+                && (_realmPlayer.CSRigidbody.CurrentTile.GetTileSubtype(_tileManager.ClimbingLayer()) == TileDev.TileSubtype.Climbing_Start)
+                && (_climbingTile.GetTileType(_tileManager.ClimbingLayer()) == TileDev.TileType.Climb)
+                && (_climbingTile.Bounds.Intersects(_grabZone))
+                && _characterManager.canSpecialMove;
         }
 
         private void CheckClimbingStart()
@@ -122,7 +122,7 @@ namespace CrossingSouls.Player
             {
                 value &= State != States.Special;
                 TileDev.TileType tileType = _realmPlayer.CSRigidbody.CurrentTile.GetTileType(_playerWorldPosition.ShadowLevel);
-                value &= tileType != TileDev.TileType.Harmful || tileType != TileDev.TileType.Wall;
+                value &= tileType != TileDev.TileType.Harmful && tileType != TileDev.TileType.Wall;
                 value &= _playerWorldPosition.Altitude == 0;
             }
 

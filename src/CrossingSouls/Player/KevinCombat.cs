@@ -18,7 +18,7 @@ namespace CrossingSouls.Player {
 		public override void Init () {
 			// CharacterManager is looked up on the parent transform, not on this object, and every
 			// state handler uses it, so Init must run first.
-			_characterManager = transform.parent.GetComponent(typeof(CharacterManager)) as CharacterManager;
+			base.Init();
 		}
 	
 		protected override void Awake () {
