@@ -49,6 +49,19 @@ namespace Tests.Hero
             var input = (InputProfileController)RuntimeHelpers.GetUninitializedObject(typeof(InputProfileController));
             input.PlayerInputProfile = new PlayerInputProfile(module, "QWERTY");
             Set(gm, "_inputDeviceController", input);
+            var settings = (SettingsController)RuntimeHelpers.GetUninitializedObject(typeof(SettingsController));
+            Set(settings, "_currentSetting", new Settings());
+            Set(gm, "_settingsController", settings);
+            // The HUD prefab's damage flash.
+            var hud = new GameObject("HUD").AddComponent<CrossingSouls.HUD.HUDController>();
+            var effectGo = Child(hud.gameObject, "DamageEffect");
+            effectGo.SetActive(false);
+            var effect = effectGo.AddComponent<DamageEffect>();
+            Set(effect, "damageImage", Child(effectGo, "Image").AddComponent<UnityEngine.UI.Image>());
+            Set(effect, "blinkIntensity", AnimationCurve.Linear(0, 0.1f, 1, 0.1f));
+            Set(effect, "keepIntensity", AnimationCurve.Linear(0, 0.1f, 1, 0.1f));
+            effectGo.SetActive(true);
+            Set(hud, "_damageEffect", effect);
             SetState(gm, state);
             return gm;
         }
@@ -128,7 +141,14 @@ namespace Tests.Hero
             controller.AddState("Rest", new AnimationClip { name = "Rest", length = 1f }, "Rest");
             animator.runtimeAnimatorController = controller;
             hero.AddComponent<CharacterAnimation>();
-            hero.AddComponent<CharacterAudio>();
+            var audio = hero.AddComponent<CharacterAudio>();
+            foreach (var source in new[] { "footAudioSource", "healthAudioSource", "combatAudioSource", "yieldAudioSource" })
+                Set(audio, source, Child(hero, source).AddComponent<AudioSource>());
+            var clips = ScriptableObject.CreateInstance<CrossingSouls.Entity.Core.ChrisAudioContainer>();
+            foreach (var f in clips.GetType().GetFields())
+                if (f.FieldType == typeof(AudioClip[]))
+                    f.SetValue(clips, new[] { AudioClip.Create(f.Name, 4410, 1, 44100, false) });
+            Set(audio, "characterAudioContainer", clips);
             hero.AddComponent<CharacterFXs>();
             var sprite = Child(hero, "Sprite");
             sprite.AddComponent<SpriteRenderer>();
