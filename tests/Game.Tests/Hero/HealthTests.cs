@@ -54,5 +54,95 @@ namespace Tests.Hero
             Assert.Equal(1f, hero.CharacterHealth.CurrentHealth);
             Assert.Equal(2, damaged);
         }
+
+        [Fact]
+        public void WalkingIntoWaterDrownsThenTheHeroReappearsOnFloorHurt()
+        {
+            Game();
+            var tm = Map();
+            tm.Map.SetTile(5, 3, 0, Water);
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            Vector2? drownedAt = null;
+            System.Action<Vector2> onDrown = p => drownedAt = p;
+            CharacterDamage.OnCharacterDrown += onDrown;
+            try
+            {
+                Engine.Frame();
+                Engine.SetKey(KeyCode.D, true);
+                for (int i = 0; i < 120 && hero.CharacterDamage.State != CharacterDamage.States.Drown; i++)
+                    Engine.Frame();
+                Engine.SetKey(KeyCode.D, false);
+
+                Assert.Equal(CharacterDamage.States.Drown, hero.CharacterDamage.State);
+                Assert.NotNull(drownedAt);
+                Assert.Equal(5, tm.GetTile(drownedAt.Value).X);
+                Assert.False(hero.Parent.PlayerWorldPosition.ShadowRenderer.enabled);
+
+                hero.CharacterAnimation.Animator.Play("Drown");          // the "Drown" trigger's transition
+                Engine.Frames(40);                                        // the clip plays to its end
+                Assert.Equal(4, hero.Parent.CSRigidbody.CurrentTile.X);   // back on the last floor tile
+                Assert.True(hero.Parent.PlayerWorldPosition.ShadowRenderer.enabled);
+                Assert.Equal(2.75f, hero.CharacterHealth.CurrentHealth);  // the water's own hit
+            }
+            finally { CharacterDamage.OnCharacterDrown -= onDrown; }
+        }
+
+        [Fact]
+        public void EmptyEnergyExhaustsUntilItRefillsFaster()
+        {
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            var health = hero.CharacterHealth;
+            var sweat = hero.transform.Find("Sprite/Sweat").gameObject;
+            Engine.Frame();
+
+            health.UpdateEnergy(-75f);
+            Engine.Frame();
+            Assert.True(sweat.activeSelf);
+            health.UpdateEnergy(-100f);
+            Engine.Frames(2);
+            Assert.Equal(CharacterHealth.States.Exhausted, health.State);
+            Assert.True(hero.CharacterAnimation.Animator.GetBool("Exhausted"));
+
+            Engine.Frames(60);                                           // 10/s, four times faster while exhausted
+            Assert.InRange(health.CurrentEnergy, 38f, 44f);
+            Engine.Frames(100);
+            Assert.Equal(CharacterHealth.States.Alive, health.State);
+            Assert.False(hero.CharacterAnimation.Animator.GetBool("Exhausted"));
+        }
+
+        [Fact]
+        public void HealingPlaysItsParticlesAndTheHealthIsClampedToTheTotal()
+        {
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            Engine.Frame();
+            float shown = -1;
+            hero.CharacterHealth.UpdateHealthHandler += (v, total) => shown = v;
+            hero.CharacterHealth.SetCurrentHealth(1f);
+
+            hero.CharacterHealth.UpdateHealth(5f);
+            Assert.Equal(3f, hero.CharacterHealth.CurrentHealth);
+            Assert.Equal(3f, shown);
+            Assert.True(hero.transform.Find("Sprite/Healing/Particles").GetComponent<ParticleSystem>().isPlaying);
+            Assert.Equal(100, hero.CharacterHealth.GetPercentageHealth());
+        }
+
+        [Fact]
+        public void AtOneHeartTheActiveHeroPulsesRed()
+        {
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            Engine.Frame();
+            hero.CharacterHealth.SetCurrentHealth(1f);
+            Engine.Frames(30);
+            Assert.NotEqual(Color.white, hero.Parent.PlayerWorldPosition.SpriteRenderer.color);
+            hero.CharacterHealth.UpdateHealth(1f);
+            Engine.Frames(130);
+            Assert.Equal(Color.white, hero.Parent.PlayerWorldPosition.SpriteRenderer.color);
+        }
     }
 }
