@@ -144,5 +144,21 @@ namespace Tests.Hero
             Engine.Frames(130);
             Assert.Equal(Color.white, hero.Parent.PlayerWorldPosition.SpriteRenderer.color);
         }
+
+        [Fact]
+        public void ALivingHerosDeathEndsTheGame()
+        {
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            Engine.Frame();
+
+            hero.CharacterDamage.SendMessage("TakeDamage", new AttackInfo(Enemy(Cell(4, 3)), 5f));
+
+            Assert.Equal(0f, hero.CharacterHealth.CurrentHealth);
+            Assert.Equal(CharacterHealth.States.Dead, hero.CharacterHealth.State);
+            Assert.Equal(GameManager.States.GameOver, GameManager.State);
+            Assert.False(hero.CharacterController.CharacterCanMove());
+        }
     }
 }

@@ -62,6 +62,17 @@ namespace Tests.Hero
             Set(effect, "keepIntensity", AnimationCurve.Linear(0, 0.1f, 1, 0.1f));
             effectGo.SetActive(true);
             Set(hud, "_damageEffect", effect);
+            Set(input, "_incontrolInputModule", module);
+            Set(gm, "_realmManager", Child(go, "RealmManager").AddComponent<RealmManager>());
+            Set(hud, "_enemyHealth", Child(hud.gameObject, "EnemyHealth").AddComponent<global::EnemyHealth>());
+            Set(hud, "_playerHUD", Child(hud.gameObject, "PlayersHUD").AddComponent<CrossingSouls.HUD.PlayersHUD>());
+            var gui = new GameObject("GUI");
+            gui.SetActive(false);
+            var dpadGo = Child(gui, "Dpad");
+            Child(dpadGo, "Panel");
+            var dpad = dpadGo.AddComponent<CrossingSouls.GUI.DpadManager>();
+            Set(gui.AddComponent<CrossingSouls.GUI.GUIController>(), "_dpad", dpad);
+            gui.SetActive(true);
             SetState(gm, state);
             return gm;
         }
