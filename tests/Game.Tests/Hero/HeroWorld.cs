@@ -73,6 +73,9 @@ namespace Tests.Hero
             var dpad = dpadGo.AddComponent<CrossingSouls.GUI.DpadManager>();
             Set(gui.AddComponent<CrossingSouls.GUI.GUIController>(), "_dpad", dpad);
             gui.SetActive(true);
+            var cam = new GameObject("Main Camera");
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>().orthographic = true;
             SetState(gm, state);
             return gm;
         }
