@@ -220,7 +220,7 @@ namespace Telnoro.PathFinding
             {
                 Vector2 newPos = Utils.RandomPositionArroundCenter(path[i], .5f, 1f);
                 if (Tk2dPhysics.SignOfView(this._tileManager, this.CSRigidbody.CurrentPosition, newPos, this._objectWorldPosition.ShadowLevel,
-                     LayerMask.NameToLayer("Wall"), "Wall"))
+                     LayerMask.GetMask("Wall"), "Wall"))
                 {
                     list.Add(newPos);
                 }

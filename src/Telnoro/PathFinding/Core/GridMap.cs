@@ -245,7 +245,7 @@ namespace Telnoro.PathFinding.Core
             for (int i = 0; i < length; i++)
             {
                 if (nodes[i] == null)
-                    break;
+                    continue;
                 if (nodes[i].GetIsWalkable(layer))
                     return nodes[i];
             }

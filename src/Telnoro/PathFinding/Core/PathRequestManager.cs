@@ -22,7 +22,7 @@ namespace Telnoro.PathFinding.Core
         public static void RequestPath(int hash, Vector2 startPos, Vector2 endPos, int layer, Action<Vector2[], bool> callback)
         {
 
-            int index = instance.requests.FindIndex(x => x.hash == hash);
+            int index = instance.requests.FindIndex(instance.isProcessing ? 1 : 0, x => x.hash == hash);
             if (index > -1)
             {
                 instance.requests[index] = new PathRequest(hash, startPos, endPos, layer, callback);

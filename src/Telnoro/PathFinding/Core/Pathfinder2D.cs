@@ -97,7 +97,7 @@ namespace Telnoro.PathFinding.Core {
                         Node node = neighbours[i];
 
                         if (node == null) {
-                            break;
+                            continue;
                         }
 
                         if (!node.GetIsWalkable(pathRequest.layer) || closedSet.Contains(node)) {
