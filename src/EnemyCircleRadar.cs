@@ -73,9 +73,10 @@ public class EnemyCircleRadar : MonoBehaviour
             if (inverse && speed > 0f || !inverse && speed < 0f)
             {
                 speed = speed * (-1f);
+                _actualSpeed = speed;
             }
 
-            if (_actualSpeed > 0f)
+            if (_actualSpeed != 0f)
             {
                 float angle = Utils.Modulo(_actualSpeed * Time.deltaTime, 360);
                 transform.Rotate(new Vector3(0f, 0f, angle));

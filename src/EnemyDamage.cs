@@ -115,7 +115,7 @@ public class EnemyDamage : MonoBehaviour
     {
         return ((cancelAttack
                 || _FSMStateWhenDamaged != "Attack")
-                && CurrentHealth >= 0);
+                && CurrentHealth > 0);
     }
 
     protected virtual void HandleDamage(AttackInfo attackInfo)
@@ -276,8 +276,8 @@ public class EnemyDamage : MonoBehaviour
     {
         if (EnemyCanGetHit())
         {
-            StopCoroutine(DamageStun());
-            StartCoroutine(DamageStun());
+            if (_lastCoroutine != null) StopCoroutine(_lastCoroutine);
+            _lastCoroutine = StartCoroutine(DamageStun());
         }
     }
 
@@ -291,7 +291,7 @@ public class EnemyDamage : MonoBehaviour
             yield return null;
         }
 
-        if (CurrentHealth >= 0 && !_enemyManager.AI.isRunning)
+        if (CurrentHealth > 0 && !_enemyManager.AI.isRunning)
         {
             _enemyManager.AI.StartBehaviour();
         }

@@ -38,7 +38,7 @@ public class EnemyShootingBehaviourCircle : EnemyShootingBehaviour
         yield return new WaitForSeconds(timeIteration);
     }
 
-    public override void Shoot()
+    public override IEnumerator ShootCO()
     {
         foreach (var pair in projectiles)
         {
@@ -47,5 +47,6 @@ public class EnemyShootingBehaviourCircle : EnemyShootingBehaviour
         }
 
         projectiles.Clear();
+        yield break;
     }
 }

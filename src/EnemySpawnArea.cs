@@ -118,15 +118,17 @@ public class EnemySpawnArea: MonoBehaviour {
 			yield return new WaitForSeconds(spawnDelay);
 		}
 		int totalEnemies = _totalEnemies;
+		GameObject lastSpawnPoint = null;
 		for (int i = 0; i < totalEnemies; i++) {
 			var spawnPoint = _interactiveArea;
 			if(spawns.Count == 1) {
 				spawnPoint = spawns[0];
 			} else if (spawns.Count > 1) {
-				var previousSpawnPoint = spawnPoint;
-				while(previousSpawnPoint == spawnPoint) {
+				var previousSpawnPoint = lastSpawnPoint;
+				while(spawnPoint == _interactiveArea || previousSpawnPoint == spawnPoint) {
 					spawnPoint = spawns[Random.Range(0, spawns.Count)];
 				}
+				lastSpawnPoint = spawnPoint;
 			}
 			Vector2 initPosition = GetRandomPosition(spawnPoint);
 

@@ -52,7 +52,6 @@ public class Laser : MonoBehaviour
             }
             else
             {
-                if(attackInfo.AttackDirection == Vector2.zero)
                 {
                     attackInfo.AttackDirection = (PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.CurrentPosition - (Vector2)_owp.ShadowTransform.position).normalized;
 

@@ -50,7 +50,7 @@ public class ParaboleProjectile : Projectile {
         if(!_isExploded){
             _isExploded = true;
             CancelInvoke();
-            Invoke("LookForDamage", 0.1f);
+            LookForDamage();
             ExplodeVisualEffects();
             DisableProjectile();
         }

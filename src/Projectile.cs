@@ -247,8 +247,8 @@ public class Projectile : MonoBehaviour {
 			AudioManager.PlayOneShotClip(returnAudioClip, 1, Singleton<AudioManager>.Instance.SFXMixer.FindMatchingGroups("Objects")[0], 0);
 			
 			//Projectile can faster hit any enemy wall or enemy object for a certain time.
-			_csRigidbody.collisionLayer.value+= (1<<LayerMask.NameToLayer("EnemyWall"));
-			_csRigidbody.collisionLayer.value+= (1<<LayerMask.NameToLayer("Enemy"));
+			_csRigidbody.collisionLayer.value|= (1<<LayerMask.NameToLayer("EnemyWall"));
+			_csRigidbody.collisionLayer.value|= (1<<LayerMask.NameToLayer("Enemy"));
 			
 			if(attackInfo.OnAttackFinished!=null)
 			{
