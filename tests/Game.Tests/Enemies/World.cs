@@ -87,6 +87,7 @@ namespace Tests.Enemies
             sprite.AddComponent<SpriteRenderer>();
             root.AddComponent<ObjectWorldPosition>();
             root.AddComponent<CSRigidbody>();
+            root.GetComponent<Rigidbody2D>().isKinematic = true; // CSRigidbody does the moving
             foreach (var t in components) root.AddComponent(t);
             return root;
         }
