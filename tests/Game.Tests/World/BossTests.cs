@@ -27,13 +27,13 @@ namespace Tests.World
             Assert.True((float)Get(run, "_speed") > 5f);
 
             hero.PlayerWorldPosition.CurrentLevel = 2;
-            Assert.Equal(2, go.GetComponent<ObjectWorldPosition>().CurrentLevel);
+            Assert.Equal(2, go.GetComponent<ObjectWorldPosition>().ShadowLevel);
 
             run.Stop();
             Assert.False(boss.activeSelf);
             go.SetActive(false);
             hero.PlayerWorldPosition.CurrentLevel = 1;
-            Assert.Equal(2, go.GetComponent<ObjectWorldPosition>().CurrentLevel);
+            Assert.Equal(2, go.GetComponent<ObjectWorldPosition>().ShadowLevel);
         }
     }
 }
