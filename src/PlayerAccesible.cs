@@ -62,7 +62,6 @@ public class PlayerAccesible : ConditionTask<EnemyManager> {
         if (status)
             saveAs.value = _activeCharacter.Parent.PlayerWorldPosition.ShadowTransform;
 
-        PlayerManager.OnActiveCharacterChanged -= OnActiveCharacterChangedHandler;
         return status;
         
     }
