@@ -84,6 +84,7 @@ namespace Tests.World
 
             var chGo = new GameObject("Character");
             chGo.transform.SetParent(rpGo.transform, false);
+            new GameObject("Sprite").AddComponent<SpriteRenderer>().transform.SetParent(chGo.transform, false);
             var ch = chGo.AddComponent<CharacterManager>();
             Set(ch, "Parent", rp);
             var ctrlGo = new GameObject("Controller");
