@@ -2,6 +2,7 @@ using CrossingSouls;
 using CrossingSouls.HazardsV2;
 using UnityEngine;
 using UnityEngine.Events;
+using CrossingSouls.Player;
 using Xunit;
 using static Tests.World.WorldKit;
 
@@ -86,6 +87,90 @@ namespace Tests.World
             act.Restore();
             Assert.Equal(2, on);
             Assert.True(act.isActive);
+        }
+    
+        static HitTaker DamageArea(CrossingSouls.Player.RealmPlayer hero)
+        {
+            var area = new GameObject("DamageArea");
+            area.tag = "Player";
+            area.layer = LayerMask.NameToLayer("DamageArea");
+            area.AddComponent<BoxCollider2D>().isTrigger = true;
+            area.transform.SetParent(hero.transform, false);
+            return area.AddComponent<HitTaker>();
+        }
+
+        static Animator ClipAnimator(GameObject go, float length, int layers = 1)
+        {
+            var controller = new RuntimeAnimatorController();
+            for (int i = 0; i < layers; i++)
+            {
+                controller.AddLayer("Layer" + i);
+                controller.AddState("Idle" + i, new AnimationClip { length = length }, null, i);
+            }
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            for (int i = 0; i < layers; i++)
+                animator.Play("Idle" + i, i, 0);
+            return animator;
+        }
+
+        [Fact]
+        public void Spike_wall_starts_out_hurts_on_contact_and_retracts_when_activated()
+        {
+            GameState(GameManager.States.Playing);
+            var hero = Hero(new Vector2(10, 10));
+            var taker = DamageArea(hero);
+            GameObject go = Placed("SpikesWall", Vector2.zero, new Vector2(1, 1));
+            foreach (string child in new[] { "AttackArea", "Collider", "Spikes" })
+                new GameObject(child).transform.SetParent(go.transform, false);
+            go.transform.Find("AttackArea").gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.transform.Find("Collider").gameObject.AddComponent<BoxCollider2D>();
+            go.AddComponent<AudioSource>();
+            var animator = ClipAnimator(go, 0.25f);
+            var wall = go.AddComponent<SpikesWall>();
+            wall.startingState = Activable.States.Disabled;
+            go.SetActive(true);
+            Assert.True(animator.GetBool("Spike_Activation"));
+
+            MoveHero(hero, Vector2.zero);
+            Engine.Frames(3);
+            Assert.Single(taker.Hits);
+
+            wall.Active();
+            Assert.False(wall.isActive);
+            Assert.True(animator.GetBool("Spike_Deactivation"));
+        }
+
+        [Fact]
+        public void Wall_smasher_loads_then_smashes_and_holds_a_hero_caught_inside()
+        {
+            GameState(GameManager.States.Playing);
+            var hero = Hero(Vector2.zero);
+            GameObject go = Placed("Smasher", Vector2.zero, new Vector2(1, 1));
+            new GameObject("AttackArea").AddComponent<BoxCollider2D>().transform.SetParent(go.transform, false);
+            go.AddComponent<AudioSource>();
+            var animator = ClipAnimator(go, 0.25f);
+            var smasher = go.AddComponent<WallSmasher>();
+            foreach (string side in new[] { "Left", "Right" })
+            {
+                GameObject wallGo = Placed(side, Vector2.zero, new Vector2(0.1f, 0.1f));
+                new GameObject("Sprite").AddComponent<SpriteRenderer>().transform.SetParent(wallGo.transform, false);
+                wallGo.SetActive(true);
+                if (side == "Left") smasher.leftWall = wallGo.transform; else smasher.rightWall = wallGo.transform;
+            }
+            smasher.timeBeforeLoad = 0.2f;
+            smasher.timeBetweenSmash = 0.2f;
+            go.SetActive(true);
+            Engine.Frames(3);
+
+            smasher.Active();
+            Engine.Frame();
+            Assert.True(animator.GetBool("Load"));
+            Assert.False(animator.GetBool("Smash"));
+            Engine.Frames(20);
+            Assert.True(animator.GetBool("Smash"));
+            Engine.Frames(20);
+            Assert.True(PlayerManager.Instance.ActiveCharacter.CharacterController.MovementForbidden);
         }
     }
 }
