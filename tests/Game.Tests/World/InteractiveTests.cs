@@ -91,5 +91,35 @@ namespace Tests.World
             Assert.Equal("Poster", PlayerPrefs.GetString("Poster"));
             Assert.True((bool)Get(achievement, "_activated"));
         }
+    
+        [Fact]
+        public void Checkpoint_totem_lights_up_and_offers_to_save_while_the_hero_is_near()
+        {
+            GameState(GameManager.States.Playing);
+            Hud();
+            var hero = Hero(new Vector2(10, 10));
+            GameObject go = Placed("Totem", Vector2.zero, new Vector2(1, 1));
+            var area = new GameObject("InteractiveArea");
+            area.AddComponent<BoxCollider2D>().isTrigger = true;
+            area.transform.SetParent(go.transform, false);
+            var totem = go.AddComponent<CheckPoint>();
+            totem.ON = new GameObject("ON").AddComponent<ParticleSystem>();
+            totem.OFF = new GameObject("OFF").AddComponent<ParticleSystem>();
+            go.SetActive(true);
+            Assert.True(totem.OFF.isPlaying);
+
+            MoveHero(hero, Vector2.zero);
+            Engine.Frames(3);
+            Assert.True(totem.canInteract);
+            Assert.True(go.GetComponent<Animator>().GetBool("IsInside"));
+            Assert.True(totem.ON.isPlaying);
+            Assert.False(totem.OFF.isPlaying);
+
+            MoveHero(hero, new Vector2(10, 10));
+            Engine.Frames(3);
+            Assert.False(totem.canInteract);
+            Assert.False(go.GetComponent<Animator>().GetBool("IsInside"));
+            Assert.True(totem.OFF.isPlaying);
+        }
     }
 }
