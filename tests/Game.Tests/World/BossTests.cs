@@ -16,7 +16,7 @@ namespace Tests.World
             new GameObject("Camera").AddComponent<ProCamera2DShake>();
             var boss = new GameObject("Osis");
             boss.tag = "Boss";
-            var hero = WorldKit.Hero(Vector2.zero);
+            var hero = WorldKit.MakeHero(Vector2.zero);
             GameObject go = Placed("OsisRun", new Vector2(-30, 0), new Vector2(1, 1));
             var run = go.AddComponent<OsisController>();
             Set(run, "speed", 5f);
@@ -65,7 +65,7 @@ namespace Tests.World
         public void Colour_memory_puzzle_lights_a_sequence_and_moves_the_boss_on_when_the_duat_hero_repeats_it()
         {
             GameState(GameManager.States.Playing);
-            var hero = Hero(new Vector2(50, 50), Realms.Duat);
+            var hero = MakeHero(new Vector2(50, 50), Realms.Duat);
             var owner = new GameObject("Boss FSM").AddComponent<NodeCanvas.StateMachines.FSMOwner>();
             var simonGo = new GameObject("Simon");
             simonGo.transform.SetParent(owner.transform);

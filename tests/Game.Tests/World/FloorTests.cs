@@ -27,7 +27,7 @@ namespace Tests.World
         public void Fire_floor_lights_for_the_hero_and_health_changer_moves_health_on_entry()
         {
             GameState(GameManager.States.Playing);
-            var hero = Hero(new Vector2(10, 10));
+            var hero = MakeHero(new Vector2(10, 10));
             CharacterHealth health = HeroHealth(hero, 4, 6);
             var fire = new GameObject("Fire");
             fire.SetActive(false);
@@ -62,7 +62,7 @@ namespace Tests.World
         public void Laser_hits_a_grounded_hero_plays_its_sound_and_lets_a_jumping_one_pass()
         {
             GameState(GameManager.States.Playing);
-            var hero = Hero(new Vector2(10, 10));
+            var hero = MakeHero(new Vector2(10, 10));
             var damageArea = new GameObject("DamageArea");
             damageArea.tag = "Player";
             damageArea.layer = LayerMask.NameToLayer("DamageArea");

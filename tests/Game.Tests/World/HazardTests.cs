@@ -14,7 +14,7 @@ namespace Tests.World
         public void Spike_floor_runs_its_whole_sequence_while_the_hero_stands_on_it()
         {
             GameState(GameManager.States.Playing);
-            var hero = WorldKit.Hero(new Vector2(10, 10));
+            var hero = WorldKit.MakeHero(new Vector2(10, 10));
             GameObject go = Placed("Spikes", Vector2.zero, new Vector2(1, 1));
             foreach (string child in new[] { "InteractiveArea", "AttackArea", "Spikes" })
                 new GameObject(child).transform.SetParent(go.transform, false);
@@ -118,7 +118,7 @@ namespace Tests.World
         public void Spike_wall_starts_out_hurts_on_contact_and_retracts_when_activated()
         {
             GameState(GameManager.States.Playing);
-            var hero = Hero(new Vector2(10, 10));
+            var hero = MakeHero(new Vector2(10, 10));
             var taker = DamageArea(hero);
             GameObject go = Placed("SpikesWall", Vector2.zero, new Vector2(1, 1));
             foreach (string child in new[] { "AttackArea", "Collider", "Spikes" })
@@ -145,7 +145,7 @@ namespace Tests.World
         public void Wall_smasher_loads_then_smashes_and_holds_a_hero_caught_inside()
         {
             GameState(GameManager.States.Playing);
-            var hero = Hero(Vector2.zero);
+            var hero = MakeHero(Vector2.zero);
             GameObject go = Placed("Smasher", Vector2.zero, new Vector2(1, 1));
             new GameObject("AttackArea").AddComponent<BoxCollider2D>().transform.SetParent(go.transform, false);
             go.AddComponent<AudioSource>();

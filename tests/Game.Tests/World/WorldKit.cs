@@ -56,7 +56,7 @@ namespace Tests.World
         /// A minimal hero: PlayerManager → RealmPlayer (realm, world position with "Shadow", child "InteractiveArea"
         /// tagged Player on layer InteractiveArea) → active CharacterManager.
         /// </summary>
-        public static RealmPlayer Hero(Vector2 at, Realms realm = Realms.Living, int level = 0)
+        public static RealmPlayer MakeHero(Vector2 at, Realms realm = Realms.Living, int level = 0)
         {
             var pmGo = new GameObject("PlayerManager");
             var pm = pmGo.AddComponent<PlayerManager>();
