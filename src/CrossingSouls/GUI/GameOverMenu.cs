@@ -45,7 +45,7 @@ namespace CrossingSouls.GUI
 				EventTrigger.Entry entryOnSubmit = new EventTrigger.Entry();
 				entryOnSubmit.eventID = EventTriggerType.Submit;
 				entryOnSubmit.callback.AddListener(delegate {
-					sfxAudioSource.PlayOneShot(onSelected);
+					sfxAudioSource.PlayOneShot(onSubmit);
 				});
 				trigger.triggers.Add(entryOnSubmit);
 			}

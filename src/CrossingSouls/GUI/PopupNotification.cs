@@ -108,6 +108,7 @@ namespace CrossingSouls.GUI
 			GUIController.windows.Pop();
 			
 			if (_cacheState != null)		GameManager.ChangeState((GameManager.States)_cacheState);
+			_cacheState = null;
 			if (OnHide != null)
             {
 				OnHide(goToInventory);

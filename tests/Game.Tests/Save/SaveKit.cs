@@ -194,9 +194,47 @@ namespace Tests.Save
             dpad.gold = DpadSlot<DpadKeySlot>(dpadGo, "Gold", items);
             dpad.silver = DpadSlot<DpadKeySlot>(dpadGo, "Silver", items + 1);
             Set(gui, "_dpad", dpad);
+            Set(gui, "_popupNotification", Popup(root));
+            Set(gui, "_gameOverMenu", GameOver(root));
             root.SetActive(true);
             WakeDpad(dpad);
             return gui;
+        }
+
+        static PopupNotification Popup(GameObject gui)
+        {
+            var go = Child(gui, "Popup");
+            go.AddComponent<Animator>();
+            go.AddComponent<AudioSource>();
+            var popup = go.AddComponent<PopupNotification>();
+            popup.icon = Child(go, "Icon").AddComponent<Image>();
+            popup.name = Child(go, "Name").AddComponent<Text>();
+            popup.description = Child(go, "Description").AddComponent<Text>();
+            popup.inventoryBtn = TriggerButton(go, "Inventory");
+            popup.acceptBtn = TriggerButton(go, "Accept");
+            return popup;
+        }
+
+        static GameOverMenu GameOver(GameObject gui)
+        {
+            var go = Child(gui, "GameOver");
+            go.AddComponent<AudioSource>();
+            var menu = go.AddComponent<GameOverMenu>();
+            menu.panel = Child(go, "Panel");
+            menu.gameOverMenu = Child(menu.panel, "Menu");
+            TriggerButton(menu.gameOverMenu, "Continue");
+            TriggerButton(menu.gameOverMenu, "Exit");
+            menu.panel.SetActive(false);
+            return menu;
+        }
+
+        /// <summary>A button with its EventTrigger holding one (submit) entry, as the prefabs hold them.</summary>
+        public static Button TriggerButton(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            var trigger = go.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            trigger.triggers.Add(new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.Submit });
+            return go.AddComponent<Button>();
         }
 
         static T DpadSlot<T>(GameObject dpad, string name, int itemSlot) where T : Selectable
@@ -263,6 +301,10 @@ namespace Tests.Save
             ev.notificationPrefab = toast.GetComponent<RectTransform>();
             ev.saveIcon = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
             Set(hud, "_eventNotification", ev);
+            Set(hud, "_enemyHealth", Child(root, "EnemyHealth").AddComponent<EnemyHealth>());
+            var players = Child(root, "Players");
+            players.AddComponent<AudioSource>();
+            Set(hud, "_playerHUD", players.AddComponent<PlayersHUD>());
             root.SetActive(true);
             return hud;
         }
@@ -300,6 +342,12 @@ namespace Tests.Save
         public static void State(GameManager.States state)
         {
             Set(Get(GameManager.Instance, "_stateEngine"), "_current", state);
+        }
+
+        /// <summary>The game as ConfigureGame leaves it (its parts built by the kit), so that state changes skip configuring.</summary>
+        public static void Configured()
+        {
+            Set(GameManager.Instance, "_GameConfigured", true);
         }
 
         public static GameObject Child(GameObject parent, string name)
