@@ -92,6 +92,7 @@ namespace CrossingSouls.HUD {
                 int j = (int) playerManager.DuatCharacters.AvailableCharacters[i].CharacterName;
                 allIconSlots[j].characterManagerLink = playerManager.DuatCharacters.AvailableCharacters[i];
                 allIconSlots[j].DisableIcon ();
+                if (playerManager.DuatCharacters.AvailableCharacters[i] == activeCharacter) _activeSlot = allIconSlots[j];
             }
         }
 

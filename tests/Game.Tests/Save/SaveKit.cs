@@ -108,33 +108,91 @@ namespace Tests.Save
             Set(pm, "_livingCharacters", living);
             Set(pm, "_duatCharacters", duat);
 
-            var chGo = Child(living.gameObject, "Chris");
-            chGo.SetActive(false);
-            var ch = chGo.AddComponent<CharacterManager>();
-            Set(ch, "name", CharacterNames.Chris);
-            var animator = chGo.AddComponent<Animator>();
-            var controller = new RuntimeAnimatorController();
-            controller.name = "Chris AC";
-            animator.runtimeAnimatorController = controller;
-            var anim = chGo.AddComponent<ChrisAnimation>();
-            anim.enabled = false;
-            var moveGo = Child(chGo, "Controller");
-            var move = moveGo.AddComponent<ChrisController>();
-            move.enabled = false;
-            move.movementSpeed = 4f;
-            var healthGo = Child(chGo, "Health");
-            var health = healthGo.AddComponent<CharacterHealth>();
-            health.enabled = false;
-            Set(health, "_currentHealth", 75f);
-            Set(ch, "Parent", living);
-            Set(ch, "CharacterController", move);
-            Set(ch, "CharacterHealth", health);
-            Set(ch, "CharacterAnimation", anim);
-            chGo.SetActive(true);
+            var ch = Character(living, CharacterNames.Chris);
             Set(living, "_availableCharacters", new List<CharacterManager> { ch });
             Set(duat, "_availableCharacters", new List<CharacterManager>());
             Set(pm, "_activeCharacter", ch);
             return pm;
+        }
+
+        /// <summary>A hero of the realm's party: its animator, controller and health (3 hearts, 75 of them left... as set).</summary>
+        public static CharacterManager Character(RealmPlayer realm, CharacterNames name, float health = 2.5f)
+        {
+            var chGo = Child(realm.gameObject, name.ToString());
+            chGo.SetActive(false);
+            var ch = chGo.AddComponent<CharacterManager>();
+            Set(ch, "name", name);
+            var animator = chGo.AddComponent<Animator>();
+            var controller = new RuntimeAnimatorController();
+            controller.name = name + " AC";
+            animator.runtimeAnimatorController = controller;
+            var anim = chGo.AddComponent<ChrisAnimation>();
+            anim.enabled = false;
+            var move = Child(chGo, "Controller").AddComponent<ChrisController>();
+            move.enabled = false;
+            move.movementSpeed = 4f;
+            var hp = Child(chGo, "Health").AddComponent<CharacterHealth>();
+            hp.enabled = false;
+            Set(hp, "_totalHealth", 3f);
+            Set(hp, "_currentHealth", health);
+            Set(ch, "Parent", realm);
+            Set(ch, "CharacterController", move);
+            Set(ch, "CharacterHealth", hp);
+            Set(ch, "CharacterAnimation", anim);
+            chGo.SetActive(true);
+            return ch;
+        }
+
+        /// <summary>
+        /// The party bar of the "UI/HUD" prefab: an icon slot per hero (Icon, health slider, border, background) and
+        /// the living and duat portraits (name, energy slider with its white fill, six hearts).
+        /// </summary>
+        public static PlayersHUD PartyHud()
+        {
+            var players = HUDController.PlayersHUD;
+            var slots = new List<PlayerSlotHUD>();
+            foreach (CharacterNames n in Enum.GetValues(typeof(CharacterNames)))
+            {
+                if (n == CharacterNames.NULL) continue;
+                var go = Child(players.gameObject, n.ToString());
+                go.AddComponent<RectTransform>();
+                var s = go.AddComponent<PlayerSlotHUD>();
+                s.name = n;
+                Child(go, "Icon").AddComponent<Image>();
+                s.healthSlider = Child(go, "Health").AddComponent<Slider>();
+                s.selectedBorder = Child(go, "Border").AddComponent<Image>();
+                s.disabledBackground = Child(go, "Background").AddComponent<Image>();
+                slots.Add(s);
+            }
+            Set(players, "allIconSlots", slots);
+            Set(players, "livingModule", Portrait(players.gameObject, "Living"));
+            Set(players, "duatModule", Portrait(players.gameObject, "Duat"));
+            return players;
+        }
+
+        static BigIcon Portrait(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            go.AddComponent<AudioSource>();
+            var icon = go.AddComponent<BigIcon>();
+            icon.panel = Child(go, "Panel");
+            icon.pictureAnimator = Child(go, "Picture").AddComponent<Animator>();
+            icon.characterName = Child(go, "Name").AddComponent<Text>();
+            icon.energySlider = Child(go, "Energy").AddComponent<Slider>();
+            Child(Child(icon.energySlider.gameObject, "FillArea"), "FillWhite").AddComponent<Image>();
+            var hearts = Child(go, "Hearts");
+            hearts.AddComponent<RectTransform>();
+            hearts.SetActive(false);
+            icon.heartSlider = hearts.AddComponent<HeartSlider>();
+            icon.heartSlider.redHearts = new List<Image>();
+            icon.heartSlider.whiteHearts = new List<Image>();
+            for (int i = 0; i < 6; i++)
+            {
+                icon.heartSlider.redHearts.Add(Child(hearts, "Red " + i).AddComponent<Image>());
+                icon.heartSlider.whiteHearts.Add(Child(hearts, "White " + i).AddComponent<Image>());
+            }
+            hearts.SetActive(true);
+            return icon;
         }
 
         static RealmPlayer Realm(GameObject pm, string name, Realms realm, Vector2 at, int level)
