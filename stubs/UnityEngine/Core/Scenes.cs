@@ -211,7 +211,7 @@ namespace UnityEngine.SceneManagement
                 s_active = s;
                 Time.s_levelLoadTime = Time.s_time;
                 Build(name);
-                // As in the engine: the new scene's objects have awakened when the active scene changes.
+                // as the engine: the new scene's objects are awake when it becomes the active scene
                 if (activeSceneChanged != null) activeSceneChanged(new Scene(prev), new Scene(s));
             }
             else
