@@ -295,6 +295,18 @@ namespace Tests.Save
             return go.AddComponent<Button>();
         }
 
+        /// <summary>Gives an inventory that holds only its items tab the other three (28 collectibles, diary, profiles).</summary>
+        public static void AddTabs(InventoryController inv)
+        {
+            inv.tabs = new Tab[]
+            {
+                inv.tabs[0],
+                ItemTab<ItemTab>(inv.gameObject, "Collections", 28),
+                ItemTab<DiaryTab>(inv.gameObject, "Diary", 0),
+                ItemTab<ProfileTab>(inv.gameObject, "Profiles", 0),
+            };
+        }
+
         static T DpadSlot<T>(GameObject dpad, string name, int itemSlot) where T : Selectable
         {
             var go = Child(dpad, name);
@@ -350,14 +362,7 @@ namespace Tests.Save
             var evGo = Child(root, "Events");
             evGo.AddComponent<AudioSource>();
             var ev = evGo.AddComponent<EventNotification>();
-            ev.panel = Child(evGo, "Panel").transform;
-            var toast = Engine.Prefab("Notification");
-            toast.AddComponent<RectTransform>();
-            var panel = Child(toast, "Panel");
-            Child(panel, "Image").AddComponent<Image>();
-            Child(panel, "Text").AddComponent<Text>();
-            ev.notificationPrefab = toast.GetComponent<RectTransform>();
-            ev.saveIcon = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
+            Toasts(ev);
             Set(hud, "_eventNotification", ev);
             Set(hud, "_enemyHealth", Child(root, "EnemyHealth").AddComponent<EnemyHealth>());
             var players = Child(root, "Players");
@@ -406,6 +411,19 @@ namespace Tests.Save
         public static void Configured()
         {
             Set(GameManager.Instance, "_GameConfigured", true);
+        }
+
+        /// <summary>The event toasts' panel and toast prefab (Panel/Image, Panel/Text) and the save icon.</summary>
+        public static void Toasts(EventNotification ev)
+        {
+            ev.panel = Child(ev.gameObject, "Panel").transform;
+            var toast = Engine.Prefab("Notification");
+            toast.AddComponent<RectTransform>();
+            var panel = Child(toast, "Panel");
+            Child(panel, "Image").AddComponent<Image>();
+            Child(panel, "Text").AddComponent<Text>();
+            ev.notificationPrefab = toast.GetComponent<RectTransform>();
+            ev.saveIcon = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
         }
 
         public static GameObject Child(GameObject parent, string name)
