@@ -426,6 +426,60 @@ namespace Tests.Save
             ev.saveIcon = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
         }
 
+        // ------------------------------------------------------------ the booted game (the host's start)
+
+        public static bool RunUntil(Func<bool> condition, float seconds = 30f)
+        {
+            for (int i = 0; i < seconds * 60 && !condition(); i++) Engine.Frame();
+            return condition();
+        }
+
+        public static void Press(KeyCode key)
+        {
+            Engine.SetKey(key, true);
+            Engine.Frame();
+            Engine.SetKey(key, false);
+            Engine.Frame();
+        }
+
+        /// <summary>Waits for the main menu to take input.</summary>
+        public static MainMenuController MainMenu()
+        {
+            if (!RunUntil(() => GameManager.IsAwake && GameManager.State == GameManager.States.MainMenu)) throw new Exception("no main menu");
+            var menu = Object.FindObjectOfType<MainMenuController>();
+            if (!RunUntil(() => menu.allowInteraction, 5f)) throw new Exception("main menu takes no input");
+            return menu;
+        }
+
+        /// <summary>
+        /// The host's boot, its assets completed where the save reaches them (the level's SceneInfo, the GUI's four
+        /// inventory tabs, the HUD's toast prefab, the heroes' three hearts, the dialogue database as a Resources
+        /// asset), to the main menu.
+        /// </summary>
+        public static void Boot()
+        {
+            global::Boot.Prepare();
+            var level = Engine.SceneBuilders[global::Boot.FirstLevel];
+            Engine.SceneBuilders[global::Boot.FirstLevel] = () => { level(); new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 1; };
+            AddTabs(((GameObject)Engine.Assets["UI/GUI"]).GetComponentInChildren<InventoryController>(true));
+            Toasts(((GameObject)Engine.Assets["UI/HUD"]).GetComponentInChildren<EventNotification>(true));
+            foreach (var hp in ((GameObject)Engine.Assets["Characters/Player/Characters"]).GetComponentsInChildren<CharacterHealth>(true))
+                Set(hp, "_totalHealth", 3f);
+            global::Boot.Start();
+            MainMenu();
+            Engine.Assets["DialogueDatabases/Crossing Souls"] = DialogueManager.Instance.initialDatabase;
+        }
+
+        /// <summary>New Game from the main menu, through Charlie's loading line, to play in the first level.</summary>
+        public static void NewGame()
+        {
+            Press(KeyCode.Return);
+            if (!RunUntil(() => DialogueManager.IsConversationActive, 10f)) throw new Exception("no loading line");
+            Engine.Frames(120);
+            Press(KeyCode.Space);
+            if (!RunUntil(() => GameManager.State == GameManager.States.Playing)) throw new Exception("not playing");
+        }
+
         public static GameObject Child(GameObject parent, string name)
         {
             var go = new GameObject(name);
