@@ -42,6 +42,7 @@ namespace Tests.Dialogue
             var input = new GameObject("InControl");
             input.transform.SetParent(root.transform);
             input.AddComponent<InControlManager>();
+            input.AddComponent<EventSystem>();
             input.AddComponent<InControlInputModule>();
             var dm = new GameObject("Dialogue Manager");
             dm.transform.SetParent(root.transform);
@@ -50,7 +51,6 @@ namespace Tests.Dialogue
             dm.AddComponent<LuaRegisterFunctionsManager>();
             dm.AddComponent<DialogueSelector>();
             root.SetActive(true);
-            new GameObject("EventSystem").AddComponent<EventSystem>();
 
             GameManager.Instance.Init(false, GameManager.States.Initializing);
             if (state == GameManager.States.InGameCutscene || state == GameManager.States.MainMenu)
