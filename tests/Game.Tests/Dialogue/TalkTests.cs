@@ -1,0 +1,163 @@
+using System.Collections.Generic;
+using System.Reflection;
+using CrossingSouls;
+using CrossingSouls.Player;
+using MonsterLove.StateMachine;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+using Xunit;
+using static Tests.Dialogue.DialogueKit;
+
+namespace Tests.Dialogue
+{
+    /// <summary>Talking to NPCs: the player's proximity selector, the NPC's conversation trigger and usable.</summary>
+    public class TalkTests : EngineTest
+    {
+        static void State(StateBehaviour behaviour, System.Enum state)
+        {
+            if (!behaviour.IsInitialize)
+                typeof(StateBehaviour).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .MakeGenericMethod(state.GetType()).Invoke(behaviour, null);
+            Set(behaviour.GetComponent<StateEngine>(), "_current", state);
+        }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        /// <summary>
+        /// The hero as PlayerManager.Init leaves it, only the parts talking reaches: the living RealmPlayer (world
+        /// position, interactive area with the proximity selector, body) and Chris, grounded, idle and alive.
+        /// </summary>
+        static CharacterManager Hero(Vector2 at)
+        {
+            LayerMask.SetLayerName(9, "InteractiveArea");
+            var pmGo = new GameObject("PlayerManager");
+            var pm = pmGo.AddComponent<PlayerManager>();
+            pm.enabled = false;
+            var living = Child(pmGo, "LivingCharacter");
+            living.SetActive(false);
+            living.transform.position = at;
+            Child(living, "Shadow");
+            Child(living, "Sprite");
+            var area = Child(living, "InteractiveArea");
+            area.tag = "Player";
+            area.layer = 9;
+            var box = area.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(0.5f, 0.5f);
+            area.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            area.AddComponent<CSProximitySelector>();
+            var body = Child(living, "Body");
+            body.SetActive(false);
+            var pwp = living.AddComponent<PlayerWorldPosition>();
+            var rp = living.AddComponent<RealmPlayer>();
+            rp.enabled = false;
+            rp.Realm = Realms.Living;
+            Set(rp, "PlayerWorldPosition", pwp);
+            Set(rp, "InteractiveArea", box);
+            Set(rp, "CSRigidbody", body.AddComponent<CSRigidbody>());
+            Set(rp, "Collider", body.AddComponent<CircleCollider2D>());
+
+            var chGo = Child(living, "Chris");
+            var ch = chGo.AddComponent<CharacterManager>();
+            Set(ch, "name", CharacterNames.Chris);
+            Child(chGo, "Sprite");
+            var animator = chGo.AddComponent<Animator>();
+            var states = new RuntimeAnimatorController();
+            states.AddState("Idle");
+            states.AddState("Empty", layer: 1);
+            states.AddState("Talking", layer: 1);
+            animator.runtimeAnimatorController = states;
+            var anim = chGo.AddComponent<ChrisAnimation>();
+            anim.enabled = false;
+            var move = Child(chGo, "Controller").AddComponent<ChrisController>();
+            move.enabled = false;
+            var combat = Child(chGo, "Combat").AddComponent<CharacterCombat>();
+            var health = Child(chGo, "Health").AddComponent<CharacterHealth>();
+            var damage = Child(health.gameObject, "DamageArea").AddComponent<CharacterDamage>();
+            health.enabled = damage.enabled = false;
+            foreach (object part in new object[] { anim, move, combat, damage })
+            {
+                Set(part, "_characterManager", ch);
+                if (!(part is CharacterCombat)) Set(part, "_realmPlayer", rp);
+            }
+            Set(move, "_playerWorldPosition", pwp);
+            Set(ch, "Parent", rp);
+            Set(ch, "CharacterController", move);
+            Set(ch, "CharacterCombat", combat);
+            Set(ch, "CharacterHealth", health);
+            Set(ch, "CharacterDamage", damage);
+            Set(ch, "CharacterAnimation", anim);
+            Set(rp, "_availableCharacters", new List<CharacterManager> { ch });
+            Set(pm, "_livingCharacters", rp);
+            Set(pm, "_activeCharacter", ch);
+            State(move, CSCharacterController.States.Grounded);
+            living.SetActive(true);
+            return ch;
+        }
+
+        /// <summary>An NPC as a scene holds it: world position, a talk zone with its conversation trigger and usable.</summary>
+        static CSConversationTrigger Npc(string name, Vector2 at, string conversation)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = at;
+            Child(go, "Shadow");
+            Child(go, "Sprite");
+            go.AddComponent<ObjectWorldPosition>();
+            var zone = Child(go, "Talk");
+            var box = zone.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(2f, 2f);
+            var trigger = zone.AddComponent<CSConversationTrigger>();
+            trigger.conversation = conversation;
+            trigger.dialogueType = DialogueSelector.DialogueUIType.Cutscene;
+            var usable = zone.AddComponent<CSUsable>();
+            usable.databaseName = name;
+            go.SetActive(true);
+            return trigger;
+        }
+
+        [Fact]
+        public void Walking_into_an_npc_zone_starts_its_conversation_the_player_turns_and_talks()
+        {
+            var controller = Game(GameManager.States.Playing);
+            var ui = Window<CSUIDialogue>("Cutscene UI");
+            controller.GetComponent<DialogueSelector>().cutscene = ui.gameObject;
+            var db = Database("Town");
+            var c = Conversation(db, 90, "Kevin/Talk");
+            Entry(c, 1, 2, "Hi there!", 0);
+            Entry(c, 2, 1, "Hi Kevin.", 1);
+            DialogueManager.AddDatabase(db);
+
+            var chris = Hero(new Vector2(-5f, 0f));
+            var kevin = Npc("Kevin", new Vector2(3f, 0f), "Kevin/Talk");
+            kevin.trigger = CSConversationTrigger.DialogueTriggerEventEnum.OnTriggerEnter;
+            var started = new List<Transform>();
+            kevin.OnConversationStartEvent += t => started.Add(t);
+            Engine.Frames(2);
+            Assert.False(DialogueManager.IsConversationActive);
+
+            chris.Parent.transform.position = new Vector3(2f, 0f, 0f);
+            Engine.Frames(2);
+            Assert.True(DialogueManager.IsConversationActive);
+            Assert.Same(kevin.transform, DialogueManager.CurrentConversant);
+            Assert.Equal("Chris", DialogueLua.GetVariable("Character").asString);
+            Assert.Equal(GameManager.States.Dialogue, GameManager.State);
+            Assert.Equal(new[] { chris.Parent.InteractiveArea.transform }, started);
+            Assert.True(chris.Parent.LastViewDirection.x > 0.9f);          // turned toward Kevin
+
+            var animator = chris.CharacterAnimation.Animator;
+            Assert.Equal(0f, animator.GetLayerWeight(1));                  // Kevin speaks: the talking layer is off
+            PressContinue();
+            ui.dialogue.responseMenu.instantiatedButtons[0].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();   // the player's own line
+            Assert.True(animator.GetCurrentAnimatorStateInfo(1).IsName("Talking"));
+            Assert.Equal(1f, animator.GetLayerWeight(1));
+            // (the end of the conversation goes back to Playing, whose Enter needs the HUD and GUI: not built here)
+        }
+    }
+}
