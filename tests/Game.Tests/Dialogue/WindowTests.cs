@@ -99,5 +99,51 @@ namespace Tests.Dialogue
             DialogueManager.StartConversation("Kevin/Talk");
             Assert.Null(DialogueManager.CurrentConversant);
         }
+        [Fact]
+        public void Cutscene_window_pages_long_lines_and_shows_the_entry_portrait_and_localized_names()
+        {
+            var controller = Game(GameManager.States.InGameCutscene);
+            var ui = Window<CSUICutsceneDialogue>("Cutscene UI");
+            ui.continueButton = new GameObject("Continue").AddComponent<Image>();
+            var portrait = new GameObject("Portrait").AddComponent<Image>();
+            portrait.transform.SetParent(ui.dialogue.panel.transform, false);
+            ui.dialogue.npcSubtitle.portraitImage = portrait;
+            var selector = controller.GetComponent<DialogueSelector>();
+            selector.cutscene = ui.gameObject;
+            selector.Select(DialogueSelector.DialogueUIType.Cutscene);
+
+            var db = Database("Cutscene");
+            var kevin = db.GetActor(2);
+            var sad = new Texture2D(4, 4);
+            kevin.portrait = new Texture2D(2, 2);
+            kevin.alternatePortraits.Add(sad);
+            Field.SetValue(kevin.fields, "LocalizedName", "_kevinName");
+            var c = Conversation(db, 95, "Cutscene/Talk");
+            string text = "one two three four five six seven eight nine ten eleven twelve thirteen fourteen fifteen sixteen";
+            var sadLine = Entry(c, 1, 2, text, 0);
+            Field.SetValue(sadLine.fields, "Pic", "2", FieldType.Number);
+            Entry(c, 2, 2, "Bye.", 1);
+            DialogueManager.AddDatabase(db);
+            var table = ScriptableObject.CreateInstance<LocalizedTextTable>();
+            table.languages.Add("en");
+            table.fields.Add(new LocalizedTextTable.LocalizedTextField { name = "_kevinName", values = { "Little Kevin" } });
+            Engine.Assets["Localization/NPC"] = table;
+
+            DialogueManager.StartConversation("Cutscene/Talk");
+            Engine.Frames(5);
+            Assert.Equal("Little Kevin", ui.dialogue.npcSubtitle.portraitName.text);
+            Assert.Same(sad, portrait.sprite.texture);
+            string page1 = ui.dialogue.npcSubtitle.line.text;            // four lines of the text at most
+            Assert.StartsWith("one two three", page1);
+            Assert.True(page1.Length < text.Length);
+            Assert.True(ui.continueButton.gameObject.activeSelf);
+
+            PressContinue();
+            Engine.Frames(3);
+            Assert.Equal(text.Substring(page1.Length), ui.dialogue.npcSubtitle.line.text);
+            PressContinue();
+            Engine.Frames(3);
+            Assert.Equal("Bye.", ui.dialogue.npcSubtitle.line.text);
+        }
     }
 }
