@@ -145,5 +145,37 @@ namespace Tests.Dialogue
             Engine.Frames(3);
             Assert.Equal("Bye.", ui.dialogue.npcSubtitle.line.text);
         }
+        [Fact]
+        public void Tutorial_window_dims_its_continue_button_for_choices_and_takes_the_new_language_font()
+        {
+            var controller = Game(GameManager.States.InGameCutscene);
+            var ui = Window<CSUITutorialDialogue>("Tutorial UI");
+            ui.continueButton = new GameObject("Continue").AddComponent<Image>();
+            ui.dialogue.responseMenu.subtitleReminder.line = new GameObject("Reminder").AddComponent<Text>();
+            var selector = controller.GetComponent<DialogueSelector>();
+            selector.tutorial = ui.gameObject;
+            selector.Select(DialogueSelector.DialogueUIType.Tutorial);
+            var db = Database("Tutorial");
+            var c = Conversation(db, 96, "Tutorial/Sign");
+            Entry(c, 1, 2, "Press E to read signs.", 0);
+            Entry(c, 2, 1, "Got it", 1);
+            Entry(c, 3, 1, "Again", 1);
+            DialogueManager.AddDatabase(db);
+
+            DialogueManager.StartConversation("Tutorial/Sign");
+            Engine.Frame();
+            Assert.True(ui.continueButton.canvasRenderer.GetAlpha() < 1f);      // hidden while the line types
+            Engine.Frames(40);
+            Assert.Equal(1f, ui.continueButton.canvasRenderer.GetAlpha());
+            PressContinue();
+            Engine.Frames(40);
+            Assert.Equal(Color.gray, ui.continueButton.canvasRenderer.GetColor());
+
+            var pixel = new Font("Pixel");
+            Engine.Assets["Fonts/Pixel"] = pixel;
+            GameManager.SettingsController.Language = "es";
+            Assert.Same(pixel, ui.dialogue.npcSubtitle.line.font);
+            Assert.Same(pixel, ui.dialogue.responseMenu.buttonTemplate.label.font);
+        }
     }
 }
