@@ -159,5 +159,51 @@ namespace Tests.Dialogue
             Assert.Equal(1f, animator.GetLayerWeight(1));
             // (the end of the conversation goes back to Playing, whose Enter needs the HUD and GUI: not built here)
         }
+        [Fact]
+        public void Bubble_window_sits_over_the_speaker_with_its_name_and_is_a_camera_target_until_it_closes()
+        {
+            var controller = Game(GameManager.States.InGameCutscene);
+            var cameraGo = new GameObject("Main Camera");
+            cameraGo.tag = "MainCamera";
+            cameraGo.AddComponent<Camera>();
+            var proCamera = cameraGo.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
+            var ui = Window<CSUIBubbleDialogue>("Bubble UI");
+            ui.continueButton = new GameObject("Continue").AddComponent<UnityEngine.UI.Image>();
+            ui.dialogue.npcSubtitle.portraitName.gameObject.SetActive(true);
+            ui.dialogue.pcSubtitle = new UnityUISubtitleControls
+            {
+                line = new GameObject("PC Line").AddComponent<UnityEngine.UI.Text>(),
+                portraitName = new GameObject("PC Name").AddComponent<UnityEngine.UI.Text>(),
+            };
+            ui.dialogue.pcSubtitle.line.rectTransform.sizeDelta = new Vector2(100, 40);
+            var selector = controller.GetComponent<DialogueSelector>();
+            selector.bubble = ui.gameObject;
+            selector.Select(DialogueSelector.DialogueUIType.Bubble);
+            var db = Database("Street");
+            var c = Conversation(db, 91, "Kevin/Bubble");
+            Entry(c, 1, 2, "Nice bike.", 0);
+            DialogueManager.AddDatabase(db);
+
+            var chris = Hero(new Vector2(-5f, 0f));
+            var kevin = Npc("Kevin", new Vector2(3f, 0f), "Kevin/Bubble");
+            kevin.GetComponent<CSUsable>().overrideName = "Kevin Jr.";
+            var notification = Child(kevin.gameObject, "Notification");
+            notification.transform.localPosition = new Vector3(0.013f, 1.251f, 0f);
+            Engine.Frames(2);
+
+            DialogueManager.StartConversation("Kevin/Bubble", chris.Parent.InteractiveArea.transform, kevin.transform);
+            Engine.Frames(3);
+            Assert.Equal("Kevin Jr.", ui.dialogue.npcSubtitle.portraitName.text);
+            Vector3 at = ui.dialogue.panel.rectTransform.position;
+            Assert.Equal(3.0f, at.x, 3);                                   // 3.013 snapped to 0.04
+            Assert.Equal(1.24f, at.y, 3);                                  // 1.251 snapped to 0.04
+            Assert.Contains(proCamera.CameraTargets, t => t.TargetTransform == ui.dialogue.panel.transform);
+
+            PressContinue();
+            Assert.False(DialogueManager.IsConversationActive);
+            Assert.Contains(proCamera.CameraTargets, t => t.TargetTransform == ui.dialogue.panel.transform);   // leaves over 0.35 s
+            Engine.Frames(30);
+            Assert.DoesNotContain(proCamera.CameraTargets, t => t.TargetTransform == ui.dialogue.panel.transform);
+        }
     }
 }
