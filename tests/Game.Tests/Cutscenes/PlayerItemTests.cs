@@ -1,4 +1,6 @@
 using CinemaDirector;
+using CrossingSouls.GUI;
+using CrossingSouls.HUD;
 using CrossingSouls.Player;
 using UnityEngine;
 using Xunit;
@@ -23,6 +25,59 @@ namespace Tests.Cutscenes
             Assert.Equal(1f, material.GetFloat("IsDuat"));
             Engine.Frames(12);
             Assert.Equal(0f, material.GetFloat("IsDuat"));
+        }
+    
+        [Fact]
+        public void RosterItemsChangeTheCharactersRealmsSkillsAndUIs()
+        {
+            PlayingGame();
+            var pm = PlayerManager.Instance;
+            var chris = pm.ActiveCharacter;
+            var cutscene = NewCutscene("Cutscene", 1f);
+            var add = Global<AddCharacter>(cutscene, 0.2f);
+            add.realm = Realms.Duat;
+            add.character = CharacterNames.Chris;
+            Global<HasDuatStone>(cutscene, 0.05f).hasDuatStone = true;
+            var canSwitch = Global<CanSwitchCharacter>(cutscene, 0.05f);
+            canSwitch.realm = Realms.Living;
+            canSwitch.canSwitch = true;
+            Global<ToogleUIs>(cutscene, 0.05f);
+            var skills = Global<SetCharacterBehaviour>(cutscene, 0.05f);
+            skills.realm = Realms.Living;
+            skills.characterName = CharacterNames.Chris;
+            skills.speed = 1.5f;
+            skills.canEvade = true;
+            var move = Global<MovePlayerTo>(cutscene, 0.05f);
+            move.realmPlayer = Realms.Living;
+            move.moveTo = Point("Bench", 3f, 2f);
+            move.direction = ViewingDirections.Left;
+            var remove = Global<RemoveCharacter>(cutscene, 0.3f);
+            remove.realm = Realms.Duat;
+            remove.character = CharacterNames.Chris;
+            Global<TogglePlayer>(cutscene, 0.4f).active = false;
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(8);
+            Assert.True(pm.HasDuatStone);
+            Assert.True(pm.CanSwitchLivings);
+            Assert.False(HUDController.PlayersHUD.canShowHUD);
+            Assert.False(GUIController.Dpad.CanShowHUD);
+            Assert.Equal(1.5f, chris.CharacterController.movementSpeed);
+            Assert.True(chris.canEvade);
+            Assert.False(chris.canAttack);
+            Assert.Equal(new Vector2(3f, 2f), (Vector2)pm.LivingCharacters.transform.position);
+            Assert.Equal(Vector2.left, pm.LivingCharacters.LastViewDirection);
+
+            Engine.Frames(8); // 0.2 s: a character added to the Duat leaves the living party
+            Assert.Contains(pm.DuatCharacters.AvailableCharacters, c => c.CharacterName == CharacterNames.Chris);
+            Assert.DoesNotContain(pm.LivingCharacters.AvailableCharacters, c => c.CharacterName == CharacterNames.Chris);
+
+            Engine.Frames(8);
+            Assert.DoesNotContain(pm.DuatCharacters.AvailableCharacters, c => c.CharacterName == CharacterNames.Chris);
+            Assert.True(pm.gameObject.activeSelf);
+            Engine.Frames(8);
+            Assert.False(pm.gameObject.activeSelf);
         }
     }
 }
