@@ -6,9 +6,6 @@ using CrossingSouls;
 using CrossingSouls.Audio;
 using CrossingSouls.Entity;
 using CrossingSouls.Player;
-using CrossingSouls.Quest;
-using InControl;
-using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using UnityEngine.Audio;
 
@@ -39,25 +36,6 @@ namespace Tests.Cutscenes
                 if (f != null) return (T)f.GetValue(target);
             }
             throw new ArgumentException(field);
-        }
-
-        // The managers' prefab as the boot scene holds it, started in state Initializing.
-        public static GameManager Managers()
-        {
-            var root = new GameObject("GameManager");
-            root.SetActive(false);
-            var gm = root.AddComponent<GameManager>();
-            var input = Child(root.transform, "InControl");
-            input.AddComponent<InControlManager>();
-            input.AddComponent<InControlInputModule>();
-            Child(root.transform, "RealmManager").AddComponent<RealmManager>();
-            Child(root.transform, "SceneController").AddComponent<SceneController>();
-            var dialogue = Child(root.transform, "DialogueManager");
-            dialogue.AddComponent<DialogueSystemController>();
-            dialogue.AddComponent<QuestTrackerController>();
-            root.SetActive(true);
-            gm.Init(false, GameManager.States.Initializing);
-            return gm;
         }
 
         // The audio manager's prefab: music and ambience sources and the three mixers with their snapshots.
@@ -137,6 +115,15 @@ namespace Tests.Cutscenes
             gm.Init(false, GameManager.States.Initializing, config);
             GameManager.ChangeState(GameManager.States.Playing);
             Engine.Frames(2);
+            return gm;
+        }
+
+        // The managers from the host's prefab, started in state Initializing.
+        public static GameManager BootedManagers()
+        {
+            Boot.Prepare();
+            var gm = GameManager.Instance;
+            gm.Init(false, GameManager.States.Initializing);
             return gm;
         }
 

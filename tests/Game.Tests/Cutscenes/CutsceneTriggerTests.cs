@@ -47,7 +47,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void LivingPlayerEnteringTheZonePlaysTheCutsceneOnceAndFinishesInItsState()
         {
-            Managers();
+            BootedManagers();
             Zone<CutsceneTrigger2D>(out var cutscene, out var actor);
             var player = Player(Realms.Living);
             Engine.Frames(2);
@@ -77,7 +77,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void EachZonePlaysForItsOwnRealmOnly()
         {
-            Managers();
+            BootedManagers();
             Zone<CutsceneTrigger2D>(out var living, out _);
             var duatPlayer = Player(Realms.Duat);
             Engine.Frames(2);
@@ -91,6 +91,34 @@ namespace Tests.Cutscenes
             Assert.Equal(Cutscene.CutsceneState.Inactive, living.State);
             Assert.Equal(GameManager.States.InGameCutscene, GameManager.State);
             Assert.True(actor.gameObject.activeSelf);
+        }
+    
+        [Fact]
+        public void PlayWithFadesWaitsForTheFadeInHidesThePlayerAndShowsHimAfterTheFadeOut()
+        {
+            PlayingGame();
+            var trigger = Zone<CutsceneTrigger2D>(out var cutscene, out _);
+            trigger.makeFadesOutSideCutscene = true;
+            trigger.fadeInTime = trigger.fadeOutTime = 0.5f;
+            trigger.onFinished = GameManager.States.Playing;
+            var player = PlayerManager.Instance.gameObject;
+
+            trigger.Play();
+            Engine.Frames(10);
+            Assert.Equal(GameManager.States.Playing, GameManager.State);
+            Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
+
+            Engine.Frames(25); // faded in
+            Assert.Equal(GameManager.States.InGameCutscene, GameManager.State);
+            Assert.Equal(Cutscene.CutsceneState.Playing, cutscene.State);
+            Assert.False(player.activeSelf);
+
+            Engine.Frames(30); // finished: the player is back, the state waits for the fade-out
+            Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
+            Assert.True(player.activeSelf);
+            Assert.Equal(GameManager.States.InGameCutscene, GameManager.State);
+            Engine.Frames(35);
+            Assert.Equal(GameManager.States.Playing, GameManager.State);
         }
     }
 }
