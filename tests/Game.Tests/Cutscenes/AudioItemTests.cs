@@ -106,5 +106,45 @@ namespace Tests.Cutscenes
             Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
             Assert.Same(interiors, mixer.CurrentSnapshot);
         }
+    
+        [Fact]
+        public void OneShotLoopAndGramophoneItemsPlayFadeAndSilence()
+        {
+            Audio();
+            var gramophone = new GameObject("Gramophone", typeof(AudioSource));
+            gramophone.SetActive(false);
+            var shake = gramophone.AddComponent<ShakeAndMusic>();
+            shake.gramofonoClip = Clip("waltz");
+            Set(shake, "_uniqueID", "gramophone");
+            gramophone.SetActive(true);
+            Engine.Frames(2);
+            Assert.True(gramophone.GetComponent<AudioSource>().isPlaying);
+
+            var cutscene = NewCutscene("Cutscene", 2f);
+            var shot = Global<PlayClip>(cutscene, 0.1f);
+            shot.Clip = Clip("door", 0.5f);
+            var loop = Global<PlayClipLoop>(cutscene, 0.1f, 1f);
+            loop.clip = Clip("rain");
+            Global<DisableGramophone>(cutscene, 0.1f);
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(10);
+            var oneShot = GameObject.Find("One Shot Clip");
+            Assert.Equal("door", oneShot.GetComponent<AudioSource>().clip.name);
+            Assert.True(oneShot.GetComponent<AudioSource>().isPlaying);
+            Assert.True(gramophone == null);
+            var source = loop.GetComponent<AudioSource>();
+            Assert.True(source.isPlaying);
+            Assert.InRange(source.volume, 0.1f, 0.6f); // fading in over 0.25 s
+
+            Engine.Frames(30); // 0.65 s: full volume; the one-shot ended with its clip
+            Assert.Equal(1f, source.volume, 2);
+            Assert.True(GameObject.Find("One Shot Clip") == null);
+            Engine.Frames(21); // 1 s: fading out
+            Assert.InRange(source.volume, 0.1f, 0.9f);
+            Engine.Frames(10); // ended
+            Assert.False(source.isPlaying);
+        }
     }
 }
