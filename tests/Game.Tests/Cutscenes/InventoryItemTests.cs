@@ -1,0 +1,53 @@
+using CinemaDirector;
+using CrossingSouls.GUI;
+using CrossingSouls.GUI.Inventory;
+using UnityEngine;
+using Xunit;
+using static Tests.Cutscenes.CutsceneBuild;
+
+namespace Tests.Cutscenes
+{
+    public class InventoryItemTests : EngineTest
+    {
+        [Fact]
+        public void AddItemWithPopupPausesUntilThePopupIsAcceptedAndRemoveItemTakesItBack()
+        {
+            PlayingGame();
+            GameManager.ChangeState(GameManager.States.InGameCutscene);
+            var bat = ScriptableObject.CreateInstance<Item>();
+            bat.name = "Bat";
+            bat.nameCode = "_Bat";
+            bat.itemPosition = new ItemPosition(ItemPosition.TabsEnum.Inventary, 1);
+            var animator = GUIController.PopupNotification.GetComponent<Animator>();
+            var controller = new RuntimeAnimatorController(); // the popup's animator as its prefab holds it
+            controller.AddState("Shown", new AnimationClip { length = 0.3f }, "Show");
+            animator.runtimeAnimatorController = controller;
+            var cutscene = NewCutscene("Cutscene", 1f);
+            var add = Global<AddItem>(cutscene, 0.1f);
+            add.item = bat;
+            add.usePopup = true;
+            Global<RemoveItem>(cutscene, 0.5f).item = bat;
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(20);
+            var slot = GUIController.InventaryController.GetSlot<ItemSlot>(0, 1);
+            Assert.Same(bat, slot.Item);
+            Assert.Equal(1, slot.Quantity);
+            Assert.Equal(Cutscene.CutsceneState.Paused, cutscene.State);
+            Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
+
+            animator.Play("Shown", 0, 1f); // the engine's part: the popup's show animation played to its end
+            Engine.Frames(1);
+            Engine.SetKey(KeyCode.Space, true);
+            Engine.Frames(1);
+            Engine.SetKey(KeyCode.Space, false);
+            Engine.Frames(1);
+            Assert.Equal(GameManager.States.InGameCutscene, GameManager.State);
+            Assert.Equal(Cutscene.CutsceneState.Playing, cutscene.State);
+
+            Engine.Frames(30);
+            Assert.Equal(0, slot.Quantity);
+        }
+    }
+}
