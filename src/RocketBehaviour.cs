@@ -64,11 +64,11 @@ public class RocketBehaviour : MonoBehaviour
         if (counter >= .5f && !flag)
         {
             flag = true;
+            DOTween.To(() => actualSpeed, x => actualSpeed = x, MissileSpeed, .5f);
         }
 
         if (flag && this._playerTransform != null)
         {
-            DOTween.To(() => actualSpeed, x => actualSpeed = x, MissileSpeed, .5f);
             // The look rotation points away from the player, and only its z part is kept so the
             // rocket turns in the 2D plane. With a 0.02 s step and turn set to 10, it closes 20%
             // of the remaining angle each step.

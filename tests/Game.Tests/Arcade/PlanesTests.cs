@@ -13,7 +13,7 @@ namespace Tests.Arcade
     public class PlanesTests : EngineTest
     {
         // The shooter scene: main camera, HUD with "UI/ProgressBar", the manager, Chris's plane.
-        static ArcadePlanesManager Scene(out ChrisArcadePlanesController plane, float health = 10f)
+        internal static ArcadePlanesManager Scene(out ChrisArcadePlanesController plane, float health = 10f)
         {
             var cam = new GameObject("Main Camera");
             cam.tag = "MainCamera";
@@ -62,7 +62,7 @@ namespace Tests.Arcade
             return plane;
         }
 
-        static void Play(ArcadePlanesManager m)
+        internal static void Play(ArcadePlanesManager m)
         {
             Engine.Frame();
             Press(KeyCode.Space);
