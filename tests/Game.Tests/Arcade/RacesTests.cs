@@ -1,0 +1,169 @@
+using System.Collections.Generic;
+using Com.LuisPedroFonseca.ProCamera2D;
+using CrossingSouls.Arcade;
+using CrossingSouls.Arcade.Races;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.Arcade.ArcadeKit;
+using Buttons = CrossingSouls.Arcade.Races.ArcadeRacesStage.ArcadeRacesSubStage.Buttons;
+
+namespace Tests.Arcade
+{
+    public class RacesTests : EngineTest
+    {
+        // The race scene: camera, the car (colliders + Chris), the spawner, the manager with its stages, the HUD.
+        internal static ArcadeRacesManager Scene(out ChrisArcadeRacesController car, out ArcadeRaceHUD hud, params ArcadeRacesStage[] stages)
+        {
+            var cam = new GameObject("Main Camera");
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>().orthographic = true;
+            cam.AddComponent<ProCamera2DShake>();
+            cam.AddComponent<ProCamera2D>();
+
+            var carRoot = new GameObject("Car");
+            Child(carRoot.transform, "Colliders");
+            var chris = Child(carRoot.transform, "Chris");
+            chris.SetActive(false);
+            chris.tag = "ArcadePlayer";
+            chris.transform.position = new Vector3(0f, 8f, 0f);
+            chris.AddComponent<Rigidbody2D>();
+            chris.AddComponent<Animator>();
+            Child(chris.transform, "SFX").AddComponent<AudioSource>();
+            foreach (var f in new[] { "FireLeft", "FireRight" })
+            {
+                var fire = Child(chris.transform, f);
+                fire.AddComponent<ParticleSystem>();
+                fire.AddComponent<AudioSource>();
+            }
+            car = chris.AddComponent<ChrisArcadeRacesController>();
+            chris.SetActive(true);
+
+            var spawner = new GameObject("Spawner").AddComponent<ObstacleSpawnController>();
+            spawner.canyonSpawn = spawner.canyonSpawntop = spawner.finalTracks = spawner.transform;
+            spawner.finalCanyon = Engine.Prefab("FinalCanyon");
+            spawner.trainTracks = Engine.Prefab("TrainTracks");
+            spawner.finalTrainTracks = Engine.Prefab("FinalTrainTracks");
+
+            var go = new GameObject("ArcadeManager");
+            go.SetActive(false);
+            go.AddComponent<AudioSource>();
+            Child(go.transform, "Buttons").AddComponent<AudioSource>();
+            var m = go.AddComponent<ArcadeRacesManager>();
+            Hud(m);
+            m.stages = stages;
+            Set(m, "obstacleSpawnController", spawner);
+            Set(m, "exitScene", new TeleportInfo { sceneName = "Levels/lv08_future", teleportDestination = "FromRace" });
+            go.SetActive(true);
+
+            var hudGo = new GameObject("RaceHUD");
+            hudGo.SetActive(false);
+            hudGo.AddComponent<Animator>();
+            hud = hudGo.AddComponent<ArcadeRaceHUD>();
+            hud.gasPedale = Child(hudGo.transform, "Gas").AddComponent<Slider>();
+            hud.timeTraveler = Child(hudGo.transform, "TimeTravel").AddComponent<Image>();
+            hudGo.SetActive(true);
+            return m;
+        }
+
+        internal static ArcadeRacesStage Stage(float pps, params Buttons[] buttons)
+        {
+            var subs = new List<ArcadeRacesStage.ArcadeRacesSubStage>();
+            foreach (var b in buttons) subs.Add(new ArcadeRacesStage.ArcadeRacesSubStage { button = b, duration = 1f });
+            return new ArcadeRacesStage { pps = pps, totalDuration = buttons.Length, subStages = subs.ToArray() };
+        }
+
+        static KeyCode Key(Buttons b) { return b == Buttons.Option1 ? KeyCode.S : b == Buttons.Option2 ? KeyCode.D : KeyCode.W; }
+
+        // Taps the sub-stage's button whenever the car sinks below 7, until the state leaves Driving or time is up.
+        static void Drive(ChrisArcadeRacesController car, ArcadeManager m, float seconds, List<Buttons> shown)
+        {
+            for (int i = 0; i < seconds * 60; i++)
+            {
+                if (car.State == ChrisArcadeRacesController.States.Driving && shown.Count > 0 && car.transform.position.y < 7f)
+                    Press(Key(shown[shown.Count - 1]));
+                else
+                    Engine.Frame();
+            }
+        }
+
+        [Fact]
+        public void A_race_boosts_into_each_stage_keeps_the_car_up_on_the_prompted_button_and_flies_off_to_a_win()
+        {
+            Managers();
+            var shown = new List<Buttons>();
+            ArcadeRacesManager.ArcadeRacesSubStageEvent onSub = s => shown.Add(s.button);
+            ArcadeRacesManager.OnSubStageStarted += onSub;
+            var pressed = new List<string>();
+            ChrisArcadeRacesController.ChrisArcadeEvent onPress = b => pressed.Add(b.Name);
+            ChrisArcadeRacesController.OnButtonPressed += onPress;
+            try
+            {
+                var m = Scene(out var car, out var hud, Stage(2f, Buttons.Option1), Stage(2f, Buttons.Option2));
+                var hudAnimator = hud.GetComponent<Animator>();
+                Engine.Frame();
+                Assert.Equal(ChrisArcadeRacesController.States.Idle, car.State);
+                Press(KeyCode.Space);
+                Assert.True(hudAnimator.GetBool("Show"));
+                Assert.Equal("Ready?", CountDown(m).text);
+                Seconds(2.1f);
+                Assert.Equal("Drive!", CountDown(m).text);
+                Seconds(1f);
+                Assert.Equal(ArcadeManager.States.Playing, m.State);
+                Assert.Equal(ChrisArcadeRacesController.States.Boost, car.State);
+                Assert.Equal(1.5f, m.speedMultiplier);
+                Assert.False(GameObject.Find("Car").transform.Find("Colliders").gameObject.activeSelf);
+
+                Seconds(1.6f); // the boost climbs, then falls back to 10
+                Assert.Equal(ChrisArcadeRacesController.States.Driving, car.State);
+                Assert.True(GameObject.Find("Car").transform.Find("Colliders").gameObject.activeSelf);
+                Assert.Equal(new[] { Buttons.Option1 }, shown);
+                Drive(car, m, 1.2f, shown);
+                Assert.Contains("Option1", pressed);
+                Assert.InRange(hud.timeTraveler.fillAmount, 0.2f, 0.24f);
+                Assert.Equal(ChrisArcadeRacesController.States.Boost, car.State); // second stage
+                Assert.Null(GameObject.Find("FinalCanyon(Clone)"));
+                Drive(car, m, 3f, shown);
+                Assert.Equal(new[] { Buttons.Option1, Buttons.Option2 }, shown);
+                Assert.Contains("Option2", pressed);
+                Assert.Equal(hud.Clamp01(car.transform.position.y), hud.gasPedale.value);
+
+                Assert.NotNull(GameObject.Find("FinalCanyon(Clone)")); // after the second stage
+                Assert.NotNull(GameObject.Find("TrainTracks(Clone)"));
+                Assert.NotNull(GameObject.Find("FinalTrainTracks(Clone)"));
+                Assert.Equal(ChrisArcadeRacesController.States.Flying, car.State);
+                Assert.Equal("Well done!", GameOver(m).text);
+                Seconds(1.6f);
+                Assert.Equal(0.25f, m.speedMultiplier);
+                Assert.Equal(ArcadeManager.States.Won, m.State);
+                Seconds(1.1f);
+                Assert.Equal("lv08_future|FromRace|Playing", LoadOrder());
+            }
+            finally
+            {
+                ArcadeRacesManager.OnSubStageStarted -= onSub;
+                ChrisArcadeRacesController.OnButtonPressed -= onPress;
+            }
+        }
+    
+        [Fact]
+        public void A_car_left_to_fall_below_the_road_dies_and_the_race_fades_to_game_over_and_reloads_in_arcade()
+        {
+            Managers();
+            var m = Scene(out var car, out var hud, Stage(2f, Buttons.Option3, Buttons.Option3, Buttons.Option3, Buttons.Option3, Buttons.Option3));
+            Engine.Frame();
+            Press(KeyCode.Space);
+            Seconds(3.1f);
+            Seconds(4f); // boost, then no taps
+            Assert.Equal(ChrisArcadeRacesController.States.Death, car.State);
+            Assert.Equal(ArcadeManager.States.GameOver, m.State);
+            Assert.Equal(0f, m.speedMultiplier);
+            Assert.True(hud.GetComponent<Animator>().GetBool("Hide"));
+            Seconds(1.1f);
+            Assert.True(GameOver(m).gameObject.activeSelf);
+            Seconds(2.1f);
+            Assert.Equal(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "||Arcade", LoadOrder());
+            Assert.False(m);
+        }
+    }
+}
