@@ -165,5 +165,47 @@ namespace Tests.Arcade
             Assert.Equal(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "||Arcade", LoadOrder());
             Assert.False(m);
         }
+    
+        static Hand Hand(Transform parent, string name)
+        {
+            var go = Child(parent, name);
+            go.AddComponent<Animator>();
+            var hand = go.AddComponent<Hand>();
+            hand.hand = Child(go.transform, "Hand").AddComponent<Image>();
+            hand.button = Child(go.transform, "Button").AddComponent<Image>();
+            hand.sparks = Child(go.transform, "Sparks").AddComponent<Image>();
+            return hand;
+        }
+
+        [Fact]
+        public void The_button_prompts_light_the_sub_stages_button_push_on_its_press_dim_at_the_stage_end_and_show_the_keyboard_art()
+        {
+            Managers();
+            var m = Scene(out var car, out var hud, Stage(2f, Buttons.Option2), Stage(2f, Buttons.Option3, Buttons.Option3));
+            var prompts = new GameObject("Prompts");
+            prompts.SetActive(false);
+            var hands = new[] { Hand(prompts.transform, "S"), Hand(prompts.transform, "D"), Hand(prompts.transform, "W") };
+            var controller = (MonoBehaviour)prompts.AddComponent(typeof(ArcadeRacesManager).Assembly.GetType("CrossingSouls.Arcade.Races.HandController"));
+            Set(controller, "hands", hands);
+            prompts.SetActive(true);
+            Engine.Frame();
+            foreach (var h in hands)
+            {
+                Assert.False(h.hand.enabled);
+                Assert.Equal(0.5f, h.button.color.a);
+                Assert.Equal(1f, h.GetComponent<Animator>().GetFloat("DeviceType"));
+            }
+
+            Press(KeyCode.Space);
+            Seconds(3.1f + 1.6f);
+            Assert.True(hands[1].hand.enabled);
+            Assert.Equal(1f, hands[1].button.color.a);
+            Assert.False(hands[0].hand.enabled);
+            Press(KeyCode.D);
+            Assert.True(hands[1].GetComponent<Animator>().GetBool("Push"));
+            Seconds(0.6f);
+            Assert.False(hands[1].hand.enabled); // stage over
+            Assert.Equal(0.5f, hands[1].button.color.a);
+        }
     }
 }
