@@ -53,7 +53,7 @@ namespace Tests.Arcade
         /// then the GameManager in state Arcade with the arcade input profile attached, as a retry reload leaves it.
         /// An audio manager with an empty scene-audio table, and the countdown texts of the Menu table.
         /// </summary>
-        public static GameManager Managers()
+        public static GameManager Managers(bool arcade = true)
         {
             var root = new GameObject("GameManager");
             root.SetActive(false);
@@ -78,10 +78,13 @@ namespace Tests.Arcade
             root.SetActive(true);
             gm.Init(false, GameManager.States.Initializing);
 
-            // The arcade state as the reload into the minigame leaves it: arcade input attached.
+            // The arcade state as the reload into the minigame leaves it: arcade input attached; or the game in play.
             var engine = Get<StateEngine>(gm, "_stateEngine");
-            Set(engine, "_current", GameManager.States.Arcade);
-            GameManager.InputDeviceController.AttachArcadeInputProfile();
+            Set(engine, "_current", arcade ? GameManager.States.Arcade : GameManager.States.Playing);
+            if (arcade)
+                GameManager.InputDeviceController.AttachArcadeInputProfile();
+            else
+                GameManager.InputDeviceController.AttachPlayerInputProfile();
 
             Audio();
             Texts();
