@@ -10,7 +10,7 @@ namespace Tests.Arcade
 {
     public class RoundFlowTests : EngineTest
     {
-        static ArcadeBikesManager BikeScene(float gameOverSeconds = 1f)
+        internal static ArcadeBikesManager BikeScene(float gameOverSeconds = 1f)
         {
             var go = new GameObject("ArcadeManager");
             go.SetActive(false);

@@ -9,6 +9,7 @@ namespace CrossingSouls.Arcade.Bikes {
 		public Animator fire;
 
 		protected override void OnEnable () {
+			base.OnEnable ();
 			fire.SetTrigger ("Restart");
 		}
 
