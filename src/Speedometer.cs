@@ -23,8 +23,6 @@ public class Speedometer : MonoBehaviour
 
     void Update()
     {
-        this._actualValue = _arcadeManager.speedMultiplier;
-
         if (_arcadeManager.State == 0)
         {
             _progressBar.gameObject.SetActive(true);
@@ -32,6 +30,7 @@ public class Speedometer : MonoBehaviour
 
         if (_arcadeManager.State == CrossingSouls.Arcade.ArcadeManager.States.Playing)
         {
+            this._actualValue = _arcadeManager.speedMultiplier;
             this._progressBar.value = this._actualValue + Random.Range(0f, 0.05f);
         }
 
