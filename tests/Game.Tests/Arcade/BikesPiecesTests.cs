@@ -7,13 +7,16 @@ using static Tests.Arcade.ArcadeKit;
 
 namespace Tests.Arcade
 {
-    /// <summary>Stands for the bike rider's controller, which src does not hold: records the messages it gets.</summary>
+    /// <summary>Stands for the receivers src does not hold (bike rider; the race car's obstacle messages): records the messages it gets.</summary>
     public class MessageLog : MonoBehaviour
     {
         public readonly List<string> Got = new List<string>();
         void Oil() { Got.Add("Oil"); }
         void Jump() { Got.Add("Jump"); }
         void Boost() { Got.Add("Boost"); }
+        void TakeDamage(float damage) { Got.Add("TakeDamage " + damage); }
+        void Deccel() { Got.Add("Deccel"); }
+        void Deccel2() { Got.Add("Deccel2"); }
     }
 
     public class BikesPiecesTests : EngineTest

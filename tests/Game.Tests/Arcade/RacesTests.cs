@@ -207,5 +207,56 @@ namespace Tests.Arcade
             Assert.False(hands[1].hand.enabled); // stage over
             Assert.Equal(0.5f, hands[1].button.color.a);
         }
+    
+        [Fact]
+        public void The_spawner_puts_pooled_obstacles_on_their_lanes_and_a_touched_obstacle_plays_its_hit_shakes_and_tells_the_car()
+        {
+            Managers();
+            var m = Scene(out var car, out var hud, Stage(2f, Buttons.Option1));
+            var log = car.gameObject.AddComponent<MessageLog>();
+            var area = Child(car.transform, "DamageArea");
+            area.tag = "ArcadePlayer";
+            area.layer = LayerMask.NameToLayer("DamageArea");
+            area.AddComponent<BoxCollider2D>().isTrigger = true;
+
+            var rock = Engine.Prefab("Rock", typeof(Animator));
+            var hit = new GameObject("Hit");
+            hit.transform.SetParent(rock.transform, false);
+            hit.AddComponent<BoxCollider2D>().isTrigger = true;
+            hit.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            Set(hit.AddComponent<ObstacleDamage>(), "damage", 1f);
+            var oil = Engine.Prefab("OilTrack");
+            var oilHit = new GameObject("Hit");
+            oilHit.transform.SetParent(oil.transform, false);
+            oilHit.AddComponent<BoxCollider2D>().isTrigger = true;
+            oilHit.AddComponent<Rigidbody2D>().gravityScale = 0f;
+            oilHit.AddComponent<TrackObstacle>();
+
+            var spawner = Object.FindObjectOfType<ObstacleSpawnController>();
+            spawner.middle = new GameObject("Middle").transform;
+            spawner.middle.position = new Vector3(5f, 8f, 0f);
+            spawner.leftCorner = new GameObject("LeftCorner").transform;
+            spawner.leftCorner.position = new Vector3(5f, 20f, 0f);
+            spawner.obstacles = new[] { rock };
+            spawner.Middle();
+            Engine.Frames(2);
+            var spawned = GameObject.Find("Rock(Clone)") ?? GameObject.Find("Rock");
+            Assert.Equal(new Vector3(5f, 8f, 0f), spawned.transform.position);
+            Assert.Empty(log.Got);
+
+            var camera = Camera.main.transform.position;
+            car.transform.position = spawned.transform.position;
+            Engine.Frames(2);
+            Assert.True(spawned.GetComponent<Animator>().GetBool("Hit"));
+            Assert.NotEqual(camera, Camera.main.transform.position);
+            Assert.Equal(new[] { "TakeDamage 1", "Deccel" }, log.Got);
+
+            spawner.obstacles = new[] { oil };
+            spawner.LeftCorner();
+            Engine.Frames(2);
+            car.transform.position = new Vector3(5f, 20f, 0f);
+            Engine.Frames(2);
+            Assert.Equal(new[] { "TakeDamage 1", "Deccel", "Oil", "Deccel2" }, log.Got);
+        }
     }
 }
