@@ -94,23 +94,28 @@ namespace CrossingSouls
         {
             if (_activeProfile is MenuInputProfile)
             {
-                _activeProfile = new MenuInputProfile(_incontrolInputModule, newLanguage);
+                DetachMenuInputProfile();
+                AttachMenuInputProfile();
             }
             else if (_activeProfile is PlayerInputProfile)
             {
-                _activeProfile = new PlayerInputProfile(_incontrolInputModule, newLanguage);
+                DetachPlayerInputProfile();
+                AttachPlayerInputProfile();
             }
             else if (_activeProfile is InventoryPauseInputProfile)
             {
-                _activeProfile = new InventoryPauseInputProfile(_incontrolInputModule, newLanguage);
+                DetachInventoryPauseInputProfile();
+                AttachInventoryPauseInputProfile();
             }
             else if (_activeProfile is ArcadeInputProfile)
             {
-                _activeProfile = new ArcadeInputProfile(_incontrolInputModule, newLanguage);
+                DetachArcadeInputProfile();
+                AttachArcadeInputProfile();
             }
             else if (_activeProfile is DialogueInputProfile)
             {
-                _activeProfile = new DialogueInputProfile(_incontrolInputModule, newLanguage);
+                DetachDialogueInputProfile();
+                AttachDialgueInputProfile();
             }
         }
 

@@ -47,6 +47,9 @@ namespace CrossingSouls
             
             // Apply settings on init
             Localization.Language = _currentSetting.Language;
+            brightnessContrastCamera.Brightness = _currentSetting.Brightness;
+            brightnessContrastCamera.Contrast = _currentSetting.Contrast;
+            Screen.SetResolution(Screen.width, Screen.height, _currentSetting.ScreenMode == Settings.ScreenModeEnum.Fullscreen);
             
             if(OnLanguageChange != null) OnLanguageChange(Language);
 
