@@ -9,8 +9,10 @@ namespace UnityEngine
         int m_Mask;
 
         // Stand-in's own table (the engine's project settings): layer index -> name. The host or a test may change it
-        // with SetLayerName.
+        // with SetLayerName; Engine.Reset restores it.
         static readonly string[] s_Names = DefaultNames();
+
+        static LayerMask() { Engine.Resetting += () => Array.Copy(DefaultNames(), s_Names, s_Names.Length); }
 
         static string[] DefaultNames()
         {

@@ -62,6 +62,7 @@ namespace Tests.Arcade
             input.AddComponent<InControlManager>();
             input.AddComponent<InControlInputModule>();
             Child(root.transform, "RealmManager").AddComponent<RealmManager>();
+            Child(root.transform, "Camera Effects").AddComponent<Colorful.BrightnessContrastGamma>();
             var sc = Child(root.transform, "SceneController").AddComponent<SceneController>();
             var loaderGo = Child(sc.transform, "SceneLoader");
             loaderGo.AddComponent<Canvas>();

@@ -44,6 +44,7 @@ namespace Tests.Dialogue
             input.AddComponent<InControlManager>();
             input.AddComponent<EventSystem>();
             input.AddComponent<InControlInputModule>();
+            new GameObject("Camera Effects").AddComponent<Colorful.BrightnessContrastGamma>().transform.SetParent(root.transform);
             var dm = new GameObject("Dialogue Manager");
             dm.transform.SetParent(root.transform);
             var controller = dm.AddComponent<DialogueSystemController>();

@@ -143,7 +143,7 @@ namespace Tests.World
         public static void PlayerInput()
         {
             GameManager gm = GameManager.Instance;
-            Set(gm, "_settingsController", new SettingsController(null));
+            Set(gm, "_settingsController", new SettingsController(new GameObject("Camera Effects").AddComponent<Colorful.BrightnessContrastGamma>()));
             var ic = new GameObject("InControl");
             ic.AddComponent<InControl.InControlManager>();
             var module = ic.AddComponent<InControl.InControlInputModule>();
