@@ -12,20 +12,20 @@ namespace Tests.Start
     public class StartTests : EngineTest
     {
         // Runs frames until the condition holds (at most the given seconds of game time).
-        static bool RunUntil(Func<bool> condition, float seconds = 30f)
+        internal static bool RunUntil(Func<bool> condition, float seconds = 30f)
         {
             for (int i = 0; i < seconds * 60 && !condition(); i++) Engine.Frame();
             return condition();
         }
 
-        static void Press(KeyCode key)
+        internal static void Press(KeyCode key)
         {
             Engine.SetKey(key, true);
             Engine.Frame();
             Engine.SetKey(key, false);
         }
 
-        static void BootToMainMenu()
+        internal static void BootToMainMenu()
         {
             Boot.Prepare();
             Boot.Start();
@@ -52,8 +52,8 @@ namespace Tests.Start
             Assert.Equal("New Game", EventSystem.current.currentSelectedGameObject.name);
         }
 
-        [Fact]
-        public void NewGameLoadsTheFirstLevelAndPlaysWithTheHeroThere()
+        // Boots, submits New Game, reads Charlie's loading-screen line, and runs until the game plays.
+        internal static void NewGame()
         {
             BootToMainMenu();
             var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
@@ -64,6 +64,12 @@ namespace Tests.Start
             Engine.Frames(120);
             Press(KeyCode.Space); // the line is read: the level's load goes on
             Assert.True(RunUntil(() => GameManager.State == GameManager.States.Playing));
+        }
+
+        [Fact]
+        public void NewGameLoadsTheFirstLevelAndPlaysWithTheHeroThere()
+        {
+            NewGame();
 
             Assert.Equal(Boot.FirstLevel, SceneManager.GetActiveScene().name);
             var hero = PlayerManager.Instance.ActiveCharacter;
