@@ -1,0 +1,104 @@
+using CinemaDirector;
+using CrossingSouls.GUI;
+using CrossingSouls.GUI.Inventory;
+using CrossingSouls.HUD;
+using Tests.Save;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Inventory
+{
+    /// <summary>Items and keys given and taken by a cutscene's events, in the booted game.</summary>
+    public class ItemEventTests : EngineTest
+    {
+        static Item NewItem(string name, int slot, bool stack = true)
+        {
+            var item = ScriptableObject.CreateInstance<Item>();
+            item.name = name;
+            item.nameCode = "_" + name;
+            item.stackeable = stack;
+            item.itemPosition = new ItemPosition(ItemPosition.TabsEnum.Inventary, slot);
+            return item;
+        }
+
+        // An event on the global track of the cutscene's director group.
+        static T Event<T>(Cutscene cutscene, float firetime) where T : TimelineItem
+        {
+            var group = cutscene.GetComponentInChildren<DirectorGroup>(true);
+            if (group == null) group = SaveKit.Child(cutscene.gameObject, "Director Group").AddComponent<DirectorGroup>();
+            var track = group.GetComponentInChildren<GlobalItemTrack>(true);
+            if (track == null) track = SaveKit.Child(group.gameObject, "Track").AddComponent<GlobalItemTrack>();
+            var item = SaveKit.Child(track.gameObject, typeof(T).Name).AddComponent<T>();
+            item.Firetime = firetime;
+            return item;
+        }
+
+        [Fact]
+        public void A_cutscene_gives_an_item_and_a_key_with_toasts_then_takes_the_item_back()
+        {
+            SaveKit.Boot();
+            SaveKit.NewGame();
+            var go = new GameObject("Cutscene");
+            go.SetActive(false);
+            var cutscene = go.AddComponent<Cutscene>();
+            cutscene.Duration = 1f;
+            var bat = NewItem("Bat", 0);
+            var key = NewItem("GoldKey", 3);
+            var give = Event<AddItem>(cutscene, 0.1f);
+            give.item = bat;
+            var giveKey = Event<AddItem>(cutscene, 0.2f);
+            giveKey.item = key;
+            var take = Event<RemoveItem>(cutscene, 0.5f);
+            take.item = bat;
+            go.SetActive(true);
+            var toasts = HUDController.EventNotification.panel;
+            int before = toasts.childCount;
+
+            cutscene.Play();
+            Engine.Frames(9);
+            var batSlot = GUIController.InventaryController.GetSlot<ItemSlot>(0, 0);
+            Assert.Equal(bat, batSlot.Item);
+            Assert.Equal(before + 1, toasts.childCount);
+            Engine.Frames(10);
+            var keySlot = GUIController.InventaryController.GetSlot<KeySlot>(0, 3);
+            Assert.Equal(key, keySlot.Item);
+            Assert.Same(keySlot, GUIController.Dpad.gold.ItemLink);
+            Assert.Equal(before + 2, toasts.childCount);
+
+            Engine.Frames(30);
+            Assert.Null(batSlot.Item);
+            Assert.Equal(0, batSlot.Quantity);
+            Assert.Equal(key, keySlot.Item);
+        }
+
+        [Fact]
+        public void A_cutscene_item_with_a_popup_waits_for_the_popup_to_close()
+        {
+            SaveKit.Boot();
+            SaveKit.NewGame();
+            var go = new GameObject("Cutscene");
+            go.SetActive(false);
+            var cutscene = go.AddComponent<Cutscene>();
+            cutscene.Duration = 1f;
+            var bat = NewItem("Bat", 0);
+            var give = Event<AddItem>(cutscene, 0.1f);
+            give.item = bat;
+            give.usePopup = true;
+            go.SetActive(true);
+
+            cutscene.Play();
+            Engine.Frames(20);
+            var popup = GUIController.PopupNotification;
+            Assert.Equal("_Bat", popup.name.text);
+            Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
+            float paused = cutscene.RunningTime;
+            Engine.Frames(30);
+            Assert.Equal(paused, cutscene.RunningTime);
+
+            popup.Hide(false);
+            Assert.Equal(GameManager.States.Playing, GameManager.State);
+            Engine.Frames(30);
+            Assert.True(cutscene.RunningTime > paused);
+        }
+    }
+}
