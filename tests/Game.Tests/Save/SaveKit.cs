@@ -453,18 +453,30 @@ namespace Tests.Save
 
         /// <summary>
         /// The host's boot, its assets completed where the save reaches them (the level's SceneInfo, the GUI's four
-        /// inventory tabs, the HUD's toast prefab, the heroes' three hearts, the dialogue database as a Resources
+        /// inventory tabs, the HUD's toast prefab, the heroes' three hearts and their tagged interactive area, the dialogue database as a Resources
         /// asset), to the main menu.
         /// </summary>
-        public static void Boot()
+        public static void Boot(Action inLevel = null, Action prefabs = null)
         {
             global::Boot.Prepare();
             var level = Engine.SceneBuilders[global::Boot.FirstLevel];
-            Engine.SceneBuilders[global::Boot.FirstLevel] = () => { level(); new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 1; };
+            Engine.SceneBuilders[global::Boot.FirstLevel] = () =>
+            {
+                level();
+                new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 1;
+                if (inLevel != null) inLevel();
+            };
+            if (prefabs != null) prefabs();
             AddTabs(((GameObject)Engine.Assets["UI/GUI"]).GetComponentInChildren<InventoryController>(true));
             Toasts(((GameObject)Engine.Assets["UI/HUD"]).GetComponentInChildren<EventNotification>(true));
-            foreach (var hp in ((GameObject)Engine.Assets["Characters/Player/Characters"]).GetComponentsInChildren<CharacterHealth>(true))
+            var characters = (GameObject)Engine.Assets["Characters/Player/Characters"];
+            foreach (var hp in characters.GetComponentsInChildren<CharacterHealth>(true))
                 Set(hp, "_totalHealth", 3f);
+            LayerMask.SetLayerName(9, "InteractiveArea");
+            var area = characters.transform.Find("InteractiveArea").gameObject;
+            area.tag = "Player";
+            area.layer = 9;
+            area.GetComponent<CircleCollider2D>().isTrigger = true;
             global::Boot.Start();
             MainMenu();
             Engine.Assets["DialogueDatabases/Crossing Souls"] = DialogueManager.Instance.initialDatabase;

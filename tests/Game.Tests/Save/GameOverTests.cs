@@ -1,0 +1,68 @@
+using CrossingSouls;
+using CrossingSouls.GUI;
+using CrossingSouls.Player;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Save
+{
+    /// <summary>An autosave point, then death: the game-over menu's Continue loads the autosave (booted game).</summary>
+    public class GameOverTests : EngineTest
+    {
+        static Vector2 HeroAt() { return PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position; }
+
+        // The GUI prefab's game-over menu as the prefab holds it: active, its menu with Continue and Exit hooked.
+        static void CompleteGameOver()
+        {
+            var gom = ((GameObject)Engine.Assets["UI/GUI"]).GetComponentInChildren<GameOverMenu>(true);
+            var menu = SaveKit.Child(gom.panel, "Menu");
+            var cont = SaveKit.TriggerButton(menu, "Continue");
+            cont.onClick.AddPersistentListener(gom.Continue);
+            SaveKit.TriggerButton(menu, "Exit").onClick.AddPersistentListener(gom.Exit);
+            menu.SetActive(false);
+            gom.gameOverMenu = menu;
+            gom.musicAudioSource = gom.gameObject.AddComponent<AudioSource>();
+            gom.panel.SetActive(false);
+            gom.gameObject.SetActive(true);
+        }
+
+        [Fact]
+        public void Continue_after_death_starts_again_at_the_autosave_point()
+        {
+            Vector3 point = new Vector3(9f, 6.4f, 0f);
+            SaveKit.Boot(() =>
+            {
+                var go = new GameObject("AutoCheckPoint");
+                go.SetActive(false);
+                go.transform.position = point;
+                var cp = go.AddComponent<AutoCheckPoint>();
+                SaveKit.Set(cp, "_uniqueID", "lv01-Auto");
+                go.GetComponent<BoxCollider2D>().size = new Vector2(1f, 4f);
+                go.GetComponent<BoxCollider2D>().isTrigger = true;
+                go.SetActive(true);
+            }, CompleteGameOver);
+            SaveKit.NewGame();
+
+            Engine.SetKey(KeyCode.D, true);
+            Assert.True(SaveKit.RunUntil(() => GameManager.SerializedManager.ExistAutoSave(), 3f));
+            Engine.Frames(60);
+            Engine.SetKey(KeyCode.D, false);
+            Vector2 away = HeroAt();
+            Assert.True(away.x > point.x + 0.5f);
+
+            PlayerManager.Instance.ActiveCharacter.CharacterHealth.SetCurrentHealth(0f);
+            var gom = GUIController.GameOverMenu;
+            Assert.True(SaveKit.RunUntil(() => gom.gameOverMenu.activeSelf && EventSystem.current.currentSelectedGameObject != null, 10f));
+            Assert.Equal(GameManager.States.GameOver, GameManager.State);
+            Assert.True(gom.gameOverMenu.transform.GetChild(0).GetComponent<Button>().interactable);
+
+            SaveKit.Press(KeyCode.Return);
+            Assert.True(SaveKit.RunUntil(() => GameManager.State == GameManager.States.Playing, 15f));
+            Engine.Frames(30);
+            Assert.True(HeroAt().x < away.x - 0.3f, "hero at " + HeroAt() + ", left at " + away);
+            Assert.Equal(3f, PlayerManager.Instance.ActiveCharacter.CharacterHealth.CurrentHealth);
+        }
+    }
+}
