@@ -81,5 +81,24 @@ namespace Tests.Dialogue
             Assert.Equal(1f, animator.GetLayerWeight(1));
             Assert.Contains(logs, l => l.StartsWith("Error") && l.Contains("\"Dancing\""));
         }
+        [Fact]
+        public void MansionTeleportClip_plays_the_elevator_once_through_the_objects_group()
+        {
+            Game(GameManager.States.InGameCutscene);
+            var clip = AudioClip.Create("elevator", 44100, 1, 44100, false);
+            Engine.Assets["Sound/(mansion)elevator_mechanism_002_wide_EDIT"] = clip;
+            var mixer = new UnityEngine.Audio.AudioMixer("SFX");
+            var objects = mixer.AddGroup("Master/Objects");
+            Set(CrossingSouls.Audio.AudioManager.Instance, "_sfxMixer", mixer);
+
+            Say("MansionTeleportClip()");
+            Engine.Frames(3);
+            var played = System.Array.FindAll(Resources.FindObjectsOfTypeAll<AudioSource>(), a => a.clip == clip);
+            Assert.Single(played);
+            Assert.True(played[0].isPlaying);
+            Assert.Same(objects, played[0].outputAudioMixerGroup);
+            Engine.Frames(60);
+            Assert.True(played[0] == null);                                 // gone once the clip has played
+        }
     }
 }
