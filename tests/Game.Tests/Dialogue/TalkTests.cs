@@ -205,5 +205,31 @@ namespace Tests.Dialogue
             Engine.Frames(30);
             Assert.DoesNotContain(proCamera.CameraTargets, t => t.TargetTransform == ui.dialogue.panel.transform);
         }
+        [Fact]
+        public void Zone_ignores_an_airborne_player_and_a_game_not_in_play()
+        {
+            var controller = Game(GameManager.States.Playing);
+            var ui = Window<CSUIDialogue>("Cutscene UI");
+            controller.GetComponent<DialogueSelector>().cutscene = ui.gameObject;
+            var db = Database("Town");
+            Entry(Conversation(db, 92, "Kevin/Talk"), 1, 2, "Hi there!", 0);
+            DialogueManager.AddDatabase(db);
+            var chris = Hero(new Vector2(-5f, 0f));
+            Npc("Kevin", new Vector2(3f, 0f), "Kevin/Talk").trigger = CSConversationTrigger.DialogueTriggerEventEnum.OnTriggerEnter;
+            Engine.Frames(2);
+
+            State(chris.CharacterController, CSCharacterController.States.InAir);
+            chris.Parent.transform.position = new Vector3(2f, 0f, 0f);
+            Engine.Frames(2);
+            Assert.False(DialogueManager.IsConversationActive);
+
+            chris.Parent.transform.position = new Vector3(-5f, 0f, 0f);
+            Engine.Frames(2);
+            State(chris.CharacterController, CSCharacterController.States.Grounded);
+            State(GameManager.Instance, GameManager.States.InGameCutscene);
+            chris.Parent.transform.position = new Vector3(2f, 0f, 0f);
+            Engine.Frames(2);
+            Assert.False(DialogueManager.IsConversationActive);
+        }
     }
 }
