@@ -10,18 +10,18 @@ public class LoadSceneByQuestOnState : BaseOnState
 	public string quest;
 	public List<QuestStateToLevel> statesToLevel;
 
-	public string GetLevelByState(string quest)
+	public TeleportInfo GetLevelByState(string quest)
 	{
 		QuestState qs = QuestLog.GetQuestState(quest);
-		return statesToLevel.Find(x => x.state == qs).teleportInfo.teleportDestination;
+		return statesToLevel.Find(x => x.state == qs).teleportInfo;
 	}
 
 	protected override void Execute()
 	{
 		if(_collider2D.CompareTag("Player") && GameManager.RealmManager.ActiveRealm == Realms.Living)
 		{
-			string goToLevel = this.GetLevelByState(quest);
-			GameManager.SceneController.LoadLevel(goToLevel, false, GameManager.States.Playing);
+			TeleportInfo goToLevel = this.GetLevelByState(quest);
+			GameManager.SceneController.LoadLevelByID(goToLevel.teleportDestination, goToLevel.onlySceneName, false);
 		}
 	}
 }

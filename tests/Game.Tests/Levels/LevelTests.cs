@@ -1,0 +1,143 @@
+using System.Collections.Generic;
+using CrossingSouls;
+using CrossingSouls.Audio;
+using CrossingSouls.Player;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static Tests.Start.StartTests;
+
+namespace Tests.Levels
+{
+    /// <summary>Realm switching, level loads by door or quest, on the booted game.</summary>
+    public class LevelTests : EngineTest
+    {
+        const string Second = "lv02";
+
+        // The Main Camera's Duat overlay, as the level's camera prefab holds it, in its idle state.
+        static DuatCamera AddDuatCamera()
+        {
+            var go = new GameObject("DuatCamera");
+            go.SetActive(false);
+            go.transform.SetParent(Camera.main.transform, false);
+            var animator = go.AddComponent<Animator>();
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Duat OFF", new AnimationClip { name = "Duat OFF", length = 0.5f });
+            animator.runtimeAnimatorController = controller;
+            go.AddComponent<AudioSource>();
+            var cam = go.AddComponent<DuatCamera>();
+            go.SetActive(true);
+            animator.Play("Duat OFF");
+            return cam;
+        }
+
+        // The second level: a door (TeleportObject) whose origin is "fromFirst", with its exit point.
+        static void AddSecondLevel()
+        {
+            // The scene's entry in the audio data asset (music, ambience, snapshots).
+            var data = Save.SaveKit.Get(AudioManager.Instance, "sceneAudiosData");
+            var list = (List<SceneAudioInfo>)Save.SaveKit.Get(data, "_audioInfos");
+            var info = new SceneAudioInfo(Second);
+            Save.SaveKit.Set(info, "_music", new AudioClip { name = Second + " music" });
+            Save.SaveKit.Set(info, "_ambience", new AudioClip { name = Second + " ambience" });
+            list.Add(info);
+            Engine.SceneBuilders[Second] = () =>
+            {
+                var cam = new GameObject("Main Camera", typeof(Camera), typeof(Com.LuisPedroFonseca.ProCamera2D.ProCamera2D));
+                cam.tag = "MainCamera";
+                var door = new GameObject("Door");
+                door.AddComponent<BoxCollider2D>().isTrigger = true;
+                var t = door.AddComponent<TeleportObject>();
+                t.originName = "fromFirst";
+                t.level = 1;
+                t.exitViewDirection = ViewingDirections.Down;
+                var exit = new GameObject("ExitPoint").transform;
+                exit.SetParent(door.transform, false);
+                door.transform.position = new Vector3(3f, 9f, 0f);
+                exit.localPosition = new Vector3(0f, -1f, 0f);
+            };
+        }
+
+        // The hero's interactive area as the player prefab tags it.
+        static Vector3 HeroAt()
+        {
+            var parent = PlayerManager.Instance.ActiveCharacter.Parent;
+            parent.InteractiveArea.gameObject.tag = "Player";
+            parent.InteractiveArea.gameObject.layer = LayerMask.NameToLayer("InteractiveArea");
+            return parent.InteractiveArea.transform.position;
+        }
+
+        static T Trigger<T>(Vector3 at) where T : BaseOnState
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            go.transform.position = at;
+            var box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(2f, 2f);
+            var t = go.AddComponent<T>();
+            t.onState = BaseOnState.States.OnTriggerEnter2D;
+            return t;
+        }
+
+        [Fact]
+        public void ToggleDuatSwitchesRealmAndWaitsForTheCameraClip()
+        {
+            NewGame();
+            var cam = AddDuatCamera();
+            PlayerManager.Instance.HasDuatStone = true;
+
+            Press(KeyCode.Tab);
+            Assert.Equal(Realms.Duat, GameManager.RealmManager.ActiveRealm);
+            Assert.True(cam.Animator.GetBool("IsDuat"));
+            Press(KeyCode.Tab); // the camera's clip still runs: no switch
+            Assert.Equal(Realms.Duat, GameManager.RealmManager.ActiveRealm);
+            Engine.Frames(60);
+            Press(KeyCode.Tab);
+            Assert.Equal(Realms.Living, GameManager.RealmManager.ActiveRealm);
+            Assert.False(cam.Animator.GetBool("IsDuat"));
+        }
+
+        [Fact]
+        public void DoorLoadsTheDestinationLevelAndPutsTheHeroAtItsExit()
+        {
+            NewGame();
+            AddSecondLevel();
+            var door = Trigger<Teleport>(HeroAt() + new Vector3(3f, 0f, 0f));
+            door.teleportInfo = new TeleportInfo { sceneName = "Assets/Levels/" + Second, teleportDestination = "fromFirst" };
+            door.gameObject.SetActive(true);
+            Engine.Frames(2);
+            Assert.Equal(Boot.FirstLevel, SceneManager.GetActiveScene().name); // not reached yet
+
+            door.transform.position = HeroAt();
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.Loading, 2f));
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.Playing));
+            Assert.Equal(Second, SceneManager.GetActiveScene().name);
+            var parent = PlayerManager.Instance.ActiveCharacter.Parent;
+            Vector2 exit = GameObject.Find("ExitPoint").transform.position;
+            Assert.True(Vector2.Distance(exit, parent.PlayerWorldPosition.ShadowTransform.position) < 1f);
+            Assert.Equal(ViewingDirections.Down.GetViewingDirectionVector(), parent.LastViewDirection);
+        }
+
+        [Fact]
+        public void QuestTriggerLoadsTheLevelOfTheQuestsStateAtItsDoor()
+        {
+            NewGame();
+            AddSecondLevel();
+            QuestLog.SetQuestState("Door quest", QuestState.Active);
+            var t = Trigger<LoadSceneByQuestOnState>(HeroAt() + new Vector3(3f, 0f, 0f));
+            t.quest = "Door quest";
+            t.statesToLevel = new List<QuestStateToLevel>
+            {
+                new QuestStateToLevel { state = QuestState.Active, teleportInfo = new TeleportInfo { sceneName = "Levels/" + Second, teleportDestination = "fromFirst" } },
+            };
+            t.gameObject.SetActive(true);
+            Engine.Frames(2);
+            t.transform.position = HeroAt();
+            Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == Second && GameManager.State == GameManager.States.Playing));
+            Vector2 exit = GameObject.Find("ExitPoint").transform.position;
+            Assert.True(Vector2.Distance(exit, PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position) < 1f);
+        }
+    }
+}
