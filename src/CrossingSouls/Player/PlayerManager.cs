@@ -28,7 +28,7 @@ namespace CrossingSouls.Player
 			{
 				if (_activeCharacter != value)
 				{
-					if (_activeCharacter.Parent.Realm != value.Parent.Realm)
+					if (_activeCharacter != null && _activeCharacter.Parent.Realm != value.Parent.Realm)
 						_activeCharacter.CharacterController.ResetControllerStatus();
 					_activeCharacter = HandleSwapLogic(value);
 					_activeCharacter.Parent.PlayerWorldPosition.UpdateSpriteTransform(_activeCharacter.transform.Find("Sprite"));
@@ -557,6 +557,7 @@ namespace CrossingSouls.Player
 			_currentConectedCharacter = _lastGhost = null;
 			transform.position = new Vector3(-10, -10, 0);
 			_hasDuatStone = config.hasDuatStone;
+			_canSwitchLivings = config.canSwitch;
 			if (_livingCharacters != null)
 			{
 				_livingCharacters.AvailableCharacters.ForEach(x => x.gameObject.SetActive(false));
