@@ -115,7 +115,7 @@ public class EnemyDamage : MonoBehaviour
     {
         return ((cancelAttack
                 || _FSMStateWhenDamaged != "Attack")
-                && CurrentHealth > 0);
+                && CurrentHealth >= 0);
     }
 
     protected virtual void HandleDamage(AttackInfo attackInfo)

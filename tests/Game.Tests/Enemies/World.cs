@@ -84,7 +84,7 @@ namespace Tests.Enemies
             col.AddComponent<CircleCollider2D>().radius = .1f;
             var sprite = new GameObject("Sprite");
             sprite.transform.SetParent(root.transform, false);
-            sprite.AddComponent<SpriteRenderer>();
+            sprite.AddComponent<SpriteRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
             root.AddComponent<ObjectWorldPosition>();
             root.AddComponent<CSRigidbody>();
             root.GetComponent<Rigidbody2D>().isKinematic = true; // CSRigidbody does the moving

@@ -1,0 +1,129 @@
+using System.Reflection;
+using CrossingSouls;
+using CrossingSouls.Combat;
+using CrossingSouls.Entity;
+using CrossingSouls.Entity.Enemies;
+using CrossingSouls.HUD;
+using NodeCanvas.Framework;
+using NodeCanvas.StateMachines;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Enemies
+{
+    public class EnemyTests : EngineTest
+    {
+        const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        // The scene's part: the game playing in the Living realm, the HUD with its enemy health bar.
+        internal static EnemyHealth Level()
+        {
+            var gm = World.Playing();
+            var realm = new GameObject("RealmManager").AddComponent<RealmManager>();
+            realm.transform.SetParent(gm.transform);
+            typeof(GameManager).GetField("_realmManager", Private).SetValue(gm, realm);
+            World.Map(10, 6);
+            var hud = new GameObject("HUD").AddComponent<HUDController>();
+            var bar = new GameObject("EnemyHealth").AddComponent<EnemyHealth>();
+            bar.transform.SetParent(hud.transform);
+            bar.panel = new GameObject("Panel").AddComponent<RectTransform>();
+            bar.name = new GameObject("Name").AddComponent<Text>();
+            bar.health = new GameObject("Slider").AddComponent<Slider>();
+            typeof(HUDController).GetField("_enemyHealth", Private).SetValue(hud, bar);
+            return bar;
+        }
+
+        // An enemy prefab's hierarchy as the level holds it, with its FSM graph and blackboard.
+        internal static EnemyManager Enemy(Vector2 at, float health)
+        {
+            var go = World.Entity("Skeleton", at, LayerMask.NameToLayer("Enemy"), typeof(Animator), typeof(EnemyRealm),
+                typeof(EnemyController), typeof(EnemyAnimation), typeof(EnemyAudio), typeof(EnemyFXs), typeof(Blackboard),
+                typeof(FSMOwner), typeof(EnemyManager), typeof(EnemyDamage));
+            go.tag = "Enemy";
+            var sfx = new GameObject("SFX");
+            sfx.transform.SetParent(go.transform, false);
+            sfx.AddComponent<AudioSource>();
+            var area = new GameObject("DamageArea");
+            area.layer = LayerMask.NameToLayer("DamageArea");
+            area.transform.SetParent(go.transform, false);
+            area.AddComponent<AudioSource>();
+            area.AddComponent<BoxCollider2D>().size = new Vector2(.4f, .6f);
+            typeof(EnemyFXs).GetField("hitEffectPrefabs", Private).SetValue(go.GetComponent<EnemyFXs>(), new GameObject[0]);
+            var bb = go.GetComponent<Blackboard>();
+            bb.AddVariable("Health", health);
+            bb.AddVariable("Enemy Name", "Skeleton");
+            var fsm = (FSM)go.GetComponent<FSMOwner>().graph;
+            fsm.primeNode = fsm.AddNode<FSMState>("Idle");
+            fsm.AddNode<FSMState>("Attack");
+            go.SetActive(true);
+            return go.GetComponent<EnemyManager>();
+        }
+
+        // A player's hit reaching the enemy's damage area, as the player's weapon sends it.
+        internal static AttackInfo Hit(EnemyManager enemy, float damage)
+        {
+            var player = World.Entity("Player", enemy.ObjectWorldPosition.CurrentPosition - Vector2.right, 0);
+            player.SetActive(true);
+            var hit = new AttackInfo(player.GetComponent<ObjectWorldPosition>(), damage) { AttackDirection = Vector2.right };
+            enemy.DamageArea.SendMessageUpwards("TakeDamage", hit);
+            return hit;
+        }
+
+        [Fact]
+        public void AHitEnemyPausesItsAIAndResumesItThenDiesOnTheLastHitAndFadesOut()
+        {
+            var bar = Level();
+            var enemy = Enemy(World.Center(4, 2), 3f);
+            Engine.Frames(2);
+            Assert.True(enemy.AI.isRunning);
+            int killed = 0;
+            enemy.OnEnemyKilled += e => killed++;
+
+            Hit(enemy, 1f);
+            Assert.Equal(2f, enemy.EnemyDamage.CurrentHealth);
+            Assert.False(enemy.AI.isRunning);
+            Assert.Equal(2f, bar.health.value);
+            Engine.Frames(3);
+            Assert.True(enemy.AI.isRunning);
+
+            Hit(enemy, 5f);
+            Assert.Equal(0f, enemy.EnemyDamage.CurrentHealth);
+            Assert.Equal(1, killed);
+            Assert.True(enemy.enemyKilled);
+            Assert.True(enemy.EnemyAnimation.Animator.GetBool("Dead"));
+            Assert.False(enemy.Collider.enabled);
+            Engine.Frames(5);
+            Assert.False(enemy.AI.isRunning); // a dead enemy's AI stays off
+            Hit(enemy, 1f);
+            Assert.Equal(1, killed);
+
+            Engine.Frames(60 * 9);
+            Assert.False(enemy.gameObject.activeSelf);
+        }
+    
+
+        [Fact]
+        public void TheGameStateTurnsEnemyAIOffAndOnButNotForADeadEnemy()
+        {
+            Level();
+            var enemy = Enemy(World.Center(4, 2), 3f);
+            var dead = Enemy(World.Center(6, 2), 1f);
+            Engine.Frames(2);
+            Hit(dead, 1f);
+
+            // The game's state machine changing state: its broadcast (the states' own enter/exit are not under test).
+            var changed = typeof(GameManager).GetMethod("StateChanged", Private);
+            System.Action<GameManager.States> ChangeState = st => changed.Invoke(GameManager.Instance, new object[] { st });
+            ChangeState(GameManager.States.InGameCutscene);
+            Assert.False(enemy.AI.isRunning);
+            Assert.True(enemy.Collider.enabled);
+            ChangeState(GameManager.States.Playing);
+            Assert.True(enemy.AI.isRunning);
+            Assert.False(dead.AI.isRunning);
+            ChangeState(GameManager.States.GameOver);
+            Assert.False(enemy.AI.isRunning);
+            Assert.False(enemy.Collider.enabled);
+        }
+    }
+}
