@@ -125,5 +125,60 @@ namespace Tests.Enemies
             Assert.False(enemy.AI.isRunning);
             Assert.False(enemy.Collider.enabled);
         }
+    
+
+        static GameObject ProjectilePrefab()
+        {
+            var go = World.Entity("Bullet", Vector2.zero, 0, typeof(Projectile), typeof(DisableGameObjectAfterSeconds));
+            go.GetComponent<DisableGameObjectAfterSeconds>().seconds = 5f;
+            go.GetComponent<Projectile>().autoDisableTime = 0f;
+            typeof(Projectile).GetField("ignoreTags", Private).SetValue(go.GetComponent<Projectile>(), "");
+            return go;
+        }
+
+        // The enemy's "Combat/RangedWeapon" with one shooting behaviour asset.
+        static EnemyShooting RangedWeapon(EnemyManager enemy, EnemyShootingBehaviour behaviour)
+        {
+            var combat = new GameObject("Combat");
+            combat.transform.SetParent(enemy.transform, false);
+            var weapon = new GameObject("RangedWeapon");
+            weapon.SetActive(false);
+            weapon.transform.SetParent(combat.transform, false);
+            var fire = new GameObject("FirePoint");
+            fire.transform.SetParent(weapon.transform, false);
+            var shooting = weapon.AddComponent<EnemyShooting>();
+            shooting.ignoreAnimation = true;
+            shooting.shootBehaviours = new System.Collections.Generic.List<ShootBehaviour> { new ShootBehaviour { behaviour = behaviour, firePoint = fire.transform } };
+            weapon.SetActive(true);
+            return shooting;
+        }
+
+        [Fact]
+        public void TheCircleShooterParksItsRingWhileAimingAndReleasesItWhenItShoots()
+        {
+            Level();
+            var enemy = Enemy(World.Center(5, 3), 3f);
+            var circle = ScriptableObject.CreateInstance<EnemyShootingBehaviourCircle>();
+            circle.projectilePrefab = ProjectilePrefab();
+            circle.projectileSpeed = 2f;
+            typeof(EnemyShootingBehaviourCircle).GetField("bulletNum", Private).SetValue(circle, 4);
+            typeof(EnemyShootingBehaviourCircle).GetField("gapAngle", Private).SetValue(circle, 90f);
+            var shooting = RangedWeapon(enemy, circle);
+            var target = new GameObject("Target").transform;
+            target.position = World.Center(8, 3);
+            Engine.Frame();
+
+            // The FSM graph's calls: Aim, then Shoot.
+            shooting.StartCoroutine(shooting.Aim(target, .2f));
+            Engine.Frames(30);
+            var bullets = Object.FindObjectsOfType<Projectile>();
+            Assert.Equal(4, bullets.Length);
+            Assert.All(bullets, b => Assert.Equal(Vector2.zero, b.GetComponent<CSRigidbody>().Velocity));
+
+            shooting.StartCoroutine(shooting.Shoot());
+            Engine.Frame();
+            Assert.All(bullets, b => Assert.Equal(2f, b.GetComponent<CSRigidbody>().Velocity.magnitude, 3));
+            Assert.All(bullets, b => Assert.True(b.GetComponent<DisableGameObjectAfterSeconds>().enabled));
+        }
     }
 }
