@@ -35,11 +35,12 @@ namespace Tests.Enemies
         }
 
         // An enemy prefab's hierarchy as the level holds it, with its FSM graph and blackboard.
-        internal static EnemyManager Enemy(Vector2 at, float health)
+        internal static EnemyManager Enemy(Vector2 at, float health, System.Type extra = null)
         {
             var go = World.Entity("Skeleton", at, LayerMask.NameToLayer("Enemy"), typeof(Animator), typeof(EnemyRealm),
                 typeof(EnemyController), typeof(EnemyAnimation), typeof(EnemyAudio), typeof(EnemyFXs), typeof(Blackboard),
                 typeof(FSMOwner), typeof(EnemyManager), typeof(EnemyDamage));
+            if (extra != null) go.AddComponent(extra);
             go.tag = "Enemy";
             var sfx = new GameObject("SFX");
             sfx.transform.SetParent(go.transform, false);
