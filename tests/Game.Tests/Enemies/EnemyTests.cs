@@ -181,5 +181,36 @@ namespace Tests.Enemies
             Assert.All(bullets, b => Assert.Equal(2f, b.GetComponent<CSRigidbody>().Velocity.magnitude, 3));
             Assert.All(bullets, b => Assert.True(b.GetComponent<DisableGameObjectAfterSeconds>().enabled));
         }
+    
+
+        [Fact]
+        public void TheRadarTurnsTheWayItIsSetAndSpotsThePlayerInItsCone()
+        {
+            Level();
+            var enemy = Enemy(World.Center(5, 3), 3f);
+            enemy.GetComponent<Blackboard>().AddVariable("PlayerSpotted", false);
+            var hero = Tests.World.WorldKit.MakeHero(World.Center(8, 3));
+            var go = new GameObject("Radar");
+            go.SetActive(false);
+            go.transform.SetParent(enemy.transform, false);
+            go.AddComponent<SpriteRenderer>();
+            var radar = go.AddComponent<EnemyCircleRadar>();
+            Tests.World.WorldKit.Set(radar, "speed", 90f);
+            Tests.World.WorldKit.Set(radar, "inverse", true);
+            Tests.World.WorldKit.Set(radar, "tk2dLayer", "Wall");
+            go.SetActive(true);
+            Engine.Frame();
+
+            float before = go.transform.eulerAngles.z;
+            Engine.Frame();
+            float turned = Mathf.DeltaAngle(before, go.transform.eulerAngles.z);
+            Assert.True(turned < 0f, "turned " + turned);
+            Assert.False(enemy.AI.blackboard.GetValue<bool>("PlayerSpotted"));
+
+            hero.transform.position = enemy.ObjectWorldPosition.CurrentPosition + new Vector2(0f, .2f);
+            Engine.Frames(260);
+            Assert.True(enemy.AI.blackboard.GetValue<bool>("PlayerSpotted"));
+            Assert.Equal(90f, go.transform.eulerAngles.z, 1);
+        }
     }
 }
