@@ -84,5 +84,27 @@ namespace Tests.Cutscenes
             Assert.InRange(point.position.x, 4.5f, 5.5f);
             Assert.InRange(point.position.y, -2.2f, -1.8f);
         }
+    
+        [Fact]
+        public void TimedInfluenceShowsTheInfluenceForItsSpanAndShrinksItBeforeTheEnd()
+        {
+            var area = new GameObject("Influence");
+            var influence = area.AddComponent<ProCamera2DTriggerInfluence>();
+            influence.InfluenceSmoothness = 0.25f;
+            var cutscene = NewCutscene("Cutscene", 2f);
+            Global<TimedInfluence>(cutscene, 0.2f, 1f).influence = influence;
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(2);
+            Assert.False(area.activeSelf);          // hidden until its fire time
+            Engine.Frames(30);
+            Assert.True(area.activeSelf);
+            Assert.Equal(1f, area.transform.localScale.x);
+            Engine.Frames(30);                      // 1.0 s: inside the last 0.25 s it shrinks
+            Assert.True(area.transform.localScale.x < 1f);
+            Engine.Frames(20);
+            Assert.False(area.activeSelf);
+        }
     }
 }

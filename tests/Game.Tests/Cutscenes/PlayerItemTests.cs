@@ -79,5 +79,21 @@ namespace Tests.Cutscenes
             Engine.Frames(8);
             Assert.False(pm.gameObject.activeSelf);
         }
+    
+        [Fact]
+        public void ConnectToRealmSwitchesTheActiveRealmAndTheCutsceneSwitchesItBack()
+        {
+            PlayingGame();
+            var cutscene = NewCutscene("Cutscene", 0.5f);
+            Global<ConnectToRealm>(cutscene, 0.1f).connectTo = Realms.Duat;
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(10);
+            Assert.Equal(Realms.Duat, GameManager.RealmManager.ActiveRealm);
+            Engine.Frames(30);
+            Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
+            Assert.Equal(Realms.Living, GameManager.RealmManager.ActiveRealm);
+        }
     }
 }
