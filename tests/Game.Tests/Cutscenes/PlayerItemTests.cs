@@ -95,5 +95,33 @@ namespace Tests.Cutscenes
             Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
             Assert.Equal(Realms.Living, GameManager.RealmManager.ActiveRealm);
         }
+    
+        [Fact]
+        public void ChangeCharacterMakesTheCameraFollowAndSnapToTheNewCharactersSprite()
+        {
+            PlayingGame();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Boot.FirstLevel); // a level: camera, tile map, intro
+            Engine.Frames(90);
+            var camera = Camera.main.GetComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
+            Assert.NotNull(GameManager.CSCamera);
+            var cutscene = NewCutscene("Cutscene", 1f);
+            var add = Global<AddCharacter>(cutscene, 0.1f);
+            add.realm = Realms.Duat;
+            add.character = CharacterNames.Chris;
+            Global<ConnectToRealm>(cutscene, 0.1f).connectTo = Realms.Duat;
+            var change = Global<ChangeCharacter>(cutscene, 0.2f);
+            change.realm = Realms.Duat;
+            change.character = CharacterNames.Chris;
+            PlayerManager.Instance.DuatCharacters.transform.position = new Vector3(12f, -3f, 0f);
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(16);
+            var active = PlayerManager.Instance.ActiveCharacter;
+            Assert.Same(PlayerManager.Instance.DuatCharacters, active.Parent);
+            var sprite = active.Parent.PlayerWorldPosition.SpriteTransform;
+            Assert.Same(sprite, Assert.Single(camera.CameraTargets).TargetTransform);
+            Assert.Equal(sprite.position.x, camera.transform.position.x, 1);
+        }
     }
 }
