@@ -120,5 +120,36 @@ namespace Tests.Cutscenes
             Engine.Frames(35);
             Assert.Equal(GameManager.States.Playing, GameManager.State);
         }
+    
+        [Fact]
+        public void AnOnStartTriggerPlaysWhenItStartsAndOneNotOnlyOnceReplaysOnEachEntry()
+        {
+            BootedManagers();
+            var cutscene = NewCutscene("Intro", 0.2f);
+            cutscene.gameObject.AddComponent<CutsceneCrossingSouls>();
+            var onStart = cutscene.gameObject.AddComponent<CutsceneTrigger2D>();
+            onStart.startMethod = StartMethod.OnStart;
+            onStart.cutscene = cutscene;
+            onStart.onFinished = GameManager.States.Saving;
+            Set(onStart, "_uniqueID", "intro");
+            cutscene.gameObject.SetActive(true);
+            Engine.Frames(2);
+            Assert.Equal(Cutscene.CutsceneState.Playing, cutscene.State);
+            Engine.Frames(20);
+            Assert.Equal(GameManager.States.Saving, GameManager.State);
+
+            var trigger = Zone<CutsceneTrigger2D>(out var again, out _);
+            trigger.onlyOnce = false;
+            var player = Player(Realms.Living);
+            for (int i = 0; i < 2; i++)
+            {
+                player.position = Vector3.zero;
+                Engine.Frames(3);
+                Assert.Equal(Cutscene.CutsceneState.Playing, again.State);
+                player.position = new Vector3(10f, 0f, 0f);
+                Engine.Frames(40);
+                Assert.Equal(Cutscene.CutsceneState.Inactive, again.State);
+            }
+        }
     }
 }
