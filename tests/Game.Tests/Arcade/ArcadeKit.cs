@@ -53,7 +53,7 @@ namespace Tests.Arcade
         /// then the GameManager in state Arcade with the arcade input profile attached, as a retry reload leaves it.
         /// An audio manager with an empty scene-audio table, and the countdown texts of the Menu table.
         /// </summary>
-        public static GameManager Managers()
+        public static GameManager Managers(bool arcade = true)
         {
             var root = new GameObject("GameManager");
             root.SetActive(false);
@@ -62,6 +62,7 @@ namespace Tests.Arcade
             input.AddComponent<InControlManager>();
             input.AddComponent<InControlInputModule>();
             Child(root.transform, "RealmManager").AddComponent<RealmManager>();
+            Child(root.transform, "Camera Effects").AddComponent<Colorful.BrightnessContrastGamma>();
             var sc = Child(root.transform, "SceneController").AddComponent<SceneController>();
             var loaderGo = Child(sc.transform, "SceneLoader");
             loaderGo.AddComponent<Canvas>();
@@ -78,10 +79,13 @@ namespace Tests.Arcade
             root.SetActive(true);
             gm.Init(false, GameManager.States.Initializing);
 
-            // The arcade state as the reload into the minigame leaves it: arcade input attached.
+            // The arcade state as the reload into the minigame leaves it: arcade input attached; or the game in play.
             var engine = Get<StateEngine>(gm, "_stateEngine");
-            Set(engine, "_current", GameManager.States.Arcade);
-            GameManager.InputDeviceController.AttachArcadeInputProfile();
+            Set(engine, "_current", arcade ? GameManager.States.Arcade : GameManager.States.Playing);
+            if (arcade)
+                GameManager.InputDeviceController.AttachArcadeInputProfile();
+            else
+                GameManager.InputDeviceController.AttachPlayerInputProfile();
 
             Audio();
             Texts();

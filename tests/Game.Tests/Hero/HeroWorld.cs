@@ -49,6 +49,33 @@ namespace Tests.Hero
             var input = (InputProfileController)RuntimeHelpers.GetUninitializedObject(typeof(InputProfileController));
             input.PlayerInputProfile = new PlayerInputProfile(module, "QWERTY");
             Set(gm, "_inputDeviceController", input);
+            var settings = (SettingsController)RuntimeHelpers.GetUninitializedObject(typeof(SettingsController));
+            Set(settings, "_currentSetting", new Settings());
+            Set(gm, "_settingsController", settings);
+            // The HUD prefab's damage flash.
+            var hud = new GameObject("HUD").AddComponent<CrossingSouls.HUD.HUDController>();
+            var effectGo = Child(hud.gameObject, "DamageEffect");
+            effectGo.SetActive(false);
+            var effect = effectGo.AddComponent<DamageEffect>();
+            Set(effect, "damageImage", Child(effectGo, "Image").AddComponent<UnityEngine.UI.Image>());
+            Set(effect, "blinkIntensity", AnimationCurve.Linear(0, 0.1f, 1, 0.1f));
+            Set(effect, "keepIntensity", AnimationCurve.Linear(0, 0.1f, 1, 0.1f));
+            effectGo.SetActive(true);
+            Set(hud, "_damageEffect", effect);
+            Set(input, "_incontrolInputModule", module);
+            Set(gm, "_realmManager", Child(go, "RealmManager").AddComponent<RealmManager>());
+            Set(hud, "_enemyHealth", Child(hud.gameObject, "EnemyHealth").AddComponent<global::EnemyHealth>());
+            Set(hud, "_playerHUD", Child(hud.gameObject, "PlayersHUD").AddComponent<CrossingSouls.HUD.PlayersHUD>());
+            var gui = new GameObject("GUI");
+            gui.SetActive(false);
+            var dpadGo = Child(gui, "Dpad");
+            Child(dpadGo, "Panel");
+            var dpad = dpadGo.AddComponent<CrossingSouls.GUI.DpadManager>();
+            Set(gui.AddComponent<CrossingSouls.GUI.GUIController>(), "_dpad", dpad);
+            gui.SetActive(true);
+            var cam = new GameObject("Main Camera");
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>().orthographic = true;
             SetState(gm, state);
             return gm;
         }
@@ -100,7 +127,8 @@ namespace Tests.Hero
             root.AddComponent<RealmPlayer>();
             var pwp = root.AddComponent<PlayerWorldPosition>();
             var shadow = Child(root, "Shadow");
-            shadow.AddComponent<SpriteRenderer>();
+            shadow.AddComponent<SpriteRenderer>().sprite =
+                Sprite.Create(new Texture2D(12, 6), new Rect(0, 0, 12, 6), new Vector2(0.5f, 0.5f), 25f); // 0.48 x 0.24
             shadow.transform.localPosition = new Vector3(0, -0.2f, 0);
             var col = Child(shadow, "Collider").AddComponent<CircleCollider2D>();
             col.radius = 0.15f;
@@ -112,6 +140,7 @@ namespace Tests.Hero
             spot.AddComponent<SpotlightMovement>();
             var rb = root.AddComponent<CSRigidbody>();
             Set(rb, "collisionTiles", TileType.Wall);
+            root.GetComponent<Rigidbody2D>().gravityScale = 0f;   // the pseudo-3D height is CSRigidbody's own
 
             var hero = Child(root, name.ToString());
             hero.SetActive(false);
@@ -126,7 +155,14 @@ namespace Tests.Hero
             controller.AddState("Rest", new AnimationClip { name = "Rest", length = 1f }, "Rest");
             animator.runtimeAnimatorController = controller;
             hero.AddComponent<CharacterAnimation>();
-            hero.AddComponent<CharacterAudio>();
+            var audio = hero.AddComponent<CharacterAudio>();
+            foreach (var source in new[] { "footAudioSource", "healthAudioSource", "combatAudioSource", "yieldAudioSource" })
+                Set(audio, source, Child(hero, source).AddComponent<AudioSource>());
+            var clips = ScriptableObject.CreateInstance<CrossingSouls.Entity.Core.ChrisAudioContainer>();
+            foreach (var f in clips.GetType().GetFields())
+                if (f.FieldType == typeof(AudioClip[]))
+                    f.SetValue(clips, new[] { AudioClip.Create(f.Name, 4410, 1, 44100, false) });
+            Set(audio, "characterAudioContainer", clips);
             hero.AddComponent<CharacterFXs>();
             var sprite = Child(hero, "Sprite");
             sprite.AddComponent<SpriteRenderer>();

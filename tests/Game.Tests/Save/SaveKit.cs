@@ -108,33 +108,91 @@ namespace Tests.Save
             Set(pm, "_livingCharacters", living);
             Set(pm, "_duatCharacters", duat);
 
-            var chGo = Child(living.gameObject, "Chris");
-            chGo.SetActive(false);
-            var ch = chGo.AddComponent<CharacterManager>();
-            Set(ch, "name", CharacterNames.Chris);
-            var animator = chGo.AddComponent<Animator>();
-            var controller = new RuntimeAnimatorController();
-            controller.name = "Chris AC";
-            animator.runtimeAnimatorController = controller;
-            var anim = chGo.AddComponent<ChrisAnimation>();
-            anim.enabled = false;
-            var moveGo = Child(chGo, "Controller");
-            var move = moveGo.AddComponent<ChrisController>();
-            move.enabled = false;
-            move.movementSpeed = 4f;
-            var healthGo = Child(chGo, "Health");
-            var health = healthGo.AddComponent<CharacterHealth>();
-            health.enabled = false;
-            Set(health, "_currentHealth", 75f);
-            Set(ch, "Parent", living);
-            Set(ch, "CharacterController", move);
-            Set(ch, "CharacterHealth", health);
-            Set(ch, "CharacterAnimation", anim);
-            chGo.SetActive(true);
+            var ch = Character(living, CharacterNames.Chris);
             Set(living, "_availableCharacters", new List<CharacterManager> { ch });
             Set(duat, "_availableCharacters", new List<CharacterManager>());
             Set(pm, "_activeCharacter", ch);
             return pm;
+        }
+
+        /// <summary>A hero of the realm's party: its animator, controller and health (3 hearts, 75 of them left... as set).</summary>
+        public static CharacterManager Character(RealmPlayer realm, CharacterNames name, float health = 2.5f)
+        {
+            var chGo = Child(realm.gameObject, name.ToString());
+            chGo.SetActive(false);
+            var ch = chGo.AddComponent<CharacterManager>();
+            Set(ch, "name", name);
+            var animator = chGo.AddComponent<Animator>();
+            var controller = new RuntimeAnimatorController();
+            controller.name = name + " AC";
+            animator.runtimeAnimatorController = controller;
+            var anim = chGo.AddComponent<ChrisAnimation>();
+            anim.enabled = false;
+            var move = Child(chGo, "Controller").AddComponent<ChrisController>();
+            move.enabled = false;
+            move.movementSpeed = 4f;
+            var hp = Child(chGo, "Health").AddComponent<CharacterHealth>();
+            hp.enabled = false;
+            Set(hp, "_totalHealth", 3f);
+            Set(hp, "_currentHealth", health);
+            Set(ch, "Parent", realm);
+            Set(ch, "CharacterController", move);
+            Set(ch, "CharacterHealth", hp);
+            Set(ch, "CharacterAnimation", anim);
+            chGo.SetActive(true);
+            return ch;
+        }
+
+        /// <summary>
+        /// The party bar of the "UI/HUD" prefab: an icon slot per hero (Icon, health slider, border, background) and
+        /// the living and duat portraits (name, energy slider with its white fill, six hearts).
+        /// </summary>
+        public static PlayersHUD PartyHud()
+        {
+            var players = HUDController.PlayersHUD;
+            var slots = new List<PlayerSlotHUD>();
+            foreach (CharacterNames n in Enum.GetValues(typeof(CharacterNames)))
+            {
+                if (n == CharacterNames.NULL) continue;
+                var go = Child(players.gameObject, n.ToString());
+                go.AddComponent<RectTransform>();
+                var s = go.AddComponent<PlayerSlotHUD>();
+                s.name = n;
+                Child(go, "Icon").AddComponent<Image>();
+                s.healthSlider = Child(go, "Health").AddComponent<Slider>();
+                s.selectedBorder = Child(go, "Border").AddComponent<Image>();
+                s.disabledBackground = Child(go, "Background").AddComponent<Image>();
+                slots.Add(s);
+            }
+            Set(players, "allIconSlots", slots);
+            Set(players, "livingModule", Portrait(players.gameObject, "Living"));
+            Set(players, "duatModule", Portrait(players.gameObject, "Duat"));
+            return players;
+        }
+
+        static BigIcon Portrait(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            go.AddComponent<AudioSource>();
+            var icon = go.AddComponent<BigIcon>();
+            icon.panel = Child(go, "Panel");
+            icon.pictureAnimator = Child(go, "Picture").AddComponent<Animator>();
+            icon.characterName = Child(go, "Name").AddComponent<Text>();
+            icon.energySlider = Child(go, "Energy").AddComponent<Slider>();
+            Child(Child(icon.energySlider.gameObject, "FillArea"), "FillWhite").AddComponent<Image>();
+            var hearts = Child(go, "Hearts");
+            hearts.AddComponent<RectTransform>();
+            hearts.SetActive(false);
+            icon.heartSlider = hearts.AddComponent<HeartSlider>();
+            icon.heartSlider.redHearts = new List<Image>();
+            icon.heartSlider.whiteHearts = new List<Image>();
+            for (int i = 0; i < 6; i++)
+            {
+                icon.heartSlider.redHearts.Add(Child(hearts, "Red " + i).AddComponent<Image>());
+                icon.heartSlider.whiteHearts.Add(Child(hearts, "White " + i).AddComponent<Image>());
+            }
+            hearts.SetActive(true);
+            return icon;
         }
 
         static RealmPlayer Realm(GameObject pm, string name, Realms realm, Vector2 at, int level)
@@ -194,9 +252,59 @@ namespace Tests.Save
             dpad.gold = DpadSlot<DpadKeySlot>(dpadGo, "Gold", items);
             dpad.silver = DpadSlot<DpadKeySlot>(dpadGo, "Silver", items + 1);
             Set(gui, "_dpad", dpad);
+            Set(gui, "_popupNotification", Popup(root));
+            Set(gui, "_gameOverMenu", GameOver(root));
             root.SetActive(true);
             WakeDpad(dpad);
             return gui;
+        }
+
+        static PopupNotification Popup(GameObject gui)
+        {
+            var go = Child(gui, "Popup");
+            go.AddComponent<Animator>();
+            go.AddComponent<AudioSource>();
+            var popup = go.AddComponent<PopupNotification>();
+            popup.icon = Child(go, "Icon").AddComponent<Image>();
+            popup.name = Child(go, "Name").AddComponent<Text>();
+            popup.description = Child(go, "Description").AddComponent<Text>();
+            popup.inventoryBtn = TriggerButton(go, "Inventory");
+            popup.acceptBtn = TriggerButton(go, "Accept");
+            return popup;
+        }
+
+        static GameOverMenu GameOver(GameObject gui)
+        {
+            var go = Child(gui, "GameOver");
+            go.AddComponent<AudioSource>();
+            var menu = go.AddComponent<GameOverMenu>();
+            menu.panel = Child(go, "Panel");
+            menu.gameOverMenu = Child(menu.panel, "Menu");
+            TriggerButton(menu.gameOverMenu, "Continue");
+            TriggerButton(menu.gameOverMenu, "Exit");
+            menu.panel.SetActive(false);
+            return menu;
+        }
+
+        /// <summary>A button with its EventTrigger holding one (submit) entry, as the prefabs hold them.</summary>
+        public static Button TriggerButton(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            var trigger = go.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            trigger.triggers.Add(new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.Submit });
+            return go.AddComponent<Button>();
+        }
+
+        /// <summary>Gives an inventory that holds only its items tab the other three (28 collectibles, diary, profiles).</summary>
+        public static void AddTabs(InventoryController inv)
+        {
+            inv.tabs = new Tab[]
+            {
+                inv.tabs[0],
+                ItemTab<ItemTab>(inv.gameObject, "Collections", 28),
+                ItemTab<DiaryTab>(inv.gameObject, "Diary", 0),
+                ItemTab<ProfileTab>(inv.gameObject, "Profiles", 0),
+            };
         }
 
         static T DpadSlot<T>(GameObject dpad, string name, int itemSlot) where T : Selectable
@@ -254,15 +362,12 @@ namespace Tests.Save
             var evGo = Child(root, "Events");
             evGo.AddComponent<AudioSource>();
             var ev = evGo.AddComponent<EventNotification>();
-            ev.panel = Child(evGo, "Panel").transform;
-            var toast = Engine.Prefab("Notification");
-            toast.AddComponent<RectTransform>();
-            var panel = Child(toast, "Panel");
-            Child(panel, "Image").AddComponent<Image>();
-            Child(panel, "Text").AddComponent<Text>();
-            ev.notificationPrefab = toast.GetComponent<RectTransform>();
-            ev.saveIcon = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
+            Toasts(ev);
             Set(hud, "_eventNotification", ev);
+            Set(hud, "_enemyHealth", Child(root, "EnemyHealth").AddComponent<EnemyHealth>());
+            var players = Child(root, "Players");
+            players.AddComponent<AudioSource>();
+            Set(hud, "_playerHUD", players.AddComponent<PlayersHUD>());
             root.SetActive(true);
             return hud;
         }
@@ -300,6 +405,79 @@ namespace Tests.Save
         public static void State(GameManager.States state)
         {
             Set(Get(GameManager.Instance, "_stateEngine"), "_current", state);
+        }
+
+        /// <summary>The game as ConfigureGame leaves it (its parts built by the kit), so that state changes skip configuring.</summary>
+        public static void Configured()
+        {
+            Set(GameManager.Instance, "_GameConfigured", true);
+        }
+
+        /// <summary>The event toasts' panel and toast prefab (Panel/Image, Panel/Text) and the save icon.</summary>
+        public static void Toasts(EventNotification ev)
+        {
+            ev.panel = Child(ev.gameObject, "Panel").transform;
+            var toast = Engine.Prefab("Notification");
+            toast.AddComponent<RectTransform>();
+            var panel = Child(toast, "Panel");
+            Child(panel, "Image").AddComponent<Image>();
+            Child(panel, "Text").AddComponent<Text>();
+            ev.notificationPrefab = toast.GetComponent<RectTransform>();
+            ev.saveIcon = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
+        }
+
+        // ------------------------------------------------------------ the booted game (the host's start)
+
+        public static bool RunUntil(Func<bool> condition, float seconds = 30f)
+        {
+            for (int i = 0; i < seconds * 60 && !condition(); i++) Engine.Frame();
+            return condition();
+        }
+
+        public static void Press(KeyCode key)
+        {
+            Engine.SetKey(key, true);
+            Engine.Frame();
+            Engine.SetKey(key, false);
+            Engine.Frame();
+        }
+
+        /// <summary>Waits for the main menu to take input.</summary>
+        public static MainMenuController MainMenu()
+        {
+            if (!RunUntil(() => GameManager.IsAwake && GameManager.State == GameManager.States.MainMenu)) throw new Exception("no main menu");
+            var menu = Object.FindObjectOfType<MainMenuController>();
+            if (!RunUntil(() => menu.allowInteraction, 5f)) throw new Exception("main menu takes no input");
+            return menu;
+        }
+
+        /// <summary>
+        /// The host's boot, its assets completed where the save reaches them (the level's SceneInfo, the GUI's four
+        /// inventory tabs, the HUD's toast prefab, the heroes' three hearts, the dialogue database as a Resources
+        /// asset), to the main menu.
+        /// </summary>
+        public static void Boot()
+        {
+            global::Boot.Prepare();
+            var level = Engine.SceneBuilders[global::Boot.FirstLevel];
+            Engine.SceneBuilders[global::Boot.FirstLevel] = () => { level(); new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 1; };
+            AddTabs(((GameObject)Engine.Assets["UI/GUI"]).GetComponentInChildren<InventoryController>(true));
+            Toasts(((GameObject)Engine.Assets["UI/HUD"]).GetComponentInChildren<EventNotification>(true));
+            foreach (var hp in ((GameObject)Engine.Assets["Characters/Player/Characters"]).GetComponentsInChildren<CharacterHealth>(true))
+                Set(hp, "_totalHealth", 3f);
+            global::Boot.Start();
+            MainMenu();
+            Engine.Assets["DialogueDatabases/Crossing Souls"] = DialogueManager.Instance.initialDatabase;
+        }
+
+        /// <summary>New Game from the main menu, through Charlie's loading line, to play in the first level.</summary>
+        public static void NewGame()
+        {
+            Press(KeyCode.Return);
+            if (!RunUntil(() => DialogueManager.IsConversationActive, 10f)) throw new Exception("no loading line");
+            Engine.Frames(120);
+            Press(KeyCode.Space);
+            if (!RunUntil(() => GameManager.State == GameManager.States.Playing)) throw new Exception("not playing");
         }
 
         public static GameObject Child(GameObject parent, string name)
