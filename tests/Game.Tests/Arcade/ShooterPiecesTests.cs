@@ -1,4 +1,7 @@
+using System.Linq;
+using System.Reflection;
 using CrossingSouls.Arcade;
+using UnityEngine.Events;
 using CrossingSouls.Arcade.Planes;
 using UnityEngine;
 using Xunit;
@@ -123,6 +126,114 @@ namespace Tests.Arcade
             Assert.False(rocket.transform.Find("Sprite").GetComponent<SpriteRenderer>().enabled);
             Assert.False(rocket.transform.Find("DamageArea").GetComponent<Collider2D>().enabled);
             Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("RocketBoom")); // the pooled explosion, shown
+        }
+    
+        static GameObject Ship(string name) { return Engine.Prefab(name); }
+
+        static int Live(string prefabName)
+        {
+            return Object.FindObjectsOfType<Transform>().Count(t => t.name == prefabName + "(Clone)" || (t.name == prefabName && t.parent != null && t.parent.name.EndsWith("Pool")));
+        }
+
+        [Fact]
+        public void Spawners_send_ship_pairs_every_ten_seconds_of_play_and_the_scripted_waves_send_theirs_on_their_events()
+        {
+            Managers();
+            var m = PlanesTests.Scene(out var plane);
+            Transform Point(string n, float x) { var t = new GameObject(n).transform; t.position = new Vector3(x, 6f, 0f); return t; }
+
+            var timed = new GameObject("Spawner");
+            timed.SetActive(false);
+            var spawn = timed.AddComponent<ShipSpawnBehaviour>();
+            Set(spawn, "enemyShipRight", Ship("R"));
+            Set(spawn, "enemyShipLeft", Ship("L"));
+            Set(spawn, "spawnPointRight", Point("PR", 3f));
+            Set(spawn, "spawnPointLeft", Point("PL", -3f));
+            timed.SetActive(true);
+
+            var waves = new GameObject("Waves");
+            waves.SetActive(false);
+            var manager = waves.AddComponent<ShipManagerBehaviour>();
+            Set(manager, "enemyShipRight", Ship("WR"));
+            Set(manager, "enemyShipLeft", Ship("WL"));
+            Set(manager, "enemyShipUp", Ship("WU"));
+            Set(manager, "enemyShipDown", Ship("WD"));
+            var sideShip = Engine.Prefab("Side", typeof(Rigidbody2D));
+            sideShip.GetComponent<Rigidbody2D>().gravityScale = 0f;
+            var shooter = new GameObject("Shooter");
+            shooter.transform.SetParent(sideShip.transform, false);
+            var side = sideShip.AddComponent<EnemyShipBehaviour>();
+            Set(side, "shotPrefab", Engine.Prefab("SideShot"));
+            Set(side, "shooter", shooter.transform);
+            Set(side, "timeBetweenShots", 10f);
+            Set(manager, "enemyShip", sideShip);
+            foreach (var n in new[] { "Right", "Left", "Up", "Down" }) Set(manager, "spawnPoint" + n, Point(n, 0f));
+            waves.SetActive(true);
+
+            var script = new GameObject("Enemies").AddComponent<EnemiesManager>();
+            UnityEvent Call(UnityAction a) { var e = new UnityEvent(); e.AddPersistentListener(a); return e; }
+            script.shotInfo = new[]
+            {
+                new EnemiesManager.ShotInfo { time = 1f, enemyEvent = Call(manager.ShipSpawn1) },
+                new EnemiesManager.ShotInfo { time = 2f, enemyEvent = Call(manager.ShipSpawn2) },
+                new EnemiesManager.ShotInfo { time = 3f, enemyEvent = Call(() => manager.ShipSpawn3(0f)) },
+                new EnemiesManager.ShotInfo { time = 30f, enemyEvent = new UnityEvent() },
+            };
+
+            Seconds(1f);
+            Assert.Equal(0, Live("R")); // nothing before play
+            PlanesTests.Play(m);
+            Seconds(3.5f); // the script's waves at 1, 2 and 3 s of play
+            Assert.Equal(1, Live("WR"));
+            Assert.Equal(1, Live("WL"));
+            Assert.Equal(2, Live("Side"));
+            var turned = Object.FindObjectsOfType<EnemyShipBehaviour>().Select(e => Mathf.Round(e.transform.Find("Shooter").eulerAngles.z)).OrderBy(z => z).ToArray();
+            Assert.Equal(new[] { 90f, 270f }, turned); // shooters turned to the sides
+            Assert.Equal(1, Live("WU"));
+            Assert.Equal(1, Live("WD"));
+            Seconds(7f); // the timed spawner's round at 10 s after its start
+            Assert.Equal(1, Live("R"));
+            Assert.Equal(1, Live("L"));
+        }
+
+        [Fact]
+        public void The_boss_fires_its_circle_pattern_from_its_turning_spawn_points_launches_rockets_and_flies_off_on_a_win()
+        {
+            Managers();
+            var m = PlanesTests.Scene(out var plane);
+            var go = new GameObject("OhRus");
+            go.SetActive(false);
+            go.AddComponent<Animator>();
+            go.AddComponent<AudioSource>();
+            var boss = go.AddComponent<OhRusBehaviour>();
+            var circle = Child(go.transform, "ShotCircle").transform;
+            var circle2 = Child(go.transform, "ShotCircle2").transform;
+            foreach (var f in typeof(OhRusBehaviour).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(Transform)))
+            {
+                if (f.Name == "ShotCircle") { f.SetValue(boss, circle); continue; }
+                if (f.Name == "ShotCircle2") { f.SetValue(boss, circle2); continue; }
+                var point = Child(f.Name.EndsWith("2") ? circle2 : circle, f.Name).transform;
+                if (f.Name == "twentytwoShotSpawn") point.localRotation = Quaternion.Euler(0f, 0f, 22f);
+                f.SetValue(boss, point);
+            }
+            Set(boss, "shotPrefab", Engine.Prefab("BossShot"));
+            go.SetActive(true);
+            PlanesTests.Play(m);
+
+            boss.ShootBurstV3(0.5f);
+            Engine.Frame();
+            var shots = Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith("BossShot") && !t.name.EndsWith("Pool") && t.gameObject.activeInHierarchy).ToArray();
+            Assert.Equal(8, shots.Length); // one ring
+            Assert.Contains(shots, t => Mathf.Abs(t.eulerAngles.z - 27f) < 0.01f); // 22° point of a ring turned by 5°
+            Seconds(0.7f);
+            Assert.Equal(Quaternion.identity, circle.rotation); // turned back after the burst
+
+            boss.ShootBurstV7(1f);
+            Assert.True(go.GetComponent<Animator>().GetBool("RocketLaunch"));
+
+            m.State = ArcadeManager.States.Won;
+            Seconds(4.1f);
+            Assert.Equal(30f, go.transform.localPosition.y, 3);
         }
     }
 }
