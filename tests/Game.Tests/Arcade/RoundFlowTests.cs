@@ -1,3 +1,4 @@
+using CinemaDirector;
 using CrossingSouls.Arcade;
 using CrossingSouls.Arcade.Bikes;
 using CrossingSouls.Core;
@@ -10,12 +11,13 @@ namespace Tests.Arcade
 {
     public class RoundFlowTests : EngineTest
     {
-        internal static ArcadeBikesManager BikeScene(float gameOverSeconds = 1f)
+        internal static ArcadeBikesManager BikeScene(float gameOverSeconds = 1f, Cutscene intro = null)
         {
             var go = new GameObject("ArcadeManager");
             go.SetActive(false);
             var m = go.AddComponent<ArcadeBikesManager>();
             Hud(m);
+            if (intro != null) Set(m, "StartingCutScene", intro.gameObject);
             Set(m, "exitScene", new TeleportInfo { sceneName = "Levels/lv09_bikes_exit", teleportDestination = "FromBikes" });
             m.gameOverSecondsLength = gameOverSeconds;
             m.achivement = AchivementEnum.ACHI_HIS_5;
@@ -89,6 +91,27 @@ namespace Tests.Arcade
             Assert.True(GameOver(ending).gameObject.activeSelf);
             Seconds(3f);
             Assert.False(ending);
+        }
+    
+        [Fact]
+        public void With_an_intro_cutscene_the_round_waits_for_it_to_finish_before_the_tutorial_and_pause_stays_off()
+        {
+            Managers();
+            var intro = new GameObject("Intro").AddComponent<Cutscene>();
+            intro.Duration = 2f;
+            using (var log = new StateLog())
+            {
+                var m = BikeScene(intro: intro);
+                Engine.Frame();
+                Assert.Equal(new[] { ArcadeManager.States.StartSequence }, log.States);
+                Assert.NotEqual(Cutscene.CutsceneState.Inactive, intro.State);
+                Assert.Empty(GameManager.InputDeviceController.ArcadeInputProfile.Pause.Bindings);
+                Press(KeyCode.Space);
+                Assert.Equal(ArcadeManager.States.StartSequence, m.State); // no skipping the intro
+                Seconds(2.1f);
+                Assert.Equal(ArcadeManager.States.Tutorial, m.State);
+                Assert.True(Tutorial(m).activeSelf);
+            }
         }
     }
 }
