@@ -235,5 +235,25 @@ namespace Tests.Arcade
             Seconds(4.1f);
             Assert.Equal(30f, go.transform.localPosition.y, 3);
         }
+    
+        [Fact]
+        public void A_rocket_ship_launches_rockets_while_the_round_is_played_and_is_gone_after_eight_seconds()
+        {
+            Managers();
+            var m = PlanesTests.Scene(out var plane);
+            PlanesTests.Play(m);
+            var prefab = Engine.Prefab("RocketShip");
+            var shooter = new GameObject("Shooter");
+            shooter.transform.SetParent(prefab.transform, false);
+            var ship = prefab.AddComponent<EnemyShipUpDown>();
+            Set(ship, "rocketPrefab", Engine.Prefab("ShipRocket"));
+            Set(ship, "shooter", shooter.transform);
+            Set(ship, "timeBetweenShots", 3f);
+            var live = (GameObject)Object.Instantiate(prefab, new Vector3(0f, -6f, 0f), Quaternion.identity);
+            Seconds(3.5f);
+            Assert.Equal(2, Live("ShipRocket")); // at 0 and 3 s
+            Seconds(4.6f);
+            Assert.False(live);
+        }
     }
 }
