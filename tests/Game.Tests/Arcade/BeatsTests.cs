@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using CinemaDirector;
 using CrossingSouls.Arcade;
 using CrossingSouls.Arcade.Beats;
 using CrossingSouls.GUI;
@@ -51,6 +53,51 @@ namespace Tests.Arcade
             Assert.Equal(ArcadeManager.States.Playing, m.State);
             Assert.Equal(GameManager.States.Playing, GameManager.State);
             Assert.True(enemyHealth.gameObject.activeSelf);
+        }
+    
+        [Fact]
+        public void The_brawler_turns_the_party_into_arcade_fighters_during_its_intro_and_back_when_a_non_arcade_scene_loads()
+        {
+            Managers(arcade: false);
+            var pmGo = new GameObject("PlayerManager");
+            Object.DontDestroyOnLoad(pmGo);
+            var pm = pmGo.AddComponent<PlayerManager>();
+            RealmPlayer Realm(string name, params CharacterManager[] characters)
+            {
+                var go = Child(pmGo.transform, name);
+                go.SetActive(false);
+                var rp = go.AddComponent<RealmPlayer>();
+                Set(rp, "_availableCharacters", new List<CharacterManager>(characters));
+                return rp;
+            }
+            var chrisGo = Child(pmGo.transform, "Chris");
+            chrisGo.SetActive(false);
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Idle");
+            chrisGo.AddComponent<Animator>().runtimeAnimatorController = controller;
+            chrisGo.AddComponent<ChrisAnimation>();
+            var chris = chrisGo.AddComponent<CharacterManager>();
+            Set(chris, "name", CharacterNames.Chris);
+            Set(pm, "_livingCharacters", Realm("Living", chris));
+            Set(pm, "_duatCharacters", Realm("Duat"));
+
+            var intro = new GameObject("Intro").AddComponent<Cutscene>();
+            intro.Duration = 1f;
+            var go = new GameObject("ArcadeBeats");
+            go.SetActive(false);
+            var m = go.AddComponent<ArcadeBeatsManager>();
+            Hud(m);
+            Object.DontDestroyOnLoad(GameObject.Find("UI"));
+            Set(m, "StartingCutScene", intro.gameObject);
+            go.SetActive(true);
+            Engine.Frame();
+            Assert.IsType<ArcadeBeatsChrisAnimation>(Assert.Single(chrisGo.GetComponents<ChrisAnimation>())); // the plain one destroyed
+            Assert.Equal(ArcadeManager.States.Tutorial, m.State);
+
+            UnityEngine.SceneManagement.SceneManager.LoadScene("lv05_town");
+            Engine.Frames(2);
+            Assert.IsType<ChrisAnimation>(Assert.Single(chrisGo.GetComponents<ChrisAnimation>()));
+            Assert.False(m);
         }
     }
 }
