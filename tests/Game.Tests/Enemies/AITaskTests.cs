@@ -81,5 +81,34 @@ namespace Tests.Enemies
             Assert.Equal(Status.Success, lerp.ExecuteAction(body, bb));
             Assert.Equal(4f, bb.GetValue<float>("Health"));
         }
+    
+
+        [Fact]
+        public void ActionsSteerTheBodyAtTheTargetAndToggleAColliderOrFailWithoutOne()
+        {
+            World.Playing();
+            World.Map(10, 4);
+            var mover = World.Entity("Rat", World.Center(1, 1));
+            mover.SetActive(true);
+            var bb = mover.AddComponent<Blackboard>();
+            var body = mover.GetComponent<CSRigidbody>();
+            var target = new GameObject("Player").transform;
+            target.position = World.Center(1, 3);
+
+            var steer = new SetCSRigidbodyVelocity();
+            steer.target.value = target;
+            steer.speed.value = 3f;
+            Assert.Equal(Status.Success, steer.ExecuteAction(body, bb));
+            Assert.Equal(new Vector2(0f, 3f), body.Velocity);
+
+            var collider = mover.transform.Find("Shadow/Collider").GetComponent<Collider2D>();
+            var toggle = new ToggleCollider2D();
+            toggle.collider.value = collider;
+            toggle.status.value = false;
+            Assert.Equal(Status.Success, toggle.ExecuteAction(body, bb));
+            Assert.False(collider.enabled);
+            var none = new ToggleCollider2D();
+            Assert.Equal(Status.Failure, none.ExecuteAction(body, bb));
+        }
     }
 }
