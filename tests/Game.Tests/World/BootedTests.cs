@@ -78,5 +78,30 @@ namespace Tests.World
             Assert.True(go == null);
             Assert.Equal(2, GUIController.InventaryController.GetSlot<ItemSlot>(0, 0).Quantity);
         }
+    
+        [Fact]
+        public void Autosave_trigger_saves_once_when_the_hero_first_walks_in()
+        {
+            CharacterManager hero = PlayFirstLevel();
+            var manager = GameManager.SerializedManager;
+            object before = Get(manager, "_tempAutosaveSlot");
+
+            var go = new GameObject("AutoCheckPoint");
+            go.SetActive(false);
+            go.transform.position = hero.Parent.InteractiveArea.transform.position;
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            var auto = go.AddComponent<AutoCheckPoint>();
+            Set(auto, "_uniqueID", "autosave-corridor");
+            go.SetActive(true);
+            Engine.Frames(3);
+
+            object saved = Get(manager, "_tempAutosaveSlot");
+            Assert.True(manager.ExistAutoSave());
+            Assert.NotSame(before, saved);
+            Assert.True((bool)Get(auto, "_isUsed"));
+
+            Engine.Frames(10);
+            Assert.Same(saved, Get(manager, "_tempAutosaveSlot"));
+        }
     }
 }
