@@ -4,6 +4,7 @@ using CrossingSouls.GUI;
 using CrossingSouls.GUI.Inventory;
 using CrossingSouls.Player;
 using UnityEngine;
+using PixelCrushers.DialogueSystem;
 using Xunit;
 using static Tests.World.WorldKit;
 
@@ -102,6 +103,63 @@ namespace Tests.World
 
             Engine.Frames(10);
             Assert.Same(saved, Get(manager, "_tempAutosaveSlot"));
+        }
+    
+        /// <summary>The database's save conversations and the selector's bubble and tutorial windows (the host's has only Charlie's).</summary>
+        static void CheckpointDialogues()
+        {
+            var db = ScriptableObject.CreateInstance<DialogueDatabase>();
+            int id = 100;
+            foreach (string title in new[] { "Misc/CheckPoint", "Misc/CharacterDuatCantDoIt" })
+            {
+                var c = new Conversation { id = ++id };
+                c.Name = c.Title = title;
+                c.ActorID = 1;
+                c.ConversantID = 1;
+                var start = new DialogueEntry { id = 0, conversationID = id, isRoot = true };
+                var line = new DialogueEntry { id = 1, conversationID = id };
+                line.ActorID = 1;
+                line.DialogueText = title;
+                start.outgoingLinks.Add(new Link(id, 0, id, 1));
+                c.dialogueEntries.Add(start);
+                c.dialogueEntries.Add(line);
+                db.conversations.Add(c);
+            }
+            DialogueManager.AddDatabase(db);
+            // ...and the HUD's action prompt with its panel, icon and texts (the host's has none).
+            ActionPrompt(CrossingSouls.HUD.HUDController.Instance);
+            var selector = DialogueManager.Instance.GetComponent<DialogueSelector>();
+            selector.bubble = selector.tutorial = selector.charlie;
+        }
+
+        [Fact]
+        public void Checkpoint_object_opens_the_save_conversation_on_interact()
+        {
+            CharacterManager hero = PlayFirstLevel();
+            CheckpointDialogues();
+            Vector2 at = hero.Parent.InteractiveArea.transform.position;
+
+            var go = new GameObject("Save point");
+            go.SetActive(false);
+            go.transform.position = at;
+            go.AddComponent<ObjectWorldPosition>();
+            new GameObject("Shadow").transform.SetParent(go.transform, false);
+            var sprite = new GameObject("Sprite");
+            sprite.AddComponent<SpriteRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+            sprite.transform.SetParent(go.transform, false);
+            var area = new GameObject("InteractiveArea");
+            area.AddComponent<BoxCollider2D>().isTrigger = true;
+            area.transform.SetParent(go.transform, false);
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            var point = go.AddComponent<InteractiveObjectCheckPoint>();
+            go.SetActive(true);
+            Engine.Frames(3);
+            Assert.True(point.canInteract);
+
+            Press(KeyCode.E);
+            Engine.Frame();
+            Assert.True(DialogueManager.IsConversationActive);
+            Assert.Equal("Misc/CheckPoint", DialogueManager.LastConversationStarted);
         }
     }
 }

@@ -96,6 +96,7 @@ namespace Tests.World
         public void Checkpoint_totem_lights_up_and_offers_to_save_while_the_hero_is_near()
         {
             GameState(GameManager.States.Playing);
+            PlayerInput();
             Hud();
             var hero = MakeHero(new Vector2(10, 10));
             GameObject go = Placed("Totem", Vector2.zero, new Vector2(1, 1));

@@ -168,10 +168,16 @@ namespace Tests.World
             Set(gm, "_sceneController", new GameObject("SceneController").AddComponent<SceneController>());
             typeof(InputImageController).GetField("_currentInputImageObject", Any).SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
             var hudGo = new GameObject("HUD");
-            hudGo.SetActive(false);
             var hud = hudGo.AddComponent<HUDController>();
+            return ActionPrompt(hud);
+        }
+
+        /// <summary>The action prompt as the "UI/HUD" prefab holds it: panel, icon, button image, text.</summary>
+        public static ActionNotification ActionPrompt(HUDController hud)
+        {
             var anGo = new GameObject("ActionNotification");
-            anGo.transform.SetParent(hudGo.transform);
+            anGo.SetActive(false);
+            anGo.transform.SetParent(hud.transform);
             anGo.AddComponent<AudioSource>();
             var panel = new GameObject("Panel");
             panel.AddComponent<RectTransform>();
@@ -182,10 +188,10 @@ namespace Tests.World
             Set(an, "buttonAction", new GameObject("Button").AddComponent<InputImage>());
             Set(an, "actionText", new GameObject("Text").AddComponent<Text>());
             Set(hud, "_actionNotification", an);
-            hudGo.SetActive(true);
+            anGo.SetActive(true);
             return an;
         }
-    
+
         /// <summary>Puts a behaviour with states (kept inactive: its messages need the whole character) in a state.</summary>
         public static void InState<T>(StateBehaviour behaviour, T state) where T : struct
         {
