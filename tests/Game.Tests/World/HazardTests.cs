@@ -172,5 +172,31 @@ namespace Tests.World
             Engine.Frames(20);
             Assert.True(PlayerManager.Instance.ActiveCharacter.CharacterController.MovementForbidden);
         }
+    
+        [Fact]
+        public void Arrow_trap_loads_and_warns_when_a_hero_on_its_level_steps_in()
+        {
+            GameState(GameManager.States.Playing);
+            var hero = MakeHero(new Vector2(10, 10));
+            GameObject go = Placed("Arrows", Vector2.zero, new Vector2(1, 1));
+            new GameObject("Muzzle").transform.SetParent(go.transform, false);
+            var sfx = go.AddComponent<AudioSource>();
+            var animator = ClipAnimator(go, 0.2f);
+            var trap = go.AddComponent<Arrows>();
+            trap.arrowAnticipation = new AudioClip();
+            trap.timeBetweenLoops = 0.2f;
+            go.SetActive(true);
+            Engine.Frames(3);
+            Assert.False(animator.GetBool("Activation"));
+
+            MoveHero(hero, Vector2.zero);
+            Engine.Frames(3);
+            Assert.True(animator.GetBool("Activation"));
+            Assert.False(animator.GetBool("Load"));
+            Engine.Frames(20);
+            Assert.True(animator.GetBool("Load"));
+            Engine.Frames(20);
+            Assert.Same(trap.arrowAnticipation, sfx.clip);
+        }
     }
 }
