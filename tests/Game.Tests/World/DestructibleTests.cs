@@ -74,5 +74,31 @@ namespace Tests.World
             Assert.True(prop.UnableToTarget);
             Assert.False(prop.transform.Find("Shadow").gameObject.activeSelf);
         }
+    
+        [Fact]
+        public void Prop_destroyed_by_its_hook_plays_its_sound_and_goes_after_its_time()
+        {
+            GameState(GameManager.States.Playing);
+            Audio();
+            var go = new GameObject("Crate");
+            go.SetActive(false);
+            var sprite = new GameObject("Sprite");
+            sprite.AddComponent<SpriteRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+            sprite.transform.SetParent(go.transform, false);
+            var prop = go.AddComponent<DestroyProp>();
+            var clip = new AudioClip();
+            Set(prop, "destructionTime", 1f);
+            Set(prop, "destructionClip", clip);
+            go.SetActive(true);
+
+            prop.Destroy();
+            var shot = GameObject.Find("One Shot Clip");
+            Assert.Same(clip, shot.GetComponent<AudioSource>().clip);
+            Assert.Equal("Objects", shot.GetComponent<AudioSource>().outputAudioMixerGroup.name);
+            Engine.Frames(30);
+            Assert.False(go == null);
+            Engine.Frames(40);
+            Assert.True(go == null);
+        }
     }
 }
