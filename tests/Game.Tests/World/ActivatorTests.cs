@@ -34,7 +34,7 @@ namespace Tests.World
         public void Plate_opens_its_furniture_while_pressed()
         {
             GameState(GameManager.States.Playing);
-            var hero = WorldKit.MakeHero(new Vector2(10, 10));
+            var hero = MakeHero(new Vector2(10, 10));
             Furniture door = Furniture("Door");
             var plate = Plate<LivingPressurePlate>("Plate", Vector2.zero, door);
             Engine.Frame();
@@ -56,7 +56,7 @@ namespace Tests.World
         public void Listener_opens_only_when_every_source_plate_is_pressed_and_closes_when_one_is_released()
         {
             GameState(GameManager.States.Playing);
-            var hero = WorldKit.MakeHero(new Vector2(10, 10));
+            var hero = MakeHero(new Vector2(10, 10));
             Furniture door = Furniture("Door");
             var plateA = Plate<LivingPressurePlate>("PlateA", Vector2.zero);
             var plateB = Plate<LivingPressurePlate>("PlateB", new Vector2(5, 0));
@@ -174,7 +174,7 @@ namespace Tests.World
             GameState(GameManager.States.Playing);
             PlayerInput();
             Hud();
-            var hero = WorldKit.MakeHero(new Vector2(10, 10));
+            var hero = MakeHero(new Vector2(10, 10));
             Furniture door = Furniture("Door");
             Furniture gate = Furniture("Gate");
             GameObject go = Placed("Lever", Vector2.zero, new Vector2(1, 1));

@@ -16,7 +16,7 @@ namespace Tests.World
             new GameObject("Camera").AddComponent<ProCamera2DShake>();
             var boss = new GameObject("Osis");
             boss.tag = "Boss";
-            var hero = WorldKit.MakeHero(Vector2.zero);
+            var hero = MakeHero(Vector2.zero);
             GameObject go = Placed("OsisRun", new Vector2(-30, 0), new Vector2(1, 1));
             var run = go.AddComponent<OsisController>();
             Set(run, "speed", 5f);

@@ -14,7 +14,7 @@ namespace Tests.World
         public void Spike_floor_runs_its_whole_sequence_while_the_hero_stands_on_it()
         {
             GameState(GameManager.States.Playing);
-            var hero = WorldKit.MakeHero(new Vector2(10, 10));
+            var hero = MakeHero(new Vector2(10, 10));
             GameObject go = Placed("Spikes", Vector2.zero, new Vector2(1, 1));
             foreach (string child in new[] { "InteractiveArea", "AttackArea", "Spikes" })
                 new GameObject(child).transform.SetParent(go.transform, false);

@@ -27,7 +27,7 @@ namespace Tests.World
         {
             GameState(GameManager.States.Playing);
             Audio();
-            var hero = WorldKit.MakeHero(new Vector2(10, 10), level: 2);
+            var hero = MakeHero(new Vector2(10, 10), level: 2);
             CharacterHealth health = HeroHealth(hero, 2, 6);
             var far = Recovery(Attributes.Health, 2, 0);
             far.transform.position = new Vector2(-10, -10);
@@ -48,7 +48,7 @@ namespace Tests.World
         public void Health_potion_is_spent_only_when_it_heals()
         {
             GameState(GameManager.States.Playing);
-            var hero = WorldKit.MakeHero(Vector2.zero);
+            var hero = MakeHero(Vector2.zero);
             CharacterHealth health = HeroHealth(hero, 2, 6);
             var potion = ScriptableObject.CreateInstance<HealthItem>();
 
