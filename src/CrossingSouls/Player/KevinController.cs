@@ -13,7 +13,7 @@ namespace CrossingSouls.Player {
 		public KevinController(){}
 
 		/// <summary>
-		/// Unlike the combat component, Init keeps the base setup and adds nothing.
+		/// Init keeps the base setup and adds nothing.
 		/// </summary>
 		public override void Init () {
 			base.Init();

@@ -87,5 +87,32 @@ namespace Tests.Hero
             Assert.Equal(CharacterMelee.States.Idle, melee.State);
             Assert.Equal(CharacterCombat.States.Idle, hero.CharacterCombat.State);
         }
+
+        [Fact]
+        public void KevinCyclesHisThreeAttacksWithItsCombatTypeReady()
+        {
+            Game();
+            Map();
+            var kevin = Hero<KevinController, KevinCombat>(Cell(3, 3), CharacterNames.Kevin);
+            var animator = kevin.CharacterAnimation.Animator;
+            foreach (var n in new[] { "Attack1", "Attack2", "Attack3" })
+                animator.runtimeAnimatorController.AddState(n, new AnimationClip { name = n, length = 0.25f });
+            Engine.Frame();
+            Assert.NotNull(kevin.CharacterCombat.CombatType);
+            kevin.CharacterCombat.CombatType.PushCharacter();                  // an animation event on Kevin's clip
+
+            for (int hit = 1; hit <= 4; hit++)
+            {
+                Engine.SetMouseButton(0, true);
+                Engine.Frame();
+                Engine.SetMouseButton(0, false);
+                Assert.Equal(CharacterCombat.States.Attacking, kevin.CharacterCombat.State);
+                Assert.Equal((hit - 1) % 3 + 1, animator.GetInteger("Attack"));
+                animator.Play("Attack" + ((hit - 1) % 3 + 1));
+                Engine.Frames(20);
+                Assert.Equal(CharacterCombat.States.Idle, kevin.CharacterCombat.State);
+                Assert.Equal(0, animator.GetInteger("Attack"));
+            }
+        }
     }
 }

@@ -122,5 +122,53 @@ namespace Tests.Hero
             SetState(hero.CharacterDamage, CharacterDamage.States.Damaged);
             Assert.False(hero.CharacterController.CharacterCanMove());
         }
+
+        [Fact]
+        public void AnIdleHeroRestsAndAnyInputWakesItOnceTheRestClipPlays()
+        {
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            var animator = hero.CharacterAnimation.Animator;
+            Engine.Frames(9 * 60);
+            Assert.Equal(CSCharacterController.States.Grounded, hero.CharacterController.State);
+            Engine.Frames(70);
+            Assert.Equal(CSCharacterController.States.Resting, hero.CharacterController.State);
+            Assert.True(animator.GetBool("Resting"));
+
+            Engine.SetKey(KeyCode.D, true);
+            Engine.Frames(3);
+            Assert.Equal(CSCharacterController.States.Resting, hero.CharacterController.State);   // until the "Rest" clip
+            animator.Play("Rest");
+            Engine.Frames(2);
+            Assert.Equal(CSCharacterController.States.Grounded, hero.CharacterController.State);
+            Assert.False(animator.GetBool("Resting"));
+        }
+
+        [Fact]
+        public void AHitStopsTheWalkingHero()
+        {
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            Engine.Frame();
+            Engine.SetKey(KeyCode.D, true);
+            Engine.Frames(5);
+            Assert.NotEqual(Vector2.zero, hero.Parent.CSRigidbody.Velocity);
+
+            var enemy = new GameObject("Enemy");
+            enemy.SetActive(false);
+            enemy.tag = "Enemy";
+            Child(enemy, "Shadow").AddComponent<SpriteRenderer>();
+            Child(enemy, "Sprite");
+            var owp = enemy.AddComponent<ObjectWorldPosition>();
+            enemy.SetActive(true);
+            hero.CharacterDamage.SendMessage("TakeDamage", new CrossingSouls.Combat.AttackInfo(owp, 1f));
+
+            Assert.Equal(Vector2.zero, hero.Parent.CSRigidbody.Velocity);
+            Assert.True(hero.CharacterController.MovementForbidden);
+            Engine.Frames(3);
+            Assert.Equal(Vector2.zero, hero.Parent.CSRigidbody.Velocity);     // input ignored while damaged
+        }
     }
 }
