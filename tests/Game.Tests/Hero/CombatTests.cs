@@ -114,5 +114,48 @@ namespace Tests.Hero
                 Assert.Equal(0, animator.GetInteger("Attack"));
             }
         }
+
+        [Fact]
+        public void BigJoeBlocksWhileChargingThenReleasesTheShockwave()
+        {
+            Game();
+            Map();
+            var joe = Hero<BigJoeController, BigJoeCombat>(Cell(3, 3), CharacterNames.BigJoe, w =>
+            {
+                var melee = w.AddComponent<BigJoeMelee>();
+                Set(melee, "firstAttackInfo", new AttackInfo(null, 1f));
+                Set(melee, "blockingAttackInfo", new AttackInfo(null, 3f));
+                Set(melee, "maxAttacksInARow", 3);
+            }, animation: typeof(BigJoeAnimation));
+            Set(joe.CharacterCombat, "blockChargeEnergyCost", 10f);
+            var melee0 = joe.transform.Find("Combat/Weapon").GetComponent<BigJoeMelee>();
+            var animator = joe.CharacterAnimation.Animator;
+            Engine.Frame();
+
+            Engine.SetKey(KeyCode.Space, true);
+            animator.Play("Block.Idle");                                         // the animator follows "Blocking"
+            Engine.Frame();
+            Assert.Equal(CharacterCombat.States.Blocking, joe.CharacterCombat.State);
+            Assert.True(animator.GetBool("Blocking"));
+            Engine.Frames(40);                                                   // a full charge of the clip
+            Assert.True(joe.CharacterHealth.CurrentEnergy < 100f);
+
+            var enemy = new GameObject("Enemy");
+            enemy.SetActive(false);
+            enemy.tag = "Enemy";
+            Child(enemy, "Shadow").AddComponent<SpriteRenderer>();
+            Child(enemy, "Sprite");
+            var owp = enemy.AddComponent<ObjectWorldPosition>();
+            enemy.SetActive(true);
+            joe.CharacterDamage.SendMessage("TakeDamage", new AttackInfo(owp, 1f));
+            Assert.Equal(3f, joe.CharacterHealth.CurrentHealth);                 // blocked
+            Assert.Equal(CharacterCombat.States.Blocking, joe.CharacterCombat.State);
+
+            Engine.SetKey(KeyCode.Space, false);
+            Engine.Frame();
+            Assert.Equal(CharacterMelee.States.ProjectileAttack, melee0.State);
+            Assert.True(animator.GetBool("Blocking Charge"));
+            Assert.Equal(3f, Get<AttackInfo>(melee0, "_currentAttackInfo").DamageOptions.damageOnHit);
+        }
     }
 }

@@ -73,6 +73,7 @@ namespace Tests.Hero
             var dpad = dpadGo.AddComponent<CrossingSouls.GUI.DpadManager>();
             Set(gui.AddComponent<CrossingSouls.GUI.GUIController>(), "_dpad", dpad);
             gui.SetActive(true);
+            dpadGo.SetActive(false);                                  // shown only with the gameplay HUD
             var cam = new GameObject("Main Camera");
             cam.tag = "MainCamera";
             cam.AddComponent<Camera>().orthographic = true;
@@ -119,7 +120,7 @@ namespace Tests.Hero
         /// active character; the hero stands with its shadow at <paramref name="at"/>.
         /// </summary>
         public static CharacterManager Hero<TController, TCombat>(Vector2 at, CharacterNames name = CharacterNames.Chris,
-            Action<GameObject> weapon = null, float health = 3f)
+            Action<GameObject> weapon = null, float health = 3f, Type animation = null)
             where TController : CSCharacterController where TCombat : CharacterCombat
         {
             var root = new GameObject("Living");
@@ -154,7 +155,7 @@ namespace Tests.Hero
                 controller.AddState(s, new AnimationClip { name = s, length = 0.5f });
             controller.AddState("Rest", new AnimationClip { name = "Rest", length = 1f }, "Rest");
             animator.runtimeAnimatorController = controller;
-            hero.AddComponent<CharacterAnimation>();
+            hero.AddComponent(animation ?? typeof(CharacterAnimation));
             var audio = hero.AddComponent<CharacterAudio>();
             foreach (var source in new[] { "footAudioSource", "healthAudioSource", "combatAudioSource", "yieldAudioSource" })
                 Set(audio, source, Child(hero, source).AddComponent<AudioSource>());
