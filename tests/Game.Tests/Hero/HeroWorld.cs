@@ -168,6 +168,13 @@ namespace Tests.Hero
             var sprite = Child(hero, "Sprite");
             sprite.AddComponent<SpriteRenderer>();
             Child(sprite, "Sweat").AddComponent<ParticleSystem>();
+            if (name == CharacterNames.Charlie)
+            {
+                Child(sprite, "DashTrail").AddComponent<DashTrail>();
+                var hook = Child(sprite, "Slingshot Canvas").AddComponent<CharlieHook>();
+                foreach (var part in new[] { "panel", "slider", "pointer" })
+                    Set(hook, part, Child(hook.gameObject, part).AddComponent<RectTransform>());
+            }
             var healing = Child(sprite, "Healing");
             var hp = Child(healing, "Particles");
             hp.AddComponent<ParticleSystem>();
