@@ -170,5 +170,35 @@ namespace Tests.Hero
             Engine.Frames(3);
             Assert.Equal(Vector2.zero, hero.Parent.CSRigidbody.Velocity);     // input ignored while damaged
         }
+
+        [Fact]
+        public void WalkingOffALedgeDropsTheShadowALevelAndTheHeroFallsAndLands()
+        {
+            Game();
+            var tm = Map();
+            for (int x = 0; x <= 4; x++)
+                for (int y = 0; y < 12; y++)
+                    tm.Map.SetTile(x, y, 1, Floor);                          // a raised block on level 1
+            var hero = HeroWorld.Hero(Cell(3, 4));
+            var rb = hero.Parent.CSRigidbody;
+            var pwp = hero.Parent.PlayerWorldPosition;
+            Tile landedOn = null;
+            rb.OnSpriteLanded += t => landedOn = t;
+            rb.TraslateTo(Cell(3, 4), 1);
+            Engine.Frame();
+            Assert.Equal(1, pwp.ShadowLevel);
+
+            Engine.SetKey(KeyCode.D, true);
+            for (int i = 0; i < 60 && pwp.ShadowLevel == 1; i++)
+                Engine.Frame();
+            Engine.SetKey(KeyCode.D, false);
+            Assert.Equal(0, pwp.ShadowLevel);
+            Assert.Equal(3, rb.CurrentTile.Y);                                // the shadow moved one tile down
+            Assert.True(pwp.SpriteHeight > 0.5f);                             // the body stays up, then falls
+
+            Engine.Frames(60);
+            Assert.Equal(0f, pwp.SpriteHeight);
+            Assert.NotNull(landedOn);
+        }
     }
 }
