@@ -14,7 +14,7 @@ namespace Tests.World
         public void Spike_floor_runs_its_whole_sequence_while_the_hero_stands_on_it()
         {
             GameState(GameManager.States.Playing);
-            var hero = WorldKit.MakeHero(new Vector2(10, 10));
+            var hero = MakeHero(new Vector2(10, 10));
             GameObject go = Placed("Spikes", Vector2.zero, new Vector2(1, 1));
             foreach (string child in new[] { "InteractiveArea", "AttackArea", "Spikes" })
                 new GameObject(child).transform.SetParent(go.transform, false);
@@ -171,6 +171,32 @@ namespace Tests.World
             Assert.True(animator.GetBool("Smash"));
             Engine.Frames(20);
             Assert.True(PlayerManager.Instance.ActiveCharacter.CharacterController.MovementForbidden);
+        }
+    
+        [Fact]
+        public void Arrow_trap_loads_and_warns_when_a_hero_on_its_level_steps_in()
+        {
+            GameState(GameManager.States.Playing);
+            var hero = MakeHero(new Vector2(10, 10));
+            GameObject go = Placed("Arrows", Vector2.zero, new Vector2(1, 1));
+            new GameObject("Muzzle").transform.SetParent(go.transform, false);
+            var sfx = go.AddComponent<AudioSource>();
+            var animator = ClipAnimator(go, 0.2f);
+            var trap = go.AddComponent<Arrows>();
+            trap.arrowAnticipation = new AudioClip();
+            trap.timeBetweenLoops = 0.2f;
+            go.SetActive(true);
+            Engine.Frames(3);
+            Assert.False(animator.GetBool("Activation"));
+
+            MoveHero(hero, Vector2.zero);
+            Engine.Frames(3);
+            Assert.True(animator.GetBool("Activation"));
+            Assert.False(animator.GetBool("Load"));
+            Engine.Frames(20);
+            Assert.True(animator.GetBool("Load"));
+            Engine.Frames(20);
+            Assert.Same(trap.arrowAnticipation, sfx.clip);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Tests.World
             GameState(GameManager.States.Playing);
             PlayerInput();
             Hud();
-            var hero = WorldKit.MakeHero(new Vector2(10, 10));
+            var hero = MakeHero(new Vector2(10, 10));
             var other = new GameObject("Hidden");
             other.SetActive(false);
             var lamp = Interactive<InteractiveObjectEvent>("Lamp", Vector2.zero);
@@ -75,7 +75,7 @@ namespace Tests.World
             PlayerInput();
             Hud();
             Set(GameManager.Instance, "_achivementController", new AchivementEmpty());
-            var hero = WorldKit.MakeHero(new Vector2(10, 10));
+            var hero = MakeHero(new Vector2(10, 10));
             var poster = Interactive<InteractiveObjectEvent>("Poster", Vector2.zero);
             var achievement = poster.gameObject.AddComponent<InteractiveAchivement>();
             Set(achievement, "_uniqueID", "poster-achievement");
@@ -96,6 +96,7 @@ namespace Tests.World
         public void Checkpoint_totem_lights_up_and_offers_to_save_while_the_hero_is_near()
         {
             GameState(GameManager.States.Playing);
+            PlayerInput();
             Hud();
             var hero = MakeHero(new Vector2(10, 10));
             GameObject go = Placed("Totem", Vector2.zero, new Vector2(1, 1));
