@@ -16,7 +16,7 @@ namespace Tests.Levels
         const string Second = "lv02";
 
         // The Main Camera's Duat overlay, as the level's camera prefab holds it, in its idle state.
-        static DuatCamera AddDuatCamera()
+        internal static DuatCamera AddDuatCamera()
         {
             var go = new GameObject("DuatCamera");
             go.SetActive(false);

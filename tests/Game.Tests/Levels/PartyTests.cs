@@ -50,5 +50,52 @@ namespace Tests.Levels
             Assert.True(matt.gameObject.activeInHierarchy);
             Assert.False(chris.gameObject.activeInHierarchy);
         }
+    
+
+        // Booted game whose party has two living heroes, Chris's ghost and the duat stone.
+        static CharacterManager PartyWithGhost()
+        {
+            NewGame();
+            AddHeroToPrefab(CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController));
+            PlayerManager.Instance.AddAvailableCharacter("Living", "Matt");
+            PlayerManager.Instance.AddAvailableCharacter("Duat", "Chris");
+            PlayerManager.Instance.HasDuatStone = true;
+            LevelTests.AddDuatCamera();
+            return PlayerManager.Instance.ActiveCharacter;
+        }
+
+        [Fact]
+        public void ControlLeavesTheBodyAsAGhostAndTabReturnsToIt()
+        {
+            var body = PartyWithGhost();
+            Press(KeyCode.LeftControl);
+            Assert.Equal(Realms.Duat, GameManager.RealmManager.ActiveRealm);
+            var ghost = PlayerManager.Instance.ActiveCharacter;
+            Assert.Equal(Realms.Duat, ghost.Parent.Realm);
+            Assert.True(ghost.gameObject.activeInHierarchy);
+
+            Engine.Frames(60);
+            Press(KeyCode.Tab);
+            Assert.Equal(Realms.Living, GameManager.RealmManager.ActiveRealm);
+            Assert.Same(body, PlayerManager.Instance.ActiveCharacter);
+            Assert.False(ghost.gameObject.activeInHierarchy);
+        }
+    
+
+        [Fact]
+        public void TheGhostsDeathReturnsTheSoulHalfHealed()
+        {
+            var body = PartyWithGhost();
+            Press(KeyCode.LeftControl);
+            var ghost = PlayerManager.Instance.ActiveCharacter;
+            Engine.Frames(60);
+
+            ghost.CharacterHealth.UpdateHealth(-100f);
+            Assert.Equal(CharacterHealth.States.Dead, ghost.CharacterHealth.State);
+            ghost.CharacterAnimation.Animator.Play("Death"); // the animator's transition into the death clip
+            Assert.True(RunUntil(() => GameManager.RealmManager.ActiveRealm == Realms.Living, 5f));
+            Assert.Same(body, PlayerManager.Instance.ActiveCharacter);
+            Assert.Equal(0.5f, ghost.CharacterHealth.CurrentHealth);
+        }
     }
 }
