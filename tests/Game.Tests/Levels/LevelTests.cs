@@ -139,5 +139,48 @@ namespace Tests.Levels
             Vector2 exit = GameObject.Find("ExitPoint").transform.position;
             Assert.True(Vector2.Distance(exit, PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position) < 1f);
         }
+    
+
+        [Fact]
+        public void FadesCoverAndUncoverTheScreenThenRunTheirAction()
+        {
+            NewGame();
+            Engine.Frames(60); // the level's own fade-out ends
+            var loader = Save.SaveKit.Get(GameManager.SceneController, "sceneLoader");
+            var image = (UnityEngine.UI.Image)Save.SaveKit.Get(loader, "_fadeImage");
+            bool covered = false, uncovered = false;
+
+            GameManager.SceneController.FadeIn(0.5f, Color.red, () => covered = true);
+            Assert.True(RunUntil(() => covered, 2f));
+            Assert.True(GameManager.SceneController.isFading);
+            Assert.Equal(Color.red.r, image.canvasRenderer.GetColor().r);
+            Assert.Equal(1f, image.canvasRenderer.GetAlpha());
+
+            GameManager.SceneController.FadeOut(0.5f, () => uncovered = true);
+            Assert.True(RunUntil(() => uncovered, 2f));
+            Assert.False(GameManager.SceneController.isFading);
+            Assert.Equal(0f, image.canvasRenderer.GetAlpha());
+        }
+
+        [Fact]
+        public void PooledPrefabsAreReusedAndALevelLoadDropsTheScenePools()
+        {
+            NewGame();
+            Engine.Frames(60); // the level's own load ends
+            AddSecondLevel();
+            var prefab = new GameObject("Spark");
+            var first = PrefabPoolingManager.Instance.GetPooledPrefab(prefab, new Vector2(2f, 3f), 1);
+            Assert.True(first.activeInHierarchy);
+            Assert.Equal(new Vector3(2f, 3f, 0f), first.transform.position);
+            Assert.Equal(3, first.transform.parent.childCount);
+            var second = PrefabPoolingManager.Instance.GetPooledPrefab(prefab, Vector2.zero, 1);
+            Assert.NotSame(first, second);
+            first.SetActive(false);
+            Assert.Same(first, PrefabPoolingManager.Instance.GetPooledPrefab(prefab, Vector2.zero, 1));
+
+            GameManager.SceneController.LoadLevelByID("fromFirst", Second, false, 0.25f, 0.25f);
+            Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == Second && GameManager.State == GameManager.States.Playing));
+            Assert.True(first == null);
+        }
     }
 }
