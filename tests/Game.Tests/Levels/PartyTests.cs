@@ -97,5 +97,46 @@ namespace Tests.Levels
             Assert.Same(body, PlayerManager.Instance.ActiveCharacter);
             Assert.Equal(0.5f, ghost.CharacterHealth.CurrentHealth);
         }
+    
+
+        [Fact]
+        public void MovingThePlayerTakesHeroAndCameraThere()
+        {
+            NewGame();
+            Engine.Frames(60);
+            var parent = PlayerManager.Instance.ActiveCharacter.Parent;
+
+            PlayerManager.MovePlayerAndCameraTo(new Vector2(9.6f, 3.2f), 0);
+            Engine.Frame();
+            Assert.True(Vector2.Distance(new Vector2(9.6f, 3.2f), parent.PlayerWorldPosition.ShadowTransform.position) < 0.01f);
+            Vector2 cam = Camera.main.transform.position;
+            Assert.True(Vector2.Distance(parent.PlayerWorldPosition.SpriteTransform.position, cam) < 0.5f);
+        }
+
+        [Fact]
+        public void TheGameStatesTurnThePlayerOffAndOn()
+        {
+            NewGame();
+            int off = 0, on = 0;
+            Action offHandler = () => off++, onHandler = () => on++;
+            PlayerManager.OnPlayerManagerDisabled += offHandler;
+            PlayerManager.OnPlayerManagerEnabled += onHandler;
+            try
+            {
+                GameManager.ChangeState(GameManager.States.Cutscene);
+                Engine.Frame();
+                Assert.False(PlayerManager.Instance.gameObject.activeSelf);
+                GameManager.ChangeState(GameManager.States.Playing);
+                Engine.Frame();
+                Assert.True(PlayerManager.Instance.gameObject.activeSelf);
+                Assert.Equal(1, off);
+                Assert.Equal(1, on);
+            }
+            finally
+            {
+                PlayerManager.OnPlayerManagerDisabled -= offHandler;
+                PlayerManager.OnPlayerManagerEnabled -= onHandler;
+            }
+        }
     }
 }
