@@ -23,9 +23,10 @@ namespace Tests.Menu
         }
 
         // Boots to the main menu and waits until it takes input.
-        public static MainMenuController BootToMainMenu()
+        public static MainMenuController BootToMainMenu(Action mainMenuScene = null)
         {
             Boot.Prepare();
+            if (mainMenuScene != null) Engine.SceneBuilders[Boot.MainMenuScene] = mainMenuScene;
             Boot.Start();
             Assert.True(RunUntil(() => GameManager.IsAwake && GameManager.State == GameManager.States.MainMenu));
             var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
