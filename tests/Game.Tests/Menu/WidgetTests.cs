@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using CrossingSouls;
+using CrossingSouls.UI;
+using InControl;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Tests.Menu.MenuKit;
+
+namespace Tests.Menu
+{
+    /// <summary>Menu widgets on the booted main menu: device art, language dropdown, the panel pile, swappers.</summary>
+    public class WidgetTests : EngineTest
+    {
+        static Sprite Sprite(string name)
+        {
+            var s = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+            s.name = name;
+            return s;
+        }
+
+        static GameObject Button(GameObject panel, string name)
+        {
+            var go = new GameObject(name, typeof(Image), typeof(Button));
+            go.transform.SetParent(panel.transform, false);
+            return go;
+        }
+
+        [Fact]
+        public void DeviceArtFollowsTheDeviceInUse()
+        {
+            BootToMainMenu();
+            var go = new GameObject("Prompt", typeof(Image));
+            go.SetActive(false);
+            var art = go.AddComponent<ImageByController>();
+            art.desktop = Sprite("desktop");
+            art.playStation = Sprite("ps");
+            art.xbox = Sprite("xbox");
+            go.SetActive(true);
+            var image = go.GetComponent<Image>();
+            Assert.Equal("desktop", image.sprite.name);
+
+            var pad = new InputDevice("Pad") { DeviceStyle = InputDeviceStyle.Xbox360 };
+            InputManager.AttachDevice(pad);
+            pad.SetControlValue(InputControlType.DPadDown, 1f);
+            Engine.Frame();
+            Assert.Equal("xbox", image.sprite.name);
+            pad.SetControlValue(InputControlType.DPadDown, 0f);
+            Engine.Frame();
+            Press(KeyCode.DownArrow);
+            Assert.Equal("desktop", image.sprite.name);
+        }
+
+        [Fact]
+        public void LanguageDropdownShowsAndSetsTheLanguage()
+        {
+            BootToMainMenu();
+            GameManager.SettingsController.Language = "es";
+            var go = new GameObject("Language");
+            go.SetActive(false);
+            var dropdown = go.AddComponent<Dropdown>();
+            dropdown.AddOptions(new List<string> { "en", "es", "fr" });
+            go.AddComponent<DropdownLanguageChanger>();
+            go.SetActive(true);
+            Engine.Frame();
+            Assert.Equal(1, dropdown.value);
+
+            dropdown.value = 2;
+            Assert.Equal("fr", GameManager.SettingsController.Language);
+            Assert.Equal("fr", PixelCrushers.DialogueSystem.Localization.Language);
+            Assert.Contains("<Language>fr</Language>", System.IO.File.ReadAllText(System.IO.Path.Combine(DataPath, "Config.cfg")));
+        }
+
+        [Fact]
+        public void CanvasPilePushesAndPopsPanelsAndStartGamePlaysTheMoviesThenTheLevel()
+        {
+            BootToMainMenu();
+            var root = new GameObject("Canvas");
+            root.SetActive(false);
+            var first = new GameObject("First");
+            first.transform.SetParent(root.transform, false);
+            var options = Button(first, "Options");
+            var second = new GameObject("Second");
+            second.transform.SetParent(root.transform, false);
+            second.SetActive(false);
+            var canvas = root.AddComponent<CanvasController>();
+            canvas.initialPanel = first;
+            canvas.initialScene = Boot.FirstLevel;
+            canvas.movies = new[] { new CrossPlatformMovie { movieTexture = new MovieTexture("Intro", 1f, AudioClip.Create("Intro", 441, 1, 44100, false)) } };
+            root.SetActive(true);
+            Engine.Frame();
+
+            EventSystem.current.SetSelectedGameObject(options);
+            canvas.GoForward(second);
+            Engine.Frame();
+            Assert.False(first.activeSelf);
+            Assert.True(second.activeSelf);
+            canvas.GoBack();
+            Engine.Frame();
+            Assert.True(first.activeSelf);
+            Assert.False(second.activeSelf);
+            Assert.Same(options, EventSystem.current.currentSelectedGameObject); // the button it left from
+
+            canvas.StartGame();
+            Engine.Frames(30);
+            Assert.Equal(GameManager.States.MainMenu, GameManager.State); // the movie plays first
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.Playing && SceneManager.GetActiveScene().name == Boot.FirstLevel));
+        }
+
+        // An options row as the menu's scene would hold one: a swapper filled with its values.
+        class Swapper : HorizontalSwapper
+        {
+            protected override void Awake()
+            {
+                content.AddRange(new[] { "Low", "Medium", "High" });
+                base.Awake();
+            }
+        }
+
+        [Fact]
+        public void SwapperStepsThroughItsValuesAndPlatformOptionsHide()
+        {
+            BootToMainMenu();
+            var go = new GameObject("Quality", typeof(Text));
+            go.SetActive(false);
+            var left = Button(go, "LeftHandler");
+            var right = Button(go, "RightHandler");
+            var swapper = go.AddComponent<Swapper>();
+            go.SetActive(true);
+            var heard = new List<string>();
+            swapper.onValueChange.AddListener(heard.Add);
+
+            right.GetComponent<Button>().onClick.Invoke();
+            swapper.OnMove(new AxisEventData(EventSystem.current) { moveDir = MoveDirection.Right });
+            swapper.OnMove(new AxisEventData(EventSystem.current) { moveDir = MoveDirection.Right }); // clamped
+            left.GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(new[] { "Medium", "High", "High", "Medium" }, heard);
+            Assert.Equal("Medium", go.GetComponent<Text>().text);
+            swapper.circularNav = true;
+            swapper.OnMove(new AxisEventData(EventSystem.current) { moveDir = MoveDirection.Right });
+            swapper.OnMove(new AxisEventData(EventSystem.current) { moveDir = MoveDirection.Right });
+            Assert.Equal("Low", go.GetComponent<Text>().text);
+
+            MainMenuController.DisableMenuOptions(new[] { go.transform, null });
+            Assert.False(go.activeSelf);
+            Assert.False(swapper.interactable);
+            Assert.False(left.GetComponent<Button>().interactable);
+            Assert.False(right.GetComponent<Button>().interactable);
+        }
+    }
+}
