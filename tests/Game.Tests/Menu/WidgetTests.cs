@@ -149,5 +149,46 @@ namespace Tests.Menu
             Assert.False(left.GetComponent<Button>().interactable);
             Assert.False(right.GetComponent<Button>().interactable);
         }
+
+        static InputImageObject Art(string name)
+        {
+            var art = ScriptableObject.CreateInstance<InputImageObject>();
+            art.Interact = Sprite(name);
+            return art;
+        }
+
+        [Fact]
+        public void ButtonArtFollowsTheDeviceAndTheKeyboardLayout()
+        {
+            BootToMainMenu();
+            var ctl = new GameObject("InputImages");
+            ctl.SetActive(false);
+            var images = ctl.AddComponent<InputImageController>();
+            images.xboxImages = Art("xbox");
+            images.playstationImages = Art("ps");
+            images.desktopImages_qwerty = Art("qwerty");
+            images.desktopImages_azerty = Art("azerty");
+            images.crossingSoulsStyle = ScriptableObject.CreateInstance<Candlelight.UI.HyperTextStyles>();
+            ctl.SetActive(true);
+            var go = new GameObject("E", typeof(Image));
+            go.SetActive(false);
+            go.AddComponent<InputImage>().Action = InputImageController.InputImageType.Interact;
+            go.SetActive(true);
+            Engine.Frame();
+            var image = go.GetComponent<Image>();
+            Assert.Equal("qwerty", image.sprite.name);
+
+            var pad = new InputDevice("Pad") { DeviceStyle = InputDeviceStyle.PlayStation4 };
+            InputManager.AttachDevice(pad);
+            pad.SetControlValue(InputControlType.DPadDown, 1f);
+            Engine.Frame();
+            Assert.Equal("ps", image.sprite.name);
+            pad.SetControlValue(InputControlType.DPadDown, 0f);
+            Engine.Frame();
+            Press(KeyCode.DownArrow);
+            Assert.Equal("qwerty", image.sprite.name);
+            GameManager.SettingsController.KeyboardLayout = "AZERTY";
+            Assert.Equal("azerty", image.sprite.name);
+        }
     }
 }
