@@ -110,5 +110,30 @@ namespace Tests.Menu
                 typeof(GameManager).GetProperty("ApplicationIsQuitting").SetValue(null, false);
             }
         }
+
+        [Fact]
+        public void DemoTimerRunsFromPlayingAndSendsBackToTheMainMenu()
+        {
+            Boot.Prepare();
+            var go = new GameObject("PAX");
+            UnityEngine.Object.DontDestroyOnLoad(go);
+            go.SetActive(false);
+            var pax = go.AddComponent<PAXCounter>();
+            pax.textCounter = new GameObject("Text").AddComponent<UnityEngine.UI.Text>();
+            UnityEngine.Object.DontDestroyOnLoad(pax.textCounter.gameObject);
+            go.SetActive(true);
+            BootToMainMenu();
+            Assert.False(pax.isStarted);
+            NewGameToPlaying();
+            Assert.True(pax.isStarted);
+            Assert.False(pax.textCounter.enabled);
+
+            Engine.Frames(905, 1f); // unscaled seconds
+            Assert.True(pax.textCounter.enabled);
+            Assert.StartsWith("Demo ends in 04:", pax.textCounter.text);
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.MainMenu
+                                       && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == Boot.MainMenuScene, 400f));
+            Assert.False(pax.isStarted);
+        }
     }
 }

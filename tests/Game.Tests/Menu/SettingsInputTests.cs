@@ -151,5 +151,25 @@ namespace Tests.Menu
             finally { InputProfileController.OnActiveDeviceChanged -= record; }
             Assert.Equal(new[] { InputProfileController.DeviceTypeEnum.PlayStation, InputProfileController.DeviceTypeEnum.KeyboardMouse }, seen);
         }
+
+        [Fact]
+        public void InPlayTheRightStickIsMiddleMouseOrAltWithTheMoveKeys()
+        {
+            BootToMainMenu();
+            NewGameToPlaying();
+            var player = GameManager.InputDeviceController.PlayerInputProfile;
+            Engine.SetKey(KeyCode.D, true);
+            Engine.Frame();
+            Assert.Equal(0f, player.RightStick.X); // D alone moves
+            Engine.SetMouseButton(2, true);
+            Engine.Frame();
+            Assert.True(player.RightStick.X > 0.5f);
+            Engine.SetMouseButton(2, false);
+            Engine.SetKey(KeyCode.LeftAlt, true);
+            Engine.Frame();
+            Assert.True(player.RightStick.X > 0.5f);
+            Engine.SetKey(KeyCode.LeftAlt, false);
+            Engine.SetKey(KeyCode.D, false);
+        }
     }
 }
