@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using CrossingSouls;
+using CrossingSouls.Player;
 using CrossingSouls.UI;
 using InControl;
 using UnityEngine;
@@ -189,6 +190,66 @@ namespace Tests.Menu
             Assert.Equal("qwerty", image.sprite.name);
             GameManager.SettingsController.KeyboardLayout = "AZERTY";
             Assert.Equal("azerty", image.sprite.name);
+        }
+
+        [Fact]
+        public void LocalizedTextFollowsTheLanguageAndButtonsSoundOnSelect()
+        {
+            var table = ScriptableObject.CreateInstance<PixelCrushers.DialogueSystem.LocalizedTextTable>();
+            table.languages.AddRange(new[] { "en", "es" });
+            var field = new PixelCrushers.DialogueSystem.LocalizedTextTable.LocalizedTextField { name = "_NewGame" };
+            field.values.AddRange(new[] { "New Game", "Nueva partida" });
+            table.fields.Add(field);
+            Boot.Prepare();
+            Engine.Assets["Localization/Menu"] = table;
+            Engine.Assets["Fonts/Menus"] = new Font("Menus");
+            BootToMainMenu();
+
+            var go = new GameObject("Label", typeof(Text), typeof(AudioSource));
+            go.GetComponent<Text>().text = "_NewGame";
+            go.SetActive(false);
+            var label = go.AddComponent<TextLocalized>();
+            label.localizedDatabase = i18n.LocalizedDatabaseEnum.Menu;
+            label.languageFont = i18n.LanguageFontEnum.Menus;
+            go.AddComponent<UIButtonAudio>().onSelect = AudioClip.Create("select", 4410, 1, 44100, false);
+            go.SetActive(true);
+            Engine.Frame();
+            Assert.Equal("New Game", go.GetComponent<Text>().text);
+            Assert.Equal("Menus", go.GetComponent<Text>().font.name);
+            GameManager.SettingsController.Language = "es";
+            Assert.Equal("Nueva partida", go.GetComponent<Text>().text);
+
+            go.AddComponent<Button>();
+            EventSystem.current.SetSelectedGameObject(go);
+            Assert.True(go.GetComponent<AudioSource>().isPlaying);
+        }
+
+        [Fact]
+        public void IntroMoviesPlayThenTheMainMenuLoads()
+        {
+            Boot.Prepare();
+            var movieTime = 0;
+            Engine.SceneBuilders["Intro"] = () =>
+            {
+                new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+                var starter = new GameObject("Starter");
+                starter.SetActive(false);
+                var s = starter.AddComponent<Starter>();
+                s.initialState = GameManager.States.Initializing;
+                s.playerManagerConfig = ScriptableObject.CreateInstance<PlayerManagerConfig>();
+                s.playerManagerConfig.Add(new CharacterConfig(CharacterNames.Chris, false, true, true), Realms.Living);
+                starter.SetActive(true);
+                var go = new GameObject("Videos");
+                go.SetActive(false);
+                var videos = go.AddComponent<LoadVideos>();
+                typeof(LoadVideos).GetField("movies", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .SetValue(videos, new[] { new CrossPlatformMovie { movieTexture = new MovieTexture("Intro", 2f, AudioClip.Create("Intro", 441, 1, 44100, false)) } });
+                go.SetActive(true);
+            };
+            SceneManager.LoadScene("Intro");
+            Engine.Frames(60);
+            Assert.Equal("Intro", SceneManager.GetActiveScene().name); // the movie is still playing
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.MainMenu && SceneManager.GetActiveScene().name == Boot.MainMenuScene));
         }
     }
 }
