@@ -251,5 +251,34 @@ namespace Tests.Menu
             Assert.Equal("Intro", SceneManager.GetActiveScene().name); // the movie is still playing
             Assert.True(RunUntil(() => GameManager.State == GameManager.States.MainMenu && SceneManager.GetActiveScene().name == Boot.MainMenuScene));
         }
+
+        [Fact]
+        public void MenuOverlaysFlickerTheirAlpha()
+        {
+            var pulse = new GameObject("Press", typeof(Image)).GetComponent<Image>();
+            pulse.gameObject.AddComponent<FadeColor>().time = 0.5f;
+            var overlay = new GameObject("Overlay", typeof(Image));
+            overlay.SetActive(false);
+            var once = overlay.AddComponent<MainMenuOverlay>();
+            once.oneTime = true;
+            once.startAlpha = 0.25f;
+            overlay.SetActive(true);
+            var sprite = new GameObject("Glow", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            sprite.color = new Color(1f, 0.5f, 0.5f, 1f);
+            sprite.gameObject.SetActive(false);
+            sprite.gameObject.AddComponent<SpriteRendererOverlay>();
+            sprite.gameObject.SetActive(true);
+
+            Engine.Frames(30); // 0.5 s: the pulse is down, the overlays wait their start delay
+            Assert.True(pulse.color.a < 0.05f);
+            Assert.Equal(1f, sprite.color.a);
+            Engine.Frames(30);
+            Assert.True(pulse.color.a > 0.95f);
+            Engine.Frames(60); // 2 s: both have faded (0.5 to 1 s each way)
+            Assert.Equal(0.25f, overlay.GetComponent<Image>().canvasRenderer.GetAlpha(), 3);
+            Assert.True(sprite.color.a < 1f);
+            sprite.gameObject.SetActive(false);
+            Assert.Equal(new Color(1f, 0.5f, 0.5f, 1f), sprite.color);
+        }
     }
 }
