@@ -280,5 +280,24 @@ namespace Tests.Menu
             sprite.gameObject.SetActive(false);
             Assert.Equal(new Color(1f, 0.5f, 0.5f, 1f), sprite.color);
         }
+
+        [Fact]
+        public void UICanvasScalesToTheScreenHeightOnEachSceneLoad()
+        {
+            var cam = new GameObject("UI Camera", typeof(Camera));
+            cam.tag = "UICamera";
+            UnityEngine.Object.DontDestroyOnLoad(cam);
+            var go = new GameObject("HUD Canvas", typeof(Canvas), typeof(CanvasScaler));
+            UnityEngine.Object.DontDestroyOnLoad(go);
+            go.AddComponent<UIScaler>();
+            Assert.Equal(4f, go.GetComponent<CanvasScaler>().scaleFactor);
+            Assert.Same(cam.GetComponent<Camera>(), go.GetComponent<Canvas>().worldCamera);
+
+            Screen.SetResolution(1280, 720, true);
+            Engine.SceneBuilders["Next"] = () => { };
+            SceneManager.LoadScene("Next");
+            Engine.Frame();
+            Assert.Equal(720f / 270f, go.GetComponent<CanvasScaler>().scaleFactor, 3);
+        }
     }
 }
