@@ -31,7 +31,6 @@ public class MovieScreen : MonoBehaviour
 	{
 		if (_currentMovie != null)
 		{
-			_crossPlatMoviePlayer.Update ();
 
 			if (!_crossPlatMoviePlayer.IsMoviePlaying())
 			{

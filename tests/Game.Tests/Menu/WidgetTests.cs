@@ -299,5 +299,21 @@ namespace Tests.Menu
             Engine.Frame();
             Assert.Equal(720f / 270f, go.GetComponent<CanvasScaler>().scaleFactor, 3);
         }
+
+        [Fact]
+        public void AMovieAdvancesOncePerFrameAndEndsIntoItsAction()
+        {
+            BootToMainMenu();
+            var player = GameManager.Instance.GetComponentInChildren<CrossPlatformMoviePlayer>(true);
+            bool done = false;
+            GameManager.SceneController.PlayMovies(new CrossPlatformMovie { movieTexture = new MovieTexture("Credits", 2f, AudioClip.Create("Credits", 441, 1, 44100, false)) },
+                                                   () => done = true);
+            Engine.Frames(60);
+            Assert.Equal(1f, player.GetCurrentTime(), 1);
+            Assert.True(player.IsMoviePlaying());
+            Assert.True(RunUntil(() => done, 3f));
+            Assert.False(player.gameObject.activeSelf);
+            Assert.False(player.IsMoviePlaying()); // stopped: no movie
+        }
     }
 }
