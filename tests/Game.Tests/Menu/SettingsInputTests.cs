@@ -171,5 +171,19 @@ namespace Tests.Menu
             Engine.SetKey(KeyCode.LeftAlt, false);
             Engine.SetKey(KeyCode.D, false);
         }
+
+        [Fact]
+        public void InputCheckerRumblesThePadOnTheMenuAccept()
+        {
+            BootToMainMenu();
+            new GameObject("InputChecker").AddComponent<InputChecker>();
+            UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null); // Accept submits nothing
+            var pad = new InputDevice("Pad") { DeviceStyle = InputDeviceStyle.XboxOne };
+            InputManager.AttachDevice(pad);
+            pad.SetControlValue(InputControlType.Action1, 1f);
+            Engine.Frame();
+            Engine.Frame();
+            Assert.Equal(1f, pad.LeftMotorSpeed);
+        }
     }
 }
