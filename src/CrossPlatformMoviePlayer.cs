@@ -85,6 +85,6 @@ public class CrossPlatformMoviePlayer : MonoBehaviour {
     }
 
     public bool IsMoviePlaying() {
-        return m_currentMovie.movieTexture != null && m_currentMovie.movieTexture.isPlaying;
+        return m_currentMovie != null && m_currentMovie.movieTexture != null && m_currentMovie.movieTexture.isPlaying;
     }
 }

@@ -31,8 +31,6 @@ public class MovieScreen : MonoBehaviour
 	{
 		if (_currentMovie != null)
 		{
-			_crossPlatMoviePlayer.Update ();
-
 			if (!_crossPlatMoviePlayer.IsMoviePlaying())
 			{
 				if (_moviesQueue.Count > 0)
@@ -139,6 +137,8 @@ public class MovieScreen : MonoBehaviour
         this.gameObject.SetActive (true);
 
 		_currentMovie = _moviesQueue.Pop ();
+		_subtitle = null;
+		subtitleText.text = string.Empty;
 
 		if (!string.IsNullOrEmpty(_currentMovie.Name))
 		{
@@ -186,7 +186,7 @@ public class MovieScreen : MonoBehaviour
 			public SubtitleNode(string node)
 			{
 				IsVisible = false;
-				string[] lines = node.Split(new string[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
+				string[] lines = node.Split(new string[] { "\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
 				int.TryParse(lines[0], out ID);
 				string[] timeString = lines[1].Split(new string[]{" --> "}, System.StringSplitOptions.RemoveEmptyEntries );
                 string startString = timeString[0].Replace(',', '.');
@@ -230,8 +230,8 @@ public class MovieScreen : MonoBehaviour
 		{
 			_timer = 0;
 			_index = 0;
-			string subtitleNodeSeperator = "\r\n\r\n";
-			var splittedNodes = text.Split(new string[]{ subtitleNodeSeperator }, System.StringSplitOptions.RemoveEmptyEntries);
+			string subtitleNodeSeperator = "\n\n";
+			var splittedNodes = text.Replace("\r\n", "\n").Split(new string[]{ subtitleNodeSeperator }, System.StringSplitOptions.RemoveEmptyEntries);
 			nodes = new SubtitleNode[splittedNodes.Length];
 			for (int i = 0; i < splittedNodes.Length; i++)
 			{
