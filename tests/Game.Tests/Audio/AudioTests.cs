@@ -80,6 +80,66 @@ namespace Tests.AudioJobs
         }
 
         [Fact]
+        public void PlayMovieOnStatePlaysItsMoviesThenLoadsItsLevel()
+        {
+            BootToMainMenu();
+            var menu = Object.FindObjectOfType<MainMenuController>();
+            Assert.True(RunUntil(() => menu.allowInteraction, 5f)); // the menu's own load is over
+            var go = new GameObject("Ending");
+            go.SetActive(false);
+            var onState = go.AddComponent<PlayMovieOnState>();
+            onState.onState = BaseOnState.States.Start;
+            var movie = new CrossPlatformMovie { movieTexture = new MovieTexture("Ending", 0.5f) };
+            onState.moviesToPlay = new[] { movie };
+            onState.loadLevel = Boot.MainMenuScene;
+            onState.withState = GameManager.States.MainMenu;
+            go.SetActive(true);
+            Engine.Frame();
+            Assert.True(movie.movieTexture.isPlaying);
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.Loading, 2f));
+            Assert.True(RunUntil(() => go == null && GameManager.State == GameManager.States.MainMenu));
+        }
+
+        [Fact]
+        public void MusicCrossfadesToANewClipAndUnknownSnapshotsChangeNothing()
+        {
+            BootToMainMenu();
+            var audio = AudioManager.Instance;
+            var other = new GameObject("Crossfade").AddComponent<AudioSource>();
+            var clip = AudioClip.Create("Chase", 441000, 1, 44100, false);
+            audio.Crossfade(audio.MusicAudioSource, other, clip, 0.5f);
+            Engine.Frames(10);
+            Assert.True(audio.MusicAudioSource.volume < 1f && other.volume > 0f);
+            Assert.True(RunUntil(() => audio.MusicClip == clip, 2f));
+            Assert.Equal(1f, audio.MusicAudioSource.volume);
+            Assert.True(audio.MusicAudioSource.isPlaying);
+            Assert.False(other.isPlaying);
+
+            audio.StartCoroutine(audio.SnapshotInMusicAmbience(AudioManager.MUSICAMBIENCE_INTERIORS, 0.5f));
+            Assert.Equal(AudioManager.MUSICAMBIENCE_INTERIORS, audio.MusicAmbienceMixer.CurrentSnapshot.name);
+            audio.StartCoroutine(audio.SnapshotInSFX("Nowhere", 0.5f));
+            Assert.Equal(AudioManager.SFX_DEFAULT, audio.SFXMixer.CurrentSnapshot.name);
+        }
+
+        [Fact]
+        public void SceneAudioOfAnOpenSceneIsSavedIntoTheData()
+        {
+            var mixer = new AudioMixer("MusicAmbience");
+            var data = ScriptableObject.CreateInstance<SceneAudiosData>();
+            var scene = new GameObject("SceneAudio").AddComponent<SceneAudio>();
+            scene.music = AudioClip.Create("Town", 4410, 1, 44100, false);
+            scene.snapshotBackground = mixer.AddSnapshot(AudioManager.MUSICAMBIENCE_INTERIORS);
+            data.SaveSceneAudiosData("lv02");
+            scene.music = AudioClip.Create("Town at night", 4410, 1, 44100, false);
+            data.SaveSceneAudiosData("lv02");
+
+            var info = data.GetSceneAudioInfo("lv02");
+            Assert.Equal("Town at night", info.Music.name);
+            Assert.Same(scene.snapshotBackground, info.SnapshotBackground);
+            Assert.Null(data.GetSceneAudioInfo("lv03"));
+        }
+
+        [Fact]
         public void APlayerWithoutAMovieIsNotPlayingAndDoesNotThrow()
         {
             var player = new GameObject("Player").AddComponent<CrossPlatformMoviePlayer>();
