@@ -122,5 +122,83 @@ namespace Tests.Hero
             SetState(hero.CharacterDamage, CharacterDamage.States.Damaged);
             Assert.False(hero.CharacterController.CharacterCanMove());
         }
+
+        [Fact]
+        public void AnIdleHeroRestsAndAnyInputWakesItOnceTheRestClipPlays()
+        {
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            var animator = hero.CharacterAnimation.Animator;
+            Engine.Frames(9 * 60);
+            Assert.Equal(CSCharacterController.States.Grounded, hero.CharacterController.State);
+            Engine.Frames(70);
+            Assert.Equal(CSCharacterController.States.Resting, hero.CharacterController.State);
+            Assert.True(animator.GetBool("Resting"));
+
+            Engine.SetKey(KeyCode.D, true);
+            Engine.Frames(3);
+            Assert.Equal(CSCharacterController.States.Resting, hero.CharacterController.State);   // until the "Rest" clip
+            animator.Play("Rest");
+            Engine.Frames(2);
+            Assert.Equal(CSCharacterController.States.Grounded, hero.CharacterController.State);
+            Assert.False(animator.GetBool("Resting"));
+        }
+
+        [Fact]
+        public void AHitStopsTheWalkingHero()
+        {
+            Game();
+            Map();
+            var hero = HeroWorld.Hero(Cell(3, 3));
+            Engine.Frame();
+            Engine.SetKey(KeyCode.D, true);
+            Engine.Frames(5);
+            Assert.NotEqual(Vector2.zero, hero.Parent.CSRigidbody.Velocity);
+
+            var enemy = new GameObject("Enemy");
+            enemy.SetActive(false);
+            enemy.tag = "Enemy";
+            Child(enemy, "Shadow").AddComponent<SpriteRenderer>();
+            Child(enemy, "Sprite");
+            var owp = enemy.AddComponent<ObjectWorldPosition>();
+            enemy.SetActive(true);
+            hero.CharacterDamage.SendMessage("TakeDamage", new CrossingSouls.Combat.AttackInfo(owp, 1f));
+
+            Assert.Equal(Vector2.zero, hero.Parent.CSRigidbody.Velocity);
+            Assert.True(hero.CharacterController.MovementForbidden);
+            Engine.Frames(3);
+            Assert.Equal(Vector2.zero, hero.Parent.CSRigidbody.Velocity);     // input ignored while damaged
+        }
+
+        [Fact]
+        public void WalkingOffALedgeDropsTheShadowALevelAndTheHeroFallsAndLands()
+        {
+            Game();
+            var tm = Map();
+            for (int x = 0; x <= 4; x++)
+                for (int y = 0; y < 12; y++)
+                    tm.Map.SetTile(x, y, 1, Floor);                          // a raised block on level 1
+            var hero = HeroWorld.Hero(Cell(3, 4));
+            var rb = hero.Parent.CSRigidbody;
+            var pwp = hero.Parent.PlayerWorldPosition;
+            Tile landedOn = null;
+            rb.OnSpriteLanded += t => landedOn = t;
+            rb.TraslateTo(Cell(3, 4), 1);
+            Engine.Frame();
+            Assert.Equal(1, pwp.ShadowLevel);
+
+            Engine.SetKey(KeyCode.D, true);
+            for (int i = 0; i < 60 && pwp.ShadowLevel == 1; i++)
+                Engine.Frame();
+            Engine.SetKey(KeyCode.D, false);
+            Assert.Equal(0, pwp.ShadowLevel);
+            Assert.Equal(3, rb.CurrentTile.Y);                                // the shadow moved one tile down
+            Assert.True(pwp.SpriteHeight > 0.5f);                             // the body stays up, then falls
+
+            Engine.Frames(60);
+            Assert.Equal(0f, pwp.SpriteHeight);
+            Assert.NotNull(landedOn);
+        }
     }
 }
