@@ -140,6 +140,20 @@ namespace Tests.AudioJobs
         }
 
         [Fact]
+        public void OneShotClipPlaysOnItsGroupAndIsGoneWhenItEnds()
+        {
+            var group = new AudioMixer("SFX").AddGroup("Objects");
+            AudioManager.PlayOneShotClip(AudioClip.Create("Crash", 22050, 1, 44100, false), 0.5f, group);
+            AudioManager.PlayOneShotClip(null, 1f, group); // no clip: nothing
+            var shot = GameObject.Find("One Shot Clip").GetComponent<AudioSource>();
+            Assert.True(shot.isPlaying);
+            Assert.Same(group, shot.outputAudioMixerGroup);
+            Assert.Equal(0.5f, shot.volume);
+            Assert.Single(Object.FindObjectsOfType<AudioSource>());
+            Assert.True(RunUntil(() => GameObject.Find("One Shot Clip") == null, 1f));
+        }
+
+        [Fact]
         public void APlayerWithoutAMovieIsNotPlayingAndDoesNotThrow()
         {
             var player = new GameObject("Player").AddComponent<CrossPlatformMoviePlayer>();
