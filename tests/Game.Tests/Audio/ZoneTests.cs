@@ -1,4 +1,5 @@
 using System.Reflection;
+using CrossingSouls;
 using CrossingSouls.Audio;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -35,8 +36,7 @@ namespace Tests.AudioJobs
             Engine.Frames(3);
         }
 
-        [Fact]
-        public void SfxAreaPlaysItsClipOnceWhenThePlayerEnters()
+        static AudioSource SfxZone()
         {
             LayerMask.SetLayerName(9, "InteractiveArea");
             var zone = Zone(typeof(BoxCollider2D), typeof(AudioSource));
@@ -45,7 +45,13 @@ namespace Tests.AudioJobs
             typeof(SfxArea).GetField("_uniqueID", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(area, "sfx-area-1");
             area.Sfx = AudioClip.Create("Thunder", 44100, 1, 44100, false);
             zone.SetActive(true);
-            var source = zone.GetComponent<AudioSource>();
+            return zone.GetComponent<AudioSource>();
+        }
+
+        [Fact]
+        public void SfxAreaPlaysItsClipOnceWhenThePlayerEnters()
+        {
+            var source = SfxZone();
             var other = Mover("Untagged", "Default");
             var player = Mover("Player", "InteractiveArea");
             Engine.Frame();
@@ -62,6 +68,22 @@ namespace Tests.AudioJobs
             MoveTo(player, new Vector3(10, 10, 0));
             MoveTo(player, Vector3.zero);
             Assert.False(source.isPlaying); // once only
+        }
+
+        [Fact]
+        public void SfxAreaPlayedBeforeStaysSilentOnTheNextVisit()
+        {
+            Tests.Save.SaveKit.Managers();
+            AudioSource source = null;
+            Tests.Save.SaveKit.Scene("Street", () => { Tests.Save.SaveKit.SceneObjects(1); source = SfxZone(); });
+            MoveTo(Mover("Player", "InteractiveArea"), Vector3.zero);
+            Assert.True(source.isPlaying);
+            GameManager.SerializedManager.SaveScene_internal("Street", Object.FindObjectOfType<SceneInfo>());
+
+            Tests.Save.SaveKit.Scene("Street", () => { Tests.Save.SaveKit.SceneObjects(1); source = SfxZone(); });
+            GameManager.SerializedManager.LoadScene_internal("Street");
+            MoveTo(Mover("Player", "InteractiveArea"), Vector3.zero);
+            Assert.False(source.isPlaying);
         }
 
         [Fact]
