@@ -182,5 +182,31 @@ namespace Tests.Levels
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == Second && GameManager.State == GameManager.States.Playing));
             Assert.True(first == null);
         }
+    
+
+        [Fact]
+        public void QuestTeleportLoadsOnlyWhenTheQuestsStateHasALevel()
+        {
+            NewGame();
+            AddSecondLevel();
+            QuestLog.SetQuestState("Door quest", QuestState.Active);
+            var t = Trigger<TeleportByQuest>(HeroAt() + new Vector3(3f, 0f, 0f));
+            t.quest = "Door quest";
+            t.statesToLevel = new List<QuestStateToLevel>
+            {
+                new QuestStateToLevel { state = QuestState.Success, teleportInfo = new TeleportInfo { sceneName = "Levels/" + Second, teleportDestination = "fromFirst" } },
+            };
+            t.gameObject.SetActive(true);
+            Engine.Frames(2);
+            t.transform.position = HeroAt();
+            Engine.Frames(30); // no entry for Active: nothing loads
+            Assert.Equal(GameManager.States.Playing, GameManager.State);
+
+            QuestLog.SetQuestState("Door quest", QuestState.Success);
+            t.transform.position = HeroAt() + new Vector3(3f, 0f, 0f);
+            Engine.Frames(2);
+            t.transform.position = HeroAt();
+            Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == Second && GameManager.State == GameManager.States.Playing));
+        }
     }
 }
