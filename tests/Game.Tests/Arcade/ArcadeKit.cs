@@ -18,28 +18,10 @@ namespace Tests.Arcade
     /// </summary>
     static class ArcadeKit
     {
-        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
         // An inspector value (serialized field, any access level, declared on the type or a base).
-        public static void Set(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, Any);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new ArgumentException(field);
-        }
+        public static void Set(object target, string name, object value) { Inspector.Set(target, name, value); }
 
-        public static T Get<T>(object target, string field)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, Any);
-                if (f != null) return (T)f.GetValue(target);
-            }
-            throw new ArgumentException(field);
-        }
+        public static T Get<T>(object target, string name) { return (T)Inspector.Get(target, name); }
 
         public static GameObject Child(Transform parent, string name)
         {

@@ -18,25 +18,9 @@ namespace Tests.Cutscenes
     static class CutsceneBuild
     {
         // An inspector value (serialized field, any access level, declared on the type or a base).
-        public static void Set(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new ArgumentException(field);
-        }
+        public static void Set(object target, string name, object value) { Inspector.Set(target, name, value); }
 
-        public static T Get<T>(object target, string field)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return (T)f.GetValue(target);
-            }
-            throw new ArgumentException(field);
-        }
+        public static T Get<T>(object target, string name) { return (T)Inspector.Get(target, name); }
 
         // The audio manager's prefab: music and ambience sources and the three mixers with their snapshots.
         public static AudioManager Audio()

@@ -17,17 +17,7 @@ namespace Tests.Dialogue
     /// </summary>
     static class DialogueKit
     {
-        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-
-        public static void Set(object target, string name, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, Any) ?? t.GetField("<" + name + ">k__BackingField", Any);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new MissingMemberException(target.GetType().Name, name);
-        }
+        public static void Set(object target, string name, object value) { Inspector.Set(target, name, value); }
 
         /// <summary>
         /// The managers' object tree as the GameManager prefab holds it, initialised (Init with Initializing), then

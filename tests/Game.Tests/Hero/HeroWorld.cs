@@ -22,23 +22,9 @@ namespace Tests.Hero
         public const int Floor = 0, Wall = 1, Water = 2, Void = 3, ClimbStart = 4, Climb = 5;
         public const float T = 0.64f;
 
-        public static void Set(object o, string field, object value)
-        {
-            Type t = o.GetType();
-            FieldInfo f = null;
-            for (; t != null && f == null; t = t.BaseType)
-                f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            f.SetValue(o, value);
-        }
+        public static void Set(object target, string name, object value) { Inspector.Set(target, name, value); }
 
-        public static T Get<T>(object o, string field)
-        {
-            Type t = o.GetType();
-            FieldInfo f = null;
-            for (; t != null && f == null; t = t.BaseType)
-                f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            return (T)f.GetValue(o);
-        }
+        public static T Get<T>(object target, string name) { return (T)Inspector.Get(target, name); }
 
         /// <summary>The game manager in a state (as its state machine would hold it) with the player's controls attached.</summary>
         public static GameManager Game(GameManager.States state = GameManager.States.Playing)

@@ -22,28 +22,10 @@ namespace Tests.Save
     /// </summary>
     static class SaveKit
     {
-        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-
         /// <summary>Sets a field or auto-property (any access level) the way the inspector or a prefab would.</summary>
-        public static void Set(object target, string name, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, Any) ?? t.GetField("<" + name + ">k__BackingField", Any);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new MissingMemberException(target.GetType().Name, name);
-        }
+        public static void Set(object target, string name, object value) { Inspector.Set(target, name, value); }
 
-        public static object Get(object target, string name)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, Any) ?? t.GetField("<" + name + ">k__BackingField", Any);
-                if (f != null) return f.GetValue(target);
-            }
-            throw new MissingMemberException(target.GetType().Name, name);
-        }
+        public static object Get(object target, string name) { return Inspector.Get(target, name); }
 
         /// <summary>
         /// The "Managers/GameManager" prefab's tree (input, camera effects, realm, scenes, dialogue manager with its

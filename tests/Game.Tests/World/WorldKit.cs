@@ -22,25 +22,9 @@ namespace Tests.World
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 
         /// <summary>Sets a field or auto-property (any access level) the way the inspector or a prefab would.</summary>
-        public static void Set(object target, string name, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, Any) ?? t.GetField("<" + name + ">k__BackingField", Any);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new MissingMemberException(target.GetType().Name, name);
-        }
+        public static void Set(object target, string name, object value) { Inspector.Set(target, name, value); }
 
-        public static object Get(object target, string name)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, Any);
-                if (f != null) return f.GetValue(target);
-            }
-            throw new MissingMemberException(target.GetType().Name, name);
-        }
+        public static object Get(object target, string name) { return Inspector.Get(target, name); }
 
         /// <summary>A GameManager in the given state, as the boot leaves it (state entered earlier).</summary>
         public static void GameState(GameManager.States state)
