@@ -43,7 +43,7 @@ namespace Tests.Inventory
             var cutscene = go.AddComponent<Cutscene>();
             cutscene.Duration = 1f;
             var bat = NewItem("Bat", 0);
-            var key = NewItem("GoldKey", 3);
+            var key = NewItem("GoldKey", 21);
             var give = Event<AddItem>(cutscene, 0.1f);
             give.item = bat;
             var giveKey = Event<AddItem>(cutscene, 0.2f);
@@ -60,7 +60,7 @@ namespace Tests.Inventory
             Assert.Equal(bat, batSlot.Item);
             Assert.Equal(before + 1, toasts.childCount);
             Engine.Frames(10);
-            var keySlot = GUIController.InventaryController.GetSlot<KeySlot>(0, 3);
+            var keySlot = GUIController.InventaryController.GetSlot<KeySlot>(0, 21);
             Assert.Equal(key, keySlot.Item);
             Assert.Same(keySlot, GUIController.Dpad.gold.ItemLink);
             Assert.Equal(before + 2, toasts.childCount);

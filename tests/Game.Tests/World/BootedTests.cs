@@ -26,7 +26,7 @@ namespace Tests.World
             Engine.SetKey(key, false);
         }
 
-        static CharacterManager PlayFirstLevel()
+        internal static CharacterManager PlayFirstLevel()
         {
             Boot.Prepare();
             Boot.Start();
@@ -106,11 +106,11 @@ namespace Tests.World
         }
     
         /// <summary>The database's save conversations and the selector's bubble and tutorial windows (the host's has only Charlie's).</summary>
-        static void CheckpointDialogues()
+        internal static void CheckpointDialogues()
         {
             var db = ScriptableObject.CreateInstance<DialogueDatabase>();
             int id = 100;
-            foreach (string title in new[] { "Misc/CheckPoint", "Misc/CharacterDuatCantDoIt" })
+            foreach (string title in new[] { "Misc/CheckPoint", "Misc/CharacterDuatCantDoIt", "Misc/LockedDoor" })
             {
                 var c = new Conversation { id = ++id };
                 c.Name = c.Title = title;

@@ -216,5 +216,14 @@ namespace Tests.World
             Set(am, "_sfxMixer", sfx);
             typeof(Singleton<CrossingSouls.Audio.AudioManager>).GetField("_instance", Any).SetValue(null, am);
         }
+
+        /// <summary>The booted HUD's action prompt as the prefab holds it (the host's has none) and the input images.</summary>
+        public static ActionNotification BootedPrompt()
+        {
+            ActionNotification an = ActionPrompt(HUDController.Instance);
+            if (InputImageController.CurrentInputImageObject == null)
+                typeof(InputImageController).GetField("_currentInputImageObject", Any).SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
+            return an;
+        }
     }
 }

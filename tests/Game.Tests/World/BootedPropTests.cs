@@ -1,0 +1,192 @@
+using CrossingSouls;
+using CrossingSouls.GUI;
+using CrossingSouls.GUI.Inventory;
+using CrossingSouls.HazardsV2;
+using CrossingSouls.Player;
+using PixelCrushers.DialogueSystem;
+using UnityEngine;
+using Xunit;
+using static Tests.World.WorldKit;
+using static Tests.World.BootedTests;
+
+namespace Tests.World
+{
+    /// <summary>Props of the first level that reach the inventory or the GUI windows, in the booted game.</summary>
+    public class BootedPropTests : EngineTest
+    {
+        static void Press(KeyCode key)
+        {
+            Engine.SetKey(key, true);
+            Engine.Frame();
+            Engine.SetKey(key, false);
+            Engine.Frame();
+        }
+
+        /// <summary>A prop as its prefab holds it: a kinematic body (its children's trigger messages reach it), "Shadow",
+        /// "Sprite", a trigger "InteractiveArea", a solid "Collider" aside, an animator with one state of the given clip length.</summary>
+        static GameObject Prop(string name, Vector2 at, float clip = 0.5f)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = at;
+            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            go.AddComponent<ObjectWorldPosition>();
+            go.AddComponent<AudioSource>();
+            new GameObject("Shadow").transform.SetParent(go.transform, false);
+            var sprite = new GameObject("Sprite");
+            sprite.AddComponent<SpriteRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+            sprite.transform.SetParent(go.transform, false);
+            var area = new GameObject("InteractiveArea");
+            area.AddComponent<BoxCollider2D>().isTrigger = true;
+            area.transform.SetParent(go.transform, false);
+            var solid = new GameObject("Collider");
+            solid.AddComponent<BoxCollider2D>();
+            solid.transform.SetParent(go.transform, false);
+            solid.transform.localPosition = new Vector3(0, 5);
+            Animated(go, clip);
+            return go;
+        }
+
+        static Animator Animated(GameObject go, float clip)
+        {
+            var controller = new RuntimeAnimatorController();
+            controller.AddLayer("Base Layer");
+            controller.AddState("Idle", new AnimationClip { length = clip });
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            return animator;
+        }
+
+        static T NewItem<T>(string name, int slot) where T : Item
+        {
+            var item = ScriptableObject.CreateInstance<T>();
+            item.name = item.nameCode = name;
+            item.itemPosition = new ItemPosition(ItemPosition.TabsEnum.Inventary, slot);
+            item.stackeable = true;
+            return item;
+        }
+
+        [Fact]
+        public void Chest_offers_to_open_and_puts_its_item_in_the_inventory_halfway_through_the_opening()
+        {
+            CharacterManager hero = PlayFirstLevel();
+            BootedPrompt();
+            GameObject go = Prop("Chest", new Vector2(40, 40));
+            var chest = go.AddComponent<Coffer>();
+            chest.item = NewItem<HealthItem>("Potion", 0);
+            go.SetActive(true);
+            Engine.Frames(2);
+
+            go.transform.position = hero.Parent.InteractiveArea.transform.position;
+            Engine.Frames(3);
+            Assert.True(chest.canInteract);
+            Press(KeyCode.E);
+            Assert.True(go.GetComponent<Animator>().GetBool("Open"));
+            Assert.False(chest.canInteract);
+            Engine.Frames(10);
+            Assert.Equal(0, GUIController.InventaryController.GetSlot<ItemSlot>(0, 0).Quantity);
+            Engine.Frames(15);
+            Assert.Equal(1, GUIController.InventaryController.GetSlot<ItemSlot>(0, 0).Quantity);
+
+            Press(KeyCode.E);
+            Engine.Frames(30);
+            Assert.Equal(1, GUIController.InventaryController.GetSlot<ItemSlot>(0, 0).Quantity);
+        }
+
+        [Fact]
+        public void Locked_door_spends_a_silver_key_to_unlock_and_open_then_a_relocked_door_asks_for_a_key()
+        {
+            CharacterManager hero = PlayFirstLevel();
+            CheckpointDialogues();
+            BootedPrompt();
+            GameObject go = Prop("Door", new Vector2(40, 40));
+            Animated(new GameObject("Locker"), 0.25f).transform.SetParent(go.transform, false);
+            var door = go.AddComponent<InteractiveDoors>();
+            door.doorType = InteractiveDoors.DoorType.Interactive;
+            door.locked = true;
+            Set(door, "_keyType", InteractiveDoors.KeysEnum.Silver);
+            go.SetActive(true);
+            Engine.Frames(2);
+            Assert.True(GUIController.InventaryController.AddItem(NewItem<Item>("SilverKey", 20)));
+            KeySlot silver = GUIController.InventaryController.GetSlot<KeySlot>(0, 20);
+            Assert.Same(silver, GUIController.Dpad.silver.ItemLink);
+
+            go.transform.position = hero.Parent.InteractiveArea.transform.position;
+            Engine.Frames(3);
+            Assert.True(door.canInteract);
+            Press(KeyCode.E);
+            Assert.Equal(0, silver.Quantity);
+            Assert.True(go.transform.Find("Locker").GetComponent<Animator>().GetBool("Unlock"));
+            Engine.Frames(60);
+            Assert.True(go.GetComponent<Animator>().GetBool("Open"));
+            Assert.True(door.isActive);
+            Assert.False(door.locked);
+
+            door.LockDoor(20);
+            Engine.Frames(90);
+            Assert.True(door.locked);
+            Assert.False(door.isActive);
+            Assert.True(door.canInteract);
+            Press(KeyCode.E);
+            Assert.True(door.locked);
+            Assert.Equal(InteractiveDoors.LOCKED_DOOR_DIALOGUE, DialogueManager.LastConversationStarted);
+        }
+
+        [Fact]
+        public void Examined_objects_show_their_image_full_screen_the_language_one_in_the_settings_language()
+        {
+            CharacterManager hero = PlayFirstLevel();
+            BootedPrompt();
+            Sprite Picture() { return Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero); }
+            GameObject go = Prop("Poster", new Vector2(40, 40));
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            var poster = go.AddComponent<InteractiveObjectZoom>();
+            Set(poster, "image", Picture());
+            go.SetActive(true);
+            GameObject go2 = Prop("Letter", new Vector2(60, 60));
+            go2.AddComponent<BoxCollider2D>().isTrigger = true;
+            var letter = go2.AddComponent<InteractiveObjectZoomLanguage>();
+            letter.en = Picture();
+            letter.fr = Picture();
+            go2.SetActive(true);
+            FullscreenImage screen = GUIController.FullscreenImage;
+
+            go.transform.position = hero.Parent.InteractiveArea.transform.position;
+            Engine.Frames(3);
+            Press(KeyCode.E);
+            Assert.True(screen.isActive);
+            Assert.Same(Get(poster, "image"), screen.image.sprite);
+            Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
+            screen.Hide();
+            Assert.Equal(GameManager.States.Playing, GameManager.State);
+
+            go.transform.position = new Vector2(40, 40);
+            GameManager.SettingsController.Language = "fr";
+            go2.transform.position = hero.Parent.InteractiveArea.transform.position;
+            Engine.Frames(3);
+            Press(KeyCode.E);
+            Assert.Same(letter.fr, screen.image.sprite);
+        }
+
+        [Fact]
+        public void Tutorial_image_shows_when_the_hero_walks_in_and_goes_away_once_he_leaves()
+        {
+            CharacterManager hero = PlayFirstLevel();
+            var tutorial = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
+            var go = new GameObject("Tutorial");
+            go.SetActive(false);
+            go.transform.position = new Vector2(40, 40);
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            Set(go.AddComponent<ImageTutorial>(), "tutorial", tutorial);
+            go.SetActive(true);
+
+            go.transform.position = hero.Parent.InteractiveArea.transform.position;
+            Engine.Frames(3);
+            Assert.Same(tutorial, GUIController.FullscreenImage.image.sprite);
+            GUIController.FullscreenImage.Hide();
+            go.transform.position = new Vector2(40, 40);
+            Engine.Frames(3);
+            Assert.True(go == null);
+        }
+    }
+}
