@@ -1,5 +1,6 @@
 using CrossingSouls;
 using CrossingSouls.Combat;
+using Com.LuisPedroFonseca.ProCamera2D;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
@@ -215,6 +216,34 @@ namespace Tests.World
                 Assert.Equal(-1, tiles.GetTile(x, y).GetID(0));
             Assert.Equal(FloorId, tiles.GetTile(6, 5).GetID(0));
             Assert.Equal(FloorId, tiles.GetTile(3, 4).GetID(0));
+        }
+
+        [Fact]
+        public void Train_rides_up_and_shakes_the_camera_harder_as_it_nears_the_hero_while_playing()
+        {
+            W.GameState(GameManager.States.Playing);
+            W.MakeHero(Vector2.zero);
+            var shaker = new GameObject("Camera").AddComponent<ProCamera2DShake>();
+            var preset = ScriptableObject.CreateInstance<ConstantShakePreset>();
+            var go = new GameObject("Train");
+            go.SetActive(false);
+            go.transform.position = new Vector2(0, -10);
+            go.AddComponent<Rigidbody2D>().gravityScale = 0;
+            var train = go.AddComponent<Train>();
+            W.Set(train, "speed", 6f);
+            W.Set(train, "shake", preset);
+            go.SetActive(true);
+
+            Engine.Frame();
+            var shake = (ConstantShakePreset)W.Get(shaker, "m_constant");
+            Assert.NotSame(preset, shake);
+            Assert.Equal(10f, shake.Intensity, 0);
+            Engine.Frames(30);
+            Assert.Equal(5 + 50f / 7, shake.Intensity, 0);
+            W.GameState(GameManager.States.InGameCutscene);
+            Engine.Frames(30);
+            Assert.Equal(5 + 50f / 7, shake.Intensity, 0);
+            Assert.Equal(-4, go.transform.position.y, 0);
         }
     }
 }

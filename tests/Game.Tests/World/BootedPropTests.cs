@@ -188,5 +188,32 @@ namespace Tests.World
             Engine.Frames(3);
             Assert.True(go == null);
         }
+
+        [Fact]
+        public void Falling_stone_lands_with_its_dust_a_camera_shake_and_a_sound_in_the_objects_group()
+        {
+            CharacterManager hero = PlayFirstLevel();
+            GameObject go = Tests.Enemies.World.Entity("Stone", hero.Parent.PlayerWorldPosition.CurrentPosition + Vector2.right);
+            var vfx = new GameObject("VFX");
+            vfx.SetActive(false);
+            vfx.transform.SetParent(go.transform.Find("Sprite"), false);
+            var stone = go.AddComponent<OnLandingStone>();
+            stone.shakePreset = ScriptableObject.CreateInstance<Com.LuisPedroFonseca.ProCamera2D.ShakePreset>();
+            stone.vibration = new VibrationPreset();
+            stone.sfx = AudioClip.Create("Thud", 44100, 1, 44100, false);
+            var body = go.GetComponent<CSRigidbody>();
+            body.gravityScale = 1f;
+            go.SetActive(true);
+            Engine.Frame();
+            body.ObjectWorldPosition.SpriteHeight = 0.5f;
+            Vector3 camera = Camera.main.transform.position;
+
+            Assert.True(Tests.Start.StartTests.RunUntil(() => vfx.activeSelf, 3f));
+            Engine.Frame();
+            Assert.NotEqual(camera, Camera.main.transform.position);
+            var shot = GameObject.Find("One Shot Clip").GetComponent<AudioSource>();
+            Assert.Same(stone.sfx, shot.clip);
+            Assert.Equal("Objects", shot.outputAudioMixerGroup.name);
+        }
     }
 }
