@@ -215,5 +215,39 @@ namespace Tests.World
             Assert.Same(stone.sfx, shot.clip);
             Assert.Equal("Objects", shot.outputAudioMixerGroup.name);
         }
+
+        [Fact]
+        public void Searchlight_patrols_and_catching_the_hero_runs_the_shot_then_hurts_him_back_in_play()
+        {
+            CharacterManager hero = PlayFirstLevel();
+            var go = new GameObject("Searchlight");
+            go.SetActive(false);
+            go.transform.position = new Vector2(40, 40);
+            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<ObjectWorldPosition>();
+            new GameObject("Shadow").transform.SetParent(go.transform, false);
+            var vfx = new GameObject("VFX");
+            vfx.SetActive(false);
+            vfx.transform.SetParent(go.transform, false);
+            new GameObject("SFX").AddComponent<AudioSource>().transform.SetParent(go.transform, false);
+            var light = go.AddComponent<SpotlightBehaviour>();
+            Set(light, "toPosition", new Vector2(50, 0));
+            Set(light, "time", 1f);
+            Set(light, "attackInfo", new CrossingSouls.Combat.AttackInfo { DamageOptions = new CrossingSouls.Combat.DamageOptions { damageOnHit = 1 } });
+            go.SetActive(true);
+            float health = hero.CharacterHealth.CurrentHealth;
+
+            Engine.Frames(30);
+            Assert.True(go.transform.position.x > 41 && go.transform.position.y == 40);
+            Set(light, "toPosition", (Vector2)hero.Parent.InteractiveArea.transform.position);
+            Set(light, "_fromPosition", (Vector2)hero.Parent.InteractiveArea.transform.position);
+            Engine.Frames(3);
+            Assert.Equal(GameManager.States.InGameCutscene, GameManager.State);
+            Engine.Frames(30);
+            Assert.True(vfx.activeSelf);
+            Assert.True(Tests.Start.StartTests.RunUntil(() => GameManager.State == GameManager.States.Playing, 5f));
+            Assert.Equal(health - 1, hero.CharacterHealth.CurrentHealth);
+        }
     }
 }
