@@ -249,5 +249,78 @@ namespace Tests.World
             Assert.True(Tests.Start.StartTests.RunUntil(() => GameManager.State == GameManager.States.Playing, 5f));
             Assert.Equal(health - 1, hero.CharacterHealth.CurrentHealth);
         }
+
+        [Fact]
+        public void Tutorial_sign_glows_on_first_showing_and_opens_its_tutorial_conversation_on_interact()
+        {
+            CharacterManager hero = PlayFirstLevel();
+            CheckpointDialogues();
+            BootedPrompt();
+            GameObject go = Prop("Sign", new Vector2(40, 40));
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            go.GetComponent<Animator>().runtimeAnimatorController.AddState("Tutorial Signal Activate");
+            var glow = new GameObject("Glow").AddComponent<ParticleSystem>();
+            glow.transform.SetParent(go.transform, false);
+            go.GetComponent<AudioSource>().clip = AudioClip.Create("Chime", 44100, 1, 44100, false);
+            go.GetComponent<AudioSource>().playOnAwake = false;
+            var main = glow.main;
+            main.playOnAwake = false;
+            var sign = go.AddComponent<TutorialSign>();
+            sign.conversation = "Misc/CheckPoint";
+            go.SetActive(true);
+            Assert.True(go.GetComponent<AudioSource>().isPlaying);
+            Assert.True(glow.isPlaying);
+            glow.Stop();
+            go.GetComponent<AudioSource>().Stop();
+            go.SetActive(false);
+            go.SetActive(true);
+            Assert.False(glow.isPlaying);
+            Assert.False(go.GetComponent<AudioSource>().isPlaying);
+
+            go.transform.position = hero.Parent.InteractiveArea.transform.position;
+            Engine.Frames(3);
+            Press(KeyCode.E);
+            Assert.True(go.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Tutorial Signal Activate"));
+            Assert.True(DialogueManager.IsConversationActive);
+            Assert.Equal("Misc/CheckPoint", DialogueManager.LastConversationStarted);
+        }
+
+        [Fact]
+        public void Gramophone_plays_and_shakes_across_level_loads_until_the_main_menu()
+        {
+            PlayFirstLevel();
+            var go = new GameObject("Gramophone");
+            go.SetActive(false);
+            var music = go.AddComponent<ShakeAndMusic>();
+            music.gramofonoClip = AudioClip.Create("Song", 441000, 1, 44100, false);
+            music.shake = ScriptableObject.CreateInstance<Com.LuisPedroFonseca.ProCamera2D.ConstantShakePreset>();
+            go.SetActive(true);
+            Engine.Frame();
+            Assert.True(go.GetComponent<AudioSource>().isPlaying);
+            Assert.Equal(QuestState.Success, QuestLog.GetQuestState("Gramophone_enabled"));
+            Assert.Same(music.shake, Get(Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake.Instance, "m_constant"));
+
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Boot.FirstLevel);
+            Engine.Frames(2);
+            Assert.True(go != null);
+            Assert.Same(music.shake, Get(Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake.Instance, "m_constant"));
+
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Boot.MainMenuScene);
+            Engine.Frames(2);
+            Assert.True(go == null);
+        }
+
+        [Fact]
+        public void Pause_menu_titles_the_chapter_from_the_scene_info()
+        {
+            PlayFirstLevel();
+            new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 2;
+            var title = GUIController.PauseMenu.chapterTitle;
+            var line = new GameObject("Chapter line");
+            title.transform.SetParent(line.transform);
+            line.transform.SetParent(GUIController.PauseMenu.panel.transform);
+            GUIController.PauseMenu.Show();
+            Assert.EndsWith(" 2 - " + i18n.GetLocalizedText(i18n.LocalizedDatabaseEnum.Menu, "_Chapter2"), title.text);
+        }
     }
 }

@@ -159,5 +159,36 @@ namespace Tests.World
             Assert.Null(radar.CurrentTarget);
             Assert.False(hud.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void Ball_registers_for_saves_and_once_disabled_stays_disabled_after_a_load()
+        {
+            Serialized_VerminWesternBall Ball(string id)
+            {
+                var go = new GameObject("Ball");
+                go.SetActive(false);
+                var ball = go.AddComponent<Serialized_VerminWesternBall>();
+                Set(ball, "_uniqueID", id);
+                go.SetActive(true);
+                return ball;
+            }
+            var registered = (Dictionary<string, VoxelBusters.RuntimeSerialization.IRuntimeSerializable>)typeof(CrossingSouls.SaveSystem.SerializedManager)
+                .GetField("objectsInScene", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var kept = Ball("ball-kept");
+            var taken = Ball("ball-taken");
+            Assert.Same(taken, registered["ball-taken"]);
+            registered.Remove("ball-kept");
+            registered.Remove("ball-taken");
+            taken.gameObject.SetActive(false);
+            string keptData = VoxelBusters.RuntimeSerialization.RSManager.Serialize(kept);
+            string takenData = VoxelBusters.RuntimeSerialization.RSManager.Serialize(taken);
+
+            var loadedKept = Ball("ball-kept-2");
+            var loadedTaken = Ball("ball-taken-2");
+            VoxelBusters.RuntimeSerialization.RSManager.DeserializeData(keptData, null, loadedKept);
+            VoxelBusters.RuntimeSerialization.RSManager.DeserializeData(takenData, null, loadedTaken);
+            Assert.True(loadedKept.gameObject.activeSelf);
+            Assert.False(loadedTaken.gameObject.activeSelf);
+        }
     }
 }
