@@ -190,5 +190,47 @@ namespace Tests.World
             Assert.True(loadedKept.gameObject.activeSelf);
             Assert.False(loadedTaken.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void Laser_beam_grows_to_full_length_with_its_damage_area_then_shrinks_away_when_turned_off()
+        {
+            GameObject go = Placed("Laser", Vector2.zero, new Vector2(1, 1));
+            GameObject Child(string name, Transform parent, bool active = true)
+            {
+                var c = new GameObject(name);
+                c.SetActive(active);
+                c.transform.SetParent(parent, false);
+                return c;
+            }
+            Transform laser = Child("Laser", Child("Sprite", go.transform).transform).transform;
+            GameObject muzzle = Child("Muzzle", go.transform, false);
+            Child("Start Particles", go.transform).AddComponent<ParticleSystem>();
+            GameObject area = Child("Attack Area", go.transform, false);
+            var sfx = Child("SFX", go.transform).AddComponent<AudioSource>();
+            var beam = go.AddComponent<RayLaser>();
+            beam.Overlay = Child("Overlay", go.transform, false);
+            beam.startDealy = 0.1f;
+            beam.overlayStartDealy = 0.2f;
+            beam.laserOn = AudioClip.Create("On", 4410, 1, 44100, false);
+            beam.laserIdle = AudioClip.Create("Idle", 4410, 1, 44100, false);
+            beam.laserOff = AudioClip.Create("Off", 4410, 1, 44100, false);
+            go.SetActive(true);
+
+            Engine.Frames(3);
+            Assert.False(muzzle.activeSelf);
+            Engine.Frames(40);
+            Assert.True(muzzle.activeSelf && area.activeSelf && beam.Overlay.activeSelf);
+            Assert.True(laser.localScale.x >= 100);
+            Assert.Equal(laser.localScale.x * 8 / 100, area.transform.localScale.x, 3);
+            Assert.InRange(laser.localScale.y, 0.8f, 1.1f);
+            Assert.Same(beam.laserIdle, sfx.clip);
+            Assert.True(sfx.loop);
+
+            beam.LaserOff();
+            Assert.Same(beam.laserOff, sfx.clip);
+            Engine.Frames(30);
+            Assert.True(laser.localScale.y <= 0);
+            Assert.False(area.activeSelf || beam.Overlay.activeSelf);
+        }
     }
 }
