@@ -1,0 +1,112 @@
+using System.Linq;
+using CrossingSouls;
+using CrossingSouls.HazardsV2;
+using tk2dRuntime.TileMap;
+using UnityEngine;
+using Xunit;
+using static Tests.World.WorldKit;
+using Object = UnityEngine.Object;
+
+namespace Tests.World
+{
+    /// <summary>Platforms over water: they write a floor over the water (level 1) and a wall under it (level 0).</summary>
+    public class PlatformTests : EngineTest
+    {
+        const float T = 0.64f;
+        const int Water = 2, Wood = 47, Wall = 51;
+
+        /// <summary>A lake: water on level 0, nothing on level 1, the climbing layer empty.</summary>
+        static CrossingSouls.TileDev.TileManager Lake()
+        {
+            var go = new GameObject("TileMap");
+            go.SetActive(false);
+            var map = go.AddComponent<tk2dTileMap>();
+            map.data.tileInfo = Enumerable.Range(0, 60).Select(i => new TileInfo { stringVal = i == Water ? "Harmful" : i == Wall ? "Wall" : "Floor", intVal = i == Water ? 20 : 10 }).ToArray();
+            map.Create(12, 12, 3);
+            for (int x = 0; x < 12; x++)
+                for (int y = 0; y < 12; y++)
+                {
+                    map.SetTile(x, y, 0, Water);
+                    map.SetTile(x, y, 1, -1);
+                    map.SetTile(x, y, 2, -1);
+                }
+            var tm = go.AddComponent<CrossingSouls.TileDev.TileManager>();
+            tm.Map = map;
+            go.SetActive(true);
+            return tm;
+        }
+
+        /// <summary>A 2x2 wooden platform on level 1 as its prefab holds it: kinematic body, "Sprite", trigger "InteractiveArea", animator.</summary>
+        static T Raft<T>(Vector2 at, params string[] states) where T : Platform
+        {
+            GameObject go = Placed("Raft", at, Vector2.one, 1);
+            Object.DestroyImmediate(go.GetComponent<BoxCollider2D>());
+            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            go.AddComponent<AudioSource>();
+            var sprite = new GameObject("Sprite");
+            sprite.AddComponent<SpriteRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+            sprite.transform.SetParent(go.transform, false);
+            var area = new GameObject("InteractiveArea");
+            area.AddComponent<BoxCollider2D>().isTrigger = true;
+            area.transform.SetParent(go.transform, false);
+            var controller = new RuntimeAnimatorController();
+            controller.AddLayer("Base Layer");
+            foreach (string s in states) controller.AddState(s);
+            go.AddComponent<Animator>().runtimeAnimatorController = controller;
+            var raft = go.AddComponent<T>();
+            Set(raft, "floorType", Platform.FloorTileType.Wood);
+            Set(raft, "size", Platform.Sizes._2x2);
+            return raft;
+        }
+
+        [Fact]
+        public void Living_platform_floors_the_water_and_sinks_under_a_standing_hero_then_comes_back()
+        {
+            GameState(GameManager.States.Playing);
+            var tiles = Lake();
+            var hero = MakeHero(new Vector2(7, 7), level: 1);
+            var raft = Raft<LivingPlatform>(new Vector2(5 * T, 5 * T), "Idle", "OverPlatform");
+            raft.wouldSink = true;
+            Set(raft, "destructionDelay", 0.5f);
+            Set(raft, "reapearDelay", 0.5f);
+            raft.gameObject.SetActive(true);
+            var animator = raft.GetComponent<Animator>();
+            Assert.Equal(Wood, tiles.GetTile(4, 5).GetID(1));
+            Assert.Equal(Wall, tiles.GetTile(5, 3).GetID(0));
+            Assert.Equal(-1, tiles.GetTile(6, 5).GetID(1));
+            Assert.Equal(Water, tiles.GetTile(6, 4).GetID(0));
+
+            MoveHero(hero, new Vector2(5 * T, 5 * T));
+            Engine.Frames(3);
+            Assert.True(animator.GetBool("OverPlatform"));
+            animator.Play("OverPlatform");
+            Engine.Frames(20);
+            Assert.False(animator.GetBool("Destroy"));
+            Engine.Frames(15);
+            Assert.True(animator.GetBool("Destroy"));
+            Engine.Frames(30);
+            Assert.True(animator.GetBool("Reappear"));
+            Assert.False(animator.GetBool("OverPlatform"));
+        }
+
+        [Fact]
+        public void Duat_platform_floors_the_water_only_for_a_duat_hero()
+        {
+            GameState(GameManager.States.Playing);
+            var tiles = Lake();
+            var hero = MakeHero(new Vector2(7, 7), Realms.Duat, 1);
+            var duat = Raft<DuatPlatform>(new Vector2(3 * T, 3 * T), "Idle");
+            duat.gameObject.SetActive(true);
+            Engine.Frame();
+            Assert.True(duat.GetComponent<Animator>().GetBool("Appear"));
+            Assert.Equal(Wood, tiles.GetTile(2, 2).GetID(1));
+
+            hero.Realm = Realms.Living;
+            var living = Raft<DuatPlatform>(new Vector2(9 * T, 9 * T), "Idle");
+            living.gameObject.SetActive(true);
+            Engine.Frame();
+            Assert.Equal(-1, tiles.GetTile(8, 8).GetID(1));
+            Assert.Equal(Water, tiles.GetTile(8, 7).GetID(0));
+        }
+    }
+}
