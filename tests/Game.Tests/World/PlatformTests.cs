@@ -108,5 +108,59 @@ namespace Tests.World
             Assert.Equal(-1, tiles.GetTile(8, 8).GetID(1));
             Assert.Equal(Water, tiles.GetTile(8, 7).GetID(0));
         }
+
+        [Fact]
+        public void Pushed_box_slides_one_tile_moving_its_wall_with_it_and_a_hazard_breaks_it_freeing_the_floor()
+        {
+            GameState(GameManager.States.Playing);
+            PlayerInput();
+            Hud();
+            var go = new GameObject("TileMap");
+            go.SetActive(false);
+            var map = go.AddComponent<tk2dTileMap>();
+            map.data.tileInfo = Enumerable.Range(0, 60).Select(i => new TileInfo { stringVal = i == Wall ? "Wall" : "Floor", intVal = 10 }).ToArray();
+            map.Create(12, 12, 4);
+            for (int x = 0; x < 12; x++)
+                for (int y = 0; y < 12; y++)
+                    for (int l = 0; l < 4; l++)
+                        map.SetTile(x, y, l, l == 0 ? 0 : -1);
+            var tiles = go.AddComponent<CrossingSouls.TileDev.TileManager>();
+            tiles.Map = map;
+            go.SetActive(true);
+            MakeHero(new Vector2(4.5f * T, 5.5f * T));
+
+            GameObject box = Placed("Box", new Vector2(5 * T, 5 * T), Vector2.one * 0.6f);
+            foreach (string child in new[] { "Sprite", "InteractiveArea", "SFX" })
+                new GameObject(child).transform.SetParent(box.transform, false);
+            box.transform.Find("InteractiveArea").gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+            box.transform.Find("SFX").gameObject.AddComponent<AudioSource>();
+            var pushable = box.AddComponent<PushableObject>();
+            Set(pushable, "_type", PushableObject.PushableType.Single);
+            Set(pushable, "_topTyleID", 7);
+            Set(pushable, "destroyFxPrefab", new GameObject("Dust"));
+            box.SetActive(true);
+            Engine.Frame();
+            Assert.Equal(Wall, tiles.GetTile(5, 5).GetID(0));
+            Assert.Equal(7, tiles.GetTile(5, 7).GetID(2));
+
+            pushable.MoveDistance(1, 0, ViewingDirections.Right);
+            Engine.Frames(50);
+            Assert.Equal(6 * T, box.transform.position.x, 3);
+            Assert.Equal(0, tiles.GetTile(5, 5).GetID(0));
+            Assert.Equal(Wall, tiles.GetTile(6, 5).GetID(0));
+            Assert.Equal(7, tiles.GetTile(6, 7).GetID(2));
+
+            GameObject hazard = Placed("Saw", new Vector2(9, 9), Vector2.one * 0.1f);
+            hazard.tag = "Hazard";
+            hazard.SetActive(true);
+            var attack = new CrossingSouls.Combat.AttackInfo();
+            attack.ConfigureAttack(hazard.GetComponent<ObjectWorldPosition>(), Vector2.zero);
+            box.SendMessage("TakeDamage", attack);
+            Assert.False(box.transform.Find("Sprite").gameObject.activeSelf);
+            Assert.Equal(0, tiles.GetTile(6, 5).GetID(0));
+            Assert.Equal(-1, tiles.GetTile(6, 7).GetID(2));
+            Engine.Frames(40);
+            Assert.True(box == null);
+        }
     }
 }
