@@ -100,6 +100,7 @@ namespace CrossingSouls.Entity
 
         public void SetSpecialBehaviour(int index)
         {
+            specialBehaviour = index;
             Animator.SetInteger("SpecialBehaviour", index);
         }
 
@@ -180,7 +181,7 @@ namespace CrossingSouls.Entity
 
         public object ReadSerializationData(RuntimeSerializationInfo _info)
         {
-            this.specialBehaviour = _info.GetValue<int>("_SpecialBehaviour");
+            SetSpecialBehaviour(_info.GetValue<int>("_SpecialBehaviour"));
             this.EntityController.ViewDirection = _info.GetValue<Vector2>("_viewDirection");
             // The sprite is flipped to the restored direction at once, and this same instance is
             // returned as the deserialized object.
