@@ -49,6 +49,12 @@ namespace Tests.Look
             Assert.True(Talkable(ghost));
             Assert.True(Seen(ghost) && Seen(ghost, "Shadow"));
 
+            PlayerManager.Instance.AddAvailableCharacter("Duat", "Chris"); // a cutscene's AddCharacter
+            PlayerManager.Instance.SelectCharacter(Realms.Duat, CharacterNames.Chris); // Chris's ghost takes over
+            Assert.Equal(Realms.Duat, PlayerManager.ActiveCharacterRealm());
+            Assert.False(Talkable(baker));
+            Assert.True(Talkable(ghost));
+
             PlayerWorldPosition hero = PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition;
             hero.ShadowLevel = 1; // the hero climbs a level
             Assert.False(Talkable(baker));
