@@ -93,9 +93,7 @@ namespace PixelCrushers.DialogueSystem
             foreach (var conversation in database.conversations)
             {
                 if (conversation == null || !conversations.Get(conversation.id).IsNil()) continue;
-                var t = FieldsTable(conversation.fields);
-                if (t.Table.Get("Count").IsNil()) t.Table.Set("Count", DynValue.NewNumber(0));
-                conversations.Set(conversation.id, t);
+                conversations.Set(conversation.id, FieldsTable(conversation.fields));
             }
         }
 
