@@ -106,5 +106,43 @@ namespace Tests.Cutscenes
             Engine.Frames(20);
             Assert.False(area.activeSelf);
         }
+
+        [Fact]
+        public void RemoveCameraTargetsDropsTheListedTargetsAndTheCutsceneRevertsThem()
+        {
+            var camera = MainCamera();
+            var a = Point("A", 4f, 0f);
+            var b = Point("B", 0f, 4f);
+            var player = Point("Player", 0f, 0f);
+            foreach (var t in new[] { a, b, player }) camera.AddCameraTarget(t);
+            var cutscene = NewCutscene("Cutscene", 1f);
+            Global<RemoveCameraTargets>(cutscene, 0.1f).targetsTransform = new[] { a, b };
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(12);
+            Assert.Same(player, Assert.Single(camera.CameraTargets).TargetTransform);
+            Engine.Frames(60);
+            Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
+            Assert.Equal(new[] { a, b, player }, camera.CameraTargets.ConvertAll(t => t.TargetTransform));
+        }
+
+        [Fact]
+        public void MovePlayerAndCameraToPutsTheHeroAndTheCameraAtThePoint()
+        {
+            PlayingGame();
+            var camera = ProCamera2D.Instance != null ? ProCamera2D.Instance : MainCamera();
+            var parent = CrossingSouls.Player.PlayerManager.Instance.ActiveCharacter.Parent;
+            var cutscene = NewCutscene("Cutscene", 1f);
+            var move = Global<MovePlayerAndCameraTo>(cutscene, 0.1f);
+            move.position = new Vector2(9.6f, 3.2f);
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+
+            Engine.Frames(10);
+            Assert.True(Vector2.Distance(move.position, parent.PlayerWorldPosition.ShadowTransform.position) < 0.01f);
+            Assert.True(Vector2.Distance(parent.PlayerWorldPosition.SpriteTransform.position, camera.transform.position) < 0.5f);
+            Assert.Same(parent.PlayerWorldPosition.SpriteTransform, camera.CameraTargets[camera.CameraTargets.Count - 1].TargetTransform);
+        }
     }
 }
