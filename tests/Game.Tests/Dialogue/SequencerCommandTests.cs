@@ -1,6 +1,12 @@
 using CinemaDirector;
+using CrossingSouls.Entity;
+using CrossingSouls.GUI;
+using CrossingSouls.GUI.Inventory;
+using CrossingSouls.HUD;
+using CrossingSouls.Player;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using static Tests.Dialogue.DialogueKit;
 
@@ -99,6 +105,96 @@ namespace Tests.Dialogue
             Assert.Same(objects, played[0].outputAudioMixerGroup);
             Engine.Frames(60);
             Assert.True(played[0] == null);                                 // gone once the clip has played
+        }
+
+        [Fact]
+        public void AddItem_puts_the_loaded_item_in_the_inventory_with_a_hud_notice_and_throws_on_a_bad_path()
+        {
+            Start.StartTests.NewGame();
+            Save.SaveKit.Toasts(HUDController.EventNotification);
+            var bat = ScriptableObject.CreateInstance<Item>();
+            bat.name = "Bat";
+            bat.nameCode = "_Bat";
+            bat.normalIcon = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
+            bat.itemPosition = new ItemPosition(ItemPosition.TabsEnum.Inventary, 1);
+            Engine.Assets["Inventory Items/Bat"] = bat;
+            var toasts = HUDController.EventNotification.panel;
+            int before = toasts.childCount;
+            var logs = Logs();
+
+            Say("AddItem(Inventory Items/Bat); AddItem(Inventory Items/Nothing)");
+            Engine.Frames(3);
+            var slot = GUIController.InventaryController.GetSlot<ItemSlot>(0, 1);
+            Assert.Same(bat, slot.Item);
+            Assert.Equal(1, slot.Quantity);
+            Assert.Equal(before + 1, toasts.childCount);
+            Assert.Same(bat.normalIcon, toasts.GetChild(toasts.childCount - 1).Find("Panel/Image").GetComponent<UnityEngine.UI.Image>().sprite);
+            Assert.Contains(logs, l => l.StartsWith("Exception") && l.Contains("La ruta del item"));
+        }
+
+        [Fact]
+        public void PlayCutscene_plays_the_subjects_cutscene_through_its_trigger_and_logs_a_subject_without_one()
+        {
+            Start.StartTests.NewGame();
+            var cutscene = Cutscenes.CutsceneBuild.NewCutscene("Kitchen", 1f);
+            var trigger = cutscene.gameObject.AddComponent<CutsceneTrigger2D>();
+            trigger.cutscene = cutscene;
+            trigger.startMethod = StartMethod.None;
+            trigger.questName = "See the kitchen";
+            Set(trigger, "_uniqueID", "kitchen-trigger");
+            cutscene.gameObject.SetActive(true);
+            new GameObject("Poster");
+            var logs = Logs();
+
+            Say("PlayCutscene(Poster); PlayCutscene(Kitchen)");
+            Engine.Frames(3);
+            Assert.False(DialogueManager.IsConversationActive);      // the trigger stops the conversation
+            Assert.Equal(Cutscene.CutsceneState.Playing, cutscene.State);
+            Assert.Equal(GameManager.States.InGameCutscene, GameManager.State);
+            Assert.Equal(QuestState.Success, QuestLog.GetQuestState("See the kitchen"));
+            Assert.Contains(logs, l => l.StartsWith("Error") && l.Contains("SequencerCommandPlayCutscene"));
+        }
+
+        [Fact]
+        public void SetViewDirection_turns_an_npc_by_its_diagonals_and_an_actor_by_its_sides()
+        {
+            Game(GameManager.States.InGameCutscene);
+            var npc = Cutscenes.CutsceneBuild.Npc("Kevin", 0f, 0f);
+            var actor = new GameObject("Matt");
+            actor.SetActive(false);
+            Cutscenes.CutsceneBuild.Child(actor.transform, "Sprite").AddComponent<SpriteRenderer>();
+            Cutscenes.CutsceneBuild.Child(actor.transform, "Shadow").AddComponent<SpriteRenderer>();
+            var matt = actor.AddComponent<ActorController>();
+            actor.AddComponent<CrossingSouls.ObjectWorldPosition>();
+            actor.AddComponent<ActorAnimation>();
+            actor.SetActive(true);
+            var logs = Logs();
+
+            Say("SetViewDirection(downright, Kevin); SetViewDirection(Left, Matt); SetViewDirection(Up, Nobody)");
+            Engine.Frames(3);
+            Assert.Equal(new Vector2(1f, -1f), npc.ViewDirection);
+            Assert.Equal(Vector2.left, matt.ViewDirection);
+            Assert.Contains(logs, l => l.Contains("No se encontro el gameObject de nombre Nobody"));
+        }
+
+        [Fact]
+        public void Teleport_loads_the_level_at_the_origins_door_or_in_the_given_state()
+        {
+            Start.StartTests.NewGame();
+            Engine.Frames(60); // the level's own load ends
+            Levels.LevelTests.AddSecondLevel();
+
+            Say("Teleport(lv02, , fromFirst, 0.1, 0.1)");
+            Assert.True(Start.StartTests.RunUntil(() => SceneManager.GetActiveScene().name == "lv02" && GameManager.State == GameManager.States.Playing));
+            var feet = PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position;
+            Assert.True(Vector2.Distance(new Vector2(3f, 8f), feet) < 1f);   // at the door's exit point
+
+            Engine.Frames(60);
+            var db = Database("Back");
+            Entry(Conversation(db, 21, "Test/Back"), 1, 2, "Back we go.", 0).Sequence = "Teleport(" + Boot.FirstLevel + ", playing)";
+            DialogueManager.AddDatabase(db);
+            DialogueManager.StartConversation("Test/Back");
+            Assert.True(Start.StartTests.RunUntil(() => SceneManager.GetActiveScene().name == Boot.FirstLevel && GameManager.State == GameManager.States.Playing));
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Tests.Levels
         }
 
         // The second level: a door (TeleportObject) whose origin is "fromFirst", with its exit point.
-        static void AddSecondLevel()
+        internal static void AddSecondLevel()
         {
             // The scene's entry in the audio data asset (music, ambience, snapshots).
             var data = Save.SaveKit.Get(AudioManager.Instance, "sceneAudiosData");
