@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using CrossingSouls.Core;
 using CrossingSouls.GUI;
+using CrossingSouls.GUI.Inventory;
+using CrossingSouls.HUD;
 using CrossingSouls.Player;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
@@ -59,6 +62,87 @@ namespace Tests.Dialogue
             functions.Unregistration();
             DialogueManager.StartConversation("Skills/Lose");
             Assert.True(chris.canAttack);
+        }
+
+        /// <summary>Starts a conversation of the given NPC lines (each linked from START, first valid one spoken), in its own database.</summary>
+        static CSUIDialogue Talk(int id, params (string text, string condition, string script)[] lines)
+        {
+            var ui = Window<CSUIDialogue>("Cutscene UI " + id);
+            DialogueManager.UseDialogueUI(ui.gameObject);
+            var db = Database("Lua " + id);
+            var c = Conversation(db, id, "Lua/" + id);
+            for (int i = 0; i < lines.Length; i++)
+            {
+                var e = Entry(c, i + 1, 2, lines[i].text, 0);
+                e.conditionsString = lines[i].condition;
+                e.userScript = lines[i].script;
+            }
+            DialogueManager.AddDatabase(db);
+            DialogueManager.StartConversation("Lua/" + id);
+            Engine.Frames(3);
+            return ui;
+        }
+
+        [Fact]
+        public void HasItem_in_a_line_condition_tells_whether_the_inventory_holds_the_item()
+        {
+            Tests.Start.StartTests.NewGame();
+            var bat = ScriptableObject.CreateInstance<Item>();
+            bat.name = "Bat";
+            bat.nameCode = "_Bat";
+            bat.itemPosition = new ItemPosition(ItemPosition.TabsEnum.Inventary, 1);
+            Engine.Assets["Inventory Items/Bat"] = bat;
+            var lines = new[] { ("Nice bat.", "HasItem(\"Inventory Items/Bat\")", ""), ("Get a bat.", "", "") };
+
+            Assert.Equal("Get a bat.", Talk(80, lines).dialogue.npcSubtitle.line.text);
+            PressContinue();
+            GUIController.InventaryController.AddItem(bat, 1);
+            Assert.Equal("Nice bat.", Talk(81, lines).dialogue.npcSubtitle.line.text);
+        }
+
+        [Fact]
+        public void AddProfile_from_a_script_opens_the_profile_once_with_a_notice_and_the_achievement()
+        {
+            Tests.Start.StartTests.NewGame();
+            Tests.Save.SaveKit.Toasts(HUDController.EventNotification);
+            var inventory = GUIController.InventaryController;
+            Tests.Save.SaveKit.AddTabs(inventory);
+            var go = new GameObject("Profile 7");
+            go.SetActive(false);
+            go.AddComponent<UnityEngine.UI.Image>();
+            foreach (var child in new[] { "iconImage", "alertIconImage" })
+                new GameObject(child).AddComponent<UnityEngine.UI.Image>().transform.SetParent(go.transform, false);
+            var slot = go.AddComponent<ProfileSlot>();
+            var kevin = ScriptableObject.CreateInstance<ProfileItem>();
+            kevin.databaseID = 7;
+            slot.profileItem = kevin;
+            go.SetActive(true);
+            inventory.tabs[3].slots = new Slot[] { slot };
+            int toasts = HUDController.EventNotification.panel.childCount;
+            int profiles = Achivement.achivements[AchivementEnum.ACHI_INV_PROFILES].currentAmount;
+
+            Talk(82, ("Met Kevin.", "", "AddProfile(7); AddProfile(7); AddProfile(99)"));
+            Assert.True(slot.ActiveProfile);
+            Assert.Equal(toasts + 1, HUDController.EventNotification.panel.childCount);
+            Assert.Equal(profiles + 1, Achivement.achivements[AchivementEnum.ACHI_INV_PROFILES].currentAmount);
+        }
+
+        [Fact]
+        public void Available_character_functions_add_and_remove_a_hero_of_the_party_and_log_unknown_names()
+        {
+            Tests.Start.StartTests.NewGame();
+            typeof(Boot).GetMethod("Hero", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[]
+                { PlayerManager.Instance.LivingCharacters.gameObject, CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController), typeof(CharacterCombat) });
+            var living = PlayerManager.Instance.LivingCharacters.AvailableCharacters;
+            var logs = Logs();
+
+            Talk(83, ("Matt joins.", "", "AddAvailableCharacter(\"Living\", \"Matt\"); AddAvailableCharacter(\"Living\", \"Nobody\")"));
+            Assert.Contains(living, c => c.CharacterName == CharacterNames.Matt);
+            PressContinue();
+            Talk(84, ("Matt leaves.", "", "RemoveAvailableCharacter(\"Living\", \"Matt\"); RemoveAvailableCharacter(\"Nowhere\", \"Matt\")"));
+            Assert.DoesNotContain(living, c => c.CharacterName == CharacterNames.Matt);
+            Assert.Contains(logs, l => l.StartsWith("Error") && l.Contains("0x00002") && l.Contains("Nobody"));
+            Assert.Contains(logs, l => l.StartsWith("Error") && l.Contains("0x00003") && l.Contains("Nowhere"));
         }
     }
 }
