@@ -57,6 +57,10 @@ namespace MonsterLove.StateMachine
         {
             if (!enumType.IsEnum)
                 throw new ArgumentException("Initialize<T>: T must be an enum, not " + enumType.Name);
+            // Initialized again by its behaviour for the same states (a live hero's CSCharacterController.Init on a
+            // load): the machine keeps running in its state, which the game reads next (CSCharacterController.OnEnable).
+            if (Owner == owner && _enumType == enumType)
+                return;
             Owner = owner;
             _enumType = enumType;
             _methods = LookUp(owner.GetType(), enumType);
