@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.Save
 {
-    /// <summary>An autosave point, then death: the game-over menu's Continue loads the autosave (booted game).</summary>
+    /// <summary>An autosave point, then death: the game-over menu's Continue loads the autosave and play goes on (booted game).</summary>
     public class GameOverTests : EngineTest
     {
         static Vector2 HeroAt() { return PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position; }
@@ -63,6 +63,12 @@ namespace Tests.Save
             Engine.Frames(30);
             Assert.True(HeroAt().x < away.x - 0.3f, "hero at " + HeroAt() + ", left at " + away);
             Assert.Equal(3f, PlayerManager.Instance.ActiveCharacter.CharacterHealth.CurrentHealth);
+            // The restored hero (its controller Init run again by the load) is grounded and walks.
+            Assert.Equal(CSCharacterController.States.Grounded, PlayerManager.Instance.ActiveCharacter.CharacterController.State);
+            Vector2 back = HeroAt();
+            Engine.SetKey(KeyCode.D, true);
+            Engine.Frames(30);
+            Assert.True(HeroAt().x > back.x + 0.5f, "hero at " + HeroAt() + ", from " + back);
         }
     }
 }
