@@ -39,7 +39,7 @@ namespace UnityEngine
         public static string temporaryCachePath { get { return Path.GetTempPath(); } }
 
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
+        public static bool isEditor { get { return Engine.IsEditor; } }
         public static string version { get { return "1.0"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static int targetFrameRate { get; set; }

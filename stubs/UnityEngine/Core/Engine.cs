@@ -18,6 +18,9 @@ namespace UnityEngine
         // set by Application.Quit (after OnApplicationQuit was sent); the host reads it
         public static bool QuitRequested { get; internal set; }
 
+        // Application.isEditor: true runs the game as in the engine's editor; false (default) as a built player
+        public static bool IsEditor { get; set; }
+
         static double s_fixedAccumulator;
 
         public static void Frame(float deltaTime = 1f / 60f)
@@ -84,6 +87,7 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.ClearCache();
             QuitRequested = false;
+            IsEditor = false;
             Raise(Resetting);
         }
 
