@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Reflection;
 using UnityEngine;
 
 namespace InControl
@@ -34,9 +35,19 @@ namespace InControl
 
 		internal static ulong CurrentTick { get; private set; }
 
-		// InControlManager calls it; touching the class is what starts it.
+		// InControlManager calls it; touching the class is what starts it. It enables the platform device managers:
+		// the PS4 one is the game's own class (InControl.PS4InputDeviceManager), found by name.
 		internal static void Enable()
 		{
+			foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				var type = assembly.GetType( "InControl.PS4InputDeviceManager" );
+				if (type != null)
+				{
+					type.GetMethod( "Enable", BindingFlags.Static | BindingFlags.NonPublic ).Invoke( null, null );
+					return;
+				}
+			}
 		}
 
 		// A plain UnityInputDevice whose profile is hidden is not attached (the engine's own joystick

@@ -41,7 +41,7 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return Engine.IsEditor; } }
         public static string version { get { return "1.0"; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static RuntimePlatform platform { get { return Engine.Platform; } }
         public static int targetFrameRate { get; set; }
         public static bool runInBackground { get; set; }
 

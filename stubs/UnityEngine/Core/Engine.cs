@@ -20,6 +20,8 @@ namespace UnityEngine
 
         // Application.isEditor: true runs the game as in the engine's editor; false (default) as a built player
         public static bool IsEditor { get; set; }
+        // Application.platform the game runs on (default LinuxPlayer)
+        public static RuntimePlatform Platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
         static double s_fixedAccumulator;
 
@@ -88,6 +90,7 @@ namespace UnityEngine
             PlayerPrefs.ClearCache();
             QuitRequested = false;
             IsEditor = false;
+            Platform = RuntimePlatform.LinuxPlayer;
             Raise(Resetting);
         }
 
