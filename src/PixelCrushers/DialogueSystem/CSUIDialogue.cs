@@ -281,7 +281,7 @@ namespace PixelCrushers.DialogueSystem
 
             if (currentConversationID != -1 && !isConversationCanceled)
             {
-                Lua.Run($"Conversation[{currentConversationID}].Count = (Conversation[{currentConversationID}].Count or 0)+1");
+                Lua.Run($"Conversation[{currentConversationID}].Count = Conversation[{currentConversationID}].Count+1");
             }
         }
 

@@ -108,7 +108,7 @@ namespace Tests.Dialogue
             return db;
         }
 
-        /// <summary>A conversation with a START entry (id 0) and no Count field: the game starts the count at its first end.</summary>
+        /// <summary>A conversation with a START entry (id 0); its Count field is one the game's database gives each conversation.</summary>
         public static Conversation Conversation(DialogueDatabase db, int id, string title)
         {
             var c = new Conversation { id = id };
@@ -116,6 +116,7 @@ namespace Tests.Dialogue
             c.Title = title;
             c.ActorID = 1;
             c.ConversantID = 2;
+            Field.SetValue(c.fields, "Count", "0", FieldType.Number);
             c.dialogueEntries.Add(new DialogueEntry { id = 0, conversationID = id, isRoot = true, fields = { new Field("Actor", "1", FieldType.Actor), new Field("Conversant", "2", FieldType.Actor) } });
             db.conversations.Add(c);
             return c;

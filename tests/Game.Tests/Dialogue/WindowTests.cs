@@ -66,8 +66,8 @@ namespace Tests.Dialogue
 
             Assert.NotNull(DialogueManager.MasterDatabase.GetConversation("New/Talk"));
             Assert.Null(DialogueManager.MasterDatabase.GetConversation("Old/Talk"));
-            Assert.Equal("New/Talk", DialogueLua.GetConversationField(51, "Title").asString);
-            Assert.False(DialogueLua.GetConversationField(50, "Title").hasReturnValue);
+            Assert.Equal(0, DialogueLua.GetConversationField(51, "Count").asInt);
+            Assert.False(DialogueLua.GetConversationField(50, "Count").hasReturnValue);
         }
 
         [Fact]
