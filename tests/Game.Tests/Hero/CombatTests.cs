@@ -17,7 +17,7 @@ namespace Tests.Hero
             void TakeDamage(AttackInfo info) { hits.Add(info); }
         }
 
-        static void MeleeWeapon(GameObject weapon)
+        internal static void MeleeWeapon(GameObject weapon)
         {
             var hitbox = weapon.AddComponent<BoxCollider2D>();
             hitbox.isTrigger = true;
