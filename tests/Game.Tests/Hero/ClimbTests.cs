@@ -102,5 +102,44 @@ namespace Tests.Hero
             Assert.Equal(Vector2.up, chris.Parent.LastViewDirection);
             Assert.False(chris.CharacterController.MovementForbidden);
         }
+
+        [Fact]
+        public void ChrisLetsGoOnAJumpOrEmptyEnergyAndClimbsOnlyWithSpecialMoves()
+        {
+            Game();
+            ClimbWall();
+            Prompt();
+            var chris = Hero<ChrisController, CharacterCombat>(Cell(3, 3), animation: typeof(ChrisAnimation));
+            var state = (System.Func<CSCharacterController.States>)(() => chris.CharacterController.State);
+            Engine.Frame();
+            Engine.SetKey(KeyCode.E, true);
+            Engine.Frame();
+            Engine.SetKey(KeyCode.E, false);
+            Engine.Frame();
+            Assert.Equal(CSCharacterController.States.Special, state());
+
+            Engine.SetKey(KeyCode.Space, true);                              // jump off
+            Engine.Frame();
+            Engine.SetKey(KeyCode.Space, false);
+            Assert.Equal(CSCharacterController.States.InAir, state());
+            Assert.Equal(2f, chris.Parent.CSRigidbody.gravityScale);
+            Assert.False(chris.CharacterDamage.Invulnerability);
+
+            Engine.Frames(60);
+            Engine.SetKey(KeyCode.E, true);
+            Engine.Frame();
+            Engine.SetKey(KeyCode.E, false);
+            Assert.Equal(CSCharacterController.States.Special, state());
+            chris.CharacterHealth.UpdateEnergy(-100f);                       // worn out
+            Engine.Frame();
+            Assert.Equal(CSCharacterController.States.InAir, state());
+
+            Engine.Frames(60);
+            chris.canSpecialMove = false;
+            Engine.SetKey(KeyCode.E, true);
+            Engine.Frame();
+            Engine.SetKey(KeyCode.E, false);
+            Assert.Equal(CSCharacterController.States.Grounded, state());
+        }
     }
 }
