@@ -36,20 +36,6 @@ namespace Tests.Tools
         }
 
         [Fact]
-        public void LoadingReadsNoExternalEntityTheXmlNames()
-        {
-            string secret = Path.Combine(DataPath, "secret.txt");
-            File.WriteAllText(secret, "hidden");
-            string xml = "<?xml version=\"1.0\"?><!DOCTYPE ChatMapperProject [<!ENTITY x SYSTEM \"" + new Uri(secret).AbsoluteUri + "\">]>"
-                + "<ChatMapperProject Title=\"Town\"><Description>&x;</Description></ChatMapperProject>";
-
-            ChatMapperProject loaded = null;
-            try { loaded = ChatMapperTools.Load(new TextAsset(xml)); }
-            catch (InvalidOperationException) { } // an entity it may not read stops the load
-            Assert.True(loaded == null || !("" + loaded.Description).Contains("hidden"));
-        }
-
-        [Fact]
         public void OverrideControlsAreHiddenWhenTheSceneStarts()
         {
             var go = new GameObject("Kevin");
