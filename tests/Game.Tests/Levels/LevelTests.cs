@@ -13,7 +13,7 @@ namespace Tests.Levels
     /// <summary>Realm switching, level loads by door or quest, on the booted game.</summary>
     public class LevelTests : EngineTest
     {
-        const string Second = "lv02";
+        internal const string Second = "lv02";
 
         // The Main Camera's Duat overlay, as the level's camera prefab holds it, in its idle state.
         internal static DuatCamera AddDuatCamera()
@@ -33,7 +33,7 @@ namespace Tests.Levels
         }
 
         // The second level: a door (TeleportObject) whose origin is "fromFirst", with its exit point.
-        static void AddSecondLevel()
+        internal static void AddSecondLevel()
         {
             // The scene's entry in the audio data asset (music, ambience, snapshots).
             var data = Save.SaveKit.Get(AudioManager.Instance, "sceneAudiosData");
@@ -60,7 +60,7 @@ namespace Tests.Levels
         }
 
         // The hero's interactive area as the player prefab tags it.
-        static Vector3 HeroAt()
+        internal static Vector3 HeroAt()
         {
             var parent = PlayerManager.Instance.ActiveCharacter.Parent;
             parent.InteractiveArea.gameObject.tag = "Player";
@@ -68,7 +68,7 @@ namespace Tests.Levels
             return parent.InteractiveArea.transform.position;
         }
 
-        static T Trigger<T>(Vector3 at) where T : BaseOnState
+        internal static T Trigger<T>(Vector3 at) where T : BaseOnState
         {
             var go = new GameObject(typeof(T).Name);
             go.SetActive(false);

@@ -1,0 +1,86 @@
+using System;
+using CrossingSouls;
+using CrossingSouls.Player;
+using UnityEngine;
+using Xunit;
+using static Tests.Start.StartTests;
+
+namespace Tests.Levels
+{
+    /// <summary>The Duat side of the party: cycling ghosts, the frozen body, the camera overlay, the follower.</summary>
+    public class GhostTests : EngineTest
+    {
+        // A hero in one realm's instance of the party prefab, built as the host builds Chris.
+        internal static void AddHero(RealmPlayer realm, CharacterNames name, Type animation, Type audio, Type controller, Type combat)
+        {
+            typeof(Boot).GetMethod("Hero", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new object[] { realm.gameObject, name, animation, audio, controller, combat });
+        }
+
+        // Booted game: living Chris and Matt, ghosts Chris and Kevin, the duat stone and the Duat camera with its clips.
+        internal static DuatCamera TwoGhosts()
+        {
+            NewGame();
+            var pm = PlayerManager.Instance;
+            AddHero(pm.LivingCharacters, CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController), typeof(CharacterCombat));
+            AddHero(pm.DuatCharacters, CharacterNames.Kevin, typeof(KevinAnimation), typeof(KevinAudio), typeof(KevinController), typeof(KevinCombat));
+            pm.AddAvailableCharacter("Living", "Matt");
+            pm.AddAvailableCharacter("Duat", "Chris");
+            pm.AddAvailableCharacter("Duat", "Kevin");
+            pm.HasDuatStone = true;
+            var cam = LevelTests.AddDuatCamera();
+            cam.duatOn = new AudioClip { name = "on" };
+            cam.duatOff = new AudioClip { name = "off" };
+            cam.onDuatBloqued = new AudioClip { name = "blocked" };
+            return cam;
+        }
+
+        // A press, then a frame with the key up, so that the next press is a new one.
+        internal static void Tap(KeyCode key)
+        {
+            Press(key);
+            Engine.Frame();
+        }
+
+        [Fact]
+        public void ControlCyclesTheGhostsWhileTheBodyStaysFrozenAndTheFollowerTracksThem()
+        {
+            var cam = TwoGhosts();
+            var body = PlayerManager.Instance.ActiveCharacter;
+            var follower = new GameObject("Follower").AddComponent<FollowActiveCharacter>();
+            Engine.Frame();
+            Assert.Equal(body.Parent.transform.position, follower.transform.position);
+
+            Tap(KeyCode.LeftControl);
+            var first = PlayerManager.Instance.ActiveCharacter;
+            Assert.Equal(CharacterNames.Chris, first.CharacterName);
+            Assert.Equal(Realms.Duat, first.Parent.Realm);
+            Assert.True(body.CharacterController.MovementForbidden);       // the body freezes
+            Assert.False(body.CharacterAnimation.enabled);
+            Assert.Same(cam.duatOn, cam.GetComponent<AudioSource>().clip);
+            Engine.Frame();
+            Assert.Equal(first.Parent.transform.position, follower.transform.position);
+            Assert.NotEqual(body.Parent.transform.position, follower.transform.position);
+
+            Tap(KeyCode.LeftControl);                                       // next ghost
+            var kevin = PlayerManager.Instance.ActiveCharacter;
+            Assert.Equal(CharacterNames.Kevin, kevin.CharacterName);
+            Assert.True(kevin.gameObject.activeInHierarchy);
+            Assert.False(first.gameObject.activeInHierarchy);
+            Tap(KeyCode.LeftControl);                                       // and round again
+            Assert.Same(first, PlayerManager.Instance.ActiveCharacter);
+
+            PlayerManager.Instance.CanSwitchDuats = false;                    // blocked: the camera's clip says so
+            Tap(KeyCode.LeftControl);
+            Assert.Same(first, PlayerManager.Instance.ActiveCharacter);
+            Assert.Same(cam.onDuatBloqued, cam.GetComponent<AudioSource>().clip);
+
+            Engine.Frames(60);
+            Press(KeyCode.Tab);
+            Assert.Same(body, PlayerManager.Instance.ActiveCharacter);
+            Assert.False(body.CharacterController.MovementForbidden);
+            Assert.True(body.CharacterAnimation.enabled);
+            Assert.Same(cam.duatOff, cam.GetComponent<AudioSource>().clip);
+        }
+    }
+}
