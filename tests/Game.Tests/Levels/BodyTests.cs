@@ -52,5 +52,29 @@ namespace Tests.Levels
             Assert.False(hero.CharacterDamage.Invulnerability);
             Assert.Equal(Vector2.zero, hero.Parent.CSRigidbody.Velocity);
         }
+
+        [Fact]
+        public void AHeroFallenIntoTheVoidReappearsOnTheLastFloorBlinkingThenVulnerable()
+        {
+            Tests.Hero.HeroWorld.Game();
+            var tm = Tests.Hero.HeroWorld.Map();
+            tm.Map.SetTile(5, 3, 0, Tests.Hero.HeroWorld.Void);
+            var hero = Tests.Hero.HeroWorld.Hero(Tests.Hero.HeroWorld.Cell(3, 3));
+            var sprite = hero.Parent.PlayerWorldPosition.SpriteRenderer;
+            Engine.Frame();
+            Engine.SetKey(KeyCode.D, true);
+            Assert.True(RunUntil(() => hero.CharacterDamage.State == CharacterDamage.States.Dissappeared, 2f));
+            Engine.SetKey(KeyCode.D, false);
+
+            hero.CharacterAnimation.Animator.Play("FallToVoid");                // the fall clip, to its end
+            Assert.True(RunUntil(() => hero.CharacterDamage.State != CharacterDamage.States.Dissappeared, 2f));
+            Engine.Frame();
+            Assert.Equal(4, hero.Parent.CSRigidbody.CurrentTile.X);
+            Assert.True(hero.Parent.PlayerWorldPosition.ShadowRenderer.enabled);
+            Assert.False(sprite.enabled);                                       // blinking
+            Engine.Frames(90);                                                  // seven blinks later
+            Assert.True(sprite.enabled);
+            Assert.False(hero.CharacterDamage.Invulnerability);
+        }
     }
 }

@@ -172,6 +172,34 @@ namespace Tests.Levels
         }
 
         [Fact]
+        public void AGhostAtAnExternalDuctOnlySaysItCannot()
+        {
+            GhostTests.TwoGhosts();
+            Prompt();
+            Area(PlayerManager.Instance.DuatCharacters);
+            var db = ScriptableObject.CreateInstance<DialogueDatabase>();
+            var c = new Conversation { id = 100 };
+            c.Name = c.Title = "Misc/CharacterDuatCantDoIt";
+            c.dialogueEntries.Add(new DialogueEntry { id = 0, conversationID = 100, isRoot = true });
+            c.dialogueEntries[0].outgoingLinks.Add(new Link(100, 0, 100, 1));
+            c.dialogueEntries.Add(new DialogueEntry { id = 1, conversationID = 100 });
+            db.conversations.Add(c);
+            DialogueManager.AddDatabase(db);
+            var selector = DialogueManager.Instance.GetComponent<DialogueSelector>();
+            selector.bubble = selector.charlie;
+            GhostTests.Tap(KeyCode.LeftControl);
+            var duct = Duct("Down", PlayerManager.Instance.DuatCharacters.InteractiveArea.transform.position, ActionText.Down, Vector2.zero, null);
+            duct.useExternalScene = true;
+            duct.teleportInfo = new TeleportInfo { sceneName = LevelTests.Second, teleportDestination = "fromFirst" };
+            duct.gameObject.SetActive(true);
+            Engine.Frames(3);
+            GhostTests.Tap(KeyCode.E);
+            Assert.Equal("Misc/CharacterDuatCantDoIt", DialogueManager.LastConversationStarted);
+            Engine.Frames(30);
+            Assert.Equal(Boot.FirstLevel, SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
         public void StateHooksSetAQuestAndLoadALevel()
         {
             NewGame();
