@@ -72,9 +72,9 @@ public class AirDuct : InteractiveObject
 
     void OnRealmChanged(Realms newRealms)
     {
-        if (_isPlayerOverAirDuct && PlayerManager.IsActiveCharacterFromDuat() && newRealms == Realms.Living)
+        // PlayerManager has already put the body back by now: _isPlayerOverAirDuct says a ghost went in.
+        if (_isPlayerOverAirDuct && newRealms == Realms.Living)
         {
-            if (PlayerManager.IsActiveCharacterFromDuat())
             {
                 PlayerManager.Instance.CanSwitchLivings = true;
             }
@@ -111,7 +111,7 @@ public class AirDuct : InteractiveObject
                     PlayerManager.Instance.CanSwitchLivings = false;
                 }
 
-                _isPlayerOverAirDuct = true;
+                _isPlayerOverAirDuct = PlayerManager.IsActiveCharacterFromDuat ();
 
                 if (conducts != null) {
                     conducts.SetActive (true);

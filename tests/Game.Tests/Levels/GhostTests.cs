@@ -55,6 +55,10 @@ namespace Tests.Levels
             var first = PlayerManager.Instance.ActiveCharacter;
             Assert.Equal(CharacterNames.Chris, first.CharacterName);
             Assert.Equal(Realms.Duat, first.Parent.Realm);
+            var ghostTile = first.Parent.CSRigidbody.CurrentTile;
+            var bodyTile = body.Parent.CSRigidbody.CurrentTile;
+            Assert.NotSame(bodyTile, ghostTile);                               // on a free tile beside the body
+            Assert.True(System.Math.Abs(ghostTile.X - bodyTile.X) <= 1 && System.Math.Abs(ghostTile.Y - bodyTile.Y) <= 1);
             Assert.True(body.CharacterController.MovementForbidden);       // the body freezes
             Assert.False(body.CharacterAnimation.enabled);
             Assert.Same(cam.duatOn, cam.GetComponent<AudioSource>().clip);

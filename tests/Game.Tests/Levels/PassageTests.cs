@@ -108,6 +108,12 @@ namespace Tests.Levels
             return duct;
         }
 
+        // The level goes, the HUD stays: the ducts leave the realm event (a test's teardown takes the HUD first).
+        static void Unload(params AirDuct[] ducts)
+        {
+            foreach (var d in ducts) Object.DestroyImmediate(d.gameObject);
+        }
+
         [Fact]
         public void AirDuctsTakeTheHeroInsideWithTheOverlayAndOutAgain()
         {
@@ -140,6 +146,7 @@ namespace Tests.Levels
             Assert.Null(GameObject.Find("AirDuctCamera"));
             Assert.True(PlayerManager.Instance.CanSwitchDuats);
             Assert.True(Vector2.Distance(start, Shadow()) < 0.01f);
+            Unload(up, down);
         }
 
         [Fact]
@@ -172,6 +179,31 @@ namespace Tests.Levels
         }
 
         [Fact]
+        public void AGhostsDuctTripEndsWhenTheSoulReturnsToTheBody()
+        {
+            GhostTests.TwoGhosts();
+            Prompt();
+            Area(PlayerManager.Instance.DuatCharacters);
+            GhostTests.Tap(KeyCode.LeftControl);
+            var conducts = new GameObject("Conducts");
+            conducts.SetActive(false);
+            var duct = Duct("Up", PlayerManager.Instance.DuatCharacters.InteractiveArea.transform.position, ActionText.Up, new Vector2(12f, 4f), conducts);
+            duct.gameObject.SetActive(true);
+            Engine.Frames(3);
+            GhostTests.Tap(KeyCode.E);
+            Assert.True(RunUntil(() => conducts.activeSelf, 2f));
+            Assert.False(PlayerManager.Instance.CanSwitchLivings);
+
+            Engine.Frames(60);
+            GhostTests.Tap(KeyCode.Tab);
+            Assert.Equal(Realms.Living, GameManager.RealmManager.ActiveRealm);
+            Assert.False(conducts.activeSelf);
+            Assert.True(PlayerManager.Instance.CanSwitchLivings);
+            Assert.Null(GameObject.Find("AirDuctCamera"));
+            Unload(duct);
+        }
+
+        [Fact]
         public void AGhostAtAnExternalDuctOnlySaysItCannot()
         {
             GhostTests.TwoGhosts();
@@ -197,6 +229,7 @@ namespace Tests.Levels
             Assert.Equal("Misc/CharacterDuatCantDoIt", DialogueManager.LastConversationStarted);
             Engine.Frames(30);
             Assert.Equal(Boot.FirstLevel, SceneManager.GetActiveScene().name);
+            Unload(duct);
         }
 
         [Fact]
