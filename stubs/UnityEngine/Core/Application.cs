@@ -39,9 +39,9 @@ namespace UnityEngine
         public static string temporaryCachePath { get { return Path.GetTempPath(); } }
 
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
+        public static bool isEditor { get { return Engine.IsEditor; } }
         public static string version { get { return "1.0"; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static RuntimePlatform platform { get { return Engine.Platform; } }
         public static int targetFrameRate { get; set; }
         public static bool runInBackground { get; set; }
 
