@@ -322,5 +322,30 @@ namespace Tests.World
             GUIController.PauseMenu.Show();
             Assert.EndsWith(" 2 - " + i18n.GetLocalizedText(i18n.LocalizedDatabaseEnum.Menu, "_Chapter2"), title.text);
         }
+
+        [Fact]
+        public void A_ghost_cannot_use_living_only_objects_and_walks_through_doors_seen_faded()
+        {
+            Tests.Levels.GhostTests.TwoGhosts();
+            var go = new GameObject("Phone");
+            go.SetActive(false);
+            var area = new GameObject("InteractiveArea").AddComponent<BoxCollider2D>();
+            area.isTrigger = true;
+            area.transform.SetParent(go.transform, false);
+            go.AddComponent<InteractiveRealm>();
+            go.SetActive(true);
+            GameObject doorGo = Prop("Door", new Vector2(40, 40));
+            Animated(new GameObject("Locker"), 0.25f).transform.SetParent(doorGo.transform, false);
+            doorGo.AddComponent<InteractiveDoors>().doorType = InteractiveDoors.DoorType.Interactive;
+            doorGo.SetActive(true);
+            Engine.Frame();
+            Assert.True(area.enabled);
+
+            Tests.Levels.GhostTests.Tap(KeyCode.LeftControl);
+            Assert.Equal(Realms.Duat, PlayerManager.Instance.ActiveCharacter.Parent.Realm);
+            Assert.False(area.enabled);
+            Assert.False(doorGo.transform.Find("InteractiveArea").GetComponent<Collider2D>().enabled);
+            Assert.Equal(0.5f, doorGo.GetComponent<ObjectWorldPosition>().SpriteRenderer.color.a);
+        }
     }
 }
