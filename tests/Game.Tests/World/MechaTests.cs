@@ -208,5 +208,33 @@ namespace Tests.World
             Assert.Equal(1f, go.GetComponent<MechaDamage>().CurrentHealth);
             Assert.Contains(fsm.receivedEvents, e => e.name == "Taken Damage");
         }
+
+        [Fact]
+        public void A_hero_drowning_in_the_arena_comes_back_on_the_nearest_intact_platform()
+        {
+            Tests.Hero.HeroWorld.Game();
+            var tiles = Tests.Hero.HeroWorld.Map();
+            tiles.Map.SetTile(5, 3, 0, Tests.Hero.HeroWorld.Water);
+            var hero = Tests.Hero.HeroWorld.Hero(Tests.Hero.HeroWorld.Cell(3, 3));
+            var floor = new GameObject("Floor").transform;
+            foreach (var (x, broken) in new[] { (6, true), (8, false), (1, false) })
+            {
+                var platform = new GameObject("Platform");
+                platform.SetActive(false);
+                platform.transform.SetParent(floor);
+                platform.transform.position = Tests.Hero.HeroWorld.Cell(x, 3);
+                platform.AddComponent<MechaPlaforms>().Destroyed = broken;
+            }
+            new GameObject("Mecha floor").AddComponent<MechaPlatformController>();
+            Engine.Frame();
+
+            Engine.SetKey(KeyCode.D, true);
+            for (int i = 0; i < 120 && hero.CharacterDamage.State != CrossingSouls.Player.CharacterDamage.States.Drown; i++)
+                Engine.Frame();
+            Engine.SetKey(KeyCode.D, false);
+            Assert.Equal(CrossingSouls.Player.CharacterDamage.States.Drown, hero.CharacterDamage.State);
+            Assert.Same(tiles.GetTile(8, 3), hero.Parent.LastFloorTile.tile);
+            Assert.Equal(1, hero.Parent.LastFloorTile.level);
+        }
     }
 }
