@@ -225,5 +225,46 @@ namespace Tests.World
                 typeof(InputImageController).GetField("_currentInputImageObject", Any).SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
             return an;
         }
+
+        /// <summary>A child (inactive when asked) with the given components.</summary>
+        public static GameObject Child(GameObject parent, string name, bool active = true, params Type[] components)
+        {
+            var go = new GameObject(name);
+            go.SetActive(active);
+            if (parent != null) go.transform.SetParent(parent.transform, false);
+            foreach (Type t in components) go.AddComponent(t);
+            return go;
+        }
+
+        /// <summary>A sprite renderer with the default material, which the game copies for its flashes.</summary>
+        public static SpriteRenderer Drawn(GameObject go, Sprite sprite = null)
+        {
+            var r = go.AddComponent<SpriteRenderer>();
+            r.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+            r.sprite = sprite;
+            return r;
+        }
+
+        /// <summary>An animator with one layer of the given states, each playing a clip of the given length.</summary>
+        public static Animator Animated(GameObject go, float clip, params string[] states)
+        {
+            var controller = new RuntimeAnimatorController();
+            controller.AddLayer("Base Layer");
+            foreach (string s in states) controller.AddState(s, new AnimationClip { length = clip });
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            return animator;
+        }
+
+        public static Sprite Picture(int px = 2) { return Sprite.Create(new Texture2D(px, px), new Rect(0, 0, px, px), Vector2.zero); }
+
+        public static AudioClip Clip(float seconds = 1f) { return AudioClip.Create("Clip", (int)(44100 * seconds), 1, 44100, false); }
+
+        /// <summary>A kinematic body: the trigger messages of the object's children reach it, as a prefab's rigidbody does.</summary>
+        public static GameObject Body(GameObject go)
+        {
+            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            return go;
+        }
     }
 }
