@@ -266,5 +266,24 @@ namespace Tests.World
             go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
             return go;
         }
+
+        /// <summary>A w x h map (0.64 tiles) whose layer l holds fill(l) everywhere, and its TileManager. Ids: 2 water, 51 wall, others floor.</summary>
+        public static CrossingSouls.TileDev.TileManager Tiles(int w, int h, int layers, Func<int, int> fill)
+        {
+            GameObject go = Child(null, "TileMap", false);
+            var map = go.AddComponent<tk2dTileMap>();
+            map.data.tileInfo = new tk2dRuntime.TileMap.TileInfo[60];
+            for (int i = 0; i < 60; i++)
+                map.data.tileInfo[i] = new tk2dRuntime.TileMap.TileInfo { stringVal = i == 2 ? "Harmful" : i == 51 ? "Wall" : "Floor", intVal = i == 2 ? 20 : 10 };
+            map.Create(w, h, layers);
+            for (int l = 0; l < layers; l++)
+                for (int x = 0; x < w; x++)
+                    for (int y = 0; y < h; y++)
+                        map.SetTile(x, y, l, fill(l));
+            var tm = go.AddComponent<CrossingSouls.TileDev.TileManager>();
+            tm.Map = map;
+            go.SetActive(true);
+            return tm;
+        }
     }
 }
