@@ -1,7 +1,5 @@
-using System.Linq;
 using CrossingSouls;
 using CrossingSouls.HazardsV2;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 using Xunit;
 using static Tests.World.WorldKit;
@@ -15,44 +13,17 @@ namespace Tests.World
         const float T = 0.64f;
         const int Water = 2, Wood = 47, Wall = 51;
 
-        /// <summary>A lake: water on level 0, nothing on level 1, the climbing layer empty.</summary>
-        static CrossingSouls.TileDev.TileManager Lake()
-        {
-            var go = new GameObject("TileMap");
-            go.SetActive(false);
-            var map = go.AddComponent<tk2dTileMap>();
-            map.data.tileInfo = Enumerable.Range(0, 60).Select(i => new TileInfo { stringVal = i == Water ? "Harmful" : i == Wall ? "Wall" : "Floor", intVal = i == Water ? 20 : 10 }).ToArray();
-            map.Create(12, 12, 3);
-            for (int x = 0; x < 12; x++)
-                for (int y = 0; y < 12; y++)
-                {
-                    map.SetTile(x, y, 0, Water);
-                    map.SetTile(x, y, 1, -1);
-                    map.SetTile(x, y, 2, -1);
-                }
-            var tm = go.AddComponent<CrossingSouls.TileDev.TileManager>();
-            tm.Map = map;
-            go.SetActive(true);
-            return tm;
-        }
+        static CrossingSouls.TileDev.TileManager Lake() { return Tiles(12, 12, 3, l => l == 0 ? Water : -1); }
 
         /// <summary>A 2x2 wooden platform on level 1 as its prefab holds it: kinematic body, "Sprite", trigger "InteractiveArea", animator.</summary>
         static T Raft<T>(Vector2 at, params string[] states) where T : Platform
         {
-            GameObject go = Placed("Raft", at, Vector2.one, 1);
+            GameObject go = Body(Placed("Raft", at, Vector2.one, 1));
             Object.DestroyImmediate(go.GetComponent<BoxCollider2D>());
-            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
             go.AddComponent<AudioSource>();
-            var sprite = new GameObject("Sprite");
-            sprite.AddComponent<SpriteRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
-            sprite.transform.SetParent(go.transform, false);
-            var area = new GameObject("InteractiveArea");
-            area.AddComponent<BoxCollider2D>().isTrigger = true;
-            area.transform.SetParent(go.transform, false);
-            var controller = new RuntimeAnimatorController();
-            controller.AddLayer("Base Layer");
-            foreach (string s in states) controller.AddState(s);
-            go.AddComponent<Animator>().runtimeAnimatorController = controller;
+            Drawn(Child(go, "Sprite"));
+            Child(go, "InteractiveArea", true, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().isTrigger = true;
+            Animated(go, 1f, states);
             var raft = go.AddComponent<T>();
             Set(raft, "floorType", Platform.FloorTileType.Wood);
             Set(raft, "size", Platform.Sizes._2x2);
@@ -115,25 +86,13 @@ namespace Tests.World
             GameState(GameManager.States.Playing);
             PlayerInput();
             Hud();
-            var go = new GameObject("TileMap");
-            go.SetActive(false);
-            var map = go.AddComponent<tk2dTileMap>();
-            map.data.tileInfo = Enumerable.Range(0, 60).Select(i => new TileInfo { stringVal = i == Wall ? "Wall" : "Floor", intVal = 10 }).ToArray();
-            map.Create(12, 12, 4);
-            for (int x = 0; x < 12; x++)
-                for (int y = 0; y < 12; y++)
-                    for (int l = 0; l < 4; l++)
-                        map.SetTile(x, y, l, l == 0 ? 0 : -1);
-            var tiles = go.AddComponent<CrossingSouls.TileDev.TileManager>();
-            tiles.Map = map;
-            go.SetActive(true);
+            var tiles = Tiles(12, 12, 4, l => l == 0 ? 0 : -1);
             MakeHero(new Vector2(4.5f * T, 5.5f * T));
 
             GameObject box = Placed("Box", new Vector2(5 * T, 5 * T), Vector2.one * 0.6f);
-            foreach (string child in new[] { "Sprite", "InteractiveArea", "SFX" })
-                new GameObject(child).transform.SetParent(box.transform, false);
-            box.transform.Find("InteractiveArea").gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-            box.transform.Find("SFX").gameObject.AddComponent<AudioSource>();
+            GameObject sprite = Child(box, "Sprite");
+            Child(box, "InteractiveArea", true, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().isTrigger = true;
+            Child(box, "SFX", true, typeof(AudioSource));
             var pushable = box.AddComponent<PushableObject>();
             Set(pushable, "_type", PushableObject.PushableType.Single);
             Set(pushable, "_topTyleID", 7);
@@ -153,10 +112,8 @@ namespace Tests.World
             GameObject hazard = Placed("Saw", new Vector2(9, 9), Vector2.one * 0.1f);
             hazard.tag = "Hazard";
             hazard.SetActive(true);
-            var attack = new CrossingSouls.Combat.AttackInfo();
-            attack.ConfigureAttack(hazard.GetComponent<ObjectWorldPosition>(), Vector2.zero);
-            box.SendMessage("TakeDamage", attack);
-            Assert.False(box.transform.Find("Sprite").gameObject.activeSelf);
+            box.SendMessage("TakeDamage", new CrossingSouls.Combat.AttackInfo(hazard.GetComponent<ObjectWorldPosition>(), 1f));
+            Assert.False(sprite.activeSelf);
             Assert.Equal(0, tiles.GetTile(6, 5).GetID(0));
             Assert.Equal(-1, tiles.GetTile(6, 7).GetID(2));
             Engine.Frames(40);
