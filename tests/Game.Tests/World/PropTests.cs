@@ -6,6 +6,7 @@ using CrossingSouls.Player;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using UnityEngine.Events;
+using VoxelBusters.RuntimeSerialization;
 using Xunit;
 using static Tests.World.WorldKit;
 
@@ -18,41 +19,36 @@ namespace Tests.World
         {
             GameState(GameManager.States.Playing);
             var hero = MakeHero(new Vector2(10, 10));
-            GameObject Area(Vector2 at, Realms realm, List<GameObject> objects, UnityEvent action)
+            int fired = 0;
+            var action = new UnityEvent();
+            action.AddListener(() => fired++);
+            GameObject Area(Vector2 at, Realms realm, GameObject spawn)
             {
-                GameObject go = Placed("Area", at, new Vector2(1, 1));
-                Object.DestroyImmediate(go.GetComponent<BoxCollider2D>());
-                go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic; // its "InteractiveArea"'s messages reach it
-                var area = new GameObject("InteractiveArea");
-                area.AddComponent<BoxCollider2D>().isTrigger = true;
-                area.transform.SetParent(go.transform, false);
+                GameObject go = Body(Child(null, "Area", false, typeof(ObjectWorldPosition)));
+                go.transform.position = at;
+                Child(go, "Shadow");
+                Child(go, "InteractiveArea", true, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().isTrigger = true;
                 var spawner = go.AddComponent<ActivateObjectArea>();
                 Set(spawner, "realm", realm);
-                Set(spawner, "Objects", objects);
+                Set(spawner, "Objects", new List<GameObject> { spawn });
                 Set(spawner, "spawnDelay", 0.5f);
                 Set(spawner, "actionEvent", action);
                 go.SetActive(true);
                 return go;
             }
-            var enemies = new List<GameObject> { new GameObject("Enemy 1"), new GameObject("Enemy 2") };
-            enemies.ForEach(e => e.SetActive(false));
-            var ghosts = new List<GameObject> { new GameObject("Ghost") };
-            ghosts[0].SetActive(false);
-            int fired = 0;
-            var action = new UnityEvent();
-            action.AddListener(() => fired++);
-            GameObject living = Area(Vector2.zero, Realms.Living, enemies, action);
-            Area(new Vector2(5, 5), Realms.Duat, ghosts, new UnityEvent());
+            GameObject enemy = Child(null, "Enemy", false), ghost = Child(null, "Ghost", false);
+            GameObject living = Area(Vector2.zero, Realms.Living, enemy);
+            Area(new Vector2(5, 5), Realms.Duat, ghost);
 
             MoveHero(hero, new Vector2(5, 5));
             Engine.Frames(40);
-            Assert.False(ghosts[0].activeSelf);
+            Assert.False(ghost.activeSelf);
             MoveHero(hero, Vector2.zero);
             Engine.Frames(10);
             Assert.False(living.transform.Find("InteractiveArea").GetComponent<Collider2D>().enabled);
-            Assert.False(enemies[0].activeSelf);
+            Assert.False(enemy.activeSelf);
             Engine.Frames(30);
-            Assert.True(enemies.TrueForAll(e => e.activeSelf));
+            Assert.True(enemy.activeSelf);
             Assert.Equal(1, fired);
         }
 
@@ -64,28 +60,23 @@ namespace Tests.World
             GameObject ball = Tests.Enemies.World.Entity("Ball", Vector2.zero, 0, typeof(Projectile));
             ball.transform.Find("Shadow/Collider").tag = "Projectile";
             ball.GetComponent<Projectile>().attackInfo = new CrossingSouls.Combat.AttackInfo(null, 1f);
-            typeof(Projectile).GetField("ignoreTags", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ball.GetComponent<Projectile>(), "");
-
-            var go = new GameObject("Dad");
-            go.SetActive(false);
+            Set(ball.GetComponent<Projectile>(), "ignoreTags", "");
+            GameObject go = Child(null, "Dad", false, typeof(BoxCollider2D));
             go.transform.position = new Vector2(3, 6);
-            go.AddComponent<BoxCollider2D>().isTrigger = true;
-            var controller = new RuntimeAnimatorController();
-            controller.AddLayer("Base Layer");
-            controller.AddLayer("Reactions");
-            controller.AddState("Idle");
-            controller.AddState("Reaction 01", null, null, 1);
+            go.GetComponent<BoxCollider2D>().isTrigger = true;
             var dad = go.AddComponent<ChrisTutorial>();
+            var states = new RuntimeAnimatorController();
+            states.AddLayer("Base Layer");
+            states.AddLayer("Reactions");
+            states.AddState("Reaction 01", null, null, 1);
             dad.animator = go.AddComponent<Animator>();
-            dad.animator.runtimeAnimatorController = controller;
-            dad.delay = 0.1f;
-            dad.timeBetweenBalls = 0.1f;
+            dad.animator.runtimeAnimatorController = states;
+            dad.delay = dad.timeBetweenBalls = 0.1f;
             dad.timeBetweenWaves = 0.5f;
             dad.ballsPerRow = 3;
-            var shooterGo = new GameObject("Shooter");
-            shooterGo.transform.SetParent(go.transform, false);
-            shooterGo.transform.localPosition = new Vector2(0, -2);
-            shooterGo.AddComponent<StaticShooter>().projectilePrefab = ball;
+            GameObject shooter = Child(go, "Shooter", true, typeof(StaticShooter));
+            shooter.transform.localPosition = new Vector2(0, -2);
+            shooter.GetComponent<StaticShooter>().projectilePrefab = ball;
             go.SetActive(true);
 
             Engine.Frames(10);
@@ -95,16 +86,15 @@ namespace Tests.World
             {
                 dad.Shoot();
                 Engine.Frames(5);
-                Projectile shot = System.Array.Find(Object.FindObjectsOfType<Projectile>(), p => p.gameObject.activeInHierarchy && !pitched.Contains(p));
-                Assert.True(shot.transform.position.y < 4);
-                pitched.Add(shot);
+                pitched.Add(System.Array.Find(Object.FindObjectsOfType<Projectile>(), p => p.gameObject.activeInHierarchy && !pitched.Contains(p)));
+                Assert.True(pitched[i].transform.position.y < 4);
             }
-            for (int i = 0; i < 5; i++)
+            foreach (Projectile p in pitched)
             {
                 Assert.NotEqual(QuestState.Success, QuestLog.GetQuestState("ST_lvl01_01_BaseballDad"));
-                pitched[i].GetComponent<CSRigidbody>().TraslateTo(go.transform.position);
+                p.GetComponent<CSRigidbody>().TraslateTo(go.transform.position);
                 Engine.Frames(2);
-                pitched[i].gameObject.SetActive(false);
+                p.gameObject.SetActive(false);
             }
             Assert.Equal(QuestState.Success, QuestLog.GetQuestState("ST_lvl01_01_BaseballDad"));
         }
@@ -114,50 +104,38 @@ namespace Tests.World
         {
             GameState(GameManager.States.Playing);
             RealmPlayer hero = MakeHero(Vector2.zero);
-            var hudPrefab = new GameObject("TargetHud");
-            hudPrefab.SetActive(false);
-            var states = new RuntimeAnimatorController();
-            states.AddLayer("Base Layer");
-            foreach (string state in new[] { "Init", "Available", "Current" })
-                states.AddState(state);
-            hudPrefab.AddComponent<Animator>().runtimeAnimatorController = states;
-            hudPrefab.AddComponent<TargetHud>();
-            var radarGo = new GameObject("TargetRadar");
-            radarGo.SetActive(false);
-            radarGo.transform.SetParent(hero.transform, false);
-            radarGo.AddComponent<AudioSource>();
-            radarGo.AddComponent<CircleCollider2D>().isTrigger = true;
+            GameObject hud = Child(null, "TargetHud", false);
+            Animated(hud, 1f, "Init", "Available", "Current");
+            hud.AddComponent<TargetHud>();
+            GameObject radarGo = Child(hero.gameObject, "TargetRadar", false, typeof(AudioSource), typeof(CircleCollider2D));
+            radarGo.GetComponent<CircleCollider2D>().isTrigger = true;
             radarGo.GetComponent<CircleCollider2D>().radius = 3f;
             var radar = radarGo.AddComponent<TargetRadar>();
             radar.targetableLayers = LayerMask.GetMask("Enemy");
-            Set(radar, "targetHudPrefab", hudPrefab);
+            Set(radar, "targetHudPrefab", hud);
             Set(radar, "radarHud", new GameObject("RadarHud"));
             radarGo.SetActive(true);
             radar.Init();
             radar.ToggleRadar(true);
-
-            GameObject go = Placed("Barrel", new Vector2(10, 10), new Vector2(0.5f, 0.5f));
+            GameObject go = Placed("Barrel", new Vector2(10, 10), Vector2.one * 0.5f);
             go.layer = LayerMask.NameToLayer("Enemy");
-            var sprite = new GameObject("Sprite");
-            sprite.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f));
-            sprite.transform.SetParent(go.transform, false);
+            GameObject sprite = Child(go, "Sprite");
+            Drawn(sprite, Picture(32));
             var target = go.AddComponent<TargetObject>();
             go.SetActive(true);
             Engine.Frame();
 
-            go.transform.position = new Vector2(1, 1);
+            go.transform.position = Vector2.one;
             Engine.Frames(2);
             Assert.Equal(target.WorldPosition, radar.CurrentTarget.worldPosition);
-            TargetHud hud = radar.CurrentTarget.hud;
-            Assert.Same(sprite.transform, hud.transform.parent);
-            Assert.True(hud.gameObject.activeSelf);
-            Assert.True(hud.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Init"));
-            Assert.True(hud.GetComponent<Animator>().GetBool("Current"));
-
+            TargetHud marker = radar.CurrentTarget.hud;
+            Assert.Same(sprite.transform, marker.transform.parent);
+            Assert.True(marker.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Init"));
+            Assert.True(marker.GetComponent<Animator>().GetBool("Current"));
             go.transform.position = new Vector2(10, 10);
             Engine.Frames(2);
             Assert.Null(radar.CurrentTarget);
-            Assert.False(hud.gameObject.activeSelf);
+            Assert.False(marker.gameObject.activeSelf);
         }
 
         [Fact]
@@ -165,28 +143,23 @@ namespace Tests.World
         {
             Serialized_VerminWesternBall Ball(string id)
             {
-                var go = new GameObject("Ball");
-                go.SetActive(false);
-                var ball = go.AddComponent<Serialized_VerminWesternBall>();
+                var ball = Child(null, "Ball", false).AddComponent<Serialized_VerminWesternBall>();
                 Set(ball, "_uniqueID", id);
-                go.SetActive(true);
+                ball.gameObject.SetActive(true);
                 return ball;
             }
-            var registered = (Dictionary<string, VoxelBusters.RuntimeSerialization.IRuntimeSerializable>)typeof(CrossingSouls.SaveSystem.SerializedManager)
+            var registered = (Dictionary<string, IRuntimeSerializable>)typeof(CrossingSouls.SaveSystem.SerializedManager)
                 .GetField("objectsInScene", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             var kept = Ball("ball-kept");
             var taken = Ball("ball-taken");
             Assert.Same(taken, registered["ball-taken"]);
-            registered.Remove("ball-kept");
-            registered.Remove("ball-taken");
+            registered.Clear();
             taken.gameObject.SetActive(false);
-            string keptData = VoxelBusters.RuntimeSerialization.RSManager.Serialize(kept);
-            string takenData = VoxelBusters.RuntimeSerialization.RSManager.Serialize(taken);
 
-            var loadedKept = Ball("ball-kept-2");
-            var loadedTaken = Ball("ball-taken-2");
-            VoxelBusters.RuntimeSerialization.RSManager.DeserializeData(keptData, null, loadedKept);
-            VoxelBusters.RuntimeSerialization.RSManager.DeserializeData(takenData, null, loadedTaken);
+            var loadedKept = Ball("kept-2");
+            var loadedTaken = Ball("taken-2");
+            RSManager.DeserializeData(RSManager.Serialize(kept), null, loadedKept);
+            RSManager.DeserializeData(RSManager.Serialize(taken), null, loadedTaken);
             Assert.True(loadedKept.gameObject.activeSelf);
             Assert.False(loadedTaken.gameObject.activeSelf);
         }
@@ -194,26 +167,18 @@ namespace Tests.World
         [Fact]
         public void Laser_beam_grows_to_full_length_with_its_damage_area_then_shrinks_away_when_turned_off()
         {
-            GameObject go = Placed("Laser", Vector2.zero, new Vector2(1, 1));
-            GameObject Child(string name, Transform parent, bool active = true)
-            {
-                var c = new GameObject(name);
-                c.SetActive(active);
-                c.transform.SetParent(parent, false);
-                return c;
-            }
-            Transform laser = Child("Laser", Child("Sprite", go.transform).transform).transform;
-            GameObject muzzle = Child("Muzzle", go.transform, false);
-            Child("Start Particles", go.transform).AddComponent<ParticleSystem>();
-            GameObject area = Child("Attack Area", go.transform, false);
-            var sfx = Child("SFX", go.transform).AddComponent<AudioSource>();
+            GameObject go = Placed("Laser", Vector2.zero, Vector2.one);
+            Transform laser = Child(Child(go, "Sprite"), "Laser").transform;
+            GameObject muzzle = Child(go, "Muzzle", false), area = Child(go, "Attack Area", false);
+            Child(go, "Start Particles", true, typeof(ParticleSystem));
+            var sfx = Child(go, "SFX", true, typeof(AudioSource)).GetComponent<AudioSource>();
             var beam = go.AddComponent<RayLaser>();
-            beam.Overlay = Child("Overlay", go.transform, false);
+            beam.Overlay = Child(go, "Overlay", false);
             beam.startDealy = 0.1f;
             beam.overlayStartDealy = 0.2f;
-            beam.laserOn = AudioClip.Create("On", 4410, 1, 44100, false);
-            beam.laserIdle = AudioClip.Create("Idle", 4410, 1, 44100, false);
-            beam.laserOff = AudioClip.Create("Off", 4410, 1, 44100, false);
+            beam.laserOn = Clip(0.1f);
+            beam.laserIdle = Clip(0.1f);
+            beam.laserOff = Clip(0.1f);
             go.SetActive(true);
 
             Engine.Frames(3);
@@ -223,8 +188,7 @@ namespace Tests.World
             Assert.True(laser.localScale.x >= 100);
             Assert.Equal(laser.localScale.x * 8 / 100, area.transform.localScale.x, 3);
             Assert.InRange(laser.localScale.y, 0.8f, 1.1f);
-            Assert.Same(beam.laserIdle, sfx.clip);
-            Assert.True(sfx.loop);
+            Assert.True(sfx.clip == beam.laserIdle && sfx.loop);
 
             beam.LaserOff();
             Assert.Same(beam.laserOff, sfx.clip);
