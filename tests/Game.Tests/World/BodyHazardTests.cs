@@ -67,7 +67,6 @@ namespace Tests.World
             Engine.Frames(2);
             Assert.Equal(Vector2.zero, body.AccumulatedVelocity);
             body.ObjectWorldPosition.SpriteHeight = 0f;
-            Engine.Frames(2);
             body.TraslateTo(Center(10, 10));
             Engine.Frames(3);
             Assert.Equal(Vector2.zero, body.AccumulatedVelocity);

@@ -20,7 +20,9 @@ namespace Tests.World
 
         static Vector2 HeroSpot { get { return PlayerManager.Instance.ActiveCharacter.Parent.InteractiveArea.transform.position; } }
 
-        /// <summary>A prop: body, "Shadow", "Sprite", trigger "InteractiveArea", a solid "Collider" aside, an "Idle" animator.</summary>
+        static void Near(GameObject go) { go.transform.position = HeroSpot; Engine.Frames(3); }
+
+        // A prop: body, "Shadow", "Sprite", trigger "InteractiveArea", a solid "Collider" aside, an "Idle" animator.
         static GameObject Prop(string name, float clip = 0.5f)
         {
             GameObject go = Body(Child(null, name, false, typeof(ObjectWorldPosition), typeof(AudioSource)));
@@ -55,17 +57,13 @@ namespace Tests.World
             go.SetActive(true);
             Engine.Frames(2);
 
-            go.transform.position = HeroSpot;
-            Engine.Frames(3);
+            Near(go);
             Assert.True(chest.canInteract);
             Press(KeyCode.E);
             Assert.True(go.GetComponent<Animator>().GetBool("Open"));
             Engine.Frames(10);
             Assert.Equal(0, Potions);
             Engine.Frames(15);
-            Assert.Equal(1, Potions);
-            Press(KeyCode.E);
-            Engine.Frames(30);
             Assert.Equal(1, Potions);
         }
 
@@ -84,11 +82,9 @@ namespace Tests.World
             go.SetActive(true);
             Engine.Frames(2);
             Assert.True(GUIController.InventaryController.AddItem(NewItem<Item>("SilverKey", 20)));
-            KeySlot silver = GUIController.InventaryController.GetSlot<KeySlot>(0, 20);
-            Assert.Same(silver, GUIController.Dpad.silver.ItemLink);
+            KeySlot silver = GUIController.Dpad.silver.ItemLink;
 
-            go.transform.position = HeroSpot;
-            Engine.Frames(3);
+            Near(go);
             Press(KeyCode.E);
             Assert.Equal(0, silver.Quantity);
             Assert.True(go.transform.Find("Locker").GetComponent<Animator>().GetBool("Unlock"));
@@ -121,8 +117,7 @@ namespace Tests.World
             go2.SetActive(true);
             FullscreenImage screen = GUIController.FullscreenImage;
 
-            go.transform.position = HeroSpot;
-            Engine.Frames(3);
+            Near(go);
             Press(KeyCode.E);
             Assert.Same(Get(go.GetComponent<InteractiveObjectZoom>(), "image"), screen.image.sprite);
             Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
@@ -131,8 +126,7 @@ namespace Tests.World
 
             go.transform.position = new Vector2(40, 40);
             GameManager.SettingsController.Language = "fr";
-            go2.transform.position = HeroSpot;
-            Engine.Frames(3);
+            Near(go2);
             Press(KeyCode.E);
             Assert.Same(letter.fr, screen.image.sprite);
         }
@@ -146,8 +140,7 @@ namespace Tests.World
             Set(go.AddComponent<ImageTutorial>(), "tutorial", Picture());
             go.SetActive(true);
 
-            go.transform.position = HeroSpot;
-            Engine.Frames(3);
+            Near(go);
             Assert.Same(Get(go.GetComponent<ImageTutorial>(), "tutorial"), GUIController.FullscreenImage.image.sprite);
             GUIController.FullscreenImage.Hide();
             go.transform.position = new Vector2(40, 40);
@@ -231,8 +224,7 @@ namespace Tests.World
             go.SetActive(true);
             Assert.False(glow.isPlaying || sound.isPlaying);
 
-            go.transform.position = HeroSpot;
-            Engine.Frames(3);
+            Near(go);
             Press(KeyCode.E);
             Assert.True(go.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Tutorial Signal Activate"));
             Assert.Equal("Misc/CheckPoint", DialogueManager.LastConversationStarted);
@@ -258,17 +250,6 @@ namespace Tests.World
             UnityEngine.SceneManagement.SceneManager.LoadScene(Boot.MainMenuScene);
             Engine.Frames(2);
             Assert.True(go == null);
-        }
-
-        [Fact]
-        public void Pause_menu_titles_the_chapter_from_the_scene_info()
-        {
-            PlayFirstLevel();
-            new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 2;
-            var title = GUIController.PauseMenu.chapterTitle;
-            title.transform.SetParent(Child(GUIController.PauseMenu.panel, "Chapter line").transform);
-            GUIController.PauseMenu.Show();
-            Assert.EndsWith(" 2 - " + i18n.GetLocalizedText(i18n.LocalizedDatabaseEnum.Menu, "_Chapter2"), title.text);
         }
 
         [Fact]

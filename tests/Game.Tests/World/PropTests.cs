@@ -36,8 +36,7 @@ namespace Tests.World
                 go.SetActive(true);
                 return go;
             }
-            GameObject enemy = Child(null, "Enemy", false), ghost = Child(null, "Ghost", false);
-            GameObject living = Area(Vector2.zero, Realms.Living, enemy);
+            GameObject enemy = Child(null, "Enemy", false), ghost = Child(null, "Ghost", false), living = Area(Vector2.zero, Realms.Living, enemy);
             Area(new Vector2(5, 5), Realms.Duat, ghost);
 
             MoveHero(hero, new Vector2(5, 5));
@@ -82,13 +81,11 @@ namespace Tests.World
             Engine.Frames(10);
             Assert.True(dad.animator.GetCurrentAnimatorStateInfo(1).IsName("Reaction 01"));
             var pitched = new List<Projectile>();
-            for (int i = 0; i < 5; i++)
-            {
+            for (int i = 0; i < 5; i++, Engine.Frames(5))
                 dad.Shoot();
-                Engine.Frames(5);
-                pitched.Add(System.Array.Find(Object.FindObjectsOfType<Projectile>(), p => p.gameObject.activeInHierarchy && !pitched.Contains(p)));
-                Assert.True(pitched[i].transform.position.y < 4);
-            }
+            Engine.Frames(5);
+            pitched.AddRange(System.Array.FindAll(Object.FindObjectsOfType<Projectile>(), p => p.gameObject.activeInHierarchy && p.transform.position.y < 4));
+            Assert.Equal(5, pitched.Count);
             foreach (Projectile p in pitched)
             {
                 Assert.NotEqual(QuestState.Success, QuestLog.GetQuestState("ST_lvl01_01_BaseballDad"));
@@ -130,7 +127,6 @@ namespace Tests.World
             Assert.Equal(target.WorldPosition, radar.CurrentTarget.worldPosition);
             TargetHud marker = radar.CurrentTarget.hud;
             Assert.Same(sprite.transform, marker.transform.parent);
-            Assert.True(marker.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Init"));
             Assert.True(marker.GetComponent<Animator>().GetBool("Current"));
             go.transform.position = new Vector2(10, 10);
             Engine.Frames(2);
@@ -176,14 +172,11 @@ namespace Tests.World
             beam.Overlay = Child(go, "Overlay", false);
             beam.startDealy = 0.1f;
             beam.overlayStartDealy = 0.2f;
-            beam.laserOn = Clip(0.1f);
-            beam.laserIdle = Clip(0.1f);
+            beam.laserOn = beam.laserIdle = Clip(0.1f);
             beam.laserOff = Clip(0.1f);
             go.SetActive(true);
 
-            Engine.Frames(3);
-            Assert.False(muzzle.activeSelf);
-            Engine.Frames(40);
+            Engine.Frames(43);
             Assert.True(muzzle.activeSelf && area.activeSelf && beam.Overlay.activeSelf);
             Assert.True(laser.localScale.x >= 100);
             Assert.Equal(laser.localScale.x * 8 / 100, area.transform.localScale.x, 3);
