@@ -1,5 +1,6 @@
 using CrossingSouls.GUI;
 using CrossingSouls.GUI.Inventory;
+using CrossingSouls.Player;
 using Tests.Save;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,9 +12,11 @@ namespace Tests.Inventory
     public class WindowTests : EngineTest
     {
         /// <summary>The host's game booted to play in its first level (the hero's interactive area tagged Player).</summary>
-        internal static InventoryController Booted()
+        internal static InventoryController Booted(System.Action assets = null)
         {
+            GUIController.windows = new WindowsManager<IWindows>(); // a static of the game's: new in each run of it
             Boot.Prepare();
+            if (assets != null) assets();
             var area = ((GameObject)Engine.Assets["Characters/Player/Characters"]).transform.Find("InteractiveArea").gameObject;
             area.tag = "Player";
             area.GetComponent<CircleCollider2D>().isTrigger = true;
@@ -34,7 +37,9 @@ namespace Tests.Inventory
             return item;
         }
 
-        static GameObject Selected { get { return EventSystem.current.currentSelectedGameObject; } }
+        static Sprite Picture() { return Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero); }
+
+        internal static GameObject Selected { get { return EventSystem.current.currentSelectedGameObject; } }
 
         [Fact]
         public void The_inventory_key_opens_the_window_its_tabs_turn_and_remember_their_selection_and_it_closes_as_it_was()
@@ -69,6 +74,72 @@ namespace Tests.Inventory
             SaveKit.Press(KeyCode.I);
             Assert.True(inv.tabs[0].IsActive);
             Assert.Same(inv.tabs[0].slots[1].gameObject, Selected);
+            SaveKit.Press(KeyCode.I);
+        }
+
+        [Fact]
+        public void A_secret_file_opens_in_the_viewer_over_the_inventory_which_waits_underneath_until_the_viewer_closes()
+        {
+            var inv = Booted();
+            var file = NewItem<SecretItem>("SecretFile1", ItemPosition.TabsEnum.Collections, 0);
+            file.fullScreenSprite = Picture();
+            Assert.True(inv.AddItem(file));
+            var viewer = GUIController.FullscreenImage;
+            var slot = inv.tabs[1].slots[0].gameObject;
+            SaveKit.Press(KeyCode.I);
+            SaveKit.Press(KeyCode.E);
+            Assert.Same(slot, Selected);
+
+            SaveKit.Press(KeyCode.Return);
+            Assert.True(viewer.isActive);
+            Assert.Same(file.fullScreenSprite, viewer.image.sprite);
+            Assert.Same(viewer, GUIController.windows.Peek());
+            Assert.Equal(2, GUIController.windows.Count);
+            Assert.False(inv.panel.GetComponent<CanvasGroup>().interactable);
+            SaveKit.Press(KeyCode.I); // the inventory under the viewer takes no input
+            Assert.True(inv.IsActive);
+            Assert.True(viewer.isActive);
+
+            SaveKit.Press(KeyCode.Escape);
+            Assert.False(viewer.isActive);
+            Assert.Null(viewer.image.sprite);
+            Assert.True(inv.IsActive);
+            Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
+            Assert.Same(slot, Selected);
+            Assert.Same(inv, GUIController.windows.Peek());
+            Assert.True(inv.panel.GetComponent<CanvasGroup>().interactable);
+            SaveKit.Press(KeyCode.I);
+            Assert.Equal(GameManager.States.Playing, GameManager.State);
+        }
+
+        [Fact]
+        public void A_tutorial_sign_walked_into_shows_its_picture_until_cancel_and_goes_away_once_left()
+        {
+            Booted();
+            var viewer = GUIController.FullscreenImage;
+            var area = PlayerManager.Instance.ActiveCharacter.Parent.transform.Find("InteractiveArea");
+            var sign = new GameObject("Tutorial");
+            sign.SetActive(false);
+            sign.transform.position = area.position;
+            sign.AddComponent<BoxCollider2D>().isTrigger = true;
+            var tutorial = sign.AddComponent<ImageTutorial>();
+            var picture = Picture();
+            Inspector.Set(tutorial, "tutorial", picture);
+            sign.SetActive(true);
+
+            Engine.Frames(3);
+            Assert.True(viewer.isActive);
+            Assert.Same(picture, viewer.image.sprite);
+            Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
+            SaveKit.Press(KeyCode.Escape);
+            Assert.False(viewer.isActive);
+            Assert.Equal(GameManager.States.Playing, GameManager.State);
+            Assert.Equal(0, GUIController.windows.Count);
+
+            sign.transform.position += new Vector3(5, 0, 0);
+            Engine.Frames(3);
+            Assert.True(sign == null);
+            Assert.False(viewer.isActive);
         }
     }
 }
