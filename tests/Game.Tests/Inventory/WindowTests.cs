@@ -141,5 +141,24 @@ namespace Tests.Inventory
             Assert.True(sign == null);
             Assert.False(viewer.isActive);
         }
+
+        [Fact]
+        public void The_collectibles_scroll_follows_the_selected_slot_into_view()
+        {
+            var inv = Booted();
+            var scroll = inv.tabs[1].panel.GetComponent<UnityEngine.UI.ScrollRect>();
+            SaveKit.Press(KeyCode.I);
+            SaveKit.Press(KeyCode.E);
+            Assert.Equal(1f, scroll.verticalNormalizedPosition, 3); // 3 of 7 rows shown, from the top
+            EventSystem.current.SetSelectedGameObject(inv.tabs[1].slots[13].gameObject); // 4th row: brought up to the bottom
+            Assert.Equal(0.75f, scroll.verticalNormalizedPosition, 3);
+            EventSystem.current.SetSelectedGameObject(inv.tabs[1].slots[9].gameObject);  // 3rd row: in view already
+            Assert.Equal(0.75f, scroll.verticalNormalizedPosition, 3);
+            EventSystem.current.SetSelectedGameObject(inv.tabs[1].slots[27].gameObject);
+            Assert.Equal(0f, scroll.verticalNormalizedPosition, 3);
+            EventSystem.current.SetSelectedGameObject(inv.tabs[1].slots[1].gameObject);
+            Assert.Equal(1f, scroll.verticalNormalizedPosition, 3);
+            SaveKit.Press(KeyCode.I);
+        }
     }
 }
