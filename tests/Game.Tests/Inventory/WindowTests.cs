@@ -160,5 +160,21 @@ namespace Tests.Inventory
             Assert.Equal(1f, scroll.verticalNormalizedPosition, 3);
             SaveKit.Press(KeyCode.I);
         }
+
+        [Fact]
+        public void The_inventory_opens_only_in_play_and_cancel_closes_it_too()
+        {
+            var inv = Booted();
+            GameManager.ChangeState(GameManager.States.InGameCutscene);
+            SaveKit.Press(KeyCode.I);
+            Assert.False(inv.IsActive);
+            GameManager.ChangeState(GameManager.States.Playing);
+            SaveKit.Press(KeyCode.I);
+            Assert.True(inv.IsActive);
+            SaveKit.Press(KeyCode.Escape);
+            Assert.False(inv.IsActive);
+            Assert.False(GUIController.PauseMenu.IsActive);
+            Assert.Equal(GameManager.States.Playing, GameManager.State);
+        }
     }
 }
