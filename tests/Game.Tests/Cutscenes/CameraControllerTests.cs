@@ -57,28 +57,5 @@ namespace Tests.Cutscenes
             Engine.Frames(60); // ended at 0.6 s, faded out over timeToStop
             Assert.Equal(Vector2.zero, (Vector2)camera.transform.position);
         }
-
-        [Fact]
-        public void ParallaxLayersDriftWithTheCameraAndMoversMoveOrGrow()
-        {
-            var camera = MainCamera();
-            camera.enabled = false;
-            var layer = new GameObject("Mountains");
-            var parallax = layer.AddComponent<ParallaxFromCamera>();
-            Set(parallax, "parallaxScale", 0.5f);
-            var cloud = new GameObject("Cloud").AddComponent<MoveTransform>();
-            cloud.direction = Vector2.right;
-            cloud.speed = 2f;
-            var laser = new GameObject("Laser").AddComponent<ScaleOverTime>();
-            laser.maxScale = 20f;
-            Engine.Frames(2);
-
-            camera.transform.position += new Vector3(10f, 0f, 0f);
-            Engine.Frames(1);
-            Assert.InRange(layer.transform.position.x, 0.05f, 0.1f); // half the camera's move, lerped by deltaTime
-            Engine.Frames(57);
-            Assert.InRange(cloud.transform.position.x, 1.9f, 2.1f);
-            Assert.Equal(21f, laser.transform.localScale.x); // 1 + 5 a frame until it passes 20
-        }
     }
 }

@@ -101,33 +101,6 @@ namespace Tests.Dialogue
         }
 
         [Fact]
-        public void AddProfile_from_a_script_opens_the_profile_once_with_a_notice_and_the_achievement()
-        {
-            Tests.Start.StartTests.NewGame();
-            Tests.Save.SaveKit.Toasts(HUDController.EventNotification);
-            var inventory = GUIController.InventaryController;
-            Tests.Save.SaveKit.AddTabs(inventory);
-            var go = new GameObject("Profile 7");
-            go.SetActive(false);
-            go.AddComponent<UnityEngine.UI.Image>();
-            foreach (var child in new[] { "iconImage", "alertIconImage" })
-                new GameObject(child).AddComponent<UnityEngine.UI.Image>().transform.SetParent(go.transform, false);
-            var slot = go.AddComponent<ProfileSlot>();
-            var kevin = ScriptableObject.CreateInstance<ProfileItem>();
-            kevin.databaseID = 7;
-            slot.profileItem = kevin;
-            go.SetActive(true);
-            inventory.tabs[3].slots = new Slot[] { slot };
-            int toasts = HUDController.EventNotification.panel.childCount;
-            int profiles = Achivement.achivements[AchivementEnum.ACHI_INV_PROFILES].currentAmount;
-
-            Talk(82, ("Met Kevin.", "", "AddProfile(7); AddProfile(7); AddProfile(99)"));
-            Assert.True(slot.ActiveProfile);
-            Assert.Equal(toasts + 1, HUDController.EventNotification.panel.childCount);
-            Assert.Equal(profiles + 1, Achivement.achivements[AchivementEnum.ACHI_INV_PROFILES].currentAmount);
-        }
-
-        [Fact]
         public void Available_character_functions_add_and_remove_a_hero_of_the_party_and_log_unknown_names()
         {
             Tests.Start.StartTests.NewGame();

@@ -1,3 +1,4 @@
+using CrossingSouls.Core;
 using CrossingSouls.GUI.Inventory;
 using CrossingSouls.HUD;
 using PixelCrushers.DialogueSystem;
@@ -69,6 +70,7 @@ namespace Tests.Inventory
             var toasts = HUDController.EventNotification.panel;
             var profile = (ProfileSlot)inv.tabs[3].slots[0];
             Assert.False(profile.ActiveProfile);
+            int profiles = Achivement.achivements[AchivementEnum.ACHI_INV_PROFILES].currentAmount;
 
             Lua.Run("AddProfile(101)");
             Assert.True(profile.ActiveProfile);
@@ -80,6 +82,7 @@ namespace Tests.Inventory
             Lua.Run("AddProfile(101)");
             Lua.Run("AddProfile(999)");
             Assert.Equal(1, toasts.childCount);
+            Assert.Equal(profiles + 1, Achivement.achivements[AchivementEnum.ACHI_INV_PROFILES].currentAmount);
             Assert.False(((ProfileSlot)inv.tabs[3].slots[1]).ActiveProfile);
             Assert.Equal(1f, ((ProfileSlot)inv.tabs[3].slots[1]).IconImage.material.GetFloat("_Opaque"));
 

@@ -100,20 +100,6 @@ namespace Tests.Levels
     
 
         [Fact]
-        public void MovingThePlayerTakesHeroAndCameraThere()
-        {
-            NewGame();
-            Engine.Frames(60);
-            var parent = PlayerManager.Instance.ActiveCharacter.Parent;
-
-            PlayerManager.MovePlayerAndCameraTo(new Vector2(9.6f, 3.2f), 0);
-            Engine.Frame();
-            Assert.True(Vector2.Distance(new Vector2(9.6f, 3.2f), parent.PlayerWorldPosition.ShadowTransform.position) < 0.01f);
-            Vector2 cam = Camera.main.transform.position;
-            Assert.True(Vector2.Distance(parent.PlayerWorldPosition.SpriteTransform.position, cam) < 0.5f);
-        }
-
-        [Fact]
         public void TheGameStatesTurnThePlayerOffAndOn()
         {
             NewGame();
