@@ -35,11 +35,11 @@ namespace Tests.Enemies
         }
 
         // An enemy prefab's hierarchy as the level holds it, with its FSM graph and blackboard.
-        internal static EnemyManager Enemy(Vector2 at, float health, System.Type extra = null)
+        internal static EnemyManager Enemy(Vector2 at, float health, System.Type extra = null, System.Type damage = null, System.Action<GameObject> parts = null)
         {
             var go = World.Entity("Skeleton", at, LayerMask.NameToLayer("Enemy"), typeof(Animator), typeof(EnemyRealm),
                 typeof(EnemyController), typeof(EnemyAnimation), typeof(EnemyAudio), typeof(EnemyFXs), typeof(Blackboard),
-                typeof(FSMOwner), typeof(EnemyManager), typeof(EnemyDamage));
+                typeof(FSMOwner), typeof(EnemyManager), damage ?? typeof(EnemyDamage));
             if (extra != null) go.AddComponent(extra);
             go.tag = "Enemy";
             var sfx = new GameObject("SFX");
@@ -57,6 +57,7 @@ namespace Tests.Enemies
             var fsm = (FSM)go.GetComponent<FSMOwner>().graph;
             fsm.primeNode = fsm.AddNode<FSMState>("Idle");
             fsm.AddNode<FSMState>("Attack");
+            if (parts != null) parts(go);
             go.SetActive(true);
             return go.GetComponent<EnemyManager>();
         }
