@@ -1,0 +1,171 @@
+using System.Collections;
+using CrossingSouls;
+using CrossingSouls.Combat;
+using CrossingSouls.Entity.Enemies;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Enemies
+{
+    public class MeleeTests : EngineTest
+    {
+        static int Mask(params string[] layers) { return LayerMask.GetMask(layers); }
+
+        // The enemy's "Combat/MeleeWeapon": a trigger hitbox with two areas (right, left) and one behaviour asset.
+        static EnemyMelee Weapon(EnemyManager enemy, EnemyMeleeBehaviour behaviour, float push, float time)
+        {
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Idle");
+            controller.AddState("Prepare", null, "Preparation");
+            controller.AddState("Strike", null, "Attack");
+            controller.AddState("Recover", new AnimationClip { name = "Recover", length = .2f }, "Recuperation");
+            enemy.EnemyAnimation.Animator.runtimeAnimatorController = controller;
+            enemy.GetComponent<CSRigidbody>().collisionLayer = Mask("Wall", "Enemy", "EnemyWall");
+            var combat = new GameObject("Combat");
+            combat.transform.SetParent(enemy.transform, false);
+            var weapon = new GameObject("MeleeWeapon");
+            weapon.SetActive(false);
+            weapon.transform.SetParent(combat.transform, false);
+            var box = weapon.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            var melee = weapon.AddComponent<EnemyMelee>();
+            melee.hitboxOptions = new HitboxOptions
+            {
+                shape = box,
+                areaDirections = new[]
+                {
+                    new HitboxOptions.AreaParameters { offset = new Vector2(.3f, 0f), size = new Vector2(.4f, .4f) },
+                    new HitboxOptions.AreaParameters { offset = new Vector2(-.3f, 0f), size = new Vector2(.4f, .2f) },
+                },
+            };
+            behaviour.attackInfo = new AttackInfo(null, 1f) { AttackOptions = new AttackOptions { horizontalPushForce = push, horizontalPushTime = time } };
+            melee.meleeBehaviourType.Add(behaviour);
+            weapon.SetActive(true);
+            return melee;
+        }
+
+        static HitRecorder Player(Vector2 at)
+        {
+            var go = new GameObject("DamageArea");
+            go.tag = "Player";
+            go.transform.position = at;
+            go.AddComponent<BoxCollider2D>().size = new Vector2(.3f, .3f);
+            return go.AddComponent<HitRecorder>();
+        }
+
+        // The graph's part: runs a coroutine of the weapon to its end, playing the animator's states as the
+        // enemy's animator controller would.
+        static void Run(EnemyMelee melee, IEnumerator routine, string state)
+        {
+            bool done = false;
+            melee.StartCoroutine(Wrap(routine, () => done = true));
+            var animator = melee.GetComponentInParent<EnemyManager>().EnemyAnimation.Animator;
+            animator.Play(state);
+            for (int i = 0; i < 300 && !done; i++) Engine.Frame();
+            Assert.True(done);
+        }
+
+        static IEnumerator Wrap(IEnumerator routine, System.Action end) { yield return routine; end(); }
+
+        [Fact]
+        public void AMeleeEnemyPreparesLungesAtThePlayerHitsItThenRecoversItsCollisions()
+        {
+            EnemyTests.Level();
+            var enemy = EnemyTests.Enemy(World.Center(2, 2), 3f);
+            var melee = Weapon(enemy, ScriptableObject.CreateInstance<EnemyMeleeSimple>(), 1f, .3f);
+            var player = Player(World.Center(4, 2));
+            Engine.Frames(2);
+            var box = melee.GetComponent<BoxCollider2D>();
+            var body = enemy.GetComponent<CSRigidbody>();
+
+            melee.ConfigureAttack(player.transform, 0);
+            Assert.Equal(new Vector2(.4f, .4f), box.size);
+            Run(melee, melee.PrepareAttack(player.transform, .5f), "Prepare");
+            Assert.True(enemy.EnemyAnimation.Animator.GetBool("Attacking"));
+
+            bool struck = false;
+            melee.StartCoroutine(Wrap(melee.Attack(player.transform, CSRigidbody.CollisionTypes.Everything, .1f), () => struck = true));
+            Engine.Frame();
+            Assert.Equal(Mask("Wall"), body.collisionLayer.value);
+            Assert.True(enemy.EnemyAnimation.Animator.GetBool("Attack"));
+            Engine.Frames(30);
+            Assert.Single(player.hits);
+            Assert.True(player.hits[0].AttackDirection.x > 0f);
+            Assert.False(struck);
+            enemy.EnemyAnimation.Animator.Play("Recover");
+            Engine.Frames(20);
+            Assert.True(struck);
+            Assert.False(enemy.EnemyAnimation.Animator.GetBool("Attacking"));
+            Assert.Equal(Mask("Wall", "Enemy", "EnemyWall"), body.collisionLayer.value);
+            Assert.True(enemy.ObjectWorldPosition.CurrentPosition.x > World.Center(2, 2).x + .9f);
+
+            player.transform.position = World.Center(0, 2);
+            melee.UpdateAttackDirection(player.transform);
+            Assert.Equal(new Vector2(.4f, .2f), box.size);
+        }
+    
+        [Fact]
+        public void ADasherLungesToWhereItsTargetStoodAndAParaboleDasherLeapsOntoItsTarget()
+        {
+            EnemyTests.Level();
+            var enemy = EnemyTests.Enemy(World.Center(1, 2), 3f);
+            var dasher = Weapon(enemy, ScriptableObject.CreateInstance<EnemyMeleeDasher>(), 0f, .3f);
+            var target = new GameObject("Player").transform;
+            target.position = World.Center(5, 2);
+            Engine.Frames(2);
+
+            dasher.ConfigureAttack(target, 0);
+            target.position = World.Center(5, 4);
+            dasher.StartCoroutine(dasher.Attack(target, CSRigidbody.CollisionTypes.Walls, 0f));
+            Engine.Frames(40);
+            Assert.True(Vector2.Distance(World.Center(5, 2), enemy.ObjectWorldPosition.CurrentPosition) < .3f);
+
+            var other = EnemyTests.Enemy(World.Center(1, 1), 3f);
+            other.GetComponent<CSRigidbody>().gravityScale = 1f;
+            var leaper = Weapon(other, ScriptableObject.CreateInstance<EnemyMeleeParaboleDasher>(), 0f, 3f);
+            Engine.Frames(2);
+            leaper.ConfigureAttack(target, 0);
+            leaper.StartCoroutine(leaper.Attack(target, CSRigidbody.CollisionTypes.Walls, 0f));
+            Engine.Frames(20);
+            Assert.True(other.ObjectWorldPosition.SpriteHeight > 0f);
+            Engine.Frames(60);
+            Assert.True(Vector2.Distance(World.Center(5, 4), other.ObjectWorldPosition.CurrentPosition) < .2f);
+        }
+
+        [Fact]
+        public void ADamageAreaHitsWhatEntersItAgainEachDotPeriodSkipsIgnoredTagsAndCanGoOffOnHit()
+        {
+            World.Playing();
+            World.Map(10, 4);
+            var hazard = World.Entity("Spikes", World.Center(3, 1));
+            var area = new GameObject("DamageArea");
+            area.SetActive(false);
+            area.transform.SetParent(hazard.transform, false);
+            area.AddComponent<BoxCollider2D>().isTrigger = true;
+            var damage = area.AddComponent<MeleeDamage>();
+            Inspector.Set(damage, "stayDOT", .5f);
+            Inspector.Set(damage, "ignoreTags", "Enemy");
+            Inspector.Set(damage, "attackInfo", new AttackInfo(null, 1f));
+            area.SetActive(true);
+            hazard.SetActive(true);
+            var enemy = Player(World.Center(3, 1));
+            enemy.tag = "Enemy";
+            Engine.Frames(40);
+            Assert.Empty(enemy.hits);
+            Object.Destroy(enemy.gameObject);
+            var player = Player(World.Center(3, 1) + new Vector2(.3f, 0f));
+            Engine.Frames(70);
+
+            Assert.InRange(player.hits.Count, 3, 4);
+            Assert.True(player.hits[0].AttackDirection.x > 0f);
+            Assert.NotEqual(player.hits[0].AttackID, player.hits[1].AttackID);
+
+            Inspector.Set(damage, "disableOnHit", true);
+            player.transform.position = World.Center(8, 1);
+            Engine.Frames(2);
+            player.transform.position = World.Center(3, 1);
+            Engine.Frames(2);
+            Assert.False(area.activeSelf);
+        }
+    }
+}
