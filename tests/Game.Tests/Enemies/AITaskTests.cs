@@ -10,7 +10,7 @@ namespace Tests.Enemies
     public class AITaskTests : EngineTest
     {
         // The graph's part: runs an action once per frame until it ends.
-        static Status Run(ActionTask task, Component agent, IBlackboard bb, int maxFrames)
+        internal static Status Run(ActionTask task, Component agent, IBlackboard bb, int maxFrames)
         {
             var status = task.ExecuteAction(agent, bb);
             for (int i = 0; i < maxFrames && status == Status.Running; i++)
