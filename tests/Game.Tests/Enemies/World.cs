@@ -91,5 +91,25 @@ namespace Tests.Enemies
             foreach (var t in components) root.AddComponent(t);
             return root;
         }
+
+        // The GameManager's "SceneController" child with its loader and fade image (blinks, fades).
+        public static SceneController Scenes(GameManager gm)
+        {
+            var sc = new GameObject("SceneController").AddComponent<SceneController>();
+            sc.transform.SetParent(gm.transform, false);
+            var loader = new GameObject("SceneLoader");
+            loader.SetActive(false);
+            loader.transform.SetParent(sc.transform, false);
+            loader.AddComponent<Canvas>();
+            var fade = new GameObject("Fade");
+            fade.transform.SetParent(loader.transform, false);
+            fade.AddComponent<UnityEngine.UI.Image>();
+            var sl = loader.AddComponent<SceneLoader>();
+            sl.loadingPiramid = new GameObject("Piramid").AddComponent<UnityEngine.UI.Image>();
+            Inspector.Set(sc, "sceneLoader", sl);
+            loader.SetActive(true);
+            Inspector.Set(gm, "_sceneController", sc);
+            return sc;
+        }
     }
 }
