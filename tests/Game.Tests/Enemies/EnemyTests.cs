@@ -129,7 +129,7 @@ namespace Tests.Enemies
         }
     
 
-        static GameObject ProjectilePrefab()
+        internal static GameObject ProjectilePrefab()
         {
             var go = World.Entity("Bullet", Vector2.zero, 0, typeof(Projectile), typeof(DisableGameObjectAfterSeconds));
             go.GetComponent<DisableGameObjectAfterSeconds>().seconds = 5f;
@@ -139,7 +139,7 @@ namespace Tests.Enemies
         }
 
         // The enemy's "Combat/RangedWeapon" with one shooting behaviour asset.
-        static EnemyShooting RangedWeapon(EnemyManager enemy, EnemyShootingBehaviour behaviour)
+        internal static EnemyShooting RangedWeapon(EnemyManager enemy, EnemyShootingBehaviour behaviour)
         {
             var combat = new GameObject("Combat");
             combat.transform.SetParent(enemy.transform, false);

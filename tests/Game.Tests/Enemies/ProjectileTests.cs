@@ -21,7 +21,7 @@ namespace Tests.Enemies
         static readonly int EnemyLayer = LayerMask.NameToLayer("Enemy");
 
         // A projectile prefab (inactive template the pool clones) that collides with `mask`.
-        static GameObject Prefab<T>(int mask, float gravity = 0f) where T : Projectile
+        internal static GameObject Prefab<T>(int mask, float gravity = 0f) where T : Projectile
         {
             var go = World.Entity("Ball", Vector2.zero, 0, typeof(T));
             var body = go.GetComponent<CSRigidbody>();

@@ -111,5 +111,14 @@ namespace Tests.Enemies
             Inspector.Set(gm, "_sceneController", sc);
             return sc;
         }
+
+        // The GameManager's input and settings as Init leaves them, for the pad vibration calls (keyboard: no pad).
+        public static void Pads(GameManager gm)
+        {
+            var settings = (SettingsController)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsController));
+            Inspector.Set(settings, "_currentSetting", new Settings());
+            Inspector.Set(gm, "_settingsController", settings);
+            Inspector.Set(gm, "_inputDeviceController", System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(InputProfileController)));
+        }
     }
 }
