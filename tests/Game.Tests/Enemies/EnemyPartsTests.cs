@@ -1,0 +1,95 @@
+using System.Linq;
+using CrossingSouls;
+using CrossingSouls.Entity.Enemies;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Enemies
+{
+    public class EnemyPartsTests : EngineTest
+    {
+        static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false); }
+
+        [Fact]
+        public void AHitEnemyYellsFromItsVoiceAndThudsFromItsDamageAreaAndCriesOutWhenItDies()
+        {
+            EnemyTests.Level();
+            var enemy = EnemyTests.Enemy(World.Center(4, 2), 2f);
+            var audio = enemy.EnemyAudio;
+            Inspector.Set(audio, "damageYellClip", Clip("yell"));
+            Inspector.Set(audio, "damageHitClip", Clip("thud"));
+            Inspector.Set(audio, "deathClip", Clip("death"));
+            var voice = enemy.transform.Find("SFX").GetComponent<AudioSource>();
+            var body = enemy.transform.Find("DamageArea").GetComponent<AudioSource>();
+            Engine.Frames(2);
+
+            EnemyTests.Hit(enemy, 1f);
+            Assert.Equal("yell", voice.clip.name);
+            Assert.True(voice.isPlaying);
+            Assert.Equal("thud", body.clip.name);
+            Assert.True(body.isPlaying);
+            Engine.Frames(5);
+            EnemyTests.Hit(enemy, 1f);
+            Assert.Equal("death", voice.clip.name);
+        }
+
+        [Fact]
+        public void ABlockingEnemyTakesNoDamageButClanksAndThrowsItsSparksWhereItStands()
+        {
+            EnemyTests.Level();
+            var sparks = new GameObject("Sparks");
+            sparks.SetActive(false);
+            var enemy = EnemyTests.Enemy(World.Center(4, 2), 2f, null, null, go =>
+            {
+                Inspector.Set(go.GetComponent<EnemyDamage>(), "blocking", true);
+                Inspector.Set(go.GetComponent<EnemyFXs>(), "blockingParticlesPrefab", sparks);
+                Inspector.Set(go.GetComponent<EnemyAudio>(), "blockingClip", Clip("clank"));
+            });
+            Engine.Frames(2);
+
+            EnemyTests.Hit(enemy, 1f);
+            Assert.Equal(2f, enemy.EnemyDamage.CurrentHealth);
+            Assert.Equal("clank", enemy.transform.Find("SFX").GetComponent<AudioSource>().clip.name);
+            var shown = Object.FindObjectsOfType<Transform>().Single(t => t.name == "Sparks" && t.gameObject.activeInHierarchy);
+            Assert.True(Vector2.Distance(enemy.transform.position, shown.position) < .001f);
+        }
+
+        [Fact]
+        public void TheEnemysAnimatorFollowsItsMotionAndItFacesWhereItGoesButNotWhileHitOrDead()
+        {
+            EnemyTests.Level();
+            var enemy = EnemyTests.Enemy(World.Center(4, 2), 2f);
+            var animation = enemy.EnemyAnimation;
+            animation.upDownViewDirecction = true;
+            var animator = animation.Animator;
+            var sprite = enemy.transform.Find("Sprite");
+            var body = enemy.GetComponent<CSRigidbody>();
+            Engine.Frames(2);
+            Assert.True(animator.GetBool("Idle"));
+
+            body.SetVelocity(new Vector2(-1f, .5f));
+            Engine.Frame();
+            Assert.False(animator.GetBool("Idle"));
+            Assert.Equal(-1f, animator.GetFloat("Horizontal Velocity"));
+            Assert.Equal(.5f, animator.GetFloat("Vertical Velocity"));
+            Assert.True(sprite.localScale.x < 0f);
+
+            animator.Play("Hit"); // the animator's Damage transition
+            body.SetVelocity(new Vector2(1f, 0f));
+            Engine.Frame();
+            Assert.True(sprite.localScale.x < 0f);
+            animator.Play("Idle");
+            Engine.Frame();
+            Assert.True(sprite.localScale.x > 0f);
+
+            body.SetVelocity(Vector2.zero);
+            animation.SetCharacterViewDirection(ViewingDirections3_4.DownLeft);
+            Assert.True(sprite.localScale.x < 0f);
+            EnemyTests.Hit(enemy, 5f);
+            Assert.True(animator.GetBool("Dead"));
+            body.SetVelocity(new Vector2(1f, 0f));
+            Engine.Frame();
+            Assert.True(sprite.localScale.x < 0f);
+        }
+    }
+}
