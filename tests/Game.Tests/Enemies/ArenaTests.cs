@@ -11,14 +11,11 @@ namespace Tests.Enemies
         // An enemy whose body collider is tagged "Enemy" (as the prefab holds it), with its "Sprite/StunStars".
         static EnemyManager Stunnable(Vector2 at)
         {
-            var enemy = EnemyTests.Enemy(at, 3f, null, null, go =>
+            return EnemyTests.Enemy(at, 3f, null, null, go =>
             {
                 go.transform.Find("Shadow/Collider").tag = "Enemy";
-                var stars = new GameObject("StunStars");
-                stars.SetActive(false);
-                stars.transform.SetParent(go.transform.Find("Sprite"), false);
+                World.Off("StunStars", go.transform.Find("Sprite"));
             });
-            return enemy;
         }
 
         [Fact]
@@ -31,11 +28,9 @@ namespace Tests.Enemies
             var far = Stunnable(World.Center(9, 3));
             Engine.Frames(2);
 
-            var item = new GameObject("Stun");
-            item.SetActive(false);
-            var sfx = new GameObject("SFX").AddComponent<AudioSource>();
-            sfx.transform.SetParent(item.transform, false);
-            new GameObject("Stun Particles").AddComponent<ParticleSystem>().transform.SetParent(item.transform, false);
+            var item = World.Off("Stun");
+            World.Part<AudioSource>(item.transform, "SFX");
+            World.Part<ParticleSystem>(item.transform, "Stun Particles");
             var stun = item.AddComponent<PlayerStun>();
             Inspector.Set(stun, "radius", 1.5f);
             Inspector.Set(stun, "effectTime", 1f);
@@ -60,8 +55,7 @@ namespace Tests.Enemies
             EnemyTests.Level();
             var a = EnemyTests.Enemy(World.Center(3, 3), 1f);
             var b = EnemyTests.Enemy(World.Center(6, 3), 1f);
-            var go = new GameObject("Arena");
-            go.SetActive(false);
+            var go = World.Off("Arena");
             var arena = go.AddComponent<OnDestroyEnemiesAction>();
             Inspector.Set(arena, "enemies", new List<GameObject> { a.gameObject, b.gameObject });
             Inspector.Set(arena, "delay", .5f);

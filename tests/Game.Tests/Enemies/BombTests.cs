@@ -10,10 +10,7 @@ namespace Tests.Enemies
         static T Bomb<T>(Vector2 at, float distance, float warning, GameObject explosion = null) where T : Bomb
         {
             var go = World.Entity("Bomb", at, 0, typeof(Animator));
-            var vfx = new GameObject("VFX");
-            vfx.SetActive(false);
-            vfx.transform.SetParent(go.transform, false);
-            vfx.AddComponent<SpriteRenderer>();
+            World.Off("VFX", go.transform).AddComponent<SpriteRenderer>();
             var bomb = go.AddComponent<T>();
             Inspector.Set(bomb, "distanceToExplode", distance);
             Inspector.Set(bomb, "timeToWarning", warning);
@@ -28,9 +25,7 @@ namespace Tests.Enemies
             World.Playing();
             World.Map(10, 4);
             var hero = Tests.World.WorldKit.MakeHero(World.Center(8, 1));
-            var smoke = new GameObject("Explosion");
-            smoke.SetActive(false);
-            var bomb = Bomb<Bomb>(World.Center(3, 1), 1f, 2f, smoke);
+            var bomb = Bomb<Bomb>(World.Center(3, 1), 1f, 2f, World.Off("Explosion"));
             Engine.Frames(5);
             Assert.False(bomb.animator.GetBool("Warning"));
 

@@ -42,12 +42,8 @@ namespace Tests.Enemies
             Animator book = null;
             var boss = Boss(typeof(LibrarianDamage), go =>
             {
-                var b = new GameObject("Book");
-                b.transform.SetParent(go.transform.Find("DamageArea"), false);
-                book = b.AddComponent<Animator>();
-                var sprite = new GameObject("Sprite");
-                sprite.transform.SetParent(b.transform, false);
-                sprite.AddComponent<SpriteRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+                book = World.Part<Animator>(go.transform.Find("DamageArea"), "Book");
+                World.Part<SpriteRenderer>(book.transform, "Sprite").sharedMaterial = new Material(Shader.Find("Sprites/Default"));
             });
 
             EnemyTests.Hit(boss, 5f);

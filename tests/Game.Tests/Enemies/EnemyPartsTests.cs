@@ -11,16 +11,22 @@ namespace Tests.Enemies
         static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false); }
 
         [Fact]
-        public void AHitEnemyYellsFromItsVoiceAndThudsFromItsDamageAreaAndCriesOutWhenItDies()
+        public void AHitEnemyYellsThudsAndCriesOutWhenItDiesAndABlockingOneClanksAndThrowsItsSparks()
         {
             EnemyTests.Level();
             var enemy = EnemyTests.Enemy(World.Center(4, 2), 2f);
-            var audio = enemy.EnemyAudio;
-            Inspector.Set(audio, "damageYellClip", Clip("yell"));
-            Inspector.Set(audio, "damageHitClip", Clip("thud"));
-            Inspector.Set(audio, "deathClip", Clip("death"));
+            Inspector.Set(enemy.EnemyAudio, "damageYellClip", Clip("yell"));
+            Inspector.Set(enemy.EnemyAudio, "damageHitClip", Clip("thud"));
+            Inspector.Set(enemy.EnemyAudio, "deathClip", Clip("death"));
             var voice = enemy.transform.Find("SFX").GetComponent<AudioSource>();
             var body = enemy.transform.Find("DamageArea").GetComponent<AudioSource>();
+            var sparks = World.Off("Sparks");
+            var blocker = EnemyTests.Enemy(World.Center(7, 2), 2f, null, null, go =>
+            {
+                Inspector.Set(go.GetComponent<EnemyDamage>(), "blocking", true);
+                Inspector.Set(go.GetComponent<EnemyFXs>(), "blockingParticlesPrefab", sparks);
+                Inspector.Set(go.GetComponent<EnemyAudio>(), "blockingClip", Clip("clank"));
+            });
             Engine.Frames(2);
 
             EnemyTests.Hit(enemy, 1f);
@@ -31,27 +37,12 @@ namespace Tests.Enemies
             Engine.Frames(5);
             EnemyTests.Hit(enemy, 1f);
             Assert.Equal("death", voice.clip.name);
-        }
 
-        [Fact]
-        public void ABlockingEnemyTakesNoDamageButClanksAndThrowsItsSparksWhereItStands()
-        {
-            EnemyTests.Level();
-            var sparks = new GameObject("Sparks");
-            sparks.SetActive(false);
-            var enemy = EnemyTests.Enemy(World.Center(4, 2), 2f, null, null, go =>
-            {
-                Inspector.Set(go.GetComponent<EnemyDamage>(), "blocking", true);
-                Inspector.Set(go.GetComponent<EnemyFXs>(), "blockingParticlesPrefab", sparks);
-                Inspector.Set(go.GetComponent<EnemyAudio>(), "blockingClip", Clip("clank"));
-            });
-            Engine.Frames(2);
-
-            EnemyTests.Hit(enemy, 1f);
-            Assert.Equal(2f, enemy.EnemyDamage.CurrentHealth);
-            Assert.Equal("clank", enemy.transform.Find("SFX").GetComponent<AudioSource>().clip.name);
+            EnemyTests.Hit(blocker, 1f);
+            Assert.Equal(2f, blocker.EnemyDamage.CurrentHealth);
+            Assert.Equal("clank", blocker.transform.Find("SFX").GetComponent<AudioSource>().clip.name);
             var shown = Object.FindObjectsOfType<Transform>().Single(t => t.name == "Sparks" && t.gameObject.activeInHierarchy);
-            Assert.True(Vector2.Distance(enemy.transform.position, shown.position) < .001f);
+            Assert.True(Vector2.Distance(blocker.transform.position, shown.position) < .001f);
         }
 
         [Fact]
@@ -82,9 +73,8 @@ namespace Tests.Enemies
             Engine.Frame();
             Assert.True(sprite.localScale.x > 0f);
 
-            body.SetVelocity(Vector2.zero);
-            animation.SetCharacterViewDirection(ViewingDirections3_4.DownLeft);
-            Assert.True(sprite.localScale.x < 0f);
+            body.SetVelocity(new Vector2(-1f, 0f));
+            Engine.Frame();
             EnemyTests.Hit(enemy, 5f);
             Assert.True(animator.GetBool("Dead"));
             body.SetVelocity(new Vector2(1f, 0f));

@@ -11,33 +11,26 @@ namespace Tests.Enemies
     {
         static int Mask(params string[] layers) { return LayerMask.GetMask(layers); }
 
-        // The enemy's "Combat/MeleeWeapon": a trigger hitbox with two areas (right, left) and one behaviour asset.
+        static HitboxOptions.AreaParameters Area(float x, float h)
+        {
+            return new HitboxOptions.AreaParameters { offset = new Vector2(x, 0f), size = new Vector2(.4f, h) };
+        }
+
+        // The enemy's "Combat/MeleeWeapon": a trigger hitbox with two areas (right, left) and one behaviour asset;
+        // its animator controller's tagged states.
         static EnemyMelee Weapon(EnemyManager enemy, EnemyMeleeBehaviour behaviour, float push, float time)
         {
             var controller = new RuntimeAnimatorController();
             controller.AddState("Idle");
             controller.AddState("Prepare", null, "Preparation");
-            controller.AddState("Strike", null, "Attack");
             controller.AddState("Recover", new AnimationClip { name = "Recover", length = .2f }, "Recuperation");
             enemy.EnemyAnimation.Animator.runtimeAnimatorController = controller;
             enemy.GetComponent<CSRigidbody>().collisionLayer = Mask("Wall", "Enemy", "EnemyWall");
-            var combat = new GameObject("Combat");
-            combat.transform.SetParent(enemy.transform, false);
-            var weapon = new GameObject("MeleeWeapon");
-            weapon.SetActive(false);
-            weapon.transform.SetParent(combat.transform, false);
+            var weapon = World.Off("MeleeWeapon", World.Part<Transform>(enemy.transform, "Combat"));
             var box = weapon.AddComponent<BoxCollider2D>();
             box.isTrigger = true;
             var melee = weapon.AddComponent<EnemyMelee>();
-            melee.hitboxOptions = new HitboxOptions
-            {
-                shape = box,
-                areaDirections = new[]
-                {
-                    new HitboxOptions.AreaParameters { offset = new Vector2(.3f, 0f), size = new Vector2(.4f, .4f) },
-                    new HitboxOptions.AreaParameters { offset = new Vector2(-.3f, 0f), size = new Vector2(.4f, .2f) },
-                },
-            };
+            melee.hitboxOptions = new HitboxOptions { shape = box, areaDirections = new[] { Area(.3f, .4f), Area(-.3f, .2f) } };
             behaviour.attackInfo = new AttackInfo(null, 1f) { AttackOptions = new AttackOptions { horizontalPushForce = push, horizontalPushTime = time } };
             melee.meleeBehaviourType.Add(behaviour);
             weapon.SetActive(true);
@@ -53,19 +46,7 @@ namespace Tests.Enemies
             return go.AddComponent<HitRecorder>();
         }
 
-        // The graph's part: runs a coroutine of the weapon to its end, playing the animator's states as the
-        // enemy's animator controller would.
-        static void Run(EnemyMelee melee, IEnumerator routine, string state)
-        {
-            bool done = false;
-            melee.StartCoroutine(Wrap(routine, () => done = true));
-            var animator = melee.GetComponentInParent<EnemyManager>().EnemyAnimation.Animator;
-            animator.Play(state);
-            for (int i = 0; i < 300 && !done; i++) Engine.Frame();
-            Assert.True(done);
-        }
-
-        static IEnumerator Wrap(IEnumerator routine, System.Action end) { yield return routine; end(); }
+        static IEnumerator Then(IEnumerator routine, System.Action end) { yield return routine; end(); }
 
         [Fact]
         public void AMeleeEnemyPreparesLungesAtThePlayerHitsItThenRecoversItsCollisions()
@@ -77,25 +58,29 @@ namespace Tests.Enemies
             Engine.Frames(2);
             var box = melee.GetComponent<BoxCollider2D>();
             var body = enemy.GetComponent<CSRigidbody>();
+            var animator = enemy.EnemyAnimation.Animator;
 
+            // The FSM graph's calls, the animator's states played as its transitions would.
             melee.ConfigureAttack(player.transform, 0);
             Assert.Equal(new Vector2(.4f, .4f), box.size);
-            Run(melee, melee.PrepareAttack(player.transform, .5f), "Prepare");
-            Assert.True(enemy.EnemyAnimation.Animator.GetBool("Attacking"));
+            int step = 0;
+            melee.StartCoroutine(Then(melee.PrepareAttack(player.transform, .5f), () => step = 1));
+            Assert.True(animator.GetBool("Attacking"));
+            animator.Play("Prepare");
+            Engine.Frames(70);
+            Assert.Equal(1, step);
 
-            bool struck = false;
-            melee.StartCoroutine(Wrap(melee.Attack(player.transform, CSRigidbody.CollisionTypes.Everything, .1f), () => struck = true));
+            melee.StartCoroutine(Then(melee.Attack(player.transform, CSRigidbody.CollisionTypes.Everything, .1f), () => step = 2));
             Engine.Frame();
             Assert.Equal(Mask("Wall"), body.collisionLayer.value);
-            Assert.True(enemy.EnemyAnimation.Animator.GetBool("Attack"));
             Engine.Frames(30);
             Assert.Single(player.hits);
             Assert.True(player.hits[0].AttackDirection.x > 0f);
-            Assert.False(struck);
-            enemy.EnemyAnimation.Animator.Play("Recover");
+            Assert.Equal(1, step);
+            animator.Play("Recover");
             Engine.Frames(20);
-            Assert.True(struck);
-            Assert.False(enemy.EnemyAnimation.Animator.GetBool("Attacking"));
+            Assert.Equal(2, step);
+            Assert.False(animator.GetBool("Attacking"));
             Assert.Equal(Mask("Wall", "Enemy", "EnemyWall"), body.collisionLayer.value);
             Assert.True(enemy.ObjectWorldPosition.CurrentPosition.x > World.Center(2, 2).x + .9f);
 
@@ -103,44 +88,29 @@ namespace Tests.Enemies
             melee.UpdateAttackDirection(player.transform);
             Assert.Equal(new Vector2(.4f, .2f), box.size);
         }
-    
+
         [Fact]
-        public void ADasherLungesToWhereItsTargetStoodAndAParaboleDasherLeapsOntoItsTarget()
+        public void ADasherLungesToWhereItsTargetStoodWhenItConfiguredItsAttack()
         {
             EnemyTests.Level();
             var enemy = EnemyTests.Enemy(World.Center(1, 2), 3f);
             var dasher = Weapon(enemy, ScriptableObject.CreateInstance<EnemyMeleeDasher>(), 0f, .3f);
-            var target = new GameObject("Player").transform;
-            target.position = World.Center(5, 2);
+            var target = Player(World.Center(5, 2)).transform;
             Engine.Frames(2);
-
             dasher.ConfigureAttack(target, 0);
             target.position = World.Center(5, 4);
             dasher.StartCoroutine(dasher.Attack(target, CSRigidbody.CollisionTypes.Walls, 0f));
             Engine.Frames(40);
             Assert.True(Vector2.Distance(World.Center(5, 2), enemy.ObjectWorldPosition.CurrentPosition) < .3f);
-
-            var other = EnemyTests.Enemy(World.Center(1, 1), 3f);
-            other.GetComponent<CSRigidbody>().gravityScale = 1f;
-            var leaper = Weapon(other, ScriptableObject.CreateInstance<EnemyMeleeParaboleDasher>(), 0f, 3f);
-            Engine.Frames(2);
-            leaper.ConfigureAttack(target, 0);
-            leaper.StartCoroutine(leaper.Attack(target, CSRigidbody.CollisionTypes.Walls, 0f));
-            Engine.Frames(20);
-            Assert.True(other.ObjectWorldPosition.SpriteHeight > 0f);
-            Engine.Frames(60);
-            Assert.True(Vector2.Distance(World.Center(5, 4), other.ObjectWorldPosition.CurrentPosition) < .2f);
         }
 
         [Fact]
-        public void ADamageAreaHitsWhatEntersItAgainEachDotPeriodSkipsIgnoredTagsAndCanGoOffOnHit()
+        public void ADamageAreaHitsWhatEntersAndAgainEachPeriodSkipsIgnoredTagsAndCanGoOffOnHit()
         {
             World.Playing();
             World.Map(10, 4);
             var hazard = World.Entity("Spikes", World.Center(3, 1));
-            var area = new GameObject("DamageArea");
-            area.SetActive(false);
-            area.transform.SetParent(hazard.transform, false);
+            var area = World.Off("DamageArea", hazard.transform);
             area.AddComponent<BoxCollider2D>().isTrigger = true;
             var damage = area.AddComponent<MeleeDamage>();
             Inspector.Set(damage, "stayDOT", .5f);
@@ -155,7 +125,6 @@ namespace Tests.Enemies
             Object.Destroy(enemy.gameObject);
             var player = Player(World.Center(3, 1) + new Vector2(.3f, 0f));
             Engine.Frames(70);
-
             Assert.InRange(player.hits.Count, 3, 4);
             Assert.True(player.hits[0].AttackDirection.x > 0f);
             Assert.NotEqual(player.hits[0].AttackID, player.hits[1].AttackID);

@@ -16,8 +16,7 @@ namespace Tests.Enemies
             var enemy = EnemyTests.Enemy(World.Center(1, 2), 3f);
             var target = new GameObject("Player").transform;
             target.position = World.Center(5, 2);
-            var fire = new GameObject("Fire");
-            fire.SetActive(false);
+            var fire = World.Off("Fire");
             Engine.Frame();
             var task = new InstancePrefabInPath();
             task.target.value = target;

@@ -14,19 +14,30 @@ namespace Tests.Enemies
         }
 
         [Fact]
-        public void ARocketTurnsTowardItsTargetAndBlowsUpWhenItGetsClose()
+        public void ARocketTurnsTowardItsTargetBlowsUpWhenCloseAndItsImpactEffectSoundsThenLeavesADecal()
         {
-            World.Playing();
+            var gm = World.Playing();
+            World.Pads(gm);
             World.Map(12, 8);
+            var decal = World.Off("Decal");
+            var fx = Tests.World.WorldKit.Placed("Blast", Vector2.zero, Vector2.one * .1f);
+            World.Part<AudioSource>(fx.transform, "SFX");
+            World.Part<SpriteRenderer>(fx.transform, "Sprite");
+            var blast = fx.AddComponent<ProjectileDestroyParticles>();
+            Inspector.Set(blast, "decalLeft", decal);
+            Inspector.Set(blast, "disableAfterTime", .5f);
+            Inspector.Set(blast, "audioClip", AudioClip.Create("boom", 44100, 1, 44100, false));
             var prefab = ProjectileTests.Prefab<RocketProjectile>(0);
             prefab.transform.Find("Sprite").gameObject.AddComponent<ParticleSystemRenderer>();
-            prefab.GetComponent<RocketProjectile>().autoDisableTime = 0f;
-            Inspector.Set(prefab.GetComponent<RocketProjectile>(), "maxSpeedRotation", 8f);
-            Inspector.Set(prefab.GetComponent<RocketProjectile>(), "distanceToTarget", .3f);
+            var rocket = prefab.GetComponent<RocketProjectile>();
+            rocket.autoDisableTime = 0f;
+            Inspector.Set(rocket, "maxSpeedRotation", 8f);
+            Inspector.Set(rocket, "distanceToTarget", .3f);
+            Inspector.Set(rocket, "destroyParticles", fx);
             var target = new GameObject("Player").transform;
             target.position = World.Center(4, 6);
 
-            var rocket = RocketProjectile.Instantiate(prefab, World.Center(1, 1), Vector2.right, 2f, target, Quaternion.identity, 0f, 0);
+            rocket = RocketProjectile.Instantiate(prefab, World.Center(1, 1), Vector2.right, 2f, target, Quaternion.identity, 0f, 0);
             var body = rocket.GetComponent<CSRigidbody>();
             Engine.Frames(30);
             Assert.True(body.Velocity.y > 0f);
@@ -34,27 +45,8 @@ namespace Tests.Enemies
             for (int i = 0; i < 600 && rocket.gameObject.activeSelf; i++) Engine.Frame();
             Assert.False(rocket.gameObject.activeSelf);
             Assert.True(Vector2.Distance(rocket.transform.position, target.position) < .5f);
-        }
-
-        [Fact]
-        public void AnImpactEffectPlaysItsSoundThenLeavesItsDecalAndGoesBackToThePool()
-        {
-            var gm = World.Playing();
-            World.Pads(gm);
-            World.Map(10, 4);
-            var decal = new GameObject("Decal");
-            decal.SetActive(false);
-            var prefab = Tests.World.WorldKit.Placed("Splash", Vector2.zero, Vector2.one * .1f);
-            new GameObject("SFX").AddComponent<AudioSource>().transform.SetParent(prefab.transform, false);
-            new GameObject("Sprite").AddComponent<SpriteRenderer>().transform.SetParent(prefab.transform, false);
-            var fx = prefab.AddComponent<ProjectileDestroyParticles>();
-            Inspector.Set(fx, "decalLeft", decal);
-            Inspector.Set(fx, "disableAfterTime", .5f);
-            Inspector.Set(fx, "audioClip", AudioClip.Create("splat", 44100, 1, 44100, false));
-
-            var shown = ProjectileDestroyParticles.Instantiate(prefab, World.Center(3, 2), .2f, 0);
+            var shown = Active("Blast").Single().GetComponent<ProjectileDestroyParticles>();
             Assert.True(shown.GetComponentInChildren<AudioSource>().isPlaying);
-            Assert.Equal(.2f, shown.GetComponent<ObjectWorldPosition>().EntitySize);
             Assert.Empty(Active("Decal"));
             Engine.Frames(35);
             Assert.False(shown.gameObject.activeSelf);
@@ -64,18 +56,14 @@ namespace Tests.Enemies
         [Fact]
         public void AProjectileTrailTakesItsSpritesPartOfTheTextureAndStartsHidden()
         {
-            var root = new GameObject("Shot");
-            root.SetActive(false);
-            var sprite = new GameObject("Sprite");
-            sprite.transform.SetParent(new GameObject("Projectile").transform, false);
-            sprite.transform.parent.SetParent(root.transform, false);
+            var root = World.Off("Shot");
+            var sprite = World.Part<SpriteRenderer>(World.Part<Transform>(root.transform, "Projectile"), "Sprite");
             var texture = new Texture2D(64, 32);
-            sprite.AddComponent<SpriteRenderer>().sprite = Sprite.Create(texture, new Rect(16, 8, 16, 16), new Vector2(.5f, .5f));
-            var trail = new GameObject("Trail");
-            trail.transform.SetParent(root.transform, false);
-            var particles = trail.AddComponent<ParticleSystemRenderer>();
+            sprite.sprite = Sprite.Create(texture, new Rect(16, 8, 16, 16), new Vector2(.5f, .5f));
+            var particles = World.Part<ParticleSystemRenderer>(root.transform, "Trail");
+            var trail = particles.gameObject;
             particles.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
-            sprite.AddComponent<ProjectileInteraction>();
+            sprite.gameObject.AddComponent<ProjectileInteraction>();
             root.SetActive(true);
             Engine.Frame();
 

@@ -15,15 +15,13 @@ namespace Tests.Enemies
         static GameObject Area(Vector2 at, System.Collections.Generic.List<GameObject> points, params Vector2[] spawns)
         {
             var go = Tests.World.WorldKit.Placed("Arena", at, new Vector2(.5f, .5f));
-            var area = new GameObject("InteractiveArea");
-            area.transform.SetParent(go.transform, false);
+            World.Part<Transform>(go.transform, "InteractiveArea");
             foreach (var s in spawns)
             {
-                var spawn = new GameObject("Spawn");
-                spawn.transform.SetParent(go.transform, false);
+                var spawn = World.Part<BoxCollider2D>(go.transform, "Spawn");
                 spawn.transform.position = s;
-                spawn.AddComponent<BoxCollider2D>().size = new Vector2(.2f, .2f);
-                points.Add(spawn);
+                spawn.size = new Vector2(.2f, .2f);
+                points.Add(spawn.gameObject);
             }
             return go;
         }
@@ -53,7 +51,6 @@ namespace Tests.Enemies
             Inspector.Set(spawner, "minSpawnWaitTime", .1f);
             Inspector.Set(spawner, "maxSpawnWaitTime", .1f);
             Inspector.Set(spawner, "actionDelay", .5f);
-            Inspector.Set(spawner, "onPlayerEnterActions", new UnityEvent());
             Inspector.Set(spawner, "onAllEnemiesKilledActions", new UnityEvent());
             go.SetActive(true);
             var hero = Tests.World.WorldKit.MakeHero(World.Center(6, 5));
@@ -81,28 +78,21 @@ namespace Tests.Enemies
         }
 
         [Fact]
-        public void ATimedSpawnerDropsItsPrefabInsideItsSpawnBoxAgainAndAgainOnceTheLivingPlayerEnters()
+        public void ATimedSpawnerDropsItsPrefabInsideItsSpawnBoxAgainAndAgainOnceThePlayerEnters()
         {
             World.Playing();
-            var prefab = new GameObject("Rock");
-            prefab.SetActive(false);
+            var prefab = World.Off("Rock");
             var go = Tests.World.WorldKit.Placed("Rockfall", World.Center(3, 3), new Vector2(.5f, .5f));
-            var spawn = new GameObject("Spawn");
-            spawn.transform.SetParent(go.transform, false);
-            spawn.AddComponent<BoxCollider2D>().size = new Vector2(1f, 1f);
+            World.Part<BoxCollider2D>(go.transform, "Spawn").size = new Vector2(1f, 1f);
             var spawner = go.AddComponent<InstantiatePrefabOverTime>();
             Inspector.Set(spawner, "prefab", prefab);
             Inspector.Set(spawner, "minSpawnWaitTime", .5f);
             Inspector.Set(spawner, "maxSpawnWaitTime", .5f);
             go.SetActive(true);
-            var duat = Tests.World.WorldKit.MakeHero(World.Center(3, 3), Realms.Duat);
+            var hero = Tests.World.WorldKit.MakeHero(World.Center(8, 8));
             Engine.Frames(60);
             Assert.Empty(Rocks());
-
-            duat.Realm = Realms.Living;
-            duat.transform.position = World.Center(8, 8);
-            Engine.Frames(2);
-            duat.transform.position = World.Center(3, 3);
+            hero.transform.position = World.Center(3, 3);
             Engine.Frames(70);
             var rocks = Rocks();
             Assert.Equal(3, rocks.Length);

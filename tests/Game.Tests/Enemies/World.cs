@@ -120,5 +120,22 @@ namespace Tests.Enemies
             Inspector.Set(gm, "_settingsController", settings);
             Inspector.Set(gm, "_inputDeviceController", System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(InputProfileController)));
         }
+
+        // A new inactive object (a prefab template, or a part set up before it wakes), under `parent` if given.
+        public static GameObject Off(string name, Transform parent = null)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            if (parent != null) go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        // A new child object of `parent` with one component.
+        public static T Part<T>(Transform parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go.AddComponent<T>();
+        }
     }
 }
