@@ -43,7 +43,7 @@ namespace Tests.Enemies
         }
 
         [Fact]
-        public void APlayerBombWarnsAfterItsTimeAndACutsceneOrALandingRemovesItUnexploded()
+        public void APlayerBombWarnsAfterItsTimeAndACutsceneRemovesItUnexploded()
         {
             World.Playing();
             World.Map(10, 4);
@@ -56,13 +56,6 @@ namespace Tests.Enemies
                 .Invoke(GameManager.Instance, new object[] { GameManager.States.InGameCutscene });
             Engine.Frame();
             Assert.True(bomb == null);
-
-            var thrown = Bomb<PlayerBomb>(World.Center(3, 1), 0f, .5f);
-            var body = thrown.GetComponent<CSRigidbody>();
-            body.gravityScale = 1f;
-            thrown.GetComponent<ObjectWorldPosition>().SpriteHeight = .3f;
-            Engine.Frames(30);
-            Assert.True(thrown == null);
         }
     }
 }

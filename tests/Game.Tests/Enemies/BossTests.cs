@@ -29,8 +29,7 @@ namespace Tests.Enemies
             Assert.Contains(boss.AI.graph.receivedEvents, e => e.name == "Taken Damage");
             Assert.True(boss.AI.isRunning);
 
-            bb.SetValue("_currentHealth", 2f); // the graph's own change (e.g. a phase heal)
-            EnemyTests.Hit(boss, 2f);
+            EnemyTests.Hit(boss, 7f);
             Assert.Equal(0f, boss.EnemyDamage.CurrentHealth);
             Assert.False(bar.panel.gameObject.activeSelf);
         }

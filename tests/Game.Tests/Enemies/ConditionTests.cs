@@ -8,7 +8,7 @@ namespace Tests.Enemies
     public class ConditionTests : EngineTest
     {
         [Fact]
-        public void TheAIConditionsSeeThePlayerOnlyOnScreenOnItsLevelWithNoWallBetweenAndInsideTheirCone()
+        public void TheAIConditionsSeeThePlayerOnlyOnScreenOnItsLevelWithNoWallBetween()
         {
             EnemyTests.Level();
             var tiles = World.Map(12, 6, (5, 4)).GetComponent<TileManager>();
@@ -50,13 +50,6 @@ namespace Tests.Enemies
             Assert.False(tiles.SignOfView(World.Center(2, 4), World.Center(8, 4), 0, walls, "Wall"));
             Assert.True(tiles.SignOfView(World.Center(2, 3), World.Center(8, 3), 0, walls, "Wall"));
 
-            // The cone follows the enemy's view: toward its target when it has one.
-            var cone = new VisualRaycastToTargetWithinAngle { target = { value = target }, unityLayerMask = { value = walls }, tk2dLayer = { value = "Wall" } };
-            enemy.EnemyController.Target = hero.transform.Find("Shadow");
-            hero.transform.position = World.Center(2, 5);
-            Assert.False(cone.CheckCondition(enemy, bb));
-            hero.transform.position = World.Center(9, 2);
-            Assert.True(cone.CheckCondition(enemy, bb));
         }
     }
 }

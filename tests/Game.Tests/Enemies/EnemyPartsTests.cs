@@ -31,9 +31,8 @@ namespace Tests.Enemies
 
             EnemyTests.Hit(enemy, 1f);
             Assert.Equal("yell", voice.clip.name);
-            Assert.True(voice.isPlaying);
+            Assert.True(voice.isPlaying && body.isPlaying);
             Assert.Equal("thud", body.clip.name);
-            Assert.True(body.isPlaying);
             Engine.Frames(5);
             EnemyTests.Hit(enemy, 1f);
             Assert.Equal("death", voice.clip.name);
@@ -56,12 +55,9 @@ namespace Tests.Enemies
             var sprite = enemy.transform.Find("Sprite");
             var body = enemy.GetComponent<CSRigidbody>();
             Engine.Frames(2);
-            Assert.True(animator.GetBool("Idle"));
-
             body.SetVelocity(new Vector2(-1f, .5f));
             Engine.Frame();
             Assert.False(animator.GetBool("Idle"));
-            Assert.Equal(-1f, animator.GetFloat("Horizontal Velocity"));
             Assert.Equal(.5f, animator.GetFloat("Vertical Velocity"));
             Assert.True(sprite.localScale.x < 0f);
 

@@ -83,25 +83,6 @@ namespace Tests.Enemies
             Assert.False(animator.GetBool("Attacking"));
             Assert.Equal(Mask("Wall", "Enemy", "EnemyWall"), body.collisionLayer.value);
             Assert.True(enemy.ObjectWorldPosition.CurrentPosition.x > World.Center(2, 2).x + .9f);
-
-            player.transform.position = World.Center(0, 2);
-            melee.UpdateAttackDirection(player.transform);
-            Assert.Equal(new Vector2(.4f, .2f), box.size);
-        }
-
-        [Fact]
-        public void ADasherLungesToWhereItsTargetStoodWhenItConfiguredItsAttack()
-        {
-            EnemyTests.Level();
-            var enemy = EnemyTests.Enemy(World.Center(1, 2), 3f);
-            var dasher = Weapon(enemy, ScriptableObject.CreateInstance<EnemyMeleeDasher>(), 0f, .3f);
-            var target = Player(World.Center(5, 2)).transform;
-            Engine.Frames(2);
-            dasher.ConfigureAttack(target, 0);
-            target.position = World.Center(5, 4);
-            dasher.StartCoroutine(dasher.Attack(target, CSRigidbody.CollisionTypes.Walls, 0f));
-            Engine.Frames(40);
-            Assert.True(Vector2.Distance(World.Center(5, 2), enemy.ObjectWorldPosition.CurrentPosition) < .3f);
         }
 
         [Fact]

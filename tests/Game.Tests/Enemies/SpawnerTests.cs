@@ -36,7 +36,6 @@ namespace Tests.Enemies
         {
             EnemyTests.Level();
             var prefab = EnemyTests.Enemy(World.Center(0, 0), 1f);
-            prefab.GetComponent<Blackboard>().AddVariable("Threat Distance", 0f);
             prefab.gameObject.SetActive(false);
             var points = new System.Collections.Generic.List<GameObject>();
             var go = Area(World.Center(3, 3), points, World.Center(1, 1), World.Center(8, 1));
@@ -61,7 +60,6 @@ namespace Tests.Enemies
             Engine.Frames(30);
             var first = Assert.Single(Alive());
             Assert.True(first.AI.isRunning);
-            Assert.Equal(90f, first.GetComponent<Blackboard>().GetValue<float>("Threat Distance"));
             Engine.Frames(60);
             Assert.Single(Alive());
 

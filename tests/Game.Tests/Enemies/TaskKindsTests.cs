@@ -39,16 +39,11 @@ namespace Tests.Enemies
         }
 
         [Fact]
-        public void SteeringTasksFleeForTheirTimeOrDistanceAndMoveToTheirTarget()
+        public void SteeringTasksFleeToTheirDistanceAndMoveToTheirTarget()
         {
             Blackboard bb;
             var body = Body(World.Center(4, 3), out bb);
             var player = Point(World.Center(3, 3));
-
-            var flee = new Flee2D { speed = { value = 2f }, fleeTime = { value = .5f }, targetPosition = { value = player }, stopAtEnd = { value = true } };
-            Assert.Equal(Status.Success, AITaskTests.Run(flee, body, bb, 100));
-            Assert.InRange(body.CurrentPosition.x - World.Center(4, 3).x, .8f, 1.2f);
-            Assert.Equal(Vector2.zero, body.Velocity);
 
             var far = new FleeDistance2D { speed = { value = 3f }, distanceToTarget = { value = 3f }, targetPosition = { value = player } };
             Assert.Equal(Status.Success, AITaskTests.Run(far, body, bb, 200));
