@@ -11,21 +11,6 @@ namespace Tests.Enemies
 {
     public class SpawnerTests : EngineTest
     {
-        // A spawner as the level holds it: world position, child "InteractiveArea" trigger, spawn boxes.
-        static GameObject Area(Vector2 at, System.Collections.Generic.List<GameObject> points, params Vector2[] spawns)
-        {
-            var go = Tests.World.WorldKit.Placed("Arena", at, new Vector2(.5f, .5f));
-            World.Part<Transform>(go.transform, "InteractiveArea");
-            foreach (var s in spawns)
-            {
-                var spawn = World.Part<BoxCollider2D>(go.transform, "Spawn");
-                spawn.transform.position = s;
-                spawn.size = new Vector2(.2f, .2f);
-                points.Add(spawn.gameObject);
-            }
-            return go;
-        }
-
         static EnemyManager[] Alive()
         {
             return Object.FindObjectsOfType<EnemyManager>().Where(e => e.gameObject.activeInHierarchy && !e.enemyKilled).ToArray();
@@ -37,8 +22,14 @@ namespace Tests.Enemies
             EnemyTests.Level();
             var prefab = EnemyTests.Enemy(World.Center(0, 0), 1f);
             prefab.gameObject.SetActive(false);
+            var go = Tests.World.WorldKit.Placed("Arena", World.Center(3, 3), new Vector2(.5f, .5f));
             var points = new System.Collections.Generic.List<GameObject>();
-            var go = Area(World.Center(3, 3), points, World.Center(1, 1), World.Center(8, 1));
+            foreach (var at in new[] { World.Center(1, 1), World.Center(8, 1) })
+            {
+                var spawn = World.Part<BoxCollider2D>(go.transform, "Spawn");
+                spawn.transform.position = at;
+                points.Add(spawn.gameObject);
+            }
             var spawner = go.AddComponent<EnemySpawnArea>();
             Inspector.Set(spawner, "spawns", points);
             var amounts = (IList)Inspector.Get(spawner, "enemiesAmout");

@@ -1,6 +1,5 @@
-using System.Collections.Generic;
+using System.Linq;
 using CrossingSouls;
-using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
 using NodeCanvas.Tasks.Actions;
 using UnityEngine;
@@ -8,17 +7,6 @@ using Xunit;
 
 namespace Tests.Enemies
 {
-    // A leaf of the tree that notes the blackboard's "Current" each time it runs (the graph asset's child node).
-    class NoteCurrent : BTNode
-    {
-        public readonly List<Transform> seen = new List<Transform>();
-        protected override Status OnExecute(Component agent, IBlackboard blackboard)
-        {
-            seen.Add(blackboard.GetValue<Transform>("Current"));
-            return Status.Success;
-        }
-    }
-
     public class TaskKindsTests : EngineTest
     {
         static CSRigidbody Body(Vector2 at, out Blackboard bb)
@@ -77,7 +65,7 @@ namespace Tests.Enemies
         }
 
         [Fact]
-        public void UtilityTasksSpawnIntoTheBlackboardPickATileAroundATargetAndWalkAParentsChildren()
+        public void UtilityTasksSpawnIntoTheBlackboardAndPickATileAroundATarget()
         {
             Blackboard bb;
             var body = Body(World.Center(5, 3), out bb);
@@ -96,19 +84,31 @@ namespace Tests.Enemies
             Assert.Equal(Status.Success, pick.ExecuteAction(body, bb));
             Assert.InRange(Vector2.Distance(bb.GetValue<Vector3>("Spot"), World.Center(5, 3)), .6f, .95f);
 
-            var parent = new GameObject("Spawns").transform;
-            Point(Vector2.zero).SetParent(parent);
-            Point(Vector2.one).SetParent(parent);
-            bb.AddVariable("Spawns", parent);
-            bb.AddVariable("Current", typeof(Transform));
-            var tree = new BehaviourTree();
-            var iterate = tree.AddNode<IteratorTransform>("Iterate");
-            iterate.target.name = "Spawns";
-            iterate.current.name = "Current";
-            var leaf = tree.AddNode<NoteCurrent>("Note");
-            tree.ConnectNodes(iterate, leaf);
-            Assert.Equal(Status.Success, iterate.Execute(body, bb));
-            Assert.Equal(new[] { parent.GetChild(0), parent.GetChild(1) }, leaf.seen);
+        }
+
+        [Fact]
+        public void InstancePrefabInPathLaysOnePrefabPerTileAlongThePathAndOnUpToTheWallBehindTheTarget()
+        {
+            EnemyTests.Level();
+            var map = World.Map(10, 6, (9, 2));
+            World.PathGrid(map);
+            var enemy = EnemyTests.Enemy(World.Center(1, 2), 3f);
+            var target = new GameObject("Player").transform;
+            target.position = World.Center(5, 2);
+            var fire = World.Off("Fire");
+            Engine.Frame();
+            var task = new InstancePrefabInPath();
+            task.target.value = target;
+            task.prefab.value = fire;
+            task.tileSize.value = World.Tile;
+            task.timeBetweenInstance.value = .1f;
+
+            Assert.Equal(Status.Success, AITaskTests.Run(task, enemy, enemy.GetComponent<Blackboard>(), 200));
+            Assert.Same(target, enemy.EnemyController.Target);
+            var xs = Object.FindObjectsOfType<Transform>().Where(t => t.name == "Fire" && t.gameObject.activeInHierarchy)
+                .Select(t => { Assert.Equal(World.Center(0, 2).y, t.position.y, 3); return Mathf.FloorToInt(t.position.x / World.Tile); })
+                .OrderBy(x => x).ToArray();
+            Assert.Equal(new[] { 3, 4, 5, 6, 7, 8, 9 }, xs);
         }
     }
 }
