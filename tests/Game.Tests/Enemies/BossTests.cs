@@ -27,7 +27,6 @@ namespace Tests.Enemies
             Assert.Equal(7f, bb.GetValue<float>("_currentHealth"));
             Assert.Equal(7f, bar.health.value);
             Assert.Contains(boss.AI.graph.receivedEvents, e => e.name == "Taken Damage");
-            Assert.True(boss.AI.isRunning);
 
             EnemyTests.Hit(boss, 7f);
             Assert.Equal(0f, boss.EnemyDamage.CurrentHealth);

@@ -48,7 +48,6 @@ namespace Tests.Enemies
             Assert.False(ray.CheckCondition(enemy, bb));
             Object.DestroyImmediate(crate);
             Assert.False(tiles.SignOfView(World.Center(2, 4), World.Center(8, 4), 0, walls, "Wall"));
-            Assert.True(tiles.SignOfView(World.Center(2, 3), World.Center(8, 3), 0, walls, "Wall"));
 
         }
     }

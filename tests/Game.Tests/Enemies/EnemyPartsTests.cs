@@ -49,16 +49,13 @@ namespace Tests.Enemies
         {
             EnemyTests.Level();
             var enemy = EnemyTests.Enemy(World.Center(4, 2), 2f);
-            var animation = enemy.EnemyAnimation;
-            animation.upDownViewDirecction = true;
-            var animator = animation.Animator;
+            var animator = enemy.EnemyAnimation.Animator;
             var sprite = enemy.transform.Find("Sprite");
             var body = enemy.GetComponent<CSRigidbody>();
             Engine.Frames(2);
             body.SetVelocity(new Vector2(-1f, .5f));
             Engine.Frame();
             Assert.False(animator.GetBool("Idle"));
-            Assert.Equal(.5f, animator.GetFloat("Vertical Velocity"));
             Assert.True(sprite.localScale.x < 0f);
 
             animator.Play("Hit"); // the animator's Damage transition

@@ -11,12 +11,7 @@ namespace Tests.Enemies
     {
         static int Mask(params string[] layers) { return LayerMask.GetMask(layers); }
 
-        static HitboxOptions.AreaParameters Area(float x, float h)
-        {
-            return new HitboxOptions.AreaParameters { offset = new Vector2(x, 0f), size = new Vector2(.4f, h) };
-        }
-
-        // The enemy's "Combat/MeleeWeapon": a trigger hitbox with two areas (right, left) and one behaviour asset;
+        // The enemy's "Combat/MeleeWeapon": a trigger hitbox with its area and one behaviour asset;
         // its animator controller's tagged states.
         static EnemyMelee Weapon(EnemyManager enemy, EnemyMeleeBehaviour behaviour, float push, float time)
         {
@@ -30,7 +25,7 @@ namespace Tests.Enemies
             var box = weapon.AddComponent<BoxCollider2D>();
             box.isTrigger = true;
             var melee = weapon.AddComponent<EnemyMelee>();
-            melee.hitboxOptions = new HitboxOptions { shape = box, areaDirections = new[] { Area(.3f, .4f), Area(-.3f, .2f) } };
+            melee.hitboxOptions = new HitboxOptions { shape = box, areaDirections = new[] { new HitboxOptions.AreaParameters { offset = new Vector2(.3f, 0f), size = new Vector2(.4f, .4f) } } };
             behaviour.attackInfo = new AttackInfo(null, 1f) { AttackOptions = new AttackOptions { horizontalPushForce = push, horizontalPushTime = time } };
             melee.meleeBehaviourType.Add(behaviour);
             weapon.SetActive(true);

@@ -52,6 +52,24 @@ namespace Tests.Enemies
         }
 
         [Fact]
+        public void AProjectileTrailTakesItsSpritesPartOfTheTextureAndStartsHidden()
+        {
+            var root = World.Off("Shot");
+            var texture = new Texture2D(64, 32);
+            var sprite = World.Part<SpriteRenderer>(World.Part<Transform>(root.transform, "Projectile"), "Sprite");
+            sprite.sprite = Sprite.Create(texture, new Rect(16, 8, 16, 16), new Vector2(.5f, .5f));
+            sprite.gameObject.AddComponent<ProjectileInteraction>();
+            var trail = World.Part<ParticleSystemRenderer>(root.transform, "Trail");
+            trail.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+            root.SetActive(true);
+            Engine.Frame();
+            Assert.Same(texture, trail.material.mainTexture);
+            Assert.Equal(new Vector2(.25f, .5f), trail.material.GetTextureScale("_MainTex"));
+            Assert.Equal(new Vector2(.25f, .25f), trail.material.GetTextureOffset("_MainTex"));
+            Assert.False(trail.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TheSpreadShooterFiresItsBulletsAtRandomAnglesInItsRangeOnTheClipEvent()
         {
             EnemyTests.Level();
