@@ -35,11 +35,11 @@ namespace Tests.Enemies
         }
 
         // An enemy prefab's hierarchy as the level holds it, with its FSM graph and blackboard.
-        internal static EnemyManager Enemy(Vector2 at, float health, System.Type extra = null)
+        internal static EnemyManager Enemy(Vector2 at, float health, System.Type extra = null, System.Type damage = null, System.Action<GameObject> parts = null)
         {
             var go = World.Entity("Skeleton", at, LayerMask.NameToLayer("Enemy"), typeof(Animator), typeof(EnemyRealm),
                 typeof(EnemyController), typeof(EnemyAnimation), typeof(EnemyAudio), typeof(EnemyFXs), typeof(Blackboard),
-                typeof(FSMOwner), typeof(EnemyManager), typeof(EnemyDamage));
+                typeof(FSMOwner), typeof(EnemyManager), damage ?? typeof(EnemyDamage));
             if (extra != null) go.AddComponent(extra);
             go.tag = "Enemy";
             var sfx = new GameObject("SFX");
@@ -57,6 +57,7 @@ namespace Tests.Enemies
             var fsm = (FSM)go.GetComponent<FSMOwner>().graph;
             fsm.primeNode = fsm.AddNode<FSMState>("Idle");
             fsm.AddNode<FSMState>("Attack");
+            if (parts != null) parts(go);
             go.SetActive(true);
             return go.GetComponent<EnemyManager>();
         }
@@ -128,7 +129,7 @@ namespace Tests.Enemies
         }
     
 
-        static GameObject ProjectilePrefab()
+        internal static GameObject ProjectilePrefab()
         {
             var go = World.Entity("Bullet", Vector2.zero, 0, typeof(Projectile), typeof(DisableGameObjectAfterSeconds));
             go.GetComponent<DisableGameObjectAfterSeconds>().seconds = 5f;
@@ -138,7 +139,7 @@ namespace Tests.Enemies
         }
 
         // The enemy's "Combat/RangedWeapon" with one shooting behaviour asset.
-        static EnemyShooting RangedWeapon(EnemyManager enemy, EnemyShootingBehaviour behaviour)
+        internal static EnemyShooting RangedWeapon(EnemyManager enemy, EnemyShootingBehaviour behaviour)
         {
             var combat = new GameObject("Combat");
             combat.transform.SetParent(enemy.transform, false);
