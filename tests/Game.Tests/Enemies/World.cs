@@ -91,5 +91,51 @@ namespace Tests.Enemies
             foreach (var t in components) root.AddComponent(t);
             return root;
         }
+
+        // The GameManager's "SceneController" child with its loader and fade image (blinks, fades).
+        public static SceneController Scenes(GameManager gm)
+        {
+            var sc = new GameObject("SceneController").AddComponent<SceneController>();
+            sc.transform.SetParent(gm.transform, false);
+            var loader = new GameObject("SceneLoader");
+            loader.SetActive(false);
+            loader.transform.SetParent(sc.transform, false);
+            loader.AddComponent<Canvas>();
+            var fade = new GameObject("Fade");
+            fade.transform.SetParent(loader.transform, false);
+            fade.AddComponent<UnityEngine.UI.Image>();
+            var sl = loader.AddComponent<SceneLoader>();
+            sl.loadingPiramid = new GameObject("Piramid").AddComponent<UnityEngine.UI.Image>();
+            Inspector.Set(sc, "sceneLoader", sl);
+            loader.SetActive(true);
+            Inspector.Set(gm, "_sceneController", sc);
+            return sc;
+        }
+
+        // The GameManager's input and settings as Init leaves them, for the pad vibration calls (keyboard: no pad).
+        public static void Pads(GameManager gm)
+        {
+            var settings = (SettingsController)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsController));
+            Inspector.Set(settings, "_currentSetting", new Settings());
+            Inspector.Set(gm, "_settingsController", settings);
+            Inspector.Set(gm, "_inputDeviceController", System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(InputProfileController)));
+        }
+
+        // A new inactive object (a prefab template, or a part set up before it wakes), under `parent` if given.
+        public static GameObject Off(string name, Transform parent = null)
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            if (parent != null) go.transform.SetParent(parent, false);
+            return go;
+        }
+
+        // A new child object of `parent` with one component.
+        public static T Part<T>(Transform parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            return go.AddComponent<T>();
+        }
     }
 }

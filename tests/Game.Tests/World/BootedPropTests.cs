@@ -14,8 +14,11 @@ using static Tests.Start.StartTests;
 namespace Tests.World
 {
     /// <summary>Props of the first level that reach the inventory, the GUI or the camera, in the booted game.</summary>
-    public class BootedPropTests : EngineTest
+    public class BootedPropTests : EngineTest, System.IDisposable
     {
+        // The game's window stack is a static: the windows these tests open must not outlive them.
+        void System.IDisposable.Dispose() { GUIController.windows = new WindowsManager<IWindows>(); Dispose(); }
+
         static void Press(KeyCode key) { Tests.Start.StartTests.Press(key); Engine.Frame(); }
 
         static Vector2 HeroSpot { get { return PlayerManager.Instance.ActiveCharacter.Parent.InteractiveArea.transform.position; } }
