@@ -38,7 +38,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Conveyor_floor_carries_a_grounded_body_reverses_on_its_activator_and_lets_go_of_airborne_and_leaving_ones()
+        public void Conveyor_carries_grounded_bodies_and_reverses()
         {
             Playing();
             Map(12, 12);
@@ -73,7 +73,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Push_zone_shoves_a_body_on_entry_and_again_every_stayDOT_while_it_stays()
+        public void Push_zone_shoves_on_entry_and_every_stayDOT()
         {
             Playing();
             Map(30, 6);
@@ -93,7 +93,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Wind_blown_prop_spins_when_touched_and_drifts_along_with_a_walking_hero()
+        public void Wind_blown_prop_spins_and_drifts_with_the_hero()
         {
             Playing();
             Map(30, 6);
@@ -190,7 +190,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Train_rides_up_and_shakes_the_camera_harder_as_it_nears_the_hero_while_playing()
+        public void Train_shakes_the_camera_harder_as_it_nears()
         {
             W.GameState(GameManager.States.Playing);
             W.MakeHero(Vector2.zero);

@@ -50,7 +50,7 @@ namespace Tests.World
         static int Potions { get { return GUIController.InventaryController.GetSlot<ItemSlot>(0, 0).Quantity; } }
 
         [Fact]
-        public void Chest_offers_to_open_and_puts_its_item_in_the_inventory_halfway_through_the_opening()
+        public void Chest_opens_and_gives_its_item_halfway_through()
         {
             PlayFirstLevel();
             BootedPrompt();
@@ -71,7 +71,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Locked_door_spends_a_silver_key_to_unlock_and_open_then_a_relocked_door_asks_for_a_key()
+        public void Locked_door_spends_a_key_and_relocked_asks_for_one()
         {
             PlayFirstLevel();
             CheckpointDialogues();
@@ -104,7 +104,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Examined_objects_show_their_image_full_screen_the_language_one_in_the_settings_language()
+        public void Examined_objects_show_their_image_in_the_set_language()
         {
             PlayFirstLevel();
             BootedPrompt();
@@ -135,7 +135,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Tutorial_image_shows_when_the_hero_walks_in_and_goes_away_once_he_leaves()
+        public void Tutorial_image_shows_on_entry_and_goes_on_exit()
         {
             PlayFirstLevel();
             GameObject go = Child(null, "Tutorial", false, typeof(BoxCollider2D));
@@ -152,7 +152,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Falling_stone_lands_with_its_dust_a_camera_shake_and_a_sound_in_the_objects_group()
+        public void Falling_stone_lands_with_dust_shake_and_sound()
         {
             PlayFirstLevel();
             GameObject go = Tests.Enemies.World.Entity("Stone", HeroSpot + Vector2.right);
@@ -175,7 +175,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Searchlight_patrols_and_catching_the_hero_runs_the_shot_then_hurts_him_back_in_play()
+        public void Searchlight_patrols_and_shoots_a_caught_hero()
         {
             CharacterManager hero = PlayFirstLevel();
             GameObject go = Body(Child(null, "Searchlight", false, typeof(BoxCollider2D), typeof(ObjectWorldPosition)));
@@ -204,7 +204,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Tutorial_sign_glows_on_first_showing_and_opens_its_tutorial_conversation_on_interact()
+        public void Tutorial_sign_glows_once_and_opens_its_conversation()
         {
             PlayFirstLevel();
             CheckpointDialogues();
@@ -234,7 +234,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Gramophone_plays_and_shakes_across_level_loads_until_the_main_menu()
+        public void Gramophone_plays_across_loads_until_the_main_menu()
         {
             PlayFirstLevel();
             GameObject go = Child(null, "Gramophone", false);
@@ -256,7 +256,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void A_ghost_cannot_use_living_only_objects_and_walks_through_doors_seen_faded()
+        public void A_ghost_cannot_use_living_objects_and_passes_doors()
         {
             Tests.Levels.GhostTests.TwoGhosts();
             GameObject go = Child(null, "Phone", false);

@@ -7,25 +7,13 @@ using UnityEngine;
 using PixelCrushers.DialogueSystem;
 using Xunit;
 using static Tests.World.WorldKit;
+using static Tests.Start.StartTests;
 
 namespace Tests.World
 {
     /// <summary>World jobs that reach the inventory or the save system: run in the host's first level, booted as the host does.</summary>
     public class BootedTests : EngineTest
     {
-        static bool RunUntil(Func<bool> condition, float seconds = 30f)
-        {
-            for (int i = 0; i < seconds * 60 && !condition(); i++) Engine.Frame();
-            return condition();
-        }
-
-        static void Press(KeyCode key)
-        {
-            Engine.SetKey(key, true);
-            Engine.Frame();
-            Engine.SetKey(key, false);
-        }
-
         internal static CharacterManager PlayFirstLevel()
         {
             Boot.Prepare();

@@ -16,7 +16,6 @@ namespace Tests.World
     {
         static CrossingSouls.TileDev.TileManager Arena(int w, int h) { return W.Tiles(w, h, 2, l => l == 0 ? 0 : -1); }
 
-        /// <summary>A platform: trigger, animator, "Sprite", the fire "MechaFireFloor3x3".</summary>
         static MechaPlaforms Platform(Vector2 at, Transform floor = null, bool active = true)
         {
             GameObject go = W.Child(floor ? floor.gameObject : null, "Platform", false, typeof(BoxCollider2D), typeof(Animator));
@@ -31,7 +30,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Platform_burns_a_grounded_hero_and_when_destroyed_turns_its_tiles_to_gap_and_lava_once_its_animation_ends()
+        public void Mecha_platform_burns_and_breaks_into_gap_and_lava()
         {
             W.GameState(GameManager.States.Playing);
             var tiles = Arena(12, 12);
@@ -56,7 +55,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Floor_grid_started_from_the_inspector_sends_its_pattern_row_by_row()
+        public void Floor_grid_sends_its_pattern_row_by_row()
         {
             W.GameState(GameManager.States.Playing);
             Arena(16, 16);
@@ -81,7 +80,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Bomb_attack_drops_held_bombs_on_the_intact_platforms_nearest_the_target()
+        public void Bombs_drop_on_the_intact_platforms_nearest_the_target()
         {
             W.GameState(GameManager.States.Playing);
             var tiles = Arena(20, 8);
@@ -114,7 +113,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Outer_ring_collapses_to_void_when_flagged_and_goes_away()
+        public void Outer_ring_collapses_to_void()
         {
             W.GameState(GameManager.States.Playing);
             var tiles = Arena(16, 16);
@@ -137,7 +136,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Mecha_counts_hits_down_on_its_blackboard_and_tells_its_graph()
+        public void Mecha_counts_hits_down_and_tells_its_graph()
         {
             Tests.Enemies.EnemyTests.Level();
             GameObject go = Entity("Mecha", Center(4, 2), LayerMask.NameToLayer("Enemy"), typeof(Animator), typeof(EnemyRealm),
@@ -162,7 +161,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void A_hero_drowning_in_the_arena_comes_back_on_the_nearest_intact_platform()
+        public void Drowned_hero_comes_back_on_the_nearest_intact_platform()
         {
             Tests.Hero.HeroWorld.Game();
             var tiles = Tests.Hero.HeroWorld.Map();

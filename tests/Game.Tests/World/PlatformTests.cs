@@ -15,7 +15,6 @@ namespace Tests.World
 
         static CrossingSouls.TileDev.TileManager Lake() { return Tiles(12, 12, 3, l => l == 0 ? Water : -1); }
 
-        /// <summary>A 2x2 wooden platform on level 1 as its prefab holds it: kinematic body, "Sprite", trigger "InteractiveArea", animator.</summary>
         static T Raft<T>(Vector2 at, params string[] states) where T : Platform
         {
             GameObject go = Body(Placed("Raft", at, Vector2.one, 1));
@@ -31,7 +30,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Living_platform_floors_the_water_and_sinks_under_a_standing_hero_then_comes_back()
+        public void Living_platform_floors_water_and_sinks_under_a_hero()
         {
             GameState(GameManager.States.Playing);
             var tiles = Lake();
@@ -81,7 +80,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Pushed_box_slides_one_tile_moving_its_wall_with_it_and_a_hazard_breaks_it_freeing_the_floor()
+        public void Pushed_box_moves_its_wall_and_a_hazard_breaks_it()
         {
             GameState(GameManager.States.Playing);
             PlayerInput();

@@ -15,7 +15,7 @@ namespace Tests.World
     public class PropTests : EngineTest
     {
         [Fact]
-        public void Area_spawns_its_objects_after_the_delay_for_a_hero_of_its_realm_only_once()
+        public void Area_spawns_its_objects_once_for_a_hero_of_its_realm()
         {
             GameState(GameManager.States.Playing);
             var hero = MakeHero(new Vector2(10, 10));
@@ -52,7 +52,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Baseball_tutorial_pitches_on_its_animation_event_and_five_returned_balls_win_the_quest()
+        public void Baseball_tutorial_pitches_and_five_returns_win_the_quest()
         {
             Tests.Enemies.World.Playing();
             Tests.Enemies.World.Map(12, 12);
@@ -97,7 +97,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Radar_marks_a_target_prop_in_range_as_current_and_unmarks_it_when_it_leaves()
+        public void Radar_marks_a_target_prop_in_range()
         {
             GameState(GameManager.States.Playing);
             RealmPlayer hero = MakeHero(Vector2.zero);
@@ -135,7 +135,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Ball_registers_for_saves_and_once_disabled_stays_disabled_after_a_load()
+        public void Ball_once_disabled_stays_disabled_after_a_load()
         {
             Serialized_VerminWesternBall Ball(string id)
             {
@@ -161,7 +161,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Laser_beam_grows_to_full_length_with_its_damage_area_then_shrinks_away_when_turned_off()
+        public void Laser_beam_grows_with_its_damage_area_and_shrinks_off()
         {
             GameObject go = Placed("Laser", Vector2.zero, Vector2.one);
             Transform laser = Child(Child(go, "Sprite"), "Laser").transform;
