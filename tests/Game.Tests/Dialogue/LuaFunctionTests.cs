@@ -104,9 +104,7 @@ namespace Tests.Dialogue
         public void AddProfile_from_a_script_opens_the_profile_once_with_a_notice_and_the_achievement()
         {
             Tests.Start.StartTests.NewGame();
-            Tests.Save.SaveKit.Toasts(HUDController.EventNotification);
             var inventory = GUIController.InventaryController;
-            Tests.Save.SaveKit.AddTabs(inventory);
             var go = new GameObject("Profile 7");
             go.SetActive(false);
             go.AddComponent<UnityEngine.UI.Image>();

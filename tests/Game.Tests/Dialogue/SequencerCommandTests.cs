@@ -111,7 +111,6 @@ namespace Tests.Dialogue
         public void AddItem_puts_the_loaded_item_in_the_inventory_with_a_hud_notice_and_throws_on_a_bad_path()
         {
             Start.StartTests.NewGame();
-            Save.SaveKit.Toasts(HUDController.EventNotification);
             var bat = ScriptableObject.CreateInstance<Item>();
             bat.name = "Bat";
             bat.nameCode = "_Bat";

@@ -277,18 +277,6 @@ namespace Tests.Save
             return go.AddComponent<Button>();
         }
 
-        /// <summary>Gives an inventory that holds only its items tab the other three (28 collectibles, diary, profiles).</summary>
-        public static void AddTabs(InventoryController inv)
-        {
-            inv.tabs = new Tab[]
-            {
-                inv.tabs[0],
-                ItemTab<ItemTab>(inv.gameObject, "Collections", 28),
-                ItemTab<DiaryTab>(inv.gameObject, "Diary", 0),
-                ItemTab<ProfileTab>(inv.gameObject, "Profiles", 0),
-            };
-        }
-
         static T DpadSlot<T>(GameObject dpad, string name, int itemSlot) where T : Selectable
         {
             var go = Child(dpad, name);
@@ -434,9 +422,8 @@ namespace Tests.Save
         }
 
         /// <summary>
-        /// The host's boot, its assets completed where the save reaches them (the level's SceneInfo, the GUI's four
-        /// inventory tabs, the HUD's toast prefab, the heroes' three hearts and their tagged interactive area, the dialogue database as a Resources
-        /// asset), to the main menu.
+        /// The host's boot, its assets completed where the save reaches them (the level's SceneInfo, the heroes' three
+        /// hearts and their tagged interactive area, the dialogue database as a Resources asset), to the main menu.
         /// </summary>
         public static void Boot(Action inLevel = null, Action prefabs = null)
         {
@@ -449,8 +436,6 @@ namespace Tests.Save
                 if (inLevel != null) inLevel();
             };
             if (prefabs != null) prefabs();
-            AddTabs(((GameObject)Engine.Assets["UI/GUI"]).GetComponentInChildren<InventoryController>(true));
-            Toasts(((GameObject)Engine.Assets["UI/HUD"]).GetComponentInChildren<EventNotification>(true));
             var characters = (GameObject)Engine.Assets["Characters/Player/Characters"];
             foreach (var hp in characters.GetComponentsInChildren<CharacterHealth>(true))
                 Set(hp, "_totalHealth", 3f);
