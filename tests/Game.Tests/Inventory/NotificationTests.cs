@@ -1,8 +1,6 @@
 using CrossingSouls;
 using CrossingSouls.HUD;
 using CrossingSouls.HUD.Notifications;
-using Tests.Save;
-using Tests.World;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -24,8 +22,8 @@ namespace Tests.Inventory
         [Fact]
         public void The_action_prompt_serves_the_highest_priority_object_slides_in_and_out_and_waits_out_a_fade()
         {
-            WorldKit.GameState(GameManager.States.Playing);
-            var prompt = WorldKit.Hud();
+            Cutscenes.CutsceneBuild.BootedManagers();
+            var prompt = HUDController.ActionNotification;
             var panel = ((GameObject)Inspector.Get(prompt, "panel")).GetComponent<RectTransform>();
             panel.sizeDelta = new Vector2(100, 20);
             var text = (Text)Inspector.Get(prompt, "actionText");
@@ -65,7 +63,7 @@ namespace Tests.Inventory
         [Fact]
         public void Toasts_stack_down_slide_in_go_after_five_seconds_and_the_oldest_makes_room_for_a_sixth()
         {
-            SaveKit.Hud();
+            Boot.Prepare();
             var ev = HUDController.EventNotification;
             ev.notificationPrefab.sizeDelta = new Vector2(120, 18);
             ev.ShowSaveNotification();

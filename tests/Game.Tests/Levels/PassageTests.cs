@@ -48,14 +48,6 @@ namespace Tests.Levels
             return PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position;
         }
 
-        // The HUD's action prompt and the input images it shows (the host's HUD has neither).
-        static void Prompt()
-        {
-            typeof(InputImageController).GetField("_currentInputImageObject", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
-            Tests.World.WorldKit.ActionPrompt(HUDController.Instance);
-        }
-
         static void Area(RealmPlayer realm)
         {
             realm.InteractiveArea.tag = "Player";
@@ -66,7 +58,6 @@ namespace Tests.Levels
         public void KevinsGhostGoesThroughAPaintingToItsPair()
         {
             GhostTests.TwoGhosts();
-            Prompt();
             Area(PlayerManager.Instance.DuatCharacters);
             var a = Interactive<PaintingTeleport>("Painting A", new Vector2(-5f, 0f), "EnterPoint", "ExitPoint");
             var b = Interactive<PaintingTeleport>("Painting B", new Vector2(12f, 4f), "EnterPoint", "ExitPoint");
@@ -118,7 +109,6 @@ namespace Tests.Levels
         public void AirDuctsTakeTheHeroInsideWithTheOverlayAndOutAgain()
         {
             NewGame();
-            Prompt();
             Area(PlayerManager.Instance.LivingCharacters);
             Engine.Frames(60);
             Vector2 start = Shadow();
@@ -153,7 +143,6 @@ namespace Tests.Levels
         public void AnExternalDuctLoadsItsLevelAndOpensTheDuctsThere()
         {
             NewGame();
-            Prompt();
             Area(PlayerManager.Instance.LivingCharacters);
             LevelTests.AddSecondLevel();
             var build = Engine.SceneBuilders[LevelTests.Second];
@@ -182,7 +171,6 @@ namespace Tests.Levels
         public void AGhostsDuctTripEndsWhenTheSoulReturnsToTheBody()
         {
             GhostTests.TwoGhosts();
-            Prompt();
             Area(PlayerManager.Instance.DuatCharacters);
             GhostTests.Tap(KeyCode.LeftControl);
             var conducts = new GameObject("Conducts");
@@ -207,7 +195,6 @@ namespace Tests.Levels
         public void AGhostAtAnExternalDuctOnlySaysItCannot()
         {
             GhostTests.TwoGhosts();
-            Prompt();
             Area(PlayerManager.Instance.DuatCharacters);
             var db = ScriptableObject.CreateInstance<DialogueDatabase>();
             var c = new Conversation { id = 100 };
