@@ -36,7 +36,9 @@ namespace Tests.AudioJobs
         [Fact]
         public void EachSceneStartsItsMusicAmbienceAndSnapshots()
         {
-            BootToMainMenu();
+            Boot.Prepare();
+            Boot.Start(); // the main menu's clips are short: no wait for its input
+            Assert.True(RunUntil(() => GameManager.IsAwake && GameManager.State == GameManager.States.MainMenu));
             var audio = AudioManager.Instance;
             Assert.True(RunUntil(() => audio.MusicClip != null && audio.MusicClip.name == Boot.MainMenuScene + " music", 5f));
             Assert.Equal(Boot.MainMenuScene + " ambience", audio.AmbienceClip.name);

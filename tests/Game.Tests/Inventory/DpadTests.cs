@@ -4,6 +4,7 @@ using CrossingSouls.Player;
 using Tests.Save;
 using UnityEngine;
 using Xunit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Inventory
 {
@@ -14,7 +15,7 @@ namespace Tests.Inventory
         public void A_health_item_on_the_dpad_heals_the_hero_and_is_used_up()
         {
             SaveKit.Boot();
-            SaveKit.NewGame();
+            NewGameToPlaying();
             var soda = ScriptableObject.CreateInstance<HealthItem>();
             soda.name = "Soda";
             soda.nameCode = "_Soda";
@@ -27,22 +28,22 @@ namespace Tests.Inventory
             var slot = GUIController.InventaryController.GetSlot<ItemSlot>(0, 0);
             Assert.Equal(2, slot.Quantity);
 
-            SaveKit.Press(KeyCode.Q); // nothing selected yet
+            Press(KeyCode.Q); // nothing selected yet
             Assert.Equal(2, slot.Quantity);
-            SaveKit.Press(KeyCode.Alpha2); // d-pad up
-            SaveKit.Press(KeyCode.Q);
+            Press(KeyCode.Alpha2); // d-pad up
+            Press(KeyCode.Q);
             Assert.Equal(2f, health.CurrentHealth);
             Assert.Equal(1, slot.Quantity);
 
             health.SetCurrentHealth(health.TotalHealth);
-            SaveKit.Press(KeyCode.Q); // full health: the item is kept
+            Press(KeyCode.Q); // full health: the item is kept
             Assert.Equal(1, slot.Quantity);
 
             health.SetCurrentHealth(1f);
-            SaveKit.Press(KeyCode.Q);
+            Press(KeyCode.Q);
             Assert.Equal(0, slot.Quantity);
             Assert.Null(slot.Item);
-            SaveKit.Press(KeyCode.Q); // the emptied slot was let go
+            Press(KeyCode.Q); // the emptied slot was let go
             Assert.Equal(2f, health.CurrentHealth);
         }
     }

@@ -1,8 +1,8 @@
 using CrossingSouls.GUI;
 using CrossingSouls.HUD;
-using Tests.Save;
 using UnityEngine;
 using Xunit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Inventory
 {
@@ -34,9 +34,9 @@ namespace Tests.Inventory
             GameManager.ChangeState(GameManager.States.Playing);
             Assert.True(GameplayHudShown());
 
-            SaveKit.Press(KeyCode.Escape);
+            Press(KeyCode.Escape);
             GUIController.PauseMenu.Exit();
-            SaveKit.MainMenu();
+            MainMenu();
             Assert.Same(hud, HUDController.Instance);
             Assert.Same(gui, GUIController.Instance);
             Assert.False(GameplayHudShown());

@@ -5,6 +5,7 @@ using CrossingSouls.HUD;
 using Tests.Save;
 using UnityEngine;
 using Xunit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Inventory
 {
@@ -22,22 +23,13 @@ namespace Tests.Inventory
         }
 
         // An event on the global track of the cutscene's director group.
-        static T Event<T>(Cutscene cutscene, float firetime) where T : TimelineItem
-        {
-            var group = cutscene.GetComponentInChildren<DirectorGroup>(true);
-            if (group == null) group = SaveKit.Child(cutscene.gameObject, "Director Group").AddComponent<DirectorGroup>();
-            var track = group.GetComponentInChildren<GlobalItemTrack>(true);
-            if (track == null) track = SaveKit.Child(group.gameObject, "Track").AddComponent<GlobalItemTrack>();
-            var item = SaveKit.Child(track.gameObject, typeof(T).Name).AddComponent<T>();
-            item.Firetime = firetime;
-            return item;
-        }
+        static T Event<T>(Cutscene cutscene, float firetime) where T : TimelineItem { return Cutscenes.CutsceneBuild.Global<T>(cutscene, firetime); }
 
         [Fact]
         public void A_cutscene_gives_an_item_and_a_key_with_toasts_then_takes_the_item_back()
         {
             SaveKit.Boot();
-            SaveKit.NewGame();
+            NewGameToPlaying();
             var go = new GameObject("Cutscene");
             go.SetActive(false);
             var cutscene = go.AddComponent<Cutscene>();
@@ -75,7 +67,7 @@ namespace Tests.Inventory
         public void A_cutscene_item_with_a_popup_waits_for_the_popup_to_close()
         {
             SaveKit.Boot();
-            SaveKit.NewGame();
+            NewGameToPlaying();
             var go = new GameObject("Cutscene");
             go.SetActive(false);
             var cutscene = go.AddComponent<Cutscene>();

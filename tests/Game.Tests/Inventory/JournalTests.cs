@@ -1,12 +1,12 @@
 using CrossingSouls.GUI.Inventory;
 using CrossingSouls.HUD;
 using PixelCrushers.DialogueSystem;
-using Tests.Save;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.Inventory.WindowTests;
+using static Tests.Start.StartTests;
 
 namespace Tests.Inventory
 {
@@ -50,16 +50,16 @@ namespace Tests.Inventory
             Assert.Equal(1, toasts.childCount);
             Assert.False(((DiarySlot)inv.tabs[2].slots[1]).ActiveDiary);
 
-            SaveKit.Press(KeyCode.I);
-            SaveKit.Press(KeyCode.Q);
-            SaveKit.Press(KeyCode.Q);
+            Press(KeyCode.I);
+            Press(KeyCode.Q);
+            Press(KeyCode.Q);
             Assert.True(inv.tabs[2].AlertIconImage.enabled);
             Assert.Equal("_LT_01_TheGang", entry.TextName.text);
             Assert.Equal(new Color(1f, 0.34f, 0.82f), entry.TextName.color); // the quest is under way
             EventSystem.current.SetSelectedGameObject(entry.gameObject);
             Assert.Equal("_LT_01_TheGang", inv.inventoryDescription.title.text);
             Assert.False(inv.tabs[2].AlertIconImage.enabled);
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
         }
 
         [Fact]
@@ -83,12 +83,12 @@ namespace Tests.Inventory
             Assert.False(((ProfileSlot)inv.tabs[3].slots[1]).ActiveProfile);
             Assert.Equal(1f, ((ProfileSlot)inv.tabs[3].slots[1]).IconImage.material.GetFloat("_Opaque"));
 
-            SaveKit.Press(KeyCode.I);
-            SaveKit.Press(KeyCode.Q); // the profiles tab: its first slot shows the profile
+            Press(KeyCode.I);
+            Press(KeyCode.Q); // the profiles tab: its first slot shows the profile
             Assert.Equal("_Profile101", inv.inventoryDescription.title.text);
             EventSystem.current.SetSelectedGameObject(inv.tabs[3].slots[1].gameObject); // not met yet: the default text
             Assert.Equal("_defaultTitle", inv.inventoryDescription.title.text);
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
         }
 
         [Fact]
@@ -103,7 +103,7 @@ namespace Tests.Inventory
             var d = inv.inventoryDescription;
             d.scrollRect.content.sizeDelta = new Vector2(100, 200); // the layout of a long text
 
-            SaveKit.Press(KeyCode.I); // the first slot is selected
+            Press(KeyCode.I); // the first slot is selected
             Assert.Equal("_Bat", d.title.text);
             Assert.StartsWith("_BatDesc", d.description.text);
             Assert.False(d.normalPortrait.gameObject.activeSelf);
@@ -125,7 +125,7 @@ namespace Tests.Inventory
             Assert.StartsWith("_defaultDescription", d.description.text);
             Assert.Same(d._defaultPortrait, d.normalPortrait.Find("Portrait").GetComponent<Image>().sprite);
             Assert.Equal(Color.gray, d.arrowNav.down.color); // a short text: no scrolling
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
         }
     }
 }

@@ -3,6 +3,7 @@ using Tests.Save;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Inventory
 {
@@ -13,23 +14,23 @@ namespace Tests.Inventory
         public void Escape_pauses_with_the_chapter_shown_and_resumes_and_exit_goes_to_the_main_menu()
         {
             SaveKit.Boot();
-            SaveKit.NewGame();
+            NewGameToPlaying();
             var pause = GUIController.PauseMenu;
 
-            SaveKit.Press(KeyCode.Escape);
+            Press(KeyCode.Escape);
             Assert.True(pause.IsActive);
             Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
             Assert.Equal("_Chapter 1 - _Chapter1", pause.chapterTitle.text);
             Assert.True(Time.timeScale < 0.001f);
 
-            SaveKit.Press(KeyCode.Escape);
+            Press(KeyCode.Escape);
             Assert.False(pause.IsActive);
             Assert.Equal(GameManager.States.Playing, GameManager.State);
             Assert.Equal(1f, Time.timeScale);
 
-            SaveKit.Press(KeyCode.Escape);
+            Press(KeyCode.Escape);
             pause.Exit();
-            SaveKit.MainMenu();
+            MainMenu();
             Assert.Equal(Boot.MainMenuScene, SceneManager.GetActiveScene().name);
             Assert.False(pause.IsActive);
         }

@@ -1,10 +1,10 @@
 using CrossingSouls.GUI;
 using CrossingSouls.GUI.Inventory;
 using CrossingSouls.Player;
-using Tests.Save;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Inventory
 {
@@ -15,14 +15,14 @@ namespace Tests.Inventory
         internal static InventoryController Booted(System.Action assets = null)
         {
             GUIController.windows = new WindowsManager<IWindows>(); // a static of the game's: new in each run of it
-            Boot.Prepare();
-            if (assets != null) assets();
-            var area = ((GameObject)Engine.Assets["Characters/Player/Characters"]).transform.Find("InteractiveArea").gameObject;
-            area.tag = "Player";
-            area.GetComponent<CircleCollider2D>().isTrigger = true;
-            Boot.Start();
-            SaveKit.MainMenu();
-            SaveKit.NewGame();
+            BootToMainMenu(() =>
+            {
+                if (assets != null) assets();
+                var area = ((GameObject)Engine.Assets["Characters/Player/Characters"]).transform.Find("InteractiveArea").gameObject;
+                area.tag = "Player";
+                area.GetComponent<CircleCollider2D>().isTrigger = true;
+            });
+            NewGameToPlaying();
             return GUIController.InventaryController;
         }
 
@@ -47,7 +47,7 @@ namespace Tests.Inventory
             var inv = Booted();
             Assert.True(inv.AddItem(NewItem<Item>("Bat", ItemPosition.TabsEnum.Inventary, 1)));
 
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
             Assert.True(inv.IsActive);
             Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
             Assert.Same(inv, GUIController.windows.Peek());
@@ -57,24 +57,24 @@ namespace Tests.Inventory
             EventSystem.current.SetSelectedGameObject(inv.tabs[0].slots[1].gameObject);
             Assert.False(inv.tabs[0].AlertIconImage.enabled);
 
-            SaveKit.Press(KeyCode.E);
+            Press(KeyCode.E);
             Assert.False(inv.tabs[0].IsActive);
             Assert.True(inv.tabs[1].IsActive);
             Assert.Same(inv.tabs[1].slots[0].gameObject, Selected);
-            SaveKit.Press(KeyCode.Q);
-            SaveKit.Press(KeyCode.Q); // wraps round to the last tab
+            Press(KeyCode.Q);
+            Press(KeyCode.Q); // wraps round to the last tab
             Assert.True(inv.tabs[3].IsActive);
-            SaveKit.Press(KeyCode.E);
+            Press(KeyCode.E);
             Assert.Same(inv.tabs[0].slots[1].gameObject, Selected);
 
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
             Assert.False(inv.IsActive);
             Assert.Equal(GameManager.States.Playing, GameManager.State);
             Assert.Equal(0, GUIController.windows.Count);
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
             Assert.True(inv.tabs[0].IsActive);
             Assert.Same(inv.tabs[0].slots[1].gameObject, Selected);
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
         }
 
         [Fact]
@@ -86,21 +86,21 @@ namespace Tests.Inventory
             Assert.True(inv.AddItem(file));
             var viewer = GUIController.FullscreenImage;
             var slot = inv.tabs[1].slots[0].gameObject;
-            SaveKit.Press(KeyCode.I);
-            SaveKit.Press(KeyCode.E);
+            Press(KeyCode.I);
+            Press(KeyCode.E);
             Assert.Same(slot, Selected);
 
-            SaveKit.Press(KeyCode.Return);
+            Press(KeyCode.Return);
             Assert.True(viewer.isActive);
             Assert.Same(file.fullScreenSprite, viewer.image.sprite);
             Assert.Same(viewer, GUIController.windows.Peek());
             Assert.Equal(2, GUIController.windows.Count);
             Assert.False(inv.panel.GetComponent<CanvasGroup>().interactable);
-            SaveKit.Press(KeyCode.I); // the inventory under the viewer takes no input
+            Press(KeyCode.I); // the inventory under the viewer takes no input
             Assert.True(inv.IsActive);
             Assert.True(viewer.isActive);
 
-            SaveKit.Press(KeyCode.Escape);
+            Press(KeyCode.Escape);
             Assert.False(viewer.isActive);
             Assert.Null(viewer.image.sprite);
             Assert.True(inv.IsActive);
@@ -108,7 +108,7 @@ namespace Tests.Inventory
             Assert.Same(slot, Selected);
             Assert.Same(inv, GUIController.windows.Peek());
             Assert.True(inv.panel.GetComponent<CanvasGroup>().interactable);
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
             Assert.Equal(GameManager.States.Playing, GameManager.State);
         }
 
@@ -131,7 +131,7 @@ namespace Tests.Inventory
             Assert.True(viewer.isActive);
             Assert.Same(picture, viewer.image.sprite);
             Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
-            SaveKit.Press(KeyCode.Escape);
+            Press(KeyCode.Escape);
             Assert.False(viewer.isActive);
             Assert.Equal(GameManager.States.Playing, GameManager.State);
             Assert.Equal(0, GUIController.windows.Count);
@@ -147,8 +147,8 @@ namespace Tests.Inventory
         {
             var inv = Booted();
             var scroll = inv.tabs[1].panel.GetComponent<UnityEngine.UI.ScrollRect>();
-            SaveKit.Press(KeyCode.I);
-            SaveKit.Press(KeyCode.E);
+            Press(KeyCode.I);
+            Press(KeyCode.E);
             Assert.Equal(1f, scroll.verticalNormalizedPosition, 3); // 3 of 7 rows shown, from the top
             EventSystem.current.SetSelectedGameObject(inv.tabs[1].slots[13].gameObject); // 4th row: brought up to the bottom
             Assert.Equal(0.75f, scroll.verticalNormalizedPosition, 3);
@@ -158,7 +158,7 @@ namespace Tests.Inventory
             Assert.Equal(0f, scroll.verticalNormalizedPosition, 3);
             EventSystem.current.SetSelectedGameObject(inv.tabs[1].slots[1].gameObject);
             Assert.Equal(1f, scroll.verticalNormalizedPosition, 3);
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
         }
 
         [Fact]
@@ -166,12 +166,12 @@ namespace Tests.Inventory
         {
             var inv = Booted();
             GameManager.ChangeState(GameManager.States.InGameCutscene);
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
             Assert.False(inv.IsActive);
             GameManager.ChangeState(GameManager.States.Playing);
-            SaveKit.Press(KeyCode.I);
+            Press(KeyCode.I);
             Assert.True(inv.IsActive);
-            SaveKit.Press(KeyCode.Escape);
+            Press(KeyCode.Escape);
             Assert.False(inv.IsActive);
             Assert.False(GUIController.PauseMenu.IsActive);
             Assert.Equal(GameManager.States.Playing, GameManager.State);

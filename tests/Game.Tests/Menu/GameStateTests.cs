@@ -4,7 +4,7 @@ using CrossingSouls.GUI;
 using CrossingSouls.Player;
 using UnityEngine;
 using Xunit;
-using static Tests.Menu.MenuKit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Menu
 {

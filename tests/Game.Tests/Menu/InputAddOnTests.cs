@@ -2,7 +2,7 @@ using CrossingSouls;
 using InControl;
 using UnityEngine;
 using Xunit;
-using static Tests.Menu.MenuKit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Menu
 {

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using static Tests.Menu.MenuKit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Menu
 {
@@ -64,7 +64,7 @@ namespace Tests.Menu
 
         static MainMenuController Boot2Menu()
         {
-            return BootToMainMenu(BuildMainMenu);
+            return BootToMainMenu(() => Engine.SceneBuilders[Boot.MainMenuScene] = BuildMainMenu);
         }
 
         static string Selected() { return EventSystem.current.currentSelectedGameObject.name; }

@@ -2,7 +2,7 @@ using CrossingSouls;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
-using static Tests.Menu.MenuKit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Menu
 {

@@ -8,7 +8,7 @@ using InControl;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using Xunit;
-using static Tests.Menu.MenuKit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Menu
 {

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Save
 {
@@ -26,7 +27,7 @@ namespace Tests.Save
         public void Continue_brings_back_the_saved_scene_position_and_lua_state()
         {
             SaveKit.Boot();
-            SaveKit.NewGame();
+            NewGameToPlaying();
 
             Walk(KeyCode.D, 30);
             Vector2 saved = HeroAt();
@@ -39,10 +40,10 @@ namespace Tests.Save
             Assert.True(Vector2.Distance(saved, HeroAt()) > 1f);
 
             GameManager.SceneController.LoadLevel(Boot.MainMenuScene, false, GameManager.States.MainMenu);
-            SaveKit.MainMenu();
+            MainMenu();
             Assert.Equal("Continue", EventSystem.current.currentSelectedGameObject.name);
-            SaveKit.Press(KeyCode.Return);
-            Assert.True(SaveKit.RunUntil(() => GameManager.State == GameManager.States.Playing && SceneManager.GetActiveScene().name == Boot.FirstLevel));
+            Press(KeyCode.Return);
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.Playing && SceneManager.GetActiveScene().name == Boot.FirstLevel));
             Engine.Frames(60);
 
             Assert.True(Vector2.Distance(saved, HeroAt()) < 0.05f, "hero at " + HeroAt() + ", saved at " + saved);

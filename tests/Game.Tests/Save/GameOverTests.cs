@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Save
 {
@@ -43,10 +44,10 @@ namespace Tests.Save
                 go.GetComponent<BoxCollider2D>().isTrigger = true;
                 go.SetActive(true);
             }, CompleteGameOver);
-            SaveKit.NewGame();
+            NewGameToPlaying();
 
             Engine.SetKey(KeyCode.D, true);
-            Assert.True(SaveKit.RunUntil(() => GameManager.SerializedManager.ExistAutoSave(), 3f));
+            Assert.True(RunUntil(() => GameManager.SerializedManager.ExistAutoSave(), 3f));
             Engine.Frames(60);
             Engine.SetKey(KeyCode.D, false);
             Vector2 away = HeroAt();
@@ -54,12 +55,12 @@ namespace Tests.Save
 
             PlayerManager.Instance.ActiveCharacter.CharacterHealth.SetCurrentHealth(0f);
             var gom = GUIController.GameOverMenu;
-            Assert.True(SaveKit.RunUntil(() => gom.gameOverMenu.activeSelf && EventSystem.current.currentSelectedGameObject != null, 10f));
+            Assert.True(RunUntil(() => gom.gameOverMenu.activeSelf && EventSystem.current.currentSelectedGameObject != null, 10f));
             Assert.Equal(GameManager.States.GameOver, GameManager.State);
             Assert.True(gom.gameOverMenu.transform.GetChild(0).GetComponent<Button>().interactable);
 
-            SaveKit.Press(KeyCode.Return);
-            Assert.True(SaveKit.RunUntil(() => GameManager.State == GameManager.States.Playing, 15f));
+            Press(KeyCode.Return);
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.Playing, 15f));
             Engine.Frames(30);
             Assert.True(HeroAt().x < away.x - 0.3f, "hero at " + HeroAt() + ", left at " + away);
             Assert.Equal(3f, PlayerManager.Instance.ActiveCharacter.CharacterHealth.CurrentHealth);

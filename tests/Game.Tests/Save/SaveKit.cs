@@ -398,65 +398,32 @@ namespace Tests.Save
 
         // ------------------------------------------------------------ the booted game (the host's start)
 
-        public static bool RunUntil(Func<bool> condition, float seconds = 30f)
-        {
-            for (int i = 0; i < seconds * 60 && !condition(); i++) Engine.Frame();
-            return condition();
-        }
-
-        public static void Press(KeyCode key)
-        {
-            Engine.SetKey(key, true);
-            Engine.Frame();
-            Engine.SetKey(key, false);
-            Engine.Frame();
-        }
-
-        /// <summary>Waits for the main menu to take input.</summary>
-        public static MainMenuController MainMenu()
-        {
-            if (!RunUntil(() => GameManager.IsAwake && GameManager.State == GameManager.States.MainMenu)) throw new Exception("no main menu");
-            var menu = Object.FindObjectOfType<MainMenuController>();
-            if (!RunUntil(() => menu.allowInteraction, 5f)) throw new Exception("main menu takes no input");
-            return menu;
-        }
-
         /// <summary>
         /// The host's boot, its assets completed where the save reaches them (the level's SceneInfo, the heroes' three
         /// hearts and their tagged interactive area, the dialogue database as a Resources asset), to the main menu.
         /// </summary>
         public static void Boot(Action inLevel = null, Action prefabs = null)
         {
-            global::Boot.Prepare();
-            var level = Engine.SceneBuilders[global::Boot.FirstLevel];
-            Engine.SceneBuilders[global::Boot.FirstLevel] = () =>
+            Start.StartTests.BootToMainMenu(() =>
             {
-                level();
-                new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 1;
-                if (inLevel != null) inLevel();
-            };
-            if (prefabs != null) prefabs();
-            var characters = (GameObject)Engine.Assets["Characters/Player/Characters"];
-            foreach (var hp in characters.GetComponentsInChildren<CharacterHealth>(true))
-                Set(hp, "_totalHealth", 3f);
-            LayerMask.SetLayerName(9, "InteractiveArea");
-            var area = characters.transform.Find("InteractiveArea").gameObject;
-            area.tag = "Player";
-            area.layer = 9;
-            area.GetComponent<CircleCollider2D>().isTrigger = true;
-            global::Boot.Start();
-            MainMenu();
+                var level = Engine.SceneBuilders[global::Boot.FirstLevel];
+                Engine.SceneBuilders[global::Boot.FirstLevel] = () =>
+                {
+                    level();
+                    new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 1;
+                    if (inLevel != null) inLevel();
+                };
+                if (prefabs != null) prefabs();
+                var characters = (GameObject)Engine.Assets["Characters/Player/Characters"];
+                foreach (var hp in characters.GetComponentsInChildren<CharacterHealth>(true))
+                    Set(hp, "_totalHealth", 3f);
+                LayerMask.SetLayerName(9, "InteractiveArea");
+                var area = characters.transform.Find("InteractiveArea").gameObject;
+                area.tag = "Player";
+                area.layer = 9;
+                area.GetComponent<CircleCollider2D>().isTrigger = true;
+            });
             Engine.Assets["DialogueDatabases/Crossing Souls"] = DialogueManager.Instance.initialDatabase;
-        }
-
-        /// <summary>New Game from the main menu, through Charlie's loading line, to play in the first level.</summary>
-        public static void NewGame()
-        {
-            Press(KeyCode.Return);
-            if (!RunUntil(() => DialogueManager.IsConversationActive, 10f)) throw new Exception("no loading line");
-            Engine.Frames(120);
-            Press(KeyCode.Space);
-            if (!RunUntil(() => GameManager.State == GameManager.States.Playing)) throw new Exception("not playing");
         }
 
         public static GameObject Child(GameObject parent, string name)

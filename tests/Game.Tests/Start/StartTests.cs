@@ -18,18 +18,31 @@ namespace Tests.Start
             return condition();
         }
 
+        // Presses and releases a key over two frames.
         internal static void Press(KeyCode key)
         {
             Engine.SetKey(key, true);
             Engine.Frame();
             Engine.SetKey(key, false);
+            Engine.Frame();
         }
 
-        internal static void BootToMainMenu()
+        // Waits until the main menu takes input.
+        internal static MainMenuController MainMenu()
+        {
+            Assert.True(RunUntil(() => GameManager.IsAwake && GameManager.State == GameManager.States.MainMenu));
+            var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
+            Assert.True(RunUntil(() => menu.allowInteraction, 5f));
+            return menu;
+        }
+
+        // Boots to the main menu; `assets` first changes the host's prefabs and scenes as a test's case needs.
+        internal static MainMenuController BootToMainMenu(Action assets = null)
         {
             Boot.Prepare();
+            if (assets != null) assets();
             Boot.Start();
-            Assert.True(RunUntil(() => GameManager.IsAwake && GameManager.State == GameManager.States.MainMenu));
+            return MainMenu();
         }
 
         [Fact]
@@ -52,18 +65,20 @@ namespace Tests.Start
             Assert.Equal("New Game", EventSystem.current.currentSelectedGameObject.name);
         }
 
-        // Boots, submits New Game, reads Charlie's loading-screen line, and runs until the game plays.
-        internal static void NewGame()
+        // From the main menu: submits New Game, reads Charlie's loading-screen line, and runs until the game plays.
+        internal static void NewGameToPlaying()
         {
-            BootToMainMenu();
-            var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
-            Assert.True(RunUntil(() => menu.allowInteraction, 5f));
-
             Press(KeyCode.Return); // submits New Game; Charlie's loading line comes up
             Assert.True(RunUntil(() => PixelCrushers.DialogueSystem.DialogueManager.IsConversationActive, 10f));
             Engine.Frames(120);
             Press(KeyCode.Space); // the line is read: the level's load goes on
             Assert.True(RunUntil(() => GameManager.State == GameManager.States.Playing));
+        }
+
+        internal static void NewGame()
+        {
+            BootToMainMenu();
+            NewGameToPlaying();
         }
 
         [Fact]
