@@ -13,7 +13,7 @@ namespace Tests.Inventory
         public void The_party_bar_follows_the_active_hero_even_when_it_starts_on_a_duat_one()
         {
             var pm = SaveKit.Game(Vector2.zero);
-            var hud = SaveKit.PartyHud();
+            var hud = HUDController.PlayersHUD;
             var chris = pm.ActiveCharacter;
             var kevin = SaveKit.Character(pm.DuatCharacters, CharacterNames.Kevin, 3f);
             pm.DuatCharacters.AvailableCharacters.Add(kevin);

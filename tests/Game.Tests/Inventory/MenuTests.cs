@@ -20,7 +20,8 @@ namespace Tests.Inventory
             menu.onSelected = Clip("selected", 0.05f);
             menu.onSubmit = Clip("submit", 1f);
             GameManager.ChangeState(GameManager.States.GameOver);
-            menu.panel.SetActive(true);
+            menu.panel.SetActive(true); // as Show leaves it
+            menu.gameOverMenu.SetActive(true);
             var cont = menu.gameOverMenu.transform.GetChild(0).gameObject;
             EventSystem.current.SetSelectedGameObject(cont);
             Engine.Frames(10);

@@ -14,21 +14,6 @@ namespace Tests.Save
     {
         static Vector2 HeroAt() { return PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position; }
 
-        // The GUI prefab's game-over menu as the prefab holds it: active, its menu with Continue and Exit hooked.
-        static void CompleteGameOver()
-        {
-            var gom = ((GameObject)Engine.Assets["UI/GUI"]).GetComponentInChildren<GameOverMenu>(true);
-            var menu = SaveKit.Child(gom.panel, "Menu");
-            var cont = SaveKit.TriggerButton(menu, "Continue");
-            cont.onClick.AddPersistentListener(gom.Continue);
-            SaveKit.TriggerButton(menu, "Exit").onClick.AddPersistentListener(gom.Exit);
-            menu.SetActive(false);
-            gom.gameOverMenu = menu;
-            gom.musicAudioSource = gom.gameObject.AddComponent<AudioSource>();
-            gom.panel.SetActive(false);
-            gom.gameObject.SetActive(true);
-        }
-
         [Fact]
         public void Continue_after_death_starts_again_at_the_autosave_point()
         {
@@ -43,7 +28,7 @@ namespace Tests.Save
                 go.GetComponent<BoxCollider2D>().size = new Vector2(1f, 4f);
                 go.GetComponent<BoxCollider2D>().isTrigger = true;
                 go.SetActive(true);
-            }, CompleteGameOver);
+            });
             NewGameToPlaying();
 
             Engine.SetKey(KeyCode.D, true);
