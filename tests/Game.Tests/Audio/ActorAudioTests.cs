@@ -1,4 +1,3 @@
-using System.Reflection;
 using CrossingSouls;
 using CrossingSouls.Entity;
 using CrossingSouls.Entity.Core;
@@ -12,15 +11,6 @@ namespace Tests.AudioJobs
     public class ActorAudioTests : EngineTest
     {
         static AudioClip Clip(string name) { return AudioClip.Create(name, 4410, 1, 44100, false); }
-
-        static void Field(object o, string name, object value)
-        {
-            for (var t = o.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(o, value); return; }
-            }
-        }
 
         static AnimationEvent Event(float weight, int side = 0)
         {
@@ -49,9 +39,9 @@ namespace Tests.AudioJobs
                 leftFeet = new[] { Clip("left") }, rightFeet = new[] { Clip("right") } });
             container.generalAudio.waterSplash = Clip("splash");
             container.climbingEnd = Clip("climb end");
-            Field(audio, "characterAudioContainer", container);
-            Field(audio, "footAudioSource", foot);
-            Field(audio, "actorAudioSource", foot);
+            Inspector.Set(audio, "characterAudioContainer", container);
+            Inspector.Set(audio, "footAudioSource", foot);
+            Inspector.Set(audio, "actorAudioSource", foot);
             go.transform.position = Cell(1, 1);
             go.SetActive(true);
 

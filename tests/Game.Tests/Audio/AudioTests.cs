@@ -1,4 +1,3 @@
-using System.Reflection;
 using CrossingSouls;
 using CrossingSouls.Audio;
 using UnityEngine;
@@ -11,12 +10,11 @@ namespace Tests.AudioJobs
     /// <summary>Audio and movies on the booted game: volumes, each scene's audio, movies with subtitles.</summary>
     public class AudioTests : EngineTest
     {
-        static float Param(string mixerField, string name)
+        // A parameter of one of the audio manager's mixers (the host's), as the settings set it.
+        internal static float Param(string mixerField, string name)
         {
-            var mixer = (AudioMixer)typeof(AudioManager).GetField(mixerField, BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(AudioManager.Instance);
             float value;
-            Assert.True(mixer.GetFloat(name, out value));
+            Assert.True(((AudioMixer)Inspector.Get(AudioManager.Instance, mixerField)).GetFloat(name, out value));
             return value;
         }
 

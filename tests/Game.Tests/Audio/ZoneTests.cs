@@ -1,4 +1,3 @@
-using System.Reflection;
 using CrossingSouls;
 using CrossingSouls.Audio;
 using UnityEngine;
@@ -42,7 +41,7 @@ namespace Tests.AudioJobs
             var zone = Zone(typeof(BoxCollider2D), typeof(AudioSource));
             zone.SetActive(false);
             var area = zone.AddComponent<SfxArea>();
-            typeof(SfxArea).GetField("_uniqueID", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(area, "sfx-area-1");
+            Inspector.Set(area, "_uniqueID", "sfx-area-1");
             area.Sfx = AudioClip.Create("Thunder", 44100, 1, 44100, false);
             zone.SetActive(true);
             return zone.GetComponent<AudioSource>();

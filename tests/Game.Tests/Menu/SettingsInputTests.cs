@@ -21,16 +21,6 @@ namespace Tests.Menu
                 return (Settings)new XmlSerializer(typeof(Settings)).Deserialize(r);
         }
 
-        static float MixerValue(string mixerField, string parameter)
-        {
-            var audio = GameManager.Instance.GetComponentInChildren<AudioManager>();
-            var mixer = (UnityEngine.Audio.AudioMixer)typeof(AudioManager).GetField(mixerField,
-                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(audio);
-            float v;
-            Assert.True(mixer.GetFloat(parameter, out v));
-            return v;
-        }
-
         [Fact]
         public void SavedSettingsReachWhatTheySetAtBootAndChangesAreSaved()
         {
@@ -45,9 +35,9 @@ namespace Tests.Menu
             Assert.Equal(30f, bcg.Brightness);
             Assert.Equal(-20f, bcg.Contrast);
             Assert.False(Screen.fullScreen);
-            Assert.Equal(-20f, MixerValue("_masterBackground", "BackgroundVolume"), 3);
-            Assert.Equal(0f, MixerValue("_masterSFX", "SFXVolume"), 3);
-            Assert.Equal(-80f, MixerValue("_moviesMixer", "MoviesVolume"), 3);
+            Assert.Equal(-20f, AudioJobs.AudioTests.Param("_masterBackground", "BackgroundVolume"), 3);
+            Assert.Equal(0f, AudioJobs.AudioTests.Param("_masterSFX", "SFXVolume"), 3);
+            Assert.Equal(-80f, AudioJobs.AudioTests.Param("_moviesMixer", "MoviesVolume"), 3);
             Engine.SetKey(KeyCode.Z, true); // AZERTY: Z is up
             Engine.Frame();
             Assert.True(GameManager.InputDeviceController.MenuInputProfile.Up.IsPressed);
@@ -65,7 +55,7 @@ namespace Tests.Menu
             settings.ScreenMode = Settings.ScreenModeEnum.Fullscreen;
             Assert.Equal("fr", heard);
             Assert.Equal("fr", Localization.Language);
-            Assert.Equal(0f, MixerValue("_masterBackground", "BackgroundVolume"), 3);
+            Assert.Equal(0f, AudioJobs.AudioTests.Param("_masterBackground", "BackgroundVolume"), 3);
             Assert.Equal(5f, bcg.Brightness);
             Assert.True(Screen.fullScreen);
             var file = ReadConfig();

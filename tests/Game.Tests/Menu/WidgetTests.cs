@@ -242,8 +242,7 @@ namespace Tests.Menu
                 var go = new GameObject("Videos");
                 go.SetActive(false);
                 var videos = go.AddComponent<LoadVideos>();
-                typeof(LoadVideos).GetField("movies", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .SetValue(videos, new[] { new CrossPlatformMovie { movieTexture = new MovieTexture("Intro", 2f, AudioClip.Create("Intro", 441, 1, 44100, false)) } });
+                Inspector.Set(videos, "movies", new[] { new CrossPlatformMovie { movieTexture = new MovieTexture("Intro", 2f, AudioClip.Create("Intro", 441, 1, 44100, false)) } });
                 go.SetActive(true);
             };
             SceneManager.LoadScene("Intro");
