@@ -10,6 +10,7 @@ using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
+using static Parts;
 
 namespace Tests.Arcade
 {
@@ -22,13 +23,6 @@ namespace Tests.Arcade
         public static void Set(object target, string name, object value) { Inspector.Set(target, name, value); }
 
         public static T Get<T>(object target, string name) { return (T)Inspector.Get(target, name); }
-
-        public static GameObject Child(Transform parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
 
         /// <summary>
         /// The managers' prefab (input, realm, scene controller with its loader and movie screen, dialogue), booted,

@@ -8,6 +8,7 @@ using CrossingSouls.Player;
 using UnityEngine;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
+using static Parts;
 
 namespace Tests.Arcade
 {

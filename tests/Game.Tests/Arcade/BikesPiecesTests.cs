@@ -4,6 +4,7 @@ using CrossingSouls.Arcade.Bikes;
 using UnityEngine;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
+using static Parts;
 
 namespace Tests.Arcade
 {

@@ -7,6 +7,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
+using static Parts;
 
 namespace Tests.Arcade
 {

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
 using Buttons = CrossingSouls.Arcade.Races.ArcadeRacesStage.ArcadeRacesSubStage.Buttons;
+using static Parts;
 
 namespace Tests.Arcade
 {

@@ -6,6 +6,7 @@ using CrossingSouls.Arcade.Planes;
 using UnityEngine;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
+using static Parts;
 
 namespace Tests.Arcade
 {

@@ -3,6 +3,7 @@ using CrossingSouls;
 using UnityEngine;
 using Xunit;
 using static Tests.Cutscenes.CutsceneBuild;
+using static Parts;
 
 namespace Tests.Cutscenes
 {

@@ -2,6 +2,7 @@ using CinemaDirector;
 using UnityEngine;
 using Xunit;
 using static Tests.Cutscenes.CutsceneBuild;
+using static Parts;
 
 namespace Tests.Cutscenes
 {

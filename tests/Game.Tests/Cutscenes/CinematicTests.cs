@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
 using static Tests.Cutscenes.CutsceneBuild;
+using static Parts;
 
 namespace Tests.Cutscenes
 {

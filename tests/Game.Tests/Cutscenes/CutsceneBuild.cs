@@ -8,6 +8,7 @@ using CrossingSouls.Entity;
 using CrossingSouls.Player;
 using UnityEngine;
 using UnityEngine.Audio;
+using static Parts;
 
 namespace Tests.Cutscenes
 {
@@ -109,13 +110,6 @@ namespace Tests.Cutscenes
             var gm = GameManager.Instance;
             gm.Init(false, GameManager.States.Initializing);
             return gm;
-        }
-
-        public static GameObject Child(Transform parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go;
         }
 
         // A cutscene object (inactive until the caller activates it, as its scene would load it).

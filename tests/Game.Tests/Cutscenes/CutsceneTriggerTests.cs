@@ -4,6 +4,7 @@ using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using Xunit;
 using static Tests.Cutscenes.CutsceneBuild;
+using static Parts;
 
 namespace Tests.Cutscenes
 {

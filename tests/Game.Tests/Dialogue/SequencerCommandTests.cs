@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Tests.Dialogue.DialogueKit;
+using static Parts;
 
 namespace Tests.Dialogue
 {
@@ -161,8 +162,8 @@ namespace Tests.Dialogue
             var npc = Cutscenes.CutsceneBuild.Npc("Kevin", 0f, 0f);
             var actor = new GameObject("Matt");
             actor.SetActive(false);
-            Cutscenes.CutsceneBuild.Child(actor.transform, "Sprite").AddComponent<SpriteRenderer>();
-            Cutscenes.CutsceneBuild.Child(actor.transform, "Shadow").AddComponent<SpriteRenderer>();
+            Child(actor.transform, "Sprite").AddComponent<SpriteRenderer>();
+            Child(actor.transform, "Shadow").AddComponent<SpriteRenderer>();
             var matt = actor.AddComponent<ActorController>();
             actor.AddComponent<CrossingSouls.ObjectWorldPosition>();
             actor.AddComponent<ActorAnimation>();

@@ -7,6 +7,7 @@ using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using Xunit;
 using static Tests.Dialogue.DialogueKit;
+using static Parts;
 
 namespace Tests.Dialogue
 {
@@ -19,13 +20,6 @@ namespace Tests.Dialogue
                 typeof(StateBehaviour).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic)
                     .MakeGenericMethod(state.GetType()).Invoke(behaviour, null);
             Set(behaviour.GetComponent<StateEngine>(), "_current", state);
-        }
-
-        static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
         }
 
         /// <summary>

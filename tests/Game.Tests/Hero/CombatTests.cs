@@ -5,6 +5,7 @@ using CrossingSouls.Player;
 using UnityEngine;
 using Xunit;
 using static Tests.Hero.HeroWorld;
+using static Parts;
 
 namespace Tests.Hero
 {

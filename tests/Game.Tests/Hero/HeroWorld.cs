@@ -9,6 +9,7 @@ using InControl;
 using MonsterLove.StateMachine;
 using tk2dRuntime.TileMap;
 using UnityEngine;
+using static Parts;
 
 namespace Tests.Hero
 {
@@ -199,12 +200,5 @@ namespace Tests.Hero
         }
 
         public static CharacterManager Hero(Vector2 at) { return Hero<CSCharacterController, CharacterCombat>(at); }
-
-        public static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
     }
 }

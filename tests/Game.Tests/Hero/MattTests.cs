@@ -6,6 +6,7 @@ using CrossingSouls.Player;
 using UnityEngine;
 using Xunit;
 using static Tests.Hero.HeroWorld;
+using static Parts;
 
 namespace Tests.Hero
 {

@@ -4,6 +4,7 @@ using CrossingSouls.TileDev;
 using UnityEngine;
 using Xunit;
 using static Tests.Hero.HeroWorld;
+using static Parts;
 
 namespace Tests.Hero
 {

@@ -6,6 +6,7 @@ using tk2dRuntime.TileMap;
 using UnityEngine;
 using Xunit;
 using static Tests.Hero.HeroWorld;
+using static Parts;
 
 namespace Tests.Hero
 {

@@ -2,6 +2,7 @@ using CrossingSouls;
 using UnityEngine;
 using Xunit;
 using static Tests.Hero.HeroWorld;
+using static Parts;
 
 namespace Tests.Hero
 {

@@ -3,6 +3,7 @@ using CrossingSouls.Player;
 using Tests.Hero;
 using UnityEngine;
 using Xunit;
+using static Parts;
 
 namespace Tests.Inventory
 {
@@ -25,7 +26,7 @@ namespace Tests.Inventory
             var slingshot = go.AddComponent<Slingshot>();
             slingshot.pointerSpeed = 1f;
             slingshot.takeoffPosition = HeroWorld.Cell(3, 3);
-            slingshot.landingPosition = HeroWorld.Child(go, "LandingPosition").transform;
+            slingshot.landingPosition = Child(go, "LandingPosition").transform;
             slingshot.landingPosition.position = HeroWorld.Cell(8, 3);
 
             controller.HookToSlingshot(slingshot);

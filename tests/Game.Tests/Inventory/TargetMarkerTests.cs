@@ -3,6 +3,7 @@ using CrossingSouls.Player;
 using Tests.Hero;
 using UnityEngine;
 using Xunit;
+using static Parts;
 
 namespace Tests.Inventory
 {
@@ -16,8 +17,8 @@ namespace Tests.Inventory
             var go = new GameObject(name);
             go.SetActive(false);
             go.layer = Layer;
-            HeroWorld.Child(go, "Shadow").AddComponent<SpriteRenderer>();
-            var sprite = HeroWorld.Child(go, "Sprite");
+            Child(go, "Shadow").AddComponent<SpriteRenderer>();
+            var sprite = Child(go, "Sprite");
             sprite.transform.localPosition = new Vector3(0, 0.4f, 0);
             sprite.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 32, 32), new Vector2(0.5f, 0f), 100f);
             go.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
@@ -40,7 +41,7 @@ namespace Tests.Inventory
             HeroWorld.Map();
             var hero = HeroWorld.Hero(HeroWorld.Cell(3, 3));
             var at = hero.Parent.PlayerWorldPosition.CurrentPosition;
-            var radarGo = HeroWorld.Child(hero.Parent.gameObject, "TargetRadar");
+            var radarGo = Child(hero.Parent.gameObject, "TargetRadar");
             radarGo.SetActive(false);
             radarGo.AddComponent<AudioSource>();
             var reach = radarGo.AddComponent<CircleCollider2D>();
@@ -48,7 +49,7 @@ namespace Tests.Inventory
             reach.radius = 3f;
             var radar = radarGo.AddComponent<TargetRadar>();
             radar.targetableLayers = 1 << Layer;
-            Inspector.Set(radar, "radarHud", HeroWorld.Child(radarGo, "RadarHud"));
+            Inspector.Set(radar, "radarHud", Child(radarGo, "RadarHud"));
             var marker = Engine.Prefab("TargetHud", typeof(Animator), typeof(TargetHud));
             var states = new RuntimeAnimatorController();
             foreach (var s in new[] { "Init", "Available", "Current" }) states.AddState(s, new AnimationClip { name = s, length = 0.3f });

@@ -7,20 +7,13 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.Start.StartTests;
+using static Parts;
 
 namespace Tests.Menu
 {
     /// <summary>The main menu: its panel stack and sounds, New Game, Continue and the buttons the saves enable.</summary>
     public class MainMenuTests : EngineTest
     {
-        static GameObject Child(GameObject parent, string name, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            foreach (var t in components) go.AddComponent(t);
-            return go;
-        }
-
         static AudioClip Clip(string name) { return AudioClip.Create(name, 441, 1, 44100, false); }
 
         static Button MenuButton(GameObject panel, string name, UnityEngine.Events.UnityAction onClick)

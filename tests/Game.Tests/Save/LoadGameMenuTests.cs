@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Parts;
 
 namespace Tests.Save
 {
@@ -28,38 +29,38 @@ namespace Tests.Save
             root.SetActive(false);
             root.AddComponent<AudioSource>();
             m.controller = root.AddComponent<MainMenuController>();
-            var panels = SaveKit.Child(root, "Panels");
-            var first = SaveKit.Child(panels, "Menu");
-            Trigger(SaveKit.Child(first, "Continue").AddComponent<Button>());
-            Trigger(SaveKit.Child(first, "Load Game").AddComponent<Button>());
-            m.loadPanel = SaveKit.Child(panels, "Load Game Panel");
+            var panels = Child(root, "Panels");
+            var first = Child(panels, "Menu");
+            Trigger(Child(first, "Continue").AddComponent<Button>());
+            Trigger(Child(first, "Load Game").AddComponent<Button>());
+            m.loadPanel = Child(panels, "Load Game Panel");
             m.loadPanel.SetActive(false);
             for (int i = 0; i < 3; i++)
             {
-                var go = SaveKit.Child(m.loadPanel, "Slot " + i);
+                var go = Child(m.loadPanel, "Slot " + i);
                 go.SetActive(false);
                 var entry = go.AddComponent<SlotMenu>();
                 entry.slotIndex = i;
-                entry.chapterTitle = SaveKit.Child(go, "Title").AddComponent<Text>();
-                entry.date = SaveKit.Child(go, "Date").AddComponent<Text>();
-                entry.screenshot = SaveKit.Child(go, "Screenshot").AddComponent<Image>();
+                entry.chapterTitle = Child(go, "Title").AddComponent<Text>();
+                entry.date = Child(go, "Date").AddComponent<Text>();
+                entry.screenshot = Child(go, "Screenshot").AddComponent<Image>();
                 go.AddComponent<EventTrigger>();
                 m.slots[i] = entry;
             }
-            var modalGo = SaveKit.Child(root, "Modal");
+            var modalGo = Child(root, "Modal");
             modalGo.SetActive(false);
             m.modal = modalGo.AddComponent<ModalWindowMenu>();
-            m.modal.panel = SaveKit.Child(modalGo, "Panel");
+            m.modal.panel = Child(modalGo, "Panel");
             m.modal.panel.SetActive(false);
-            m.modal.text = SaveKit.Child(m.modal.panel, "Text").AddComponent<Text>();
-            m.modal.accept = Trigger(SaveKit.Child(m.modal.panel, "Accept").AddComponent<Button>());
-            m.modal.cancel = Trigger(SaveKit.Child(m.modal.panel, "Cancel").AddComponent<Button>());
+            m.modal.text = Child(m.modal.panel, "Text").AddComponent<Text>();
+            m.modal.accept = Trigger(Child(m.modal.panel, "Accept").AddComponent<Button>());
+            m.modal.cancel = Trigger(Child(m.modal.panel, "Cancel").AddComponent<Button>());
             foreach (var entry in m.slots) { entry.modalWindow = m.modal; entry.gameObject.SetActive(true); }
             m.controller.panels = panels;
             m.controller.firstPanel = first;
-            m.controller.backgroundPanel = SaveKit.Child(root, "Background");
-            m.controller.legend = SaveKit.Child(root, "Legend");
-            m.controller.version = SaveKit.Child(root, "Version").AddComponent<Text>();
+            m.controller.backgroundPanel = Child(root, "Background");
+            m.controller.legend = Child(root, "Legend");
+            m.controller.version = Child(root, "Version").AddComponent<Text>();
             root.SetActive(true);
             modalGo.SetActive(true);
             Engine.Frame();

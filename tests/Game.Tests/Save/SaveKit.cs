@@ -13,6 +13,7 @@ using CrossingSouls.HUD.Notifications;
 using CrossingSouls;
 using CrossingSouls.Player;
 using Object = UnityEngine.Object;
+using static Parts;
 
 namespace Tests.Save
 {
@@ -214,13 +215,6 @@ namespace Tests.Save
                 area.GetComponent<CircleCollider2D>().isTrigger = true;
             });
             Engine.Assets["DialogueDatabases/Crossing Souls"] = DialogueManager.Instance.initialDatabase;
-        }
-
-        public static GameObject Child(GameObject parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
         }
     }
 }
