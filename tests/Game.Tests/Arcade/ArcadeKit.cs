@@ -123,15 +123,6 @@ namespace Tests.Arcade
         public static Text CountDown(ArcadeManager m) { return Get<Text>(m, "countDown"); }
         public static Text GameOver(ArcadeManager m) { return Get<Text>(m, "gameOver"); }
 
-        /// <summary>A key pressed for one frame, then released for one.</summary>
-        public static void Press(KeyCode key)
-        {
-            Engine.SetKey(key, true);
-            Engine.Frame();
-            Engine.SetKey(key, false);
-            Engine.Frame();
-        }
-
         public static void Seconds(float seconds)
         {
             Engine.Frames(Mathf.CeilToInt(seconds * 60f) + 1);

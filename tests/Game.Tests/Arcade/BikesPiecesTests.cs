@@ -5,6 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
 using static Parts;
+using static Tests.Start.StartTests;
 
 namespace Tests.Arcade
 {

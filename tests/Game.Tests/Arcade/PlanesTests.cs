@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
 using static Parts;
+using static Tests.Start.StartTests;
 
 namespace Tests.Arcade
 {

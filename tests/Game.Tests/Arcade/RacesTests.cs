@@ -8,6 +8,7 @@ using Xunit;
 using static Tests.Arcade.ArcadeKit;
 using Buttons = CrossingSouls.Arcade.Races.ArcadeRacesStage.ArcadeRacesSubStage.Buttons;
 using static Parts;
+using static Tests.Start.StartTests;
 
 namespace Tests.Arcade
 {

@@ -6,6 +6,7 @@ using Steamworks;
 using UnityEngine;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Arcade
 {

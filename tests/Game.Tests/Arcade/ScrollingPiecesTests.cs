@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Arcade
 {

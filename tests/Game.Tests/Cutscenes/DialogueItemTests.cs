@@ -9,14 +9,6 @@ namespace Tests.Cutscenes
 {
     public class DialogueItemTests : EngineTest
     {
-        static void PressContinue()
-        {
-            Engine.SetKey(KeyCode.Space, true);
-            Engine.Frames(1);
-            Engine.SetKey(KeyCode.Space, false);
-            Engine.Frames(1);
-        }
-
         [Fact]
         public void StartConversationPausesTheCutsceneUntilCharliesLineIsClosed()
         {
@@ -35,7 +27,7 @@ namespace Tests.Cutscenes
             float pausedAt = cutscene.RunningTime;
             Assert.InRange(pausedAt, 0.1f, 0.15f);
 
-            for (int i = 0; i < 5 && DialogueManager.IsConversationActive; i++) PressContinue();
+            for (int i = 0; i < 5 && DialogueManager.IsConversationActive; i++) Dialogue.DialogueKit.PressContinue();
             Assert.False(DialogueManager.IsConversationActive);
             Assert.Equal(Cutscene.CutsceneState.Playing, cutscene.State);
             Engine.Frames(60);

@@ -165,12 +165,6 @@ namespace Tests.Dialogue
         }
 
         /// <summary>Presses and releases the dialogue's Continue key (Space) over two frames.</summary>
-        public static void PressContinue()
-        {
-            Engine.SetKey(KeyCode.Space, true);
-            Engine.Frame();
-            Engine.SetKey(KeyCode.Space, false);
-            Engine.Frame();
-        }
+        public static void PressContinue() { Start.StartTests.Press(KeyCode.Space); }
     }
 }

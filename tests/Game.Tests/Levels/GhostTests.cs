@@ -35,12 +35,8 @@ namespace Tests.Levels
             return cam;
         }
 
-        // A press, then a frame with the key up, so that the next press is a new one.
-        internal static void Tap(KeyCode key)
-        {
-            Press(key);
-            Engine.Frame();
-        }
+        // World's booted tests press keys through it.
+        internal static void Tap(KeyCode key) { Press(key); }
 
         [Fact]
         public void ControlCyclesTheGhostsWhileTheBodyStaysFrozenAndTheFollowerTracksThem()
@@ -51,7 +47,7 @@ namespace Tests.Levels
             Engine.Frame();
             Assert.Equal(body.Parent.transform.position, follower.transform.position);
 
-            Tap(KeyCode.LeftControl);
+            Press(KeyCode.LeftControl);
             var first = PlayerManager.Instance.ActiveCharacter;
             Assert.Equal(CharacterNames.Chris, first.CharacterName);
             Assert.Equal(Realms.Duat, first.Parent.Realm);
@@ -66,16 +62,16 @@ namespace Tests.Levels
             Assert.Equal(first.Parent.transform.position, follower.transform.position);
             Assert.NotEqual(body.Parent.transform.position, follower.transform.position);
 
-            Tap(KeyCode.LeftControl);                                       // next ghost
+            Press(KeyCode.LeftControl);                                       // next ghost
             var kevin = PlayerManager.Instance.ActiveCharacter;
             Assert.Equal(CharacterNames.Kevin, kevin.CharacterName);
             Assert.True(kevin.gameObject.activeInHierarchy);
             Assert.False(first.gameObject.activeInHierarchy);
-            Tap(KeyCode.LeftControl);                                       // and round again
+            Press(KeyCode.LeftControl);                                       // and round again
             Assert.Same(first, PlayerManager.Instance.ActiveCharacter);
 
             PlayerManager.Instance.CanSwitchDuats = false;                    // blocked: the camera's clip says so
-            Tap(KeyCode.LeftControl);
+            Press(KeyCode.LeftControl);
             Assert.Same(first, PlayerManager.Instance.ActiveCharacter);
             Assert.Same(cam.onDuatBloqued, cam.GetComponent<AudioSource>().clip);
 

@@ -66,17 +66,17 @@ namespace Tests.Levels
             a.gameObject.SetActive(true);
             b.gameObject.SetActive(true);
 
-            GhostTests.Tap(KeyCode.LeftControl);                               // Chris's ghost: the painting is not his
+            Press(KeyCode.LeftControl);                               // Chris's ghost: the painting is not his
             a.transform.position = PlayerManager.Instance.DuatCharacters.InteractiveArea.transform.position;
             Engine.Frames(3);
             Assert.False(a.canInteract);
-            GhostTests.Tap(KeyCode.LeftControl);                               // Kevin's ghost, in the same place
+            Press(KeyCode.LeftControl);                               // Kevin's ghost, in the same place
             var kevin = PlayerManager.Instance.ActiveCharacter;
             Assert.Equal(CharacterNames.Kevin, kevin.CharacterName);
             Engine.Frames(3);
             Assert.True(a.canInteract);
 
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.True(kevin.CharacterController.MovementForbidden);
             Assert.False(PlayerManager.Instance.CanSwitchDuats);
             Assert.True(RunUntil(() => ProCamera2D.Instance.HorizontalFollowSmoothness == 0.1f, 2f));
@@ -120,7 +120,7 @@ namespace Tests.Levels
             down.gameObject.SetActive(true);
             Engine.Frames(3);
 
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.True(RunUntil(() => conducts.activeSelf, 2f));
             var overlay = GameObject.Find("AirDuctCamera").GetComponent<Camera>();
             Assert.Equal(2097410, overlay.cullingMask);
@@ -130,7 +130,7 @@ namespace Tests.Levels
             Assert.True(RunUntil(() => !GameManager.SceneController.isFading, 2f));
 
             Assert.True(RunUntil(() => down.canInteract, 1f));
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.True(RunUntil(() => !conducts.activeSelf, 2f));
             Engine.Frame();
             Assert.Null(GameObject.Find("AirDuctCamera"));
@@ -160,7 +160,7 @@ namespace Tests.Levels
             duct.gameObject.SetActive(true);
             Engine.Frames(3);
 
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == LevelTests.Second && GameManager.State == GameManager.States.Playing));
             Assert.True(GameObject.Find("Level").transform.Find("Air Ducts").gameObject.activeSelf);
             Assert.NotNull(GameObject.Find("AirDuctCamera"));
@@ -172,18 +172,18 @@ namespace Tests.Levels
         {
             GhostTests.TwoGhosts();
             Area(PlayerManager.Instance.DuatCharacters);
-            GhostTests.Tap(KeyCode.LeftControl);
+            Press(KeyCode.LeftControl);
             var conducts = new GameObject("Conducts");
             conducts.SetActive(false);
             var duct = Duct("Up", PlayerManager.Instance.DuatCharacters.InteractiveArea.transform.position, ActionText.Up, new Vector2(12f, 4f), conducts);
             duct.gameObject.SetActive(true);
             Engine.Frames(3);
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.True(RunUntil(() => conducts.activeSelf, 2f));
             Assert.False(PlayerManager.Instance.CanSwitchLivings);
 
             Engine.Frames(60);
-            GhostTests.Tap(KeyCode.Tab);
+            Press(KeyCode.Tab);
             Assert.Equal(Realms.Living, GameManager.RealmManager.ActiveRealm);
             Assert.False(conducts.activeSelf);
             Assert.True(PlayerManager.Instance.CanSwitchLivings);
@@ -206,13 +206,13 @@ namespace Tests.Levels
             DialogueManager.AddDatabase(db);
             var selector = DialogueManager.Instance.GetComponent<DialogueSelector>();
             selector.bubble = selector.charlie;
-            GhostTests.Tap(KeyCode.LeftControl);
+            Press(KeyCode.LeftControl);
             var duct = Duct("Down", PlayerManager.Instance.DuatCharacters.InteractiveArea.transform.position, ActionText.Down, Vector2.zero, null);
             duct.useExternalScene = true;
             duct.teleportInfo = new TeleportInfo { sceneName = LevelTests.Second, teleportDestination = "fromFirst" };
             duct.gameObject.SetActive(true);
             Engine.Frames(3);
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.Equal("Misc/CharacterDuatCantDoIt", DialogueManager.LastConversationStarted);
             Engine.Frames(30);
             Assert.Equal(Boot.FirstLevel, SceneManager.GetActiveScene().name);
