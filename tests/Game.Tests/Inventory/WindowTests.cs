@@ -11,17 +11,11 @@ namespace Tests.Inventory
     /// <summary>The inventory window and the windows opened over it, in the booted game.</summary>
     public class WindowTests : EngineTest
     {
-        /// <summary>The host's game booted to play in its first level (the hero's interactive area tagged Player).</summary>
+        /// <summary>The host's game booted to play in its first level.</summary>
         internal static InventoryController Booted(System.Action assets = null)
         {
             GUIController.windows = new WindowsManager<IWindows>(); // a static of the game's: new in each run of it
-            BootToMainMenu(() =>
-            {
-                if (assets != null) assets();
-                var area = ((GameObject)Engine.Assets["Characters/Player/Characters"]).transform.Find("InteractiveArea").gameObject;
-                area.tag = "Player";
-                area.GetComponent<CircleCollider2D>().isTrigger = true;
-            });
+            BootToMainMenu(assets);
             NewGameToPlaying();
             return GUIController.InventaryController;
         }

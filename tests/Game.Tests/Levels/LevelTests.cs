@@ -59,14 +59,8 @@ namespace Tests.Levels
             };
         }
 
-        // The hero's interactive area as the player prefab tags it.
-        internal static Vector3 HeroAt()
-        {
-            var parent = PlayerManager.Instance.ActiveCharacter.Parent;
-            parent.InteractiveArea.gameObject.tag = "Player";
-            parent.InteractiveArea.gameObject.layer = LayerMask.NameToLayer("InteractiveArea");
-            return parent.InteractiveArea.transform.position;
-        }
+        // Where the hero's interactive area is.
+        internal static Vector3 HeroAt() { return PlayerManager.Instance.ActiveCharacter.Parent.InteractiveArea.transform.position; }
 
         internal static T Trigger<T>(Vector3 at) where T : BaseOnState
         {

@@ -48,17 +48,10 @@ namespace Tests.Levels
             return PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position;
         }
 
-        static void Area(RealmPlayer realm)
-        {
-            realm.InteractiveArea.tag = "Player";
-            realm.InteractiveArea.gameObject.layer = LayerMask.NameToLayer("InteractiveArea");
-        }
-
         [Fact]
         public void KevinsGhostGoesThroughAPaintingToItsPair()
         {
             GhostTests.TwoGhosts();
-            Area(PlayerManager.Instance.DuatCharacters);
             var a = Interactive<PaintingTeleport>("Painting A", new Vector2(-5f, 0f), "EnterPoint", "ExitPoint");
             var b = Interactive<PaintingTeleport>("Painting B", new Vector2(12f, 4f), "EnterPoint", "ExitPoint");
             Inspector.Set(a, "exitPainting", b);
@@ -109,7 +102,6 @@ namespace Tests.Levels
         public void AirDuctsTakeTheHeroInsideWithTheOverlayAndOutAgain()
         {
             NewGame();
-            Area(PlayerManager.Instance.LivingCharacters);
             Engine.Frames(60);
             Vector2 start = Shadow();
             var conducts = new GameObject("Conducts");
@@ -143,7 +135,6 @@ namespace Tests.Levels
         public void AnExternalDuctLoadsItsLevelAndOpensTheDuctsThere()
         {
             NewGame();
-            Area(PlayerManager.Instance.LivingCharacters);
             LevelTests.AddSecondLevel();
             var build = Engine.SceneBuilders[LevelTests.Second];
             Engine.SceneBuilders[LevelTests.Second] = () =>
@@ -171,7 +162,6 @@ namespace Tests.Levels
         public void AGhostsDuctTripEndsWhenTheSoulReturnsToTheBody()
         {
             GhostTests.TwoGhosts();
-            Area(PlayerManager.Instance.DuatCharacters);
             Press(KeyCode.LeftControl);
             var conducts = new GameObject("Conducts");
             conducts.SetActive(false);
@@ -195,7 +185,6 @@ namespace Tests.Levels
         public void AGhostAtAnExternalDuctOnlySaysItCannot()
         {
             GhostTests.TwoGhosts();
-            Area(PlayerManager.Instance.DuatCharacters);
             var db = ScriptableObject.CreateInstance<DialogueDatabase>();
             var c = new Conversation { id = 100 };
             c.Name = c.Title = "Misc/CharacterDuatCantDoIt";

@@ -192,7 +192,7 @@ namespace Tests.Save
 
         /// <summary>
         /// The host's boot, its assets completed where the save reaches them (the level's SceneInfo, the heroes' three
-        /// hearts and their tagged interactive area, the dialogue database as a Resources asset), to the main menu.
+        /// hearts, the dialogue database as a Resources asset), to the main menu.
         /// </summary>
         public static void Boot(Action inLevel = null)
         {
@@ -208,11 +208,6 @@ namespace Tests.Save
                 var characters = (GameObject)Engine.Assets["Characters/Player/Characters"];
                 foreach (var hp in characters.GetComponentsInChildren<CharacterHealth>(true))
                     Set(hp, "_totalHealth", 3f);
-                LayerMask.SetLayerName(9, "InteractiveArea");
-                var area = characters.transform.Find("InteractiveArea").gameObject;
-                area.tag = "Player";
-                area.layer = 9;
-                area.GetComponent<CircleCollider2D>().isTrigger = true;
             });
             Engine.Assets["DialogueDatabases/Crossing Souls"] = DialogueManager.Instance.initialDatabase;
         }
