@@ -1,11 +1,7 @@
 using System;
-using System.Reflection;
-using CrossingSouls.Quest;
-using InControl;
 using MonsterLove.StateMachine;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using HyperText = Candlelight.UI.HyperText;
 
@@ -20,30 +16,15 @@ namespace Tests.Dialogue
         public static void Set(object target, string name, object value) { Inspector.Set(target, name, value); }
 
         /// <summary>
-        /// The managers' object tree as the GameManager prefab holds it, initialised (Init with Initializing), then
+        /// The managers' object tree (SaveKit's) with the dialogue selector, initialised (Init with Initializing), then
         /// put in the given state the way the game enters it, or, for a state whose Enter needs a running game,
         /// as it stands once entered.
         /// </summary>
         public static DialogueSystemController Game(GameManager.States state)
         {
-            var root = new GameObject("GameManager");
-            root.SetActive(false);
-            root.AddComponent<GameManager>();
-            var input = new GameObject("InControl");
-            input.transform.SetParent(root.transform);
-            input.AddComponent<InControlManager>();
-            input.AddComponent<EventSystem>();
-            input.AddComponent<InControlInputModule>();
-            new GameObject("Camera Effects").AddComponent<Colorful.BrightnessContrastGamma>().transform.SetParent(root.transform);
-            var dm = new GameObject("Dialogue Manager");
-            dm.transform.SetParent(root.transform);
-            var controller = dm.AddComponent<DialogueSystemController>();
-            dm.AddComponent<QuestTrackerController>();
-            dm.AddComponent<LuaRegisterFunctionsManager>();
-            dm.AddComponent<DialogueSelector>();
-            root.SetActive(true);
-
-            GameManager.Instance.Init(false, GameManager.States.Initializing);
+            Save.SaveKit.Managers();
+            var controller = DialogueManager.Instance;
+            controller.gameObject.AddComponent<DialogueSelector>();
             if (state == GameManager.States.InGameCutscene || state == GameManager.States.MainMenu)
                 GameManager.ChangeState(state);
             else
