@@ -8,7 +8,6 @@ using InControl;
 using MonsterLove.StateMachine;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
 using static Parts;
 
@@ -76,17 +75,10 @@ namespace Tests.Arcade
             Set(audio, "sceneAudiosData", ScriptableObject.CreateInstance<SceneAudiosData>());
             Set(audio, "_musicAudioSource", Child(go.transform, "Music").AddComponent<AudioSource>());
             Set(audio, "_ambientAudioSource", Child(go.transform, "Ambience").AddComponent<AudioSource>());
-            Set(audio, "_musicAmbienceMixer", Mixer("MusicAmbience", "Default", AudioManager.MUSICAMBIENCE_MUTE_ALL));
-            Set(audio, "_sfxMixer", Mixer("SFX", "Default", "Mute"));
-            Set(audio, "_moviesMixer", Mixer("Movies", "Default", "Mute"));
+            Set(audio, "_musicAmbienceMixer", Cutscenes.CutsceneBuild.Mixer("MusicAmbience", "Default", AudioManager.MUSICAMBIENCE_MUTE_ALL));
+            Set(audio, "_sfxMixer", Cutscenes.CutsceneBuild.Mixer("SFX", "Default", "Mute"));
+            Set(audio, "_moviesMixer", Cutscenes.CutsceneBuild.Mixer("Movies", "Default", "Mute"));
             go.SetActive(true);
-        }
-
-        static AudioMixer Mixer(string name, params string[] snapshots)
-        {
-            var mixer = new AudioMixer(name);
-            foreach (var s in snapshots) mixer.AddSnapshot(s);
-            return mixer;
         }
 
         public static readonly Dictionary<string, string> Words = new Dictionary<string, string>
