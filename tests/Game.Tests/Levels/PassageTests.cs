@@ -43,11 +43,6 @@ namespace Tests.Levels
             return go.GetComponent<T>();
         }
 
-        static Vector2 Shadow()
-        {
-            return PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position;
-        }
-
         [Fact]
         public void KevinsGhostGoesThroughAPaintingToItsPair()
         {
@@ -75,7 +70,7 @@ namespace Tests.Levels
             Assert.True(RunUntil(() => ProCamera2D.Instance.HorizontalFollowSmoothness == 0.1f, 2f));
             Assert.True(RunUntil(() => !kevin.CharacterController.MovementForbidden, 5f));
             Vector2 exit = b.transform.Find("ExitPoint").position;
-            Assert.True(Vector2.Distance(exit, Shadow()) < 0.2f);
+            Assert.True(Vector2.Distance(exit, HeroAt()) < 0.2f);
             Assert.Equal(0.05f, ProCamera2D.Instance.HorizontalFollowSmoothness);
             Assert.True(PlayerManager.Instance.CanSwitchDuats);
             Assert.True(PlayerManager.Instance.CanSwitchLivings);
@@ -103,7 +98,7 @@ namespace Tests.Levels
         {
             NewGame();
             Engine.Frames(60);
-            Vector2 start = Shadow();
+            Vector2 start = HeroAt();
             var conducts = new GameObject("Conducts");
             conducts.SetActive(false);
             var up = Duct("Up", PlayerManager.Instance.LivingCharacters.InteractiveArea.transform.position, ActionText.Up, new Vector2(12f, 4f), conducts);
@@ -118,7 +113,7 @@ namespace Tests.Levels
             Assert.Equal(2097410, overlay.cullingMask);
             Assert.Same(Camera.main.transform, overlay.transform.parent);
             Assert.False(PlayerManager.Instance.CanSwitchDuats);
-            Assert.True(Vector2.Distance(new Vector2(12f, 4f), Shadow()) < 0.01f);
+            Assert.True(Vector2.Distance(new Vector2(12f, 4f), HeroAt()) < 0.01f);
             Assert.True(RunUntil(() => !GameManager.SceneController.isFading, 2f));
 
             Assert.True(RunUntil(() => down.canInteract, 1f));
@@ -127,7 +122,7 @@ namespace Tests.Levels
             Engine.Frame();
             Assert.Null(GameObject.Find("AirDuctCamera"));
             Assert.True(PlayerManager.Instance.CanSwitchDuats);
-            Assert.True(Vector2.Distance(start, Shadow()) < 0.01f);
+            Assert.True(Vector2.Distance(start, HeroAt()) < 0.01f);
             Unload(up, down);
         }
 
@@ -249,7 +244,7 @@ namespace Tests.Levels
             t.transform.position = LevelTests.HeroAt();
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == LevelTests.Second && GameManager.State == GameManager.States.Playing, 3f));
             Vector2 exit = GameObject.Find("ExitPoint").transform.position;
-            Assert.True(Vector2.Distance(exit, Shadow()) < 1f);
+            Assert.True(Vector2.Distance(exit, HeroAt()) < 1f);
         }
     }
 }

@@ -13,8 +13,6 @@ namespace Tests.Save
     /// <summary>Save at a checkpoint, quit to the main menu, Continue: the booted game, as the host runs it.</summary>
     public class ContinueTests : EngineTest
     {
-        static Vector2 HeroAt() { return PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position; }
-
         static void Walk(KeyCode key, int frames)
         {
             Engine.SetKey(key, true);

@@ -12,8 +12,6 @@ namespace Tests.Save
     /// <summary>An autosave point, then death: the game-over menu's Continue loads the autosave and play goes on (booted game).</summary>
     public class GameOverTests : EngineTest
     {
-        static Vector2 HeroAt() { return PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position; }
-
         [Fact]
         public void Continue_after_death_starts_again_at_the_autosave_point()
         {

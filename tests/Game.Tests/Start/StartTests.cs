@@ -18,6 +18,9 @@ namespace Tests.Start
             return condition();
         }
 
+        // Where the active hero stands (its shadow).
+        internal static Vector2 HeroAt() { return PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position; }
+
         // Presses and releases a key over two frames.
         internal static void Press(KeyCode key)
         {
