@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using CrossingSouls.Player;
 using UnityEngine;
 using Xunit;
@@ -10,13 +9,6 @@ namespace Tests.Levels
     /// <summary>The party: its config, story additions and the living-hero switch, on the booted game.</summary>
     public class PartyTests : EngineTest
     {
-        // A second hero in the party's living prefab, built as the host builds Chris.
-        static void AddHeroToPrefab(CharacterNames name, Type animation, Type audio, Type controller)
-        {
-            typeof(Boot).GetMethod("Hero", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[]
-                { PlayerManager.Instance.LivingCharacters.gameObject, name, animation, audio, controller, typeof(CharacterCombat) });
-        }
-
         [Fact]
         public void TheConfigsCanSwitchSetsLivingSwitching()
         {
@@ -35,7 +27,7 @@ namespace Tests.Levels
         public void ShiftCyclesToTheHeroTheStoryAdded()
         {
             NewGame();
-            AddHeroToPrefab(CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController));
+            GhostTests.AddHero(PlayerManager.Instance.LivingCharacters, CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController), typeof(CharacterCombat));
             PlayerManager.Instance.AddAvailableCharacter("Living", "Matt");
             var chris = PlayerManager.Instance.ActiveCharacter;
 
@@ -56,7 +48,7 @@ namespace Tests.Levels
         static CharacterManager PartyWithGhost()
         {
             NewGame();
-            AddHeroToPrefab(CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController));
+            GhostTests.AddHero(PlayerManager.Instance.LivingCharacters, CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController), typeof(CharacterCombat));
             PlayerManager.Instance.AddAvailableCharacter("Living", "Matt");
             PlayerManager.Instance.AddAvailableCharacter("Duat", "Chris");
             PlayerManager.Instance.HasDuatStone = true;
