@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Com.LuisPedroFonseca.ProCamera2D;
 using CrossingSouls;
-using CrossingSouls.HUD;
 using CrossingSouls.HUD.Notifications;
 using CrossingSouls.Player;
 using PixelCrushers.DialogueSystem;

@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using InControl;
 using MonsterLove.StateMachine;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
-using UnityEngine.UI;
-using CrossingSouls.GUI;
-using CrossingSouls.GUI.Inventory;
-using CrossingSouls.HUD;
-using CrossingSouls.HUD.Notifications;
 using CrossingSouls;
 using CrossingSouls.Player;
 using Object = UnityEngine.Object;
