@@ -188,7 +188,7 @@ namespace Tests.Save
         /// The host's boot, its assets completed where the save reaches them (the level's SceneInfo, the heroes' three
         /// hearts, the dialogue database as a Resources asset), to the main menu.
         /// </summary>
-        public static void Boot(Action inLevel = null)
+        public static void Boot(Action inLevel = null, Action prefabs = null)
         {
             Start.StartTests.BootToMainMenu(() =>
             {
@@ -199,6 +199,7 @@ namespace Tests.Save
                     new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 1;
                     if (inLevel != null) inLevel();
                 };
+                if (prefabs != null) prefabs();
                 var characters = (GameObject)Engine.Assets["Characters/Player/Characters"];
                 foreach (var hp in characters.GetComponentsInChildren<CharacterHealth>(true))
                     Set(hp, "_totalHealth", 3f);
