@@ -7,26 +7,14 @@ using UnityEngine;
 using PixelCrushers.DialogueSystem;
 using Xunit;
 using static Tests.World.WorldKit;
+using static Tests.Start.StartTests;
 
 namespace Tests.World
 {
     /// <summary>World jobs that reach the inventory or the save system: run in the host's first level, booted as the host does.</summary>
     public class BootedTests : EngineTest
     {
-        static bool RunUntil(Func<bool> condition, float seconds = 30f)
-        {
-            for (int i = 0; i < seconds * 60 && !condition(); i++) Engine.Frame();
-            return condition();
-        }
-
-        static void Press(KeyCode key)
-        {
-            Engine.SetKey(key, true);
-            Engine.Frame();
-            Engine.SetKey(key, false);
-        }
-
-        static CharacterManager PlayFirstLevel()
+        internal static CharacterManager PlayFirstLevel()
         {
             Boot.Prepare();
             Boot.Start();
@@ -106,11 +94,11 @@ namespace Tests.World
         }
     
         /// <summary>The database's save conversations and the selector's bubble and tutorial windows (the host's has only Charlie's).</summary>
-        static void CheckpointDialogues()
+        internal static void CheckpointDialogues()
         {
             var db = ScriptableObject.CreateInstance<DialogueDatabase>();
             int id = 100;
-            foreach (string title in new[] { "Misc/CheckPoint", "Misc/CharacterDuatCantDoIt" })
+            foreach (string title in new[] { "Misc/CheckPoint", "Misc/CharacterDuatCantDoIt", "Misc/LockedDoor" })
             {
                 var c = new Conversation { id = ++id };
                 c.Name = c.Title = title;

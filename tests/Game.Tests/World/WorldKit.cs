@@ -216,5 +216,74 @@ namespace Tests.World
             Set(am, "_sfxMixer", sfx);
             typeof(Singleton<CrossingSouls.Audio.AudioManager>).GetField("_instance", Any).SetValue(null, am);
         }
+
+        /// <summary>The booted HUD's action prompt as the prefab holds it (the host's has none) and the input images.</summary>
+        public static ActionNotification BootedPrompt()
+        {
+            ActionNotification an = ActionPrompt(HUDController.Instance);
+            if (InputImageController.CurrentInputImageObject == null)
+                typeof(InputImageController).GetField("_currentInputImageObject", Any).SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
+            return an;
+        }
+
+        /// <summary>A child (inactive when asked) with the given components.</summary>
+        public static GameObject Child(GameObject parent, string name, bool active = true, params Type[] components)
+        {
+            var go = new GameObject(name);
+            go.SetActive(active);
+            if (parent != null) go.transform.SetParent(parent.transform, false);
+            foreach (Type t in components) go.AddComponent(t);
+            return go;
+        }
+
+        /// <summary>A sprite renderer with the default material, which the game copies for its flashes.</summary>
+        public static SpriteRenderer Drawn(GameObject go, Sprite sprite = null)
+        {
+            var r = go.AddComponent<SpriteRenderer>();
+            r.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+            r.sprite = sprite;
+            return r;
+        }
+
+        /// <summary>An animator with one layer of the given states, each playing a clip of the given length.</summary>
+        public static Animator Animated(GameObject go, float clip, params string[] states)
+        {
+            var controller = new RuntimeAnimatorController();
+            controller.AddLayer("Base Layer");
+            foreach (string s in states) controller.AddState(s, new AnimationClip { length = clip });
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
+            return animator;
+        }
+
+        public static Sprite Picture(int px = 2) { return Sprite.Create(new Texture2D(px, px), new Rect(0, 0, px, px), Vector2.zero); }
+
+        public static AudioClip Clip(float seconds = 1f) { return AudioClip.Create("Clip", (int)(44100 * seconds), 1, 44100, false); }
+
+        /// <summary>A kinematic body: the trigger messages of the object's children reach it, as a prefab's rigidbody does.</summary>
+        public static GameObject Body(GameObject go)
+        {
+            go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+            return go;
+        }
+
+        /// <summary>A w x h map (0.64 tiles) whose layer l holds fill(l) everywhere, and its TileManager. Ids: 2 water, 51 wall, others floor.</summary>
+        public static CrossingSouls.TileDev.TileManager Tiles(int w, int h, int layers, Func<int, int> fill)
+        {
+            GameObject go = Child(null, "TileMap", false);
+            var map = go.AddComponent<tk2dTileMap>();
+            map.data.tileInfo = new tk2dRuntime.TileMap.TileInfo[60];
+            for (int i = 0; i < 60; i++)
+                map.data.tileInfo[i] = new tk2dRuntime.TileMap.TileInfo { stringVal = i == 2 ? "Harmful" : i == 51 ? "Wall" : "Floor", intVal = i == 2 ? 20 : 10 };
+            map.Create(w, h, layers);
+            for (int l = 0; l < layers; l++)
+                for (int x = 0; x < w; x++)
+                    for (int y = 0; y < h; y++)
+                        map.SetTile(x, y, l, fill(l));
+            var tm = go.AddComponent<CrossingSouls.TileDev.TileManager>();
+            tm.Map = map;
+            go.SetActive(true);
+            return tm;
+        }
     }
 }
