@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using CrossingSouls;
 using CrossingSouls.Audio;
 using CrossingSouls.Combat;
@@ -120,7 +119,7 @@ namespace Tests.Hero
             Camera.main.gameObject.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake>();
             var mixer = new AudioMixer("SFX");
             mixer.AddGroup("Objects");
-            typeof(AudioManager).GetField("_sfxMixer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(AudioManager.Instance, mixer);
+            Inspector.Set(AudioManager.Instance, "_sfxMixer", mixer);
             var hero = Hero<CSCharacterController, CharacterCombat>(Cell(3, 3), weapon: w =>
             {
                 CombatTests.MeleeWeapon(w);
