@@ -25,24 +25,24 @@ namespace Tests.Inventory
         // An event on the global track of the cutscene's director group.
         static T Event<T>(Cutscene cutscene, float firetime) where T : TimelineItem { return Cutscenes.CutsceneBuild.Global<T>(cutscene, firetime); }
 
-        [Fact]
-        public void A_cutscene_gives_an_item_and_a_key_with_toasts_then_takes_the_item_back()
+        // The booted game in play, and a cutscene of a second (inactive until its events are placed).
+        static Cutscene InPlay()
         {
             SaveKit.Boot();
             NewGameToPlaying();
-            var go = new GameObject("Cutscene");
-            go.SetActive(false);
-            var cutscene = go.AddComponent<Cutscene>();
-            cutscene.Duration = 1f;
+            return Cutscenes.CutsceneBuild.NewCutscene("Cutscene", 1f);
+        }
+
+        [Fact]
+        public void A_cutscene_gives_an_item_and_a_key_with_toasts_then_takes_the_item_back()
+        {
+            var cutscene = InPlay();
             var bat = NewItem("Bat", 0);
             var key = NewItem("GoldKey", 21);
-            var give = Event<AddItem>(cutscene, 0.1f);
-            give.item = bat;
-            var giveKey = Event<AddItem>(cutscene, 0.2f);
-            giveKey.item = key;
-            var take = Event<RemoveItem>(cutscene, 0.5f);
-            take.item = bat;
-            go.SetActive(true);
+            Event<AddItem>(cutscene, 0.1f).item = bat;
+            Event<AddItem>(cutscene, 0.2f).item = key;
+            Event<RemoveItem>(cutscene, 0.5f).item = bat;
+            cutscene.gameObject.SetActive(true);
             var toasts = HUDController.EventNotification.panel;
             int before = toasts.childCount;
 
@@ -66,17 +66,11 @@ namespace Tests.Inventory
         [Fact]
         public void A_cutscene_item_with_a_popup_waits_for_the_popup_to_close()
         {
-            SaveKit.Boot();
-            NewGameToPlaying();
-            var go = new GameObject("Cutscene");
-            go.SetActive(false);
-            var cutscene = go.AddComponent<Cutscene>();
-            cutscene.Duration = 1f;
-            var bat = NewItem("Bat", 0);
+            var cutscene = InPlay();
             var give = Event<AddItem>(cutscene, 0.1f);
-            give.item = bat;
+            give.item = NewItem("Bat", 0);
             give.usePopup = true;
-            go.SetActive(true);
+            cutscene.gameObject.SetActive(true);
 
             cutscene.Play();
             Engine.Frames(20);
