@@ -8,8 +8,8 @@ using InControl;
 using MonsterLove.StateMachine;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.UI;
+using static Parts;
 
 namespace Tests.Arcade
 {
@@ -22,13 +22,6 @@ namespace Tests.Arcade
         public static void Set(object target, string name, object value) { Inspector.Set(target, name, value); }
 
         public static T Get<T>(object target, string name) { return (T)Inspector.Get(target, name); }
-
-        public static GameObject Child(Transform parent, string name)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go;
-        }
 
         /// <summary>
         /// The managers' prefab (input, realm, scene controller with its loader and movie screen, dialogue), booted,
@@ -82,17 +75,10 @@ namespace Tests.Arcade
             Set(audio, "sceneAudiosData", ScriptableObject.CreateInstance<SceneAudiosData>());
             Set(audio, "_musicAudioSource", Child(go.transform, "Music").AddComponent<AudioSource>());
             Set(audio, "_ambientAudioSource", Child(go.transform, "Ambience").AddComponent<AudioSource>());
-            Set(audio, "_musicAmbienceMixer", Mixer("MusicAmbience", "Default", AudioManager.MUSICAMBIENCE_MUTE_ALL));
-            Set(audio, "_sfxMixer", Mixer("SFX", "Default", "Mute"));
-            Set(audio, "_moviesMixer", Mixer("Movies", "Default", "Mute"));
+            Set(audio, "_musicAmbienceMixer", Cutscenes.CutsceneBuild.Mixer("MusicAmbience", "Default", AudioManager.MUSICAMBIENCE_MUTE_ALL));
+            Set(audio, "_sfxMixer", Cutscenes.CutsceneBuild.Mixer("SFX", "Default", "Mute"));
+            Set(audio, "_moviesMixer", Cutscenes.CutsceneBuild.Mixer("Movies", "Default", "Mute"));
             go.SetActive(true);
-        }
-
-        static AudioMixer Mixer(string name, params string[] snapshots)
-        {
-            var mixer = new AudioMixer(name);
-            foreach (var s in snapshots) mixer.AddSnapshot(s);
-            return mixer;
         }
 
         public static readonly Dictionary<string, string> Words = new Dictionary<string, string>
@@ -128,15 +114,6 @@ namespace Tests.Arcade
         public static GameObject Tutorial(ArcadeManager m) { return Get<RectTransform>(m, "tutorial").gameObject; }
         public static Text CountDown(ArcadeManager m) { return Get<Text>(m, "countDown"); }
         public static Text GameOver(ArcadeManager m) { return Get<Text>(m, "gameOver"); }
-
-        /// <summary>A key pressed for one frame, then released for one.</summary>
-        public static void Press(KeyCode key)
-        {
-            Engine.SetKey(key, true);
-            Engine.Frame();
-            Engine.SetKey(key, false);
-            Engine.Frame();
-        }
 
         public static void Seconds(float seconds)
         {

@@ -8,6 +8,8 @@ using CrossingSouls.Player;
 using UnityEngine;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
+using static Parts;
+using static Tests.Start.StartTests;
 
 namespace Tests.Arcade
 {

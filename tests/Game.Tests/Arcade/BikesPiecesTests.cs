@@ -4,6 +4,8 @@ using CrossingSouls.Arcade.Bikes;
 using UnityEngine;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
+using static Parts;
+using static Tests.Start.StartTests;
 
 namespace Tests.Arcade
 {

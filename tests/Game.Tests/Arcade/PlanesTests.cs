@@ -7,6 +7,8 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.Arcade.ArcadeKit;
+using static Parts;
+using static Tests.Start.StartTests;
 
 namespace Tests.Arcade
 {

@@ -6,6 +6,8 @@ using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using Xunit;
 using static Tests.Dialogue.DialogueKit;
+using static Tests.Start.StartTests;
+using static Parts;
 
 namespace Tests.Dialogue
 {
@@ -24,7 +26,7 @@ namespace Tests.Dialogue
                 characters.transform.Find("InteractiveArea").gameObject.AddComponent(part);
                 characters.GetComponentInChildren<Animator>(true).runtimeAnimatorController.AddState("Talking", layer: 1);
             });
-            Save.SaveKit.NewGame();
+            NewGameToPlaying();
             Engine.Frames(60);
             GameManager.DialogueSystem.GetComponent<DialogueSelector>().cutscene = Window<CSUIDialogue>("Cutscene UI").gameObject;
             var db = Database("Town");
@@ -41,12 +43,12 @@ namespace Tests.Dialogue
             var go = new GameObject("Kevin");
             go.SetActive(false);
             go.transform.position = at;
-            Save.SaveKit.Child(go, "Shadow");
-            Save.SaveKit.Child(go, "Sprite");
+            Child(go, "Shadow");
+            Child(go, "Sprite");
             go.AddComponent<ObjectWorldPosition>();
             go.AddComponent<NPCController>();
-            Save.SaveKit.Child(go, "Body").AddComponent<BoxCollider2D>().size = new Vector2(0.6f, 0.6f);
-            var talk = Save.SaveKit.Child(go, "Talk");
+            Child(go, "Body").AddComponent<BoxCollider2D>().size = new Vector2(0.6f, 0.6f);
+            var talk = Child(go, "Talk");
             if (talkZone)
             {
                 var zone = talk.AddComponent<BoxCollider2D>();
@@ -81,7 +83,7 @@ namespace Tests.Dialogue
             Assert.Equal(GameManager.States.Dialogue, GameManager.State);
         }
 
-        static void Interact() { Tests.Levels.GhostTests.Tap(KeyCode.E); }   // the Interact key, pressed and released
+        static void Interact() { Press(KeyCode.E); }   // the Interact key, pressed and released
 
         [Fact]
         public void The_player_turns_to_the_speaker_and_talks_on_his_own_lines()

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Tests.Dialogue.DialogueKit;
+using static Parts;
 
 namespace Tests.Dialogue
 {
@@ -111,7 +112,6 @@ namespace Tests.Dialogue
         public void AddItem_puts_the_loaded_item_in_the_inventory_with_a_hud_notice_and_throws_on_a_bad_path()
         {
             Start.StartTests.NewGame();
-            Save.SaveKit.Toasts(HUDController.EventNotification);
             var bat = ScriptableObject.CreateInstance<Item>();
             bat.name = "Bat";
             bat.nameCode = "_Bat";
@@ -162,8 +162,8 @@ namespace Tests.Dialogue
             var npc = Cutscenes.CutsceneBuild.Npc("Kevin", 0f, 0f);
             var actor = new GameObject("Matt");
             actor.SetActive(false);
-            Cutscenes.CutsceneBuild.Child(actor.transform, "Sprite").AddComponent<SpriteRenderer>();
-            Cutscenes.CutsceneBuild.Child(actor.transform, "Shadow").AddComponent<SpriteRenderer>();
+            Child(actor.transform, "Sprite").AddComponent<SpriteRenderer>();
+            Child(actor.transform, "Shadow").AddComponent<SpriteRenderer>();
             var matt = actor.AddComponent<ActorController>();
             actor.AddComponent<CrossingSouls.ObjectWorldPosition>();
             actor.AddComponent<ActorAnimation>();

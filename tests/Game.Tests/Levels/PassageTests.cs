@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Com.LuisPedroFonseca.ProCamera2D;
 using CrossingSouls;
-using CrossingSouls.HUD;
 using CrossingSouls.HUD.Notifications;
 using CrossingSouls.Player;
 using PixelCrushers.DialogueSystem;
@@ -43,31 +42,10 @@ namespace Tests.Levels
             return go.GetComponent<T>();
         }
 
-        static Vector2 Shadow()
-        {
-            return PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position;
-        }
-
-        // The HUD's action prompt and the input images it shows (the host's HUD has neither).
-        static void Prompt()
-        {
-            typeof(InputImageController).GetField("_currentInputImageObject", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
-            Tests.World.WorldKit.ActionPrompt(HUDController.Instance);
-        }
-
-        static void Area(RealmPlayer realm)
-        {
-            realm.InteractiveArea.tag = "Player";
-            realm.InteractiveArea.gameObject.layer = LayerMask.NameToLayer("InteractiveArea");
-        }
-
         [Fact]
         public void KevinsGhostGoesThroughAPaintingToItsPair()
         {
             GhostTests.TwoGhosts();
-            Prompt();
-            Area(PlayerManager.Instance.DuatCharacters);
             var a = Interactive<PaintingTeleport>("Painting A", new Vector2(-5f, 0f), "EnterPoint", "ExitPoint");
             var b = Interactive<PaintingTeleport>("Painting B", new Vector2(12f, 4f), "EnterPoint", "ExitPoint");
             Inspector.Set(a, "exitPainting", b);
@@ -75,23 +53,23 @@ namespace Tests.Levels
             a.gameObject.SetActive(true);
             b.gameObject.SetActive(true);
 
-            GhostTests.Tap(KeyCode.LeftControl);                               // Chris's ghost: the painting is not his
+            Press(KeyCode.LeftControl);                               // Chris's ghost: the painting is not his
             a.transform.position = PlayerManager.Instance.DuatCharacters.InteractiveArea.transform.position;
             Engine.Frames(3);
             Assert.False(a.canInteract);
-            GhostTests.Tap(KeyCode.LeftControl);                               // Kevin's ghost, in the same place
+            Press(KeyCode.LeftControl);                               // Kevin's ghost, in the same place
             var kevin = PlayerManager.Instance.ActiveCharacter;
             Assert.Equal(CharacterNames.Kevin, kevin.CharacterName);
             Engine.Frames(3);
             Assert.True(a.canInteract);
 
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.True(kevin.CharacterController.MovementForbidden);
             Assert.False(PlayerManager.Instance.CanSwitchDuats);
             Assert.True(RunUntil(() => ProCamera2D.Instance.HorizontalFollowSmoothness == 0.1f, 2f));
             Assert.True(RunUntil(() => !kevin.CharacterController.MovementForbidden, 5f));
             Vector2 exit = b.transform.Find("ExitPoint").position;
-            Assert.True(Vector2.Distance(exit, Shadow()) < 0.2f);
+            Assert.True(Vector2.Distance(exit, HeroAt()) < 0.2f);
             Assert.Equal(0.05f, ProCamera2D.Instance.HorizontalFollowSmoothness);
             Assert.True(PlayerManager.Instance.CanSwitchDuats);
             Assert.True(PlayerManager.Instance.CanSwitchLivings);
@@ -118,10 +96,8 @@ namespace Tests.Levels
         public void AirDuctsTakeTheHeroInsideWithTheOverlayAndOutAgain()
         {
             NewGame();
-            Prompt();
-            Area(PlayerManager.Instance.LivingCharacters);
             Engine.Frames(60);
-            Vector2 start = Shadow();
+            Vector2 start = HeroAt();
             var conducts = new GameObject("Conducts");
             conducts.SetActive(false);
             var up = Duct("Up", PlayerManager.Instance.LivingCharacters.InteractiveArea.transform.position, ActionText.Up, new Vector2(12f, 4f), conducts);
@@ -130,22 +106,22 @@ namespace Tests.Levels
             down.gameObject.SetActive(true);
             Engine.Frames(3);
 
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.True(RunUntil(() => conducts.activeSelf, 2f));
             var overlay = GameObject.Find("AirDuctCamera").GetComponent<Camera>();
             Assert.Equal(2097410, overlay.cullingMask);
             Assert.Same(Camera.main.transform, overlay.transform.parent);
             Assert.False(PlayerManager.Instance.CanSwitchDuats);
-            Assert.True(Vector2.Distance(new Vector2(12f, 4f), Shadow()) < 0.01f);
+            Assert.True(Vector2.Distance(new Vector2(12f, 4f), HeroAt()) < 0.01f);
             Assert.True(RunUntil(() => !GameManager.SceneController.isFading, 2f));
 
             Assert.True(RunUntil(() => down.canInteract, 1f));
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.True(RunUntil(() => !conducts.activeSelf, 2f));
             Engine.Frame();
             Assert.Null(GameObject.Find("AirDuctCamera"));
             Assert.True(PlayerManager.Instance.CanSwitchDuats);
-            Assert.True(Vector2.Distance(start, Shadow()) < 0.01f);
+            Assert.True(Vector2.Distance(start, HeroAt()) < 0.01f);
             Unload(up, down);
         }
 
@@ -153,8 +129,6 @@ namespace Tests.Levels
         public void AnExternalDuctLoadsItsLevelAndOpensTheDuctsThere()
         {
             NewGame();
-            Prompt();
-            Area(PlayerManager.Instance.LivingCharacters);
             LevelTests.AddSecondLevel();
             var build = Engine.SceneBuilders[LevelTests.Second];
             Engine.SceneBuilders[LevelTests.Second] = () =>
@@ -171,7 +145,7 @@ namespace Tests.Levels
             duct.gameObject.SetActive(true);
             Engine.Frames(3);
 
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == LevelTests.Second && GameManager.State == GameManager.States.Playing));
             Assert.True(GameObject.Find("Level").transform.Find("Air Ducts").gameObject.activeSelf);
             Assert.NotNull(GameObject.Find("AirDuctCamera"));
@@ -182,20 +156,18 @@ namespace Tests.Levels
         public void AGhostsDuctTripEndsWhenTheSoulReturnsToTheBody()
         {
             GhostTests.TwoGhosts();
-            Prompt();
-            Area(PlayerManager.Instance.DuatCharacters);
-            GhostTests.Tap(KeyCode.LeftControl);
+            Press(KeyCode.LeftControl);
             var conducts = new GameObject("Conducts");
             conducts.SetActive(false);
             var duct = Duct("Up", PlayerManager.Instance.DuatCharacters.InteractiveArea.transform.position, ActionText.Up, new Vector2(12f, 4f), conducts);
             duct.gameObject.SetActive(true);
             Engine.Frames(3);
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.True(RunUntil(() => conducts.activeSelf, 2f));
             Assert.False(PlayerManager.Instance.CanSwitchLivings);
 
             Engine.Frames(60);
-            GhostTests.Tap(KeyCode.Tab);
+            Press(KeyCode.Tab);
             Assert.Equal(Realms.Living, GameManager.RealmManager.ActiveRealm);
             Assert.False(conducts.activeSelf);
             Assert.True(PlayerManager.Instance.CanSwitchLivings);
@@ -207,8 +179,6 @@ namespace Tests.Levels
         public void AGhostAtAnExternalDuctOnlySaysItCannot()
         {
             GhostTests.TwoGhosts();
-            Prompt();
-            Area(PlayerManager.Instance.DuatCharacters);
             var db = ScriptableObject.CreateInstance<DialogueDatabase>();
             var c = new Conversation { id = 100 };
             c.Name = c.Title = "Misc/CharacterDuatCantDoIt";
@@ -219,13 +189,13 @@ namespace Tests.Levels
             DialogueManager.AddDatabase(db);
             var selector = DialogueManager.Instance.GetComponent<DialogueSelector>();
             selector.bubble = selector.charlie;
-            GhostTests.Tap(KeyCode.LeftControl);
+            Press(KeyCode.LeftControl);
             var duct = Duct("Down", PlayerManager.Instance.DuatCharacters.InteractiveArea.transform.position, ActionText.Down, Vector2.zero, null);
             duct.useExternalScene = true;
             duct.teleportInfo = new TeleportInfo { sceneName = LevelTests.Second, teleportDestination = "fromFirst" };
             duct.gameObject.SetActive(true);
             Engine.Frames(3);
-            GhostTests.Tap(KeyCode.E);
+            Press(KeyCode.E);
             Assert.Equal("Misc/CharacterDuatCantDoIt", DialogueManager.LastConversationStarted);
             Engine.Frames(30);
             Assert.Equal(Boot.FirstLevel, SceneManager.GetActiveScene().name);
@@ -273,7 +243,7 @@ namespace Tests.Levels
             t.transform.position = LevelTests.HeroAt();
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == LevelTests.Second && GameManager.State == GameManager.States.Playing, 3f));
             Vector2 exit = GameObject.Find("ExitPoint").transform.position;
-            Assert.True(Vector2.Distance(exit, Shadow()) < 1f);
+            Assert.True(Vector2.Distance(exit, HeroAt()) < 1f);
         }
     }
 }

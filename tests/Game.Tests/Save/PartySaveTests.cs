@@ -3,6 +3,7 @@ using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Save
 {
@@ -20,7 +21,7 @@ namespace Tests.Save
         public void Continue_brings_back_the_saved_roster_active_hero_skills_and_health()
         {
             SaveKit.Boot(prefabs: MattInPartyPrefab);
-            SaveKit.NewGame();
+            NewGameToPlaying();
             Engine.Frames(60); // the level's load ends
             var pm = PlayerManager.Instance;
             Lua.Run("AddAvailableCharacter(\"Living\", \"Matt\"); SetCharacterSkills(\"Living\", \"Matt\", \"canAttack\", false)");
@@ -32,9 +33,9 @@ namespace Tests.Save
             Lua.Run("SaveSlotLua(0)");
 
             GameManager.SceneController.LoadLevel(global::Boot.MainMenuScene, false, GameManager.States.MainMenu);
-            SaveKit.MainMenu();
-            SaveKit.Press(KeyCode.Return);
-            Assert.True(SaveKit.RunUntil(() => GameManager.State == GameManager.States.Playing && SceneManager.GetActiveScene().name == global::Boot.FirstLevel));
+            MainMenu();
+            Press(KeyCode.Return);
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.Playing && SceneManager.GetActiveScene().name == global::Boot.FirstLevel));
             Engine.Frames(60);
 
             pm = PlayerManager.Instance;

@@ -6,6 +6,8 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Tests.Start.StartTests;
+using static Parts;
 
 namespace Tests.Save
 {
@@ -20,10 +22,10 @@ namespace Tests.Save
             var go = new GameObject(name);
             go.SetActive(false);
             go.transform.position = at;
-            SaveKit.Child(go, "Shadow");
-            SaveKit.Child(go, "Sprite").AddComponent<SpriteRenderer>();
+            Child(go, "Shadow");
+            Child(go, "Sprite").AddComponent<SpriteRenderer>();
             go.AddComponent<ObjectWorldPosition>();
-            foreach (var child in children) SaveKit.Child(go, child);
+            foreach (var child in children) Child(go, child);
             return go;
         }
 
@@ -46,7 +48,7 @@ namespace Tests.Save
             Id<Coffer>(chest, "coffer-1");
 
             var vase = Thing("Vase", new Vector2(4, 2), "SFX", "Collider");
-            SaveKit.Child(vase.transform.Find("SFX").gameObject, "Audio FX").AddComponent<AudioSource>();
+            Child(vase.transform.Find("SFX").gameObject, "Audio FX").AddComponent<AudioSource>();
             Part<BoxCollider2D>(vase, "Collider");
             var breakable = Id<DestructibleObject>(vase, "vase-1");
             SaveKit.Set(breakable, "hitsToDestroy", 3);
@@ -88,7 +90,7 @@ namespace Tests.Save
         public void Continue_gives_back_the_scene_objects_as_they_were_when_saved()
         {
             SaveKit.Boot(inLevel: Objects);
-            SaveKit.NewGame();
+            NewGameToPlaying();
             Engine.Frames(60);
             SaveKit.Set(Find<Coffer>(), "_isOpened", true);
             SaveKit.Set(Find<DestructibleObject>(), "_hitsReceived", 1);
@@ -100,10 +102,10 @@ namespace Tests.Save
             Lua.Run("SaveSlotLua(0)");
 
             GameManager.SceneController.LoadLevel(global::Boot.MainMenuScene, false, GameManager.States.MainMenu);
-            SaveKit.MainMenu();
+            MainMenu();
             _dugEvents = 0;                               // the level is built again: only the restore fires it
-            SaveKit.Press(KeyCode.Return);
-            Assert.True(SaveKit.RunUntil(() => GameManager.State == GameManager.States.Playing && SceneManager.GetActiveScene().name == global::Boot.FirstLevel));
+            Press(KeyCode.Return);
+            Assert.True(RunUntil(() => GameManager.State == GameManager.States.Playing && SceneManager.GetActiveScene().name == global::Boot.FirstLevel));
             Engine.Frames(60);
 
             Assert.True((bool)SaveKit.Get(Find<Coffer>(), "_isOpened"));
