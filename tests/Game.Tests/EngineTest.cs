@@ -7,7 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of the tests: a clean engine and a persistentDataPath of the test's own.
+/// Base of the tests: a clean engine (and the game's window stack) and a persistentDataPath of the test's own.
 /// </summary>
 public abstract class EngineTest : IDisposable
 {
@@ -19,6 +19,8 @@ public abstract class EngineTest : IDisposable
         Directory.CreateDirectory(DataPath);
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         Engine.Reset();
+        // The game's window stack is a static: each test starts with an empty one, as each run of the game does.
+        CrossingSouls.GUI.GUIController.windows = new CrossingSouls.GUI.WindowsManager<CrossingSouls.GUI.IWindows>();
     }
 
     public void Dispose()

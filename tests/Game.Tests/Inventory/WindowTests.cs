@@ -14,7 +14,6 @@ namespace Tests.Inventory
         /// <summary>The host's game booted to play in its first level.</summary>
         internal static InventoryController Booted(System.Action assets = null)
         {
-            GUIController.windows = new WindowsManager<IWindows>(); // a static of the game's: new in each run of it
             BootToMainMenu(assets);
             NewGameToPlaying();
             return GUIController.InventaryController;

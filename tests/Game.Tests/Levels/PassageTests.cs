@@ -15,7 +15,7 @@ namespace Tests.Levels
     public class PassageTests : EngineTest
     {
         // An interactive object as the level holds it: shadow, sprite, its interactive area and its trigger box.
-        static T Interactive<T>(string name, Vector2 at, params string[] points) where T : InteractiveObject
+        internal static T Interactive<T>(string name, Vector2 at, params string[] points) where T : InteractiveObject
         {
             var go = new GameObject(name);
             go.SetActive(false);

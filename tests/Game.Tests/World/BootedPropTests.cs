@@ -14,11 +14,8 @@ using static Tests.Start.StartTests;
 namespace Tests.World
 {
     /// <summary>Props of the first level that reach the inventory, the GUI or the camera, in the booted game.</summary>
-    public class BootedPropTests : EngineTest, System.IDisposable
+    public class BootedPropTests : EngineTest
     {
-        // The game's window stack is a static: the windows these tests open must not outlive them.
-        void System.IDisposable.Dispose() { GUIController.windows = new WindowsManager<IWindows>(); Dispose(); }
-
         static void Press(KeyCode key) { Tests.Start.StartTests.Press(key); Engine.Frame(); }
 
         static Vector2 HeroSpot { get { return PlayerManager.Instance.ActiveCharacter.Parent.InteractiveArea.transform.position; } }
@@ -53,7 +50,6 @@ namespace Tests.World
         public void Chest_opens_and_gives_its_item_halfway_through()
         {
             PlayFirstLevel();
-            BootedPrompt();
             GameObject go = Prop("Chest");
             var chest = go.AddComponent<Coffer>();
             chest.item = NewItem<HealthItem>("Potion", 0);
@@ -75,7 +71,6 @@ namespace Tests.World
         {
             PlayFirstLevel();
             CheckpointDialogues();
-            BootedPrompt();
             GameObject go = Prop("Door");
             Animated(Child(go, "Locker"), 0.25f, "Idle");
             var door = go.AddComponent<InteractiveDoors>();
@@ -107,7 +102,6 @@ namespace Tests.World
         public void Examined_objects_show_their_image_in_the_set_language()
         {
             PlayFirstLevel();
-            BootedPrompt();
             GameObject go = Prop("Poster");
             go.AddComponent<BoxCollider2D>().isTrigger = true;
             Set(go.AddComponent<InteractiveObjectZoom>(), "image", Picture());
@@ -208,7 +202,6 @@ namespace Tests.World
         {
             PlayFirstLevel();
             CheckpointDialogues();
-            BootedPrompt();
             GameObject go = Prop("Sign");
             go.AddComponent<BoxCollider2D>().isTrigger = true;
             go.GetComponent<Animator>().runtimeAnimatorController.AddState("Tutorial Signal Activate");

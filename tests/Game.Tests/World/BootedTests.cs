@@ -16,30 +16,7 @@ namespace Tests.World
     {
         internal static CharacterManager PlayFirstLevel()
         {
-            Boot.Prepare();
-            Boot.Start();
-            Assert.True(RunUntil(() => GameManager.IsAwake && GameManager.State == GameManager.States.MainMenu));
-            var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
-            Assert.True(RunUntil(() => menu.allowInteraction, 5f));
-            Press(KeyCode.Return);
-            Assert.True(RunUntil(() => PixelCrushers.DialogueSystem.DialogueManager.IsConversationActive, 10f));
-            Engine.Frames(120);
-            Press(KeyCode.Space);
-            Assert.True(RunUntil(() => GameManager.State == GameManager.States.Playing));
-            // The character prefab's "InteractiveArea" is tagged Player on layer InteractiveArea; the host's leaves it untagged.
-            var area = PlayerManager.Instance.ActiveCharacter.Parent.InteractiveArea;
-            area.tag = "Player";
-            area.gameObject.layer = LayerMask.NameToLayer("InteractiveArea");
-            // The HUD prefab's event notification has its panel and its notification prefab; the host's has neither.
-            var events = CrossingSouls.HUD.HUDController.EventNotification;
-            events.panel = events.transform;
-            var note = new GameObject("Notification");
-            note.SetActive(false);
-            events.notificationPrefab = note.AddComponent<RectTransform>();
-            var notePanel = new GameObject("Panel");
-            notePanel.transform.SetParent(note.transform, false);
-            new GameObject("Image").AddComponent<UnityEngine.UI.Image>().transform.SetParent(notePanel.transform, false);
-            new GameObject("Text").AddComponent<UnityEngine.UI.Text>().transform.SetParent(notePanel.transform, false);
+            NewGame();
             return PlayerManager.Instance.ActiveCharacter;
         }
 
@@ -114,8 +91,6 @@ namespace Tests.World
                 db.conversations.Add(c);
             }
             DialogueManager.AddDatabase(db);
-            // ...and the HUD's action prompt with its panel, icon and texts (the host's has none).
-            ActionPrompt(CrossingSouls.HUD.HUDController.Instance);
             var selector = DialogueManager.Instance.GetComponent<DialogueSelector>();
             selector.bubble = selector.tutorial = selector.charlie;
         }
@@ -127,20 +102,8 @@ namespace Tests.World
             CheckpointDialogues();
             Vector2 at = hero.Parent.InteractiveArea.transform.position;
 
-            var go = new GameObject("Save point");
-            go.SetActive(false);
-            go.transform.position = at;
-            go.AddComponent<ObjectWorldPosition>();
-            new GameObject("Shadow").transform.SetParent(go.transform, false);
-            var sprite = new GameObject("Sprite");
-            sprite.AddComponent<SpriteRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
-            sprite.transform.SetParent(go.transform, false);
-            var area = new GameObject("InteractiveArea");
-            area.AddComponent<BoxCollider2D>().isTrigger = true;
-            area.transform.SetParent(go.transform, false);
-            go.AddComponent<BoxCollider2D>().isTrigger = true;
-            var point = go.AddComponent<InteractiveObjectCheckPoint>();
-            go.SetActive(true);
+            var point = Tests.Levels.PassageTests.Interactive<InteractiveObjectCheckPoint>("Save point", at);
+            point.gameObject.SetActive(true);
             Engine.Frames(3);
             Assert.True(point.canInteract);
 

@@ -217,15 +217,6 @@ namespace Tests.World
             typeof(Singleton<CrossingSouls.Audio.AudioManager>).GetField("_instance", Any).SetValue(null, am);
         }
 
-        /// <summary>The booted HUD's action prompt as the prefab holds it (the host's has none) and the input images.</summary>
-        public static ActionNotification BootedPrompt()
-        {
-            ActionNotification an = ActionPrompt(HUDController.Instance);
-            if (InputImageController.CurrentInputImageObject == null)
-                typeof(InputImageController).GetField("_currentInputImageObject", Any).SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
-            return an;
-        }
-
         /// <summary>A child (inactive when asked) with the given components.</summary>
         public static GameObject Child(GameObject parent, string name, bool active = true, params Type[] components)
         {
