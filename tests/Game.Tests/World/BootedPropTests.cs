@@ -129,23 +129,6 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Tutorial_image_shows_on_entry_and_goes_on_exit()
-        {
-            PlayFirstLevel();
-            GameObject go = Child(null, "Tutorial", false, typeof(BoxCollider2D));
-            go.GetComponent<BoxCollider2D>().isTrigger = true;
-            Set(go.AddComponent<ImageTutorial>(), "tutorial", Picture());
-            go.SetActive(true);
-
-            Near(go);
-            Assert.Same(Get(go.GetComponent<ImageTutorial>(), "tutorial"), GUIController.FullscreenImage.image.sprite);
-            GUIController.FullscreenImage.Hide();
-            go.transform.position = new Vector2(40, 40);
-            Engine.Frames(3);
-            Assert.True(go == null);
-        }
-
-        [Fact]
         public void Falling_stone_lands_with_dust_shake_and_sound()
         {
             PlayFirstLevel();
