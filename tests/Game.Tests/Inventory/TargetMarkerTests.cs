@@ -81,8 +81,18 @@ namespace Tests.Inventory
             Assert.True(Marker(far).GetBool("Current"));
 
             var farMark = Marker(far);
-            radar.ToggleRadar(false);
+            far.transform.position = at + new Vector2(0, 8f); // the last one leaves: no current target
+            Engine.Frames(2);
             Assert.False(farMark.gameObject.activeSelf);
+            Assert.Null(radar.CurrentTarget);
+            near.transform.position = at + new Vector2(1f, 0); // one comes into reach with the radar on: current
+            Engine.Frames(2);
+            Assert.Same(near.WorldPosition, radar.CurrentTarget.worldPosition);
+            nearMark = Marker(near);
+            Assert.True(nearMark.GetBool("Current"));
+
+            radar.ToggleRadar(false);
+            Assert.False(nearMark.gameObject.activeSelf);
             Assert.Null(radar.CurrentTarget);
         }
     }

@@ -97,44 +97,6 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Radar_marks_a_target_prop_in_range()
-        {
-            GameState(GameManager.States.Playing);
-            RealmPlayer hero = MakeHero(Vector2.zero);
-            GameObject hud = Child(null, "TargetHud", false);
-            Animated(hud, 1f, "Init", "Available", "Current");
-            hud.AddComponent<TargetHud>();
-            GameObject radarGo = Child(hero.gameObject, "TargetRadar", false, typeof(AudioSource), typeof(CircleCollider2D));
-            radarGo.GetComponent<CircleCollider2D>().isTrigger = true;
-            radarGo.GetComponent<CircleCollider2D>().radius = 3f;
-            var radar = radarGo.AddComponent<TargetRadar>();
-            radar.targetableLayers = LayerMask.GetMask("Enemy");
-            Set(radar, "targetHudPrefab", hud);
-            Set(radar, "radarHud", new GameObject("RadarHud"));
-            radarGo.SetActive(true);
-            radar.Init();
-            radar.ToggleRadar(true);
-            GameObject go = Placed("Barrel", new Vector2(10, 10), Vector2.one * 0.5f);
-            go.layer = LayerMask.NameToLayer("Enemy");
-            GameObject sprite = Child(go, "Sprite");
-            Drawn(sprite, Picture(32));
-            var target = go.AddComponent<TargetObject>();
-            go.SetActive(true);
-            Engine.Frame();
-
-            go.transform.position = Vector2.one;
-            Engine.Frames(2);
-            Assert.Equal(target.WorldPosition, radar.CurrentTarget.worldPosition);
-            TargetHud marker = radar.CurrentTarget.hud;
-            Assert.Same(sprite.transform, marker.transform.parent);
-            Assert.True(marker.GetComponent<Animator>().GetBool("Current"));
-            go.transform.position = new Vector2(10, 10);
-            Engine.Frames(2);
-            Assert.Null(radar.CurrentTarget);
-            Assert.False(marker.gameObject.activeSelf);
-        }
-
-        [Fact]
         public void Ball_once_disabled_stays_disabled_after_a_load()
         {
             Serialized_VerminWesternBall Ball(string id)
