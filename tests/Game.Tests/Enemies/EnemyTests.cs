@@ -213,45 +213,5 @@ namespace Tests.Enemies
             Assert.True(enemy.AI.blackboard.GetValue<bool>("PlayerSpotted"));
             Assert.Equal(90f, go.transform.eulerAngles.z, 1);
         }
-    
-
-        [Fact]
-        public void ALaserPushesThePlayerAwayFromWhereItStandsAtEachHit()
-        {
-            World.Playing();
-            World.Map(10, 6);
-            var hero = Tests.World.WorldKit.MakeHero(World.Center(2, 3));
-            var damageArea = new GameObject("DamageArea");
-            damageArea.tag = "Player";
-            damageArea.layer = LayerMask.NameToLayer("DamageArea");
-            damageArea.transform.SetParent(hero.transform, false);
-            damageArea.AddComponent<BoxCollider2D>().size = new Vector2(.3f, .3f);
-            var hits = hero.gameObject.AddComponent<HitRecorder>();
-            var holder = new GameObject("Horizontal Laser");
-            var laserGo = World.Entity("Laser", World.Center(5, 3));
-            Object.Destroy(laserGo.GetComponent<CSRigidbody>());
-            laserGo.transform.SetParent(holder.transform, true);
-            laserGo.AddComponent<AudioSource>();
-            var beam = laserGo.transform.Find("Shadow/Collider").GetComponent<CircleCollider2D>();
-            beam.radius = .3f;
-            beam.isTrigger = true;
-            var laser = laserGo.AddComponent<Laser>();
-            laser.pointA = laser.pointB = laserGo.transform;
-            laser.speed = 0f;
-            laser.attackInfo = new AttackInfo(null, 1f);
-            laserGo.SetActive(true);
-            Engine.Frame();
-
-            hero.transform.position = World.Center(5, 3) + new Vector2(-.4f, 0f);
-            Engine.Frames(3);
-            hero.transform.position = World.Center(2, 3);
-            Engine.Frames(3);
-            hero.transform.position = World.Center(5, 3) + new Vector2(.4f, 0f);
-            Engine.Frames(3);
-
-            Assert.Equal(2, hits.hits.Count);
-            Assert.True(hits.hits[0].AttackDirection.x < 0f);
-            Assert.True(hits.hits[1].AttackDirection.x > 0f);
-        }
     }
 }

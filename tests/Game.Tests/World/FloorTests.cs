@@ -59,7 +59,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Laser_hits_a_grounded_hero_plays_its_sound_and_lets_a_jumping_one_pass()
+        public void Laser_pushes_a_grounded_hero_away_at_each_hit_plays_its_sound_and_lets_a_jumping_one_pass()
         {
             GameState(GameManager.States.Playing);
             var hero = MakeHero(new Vector2(10, 10));
@@ -84,18 +84,24 @@ namespace Tests.World
             laser.hitFX = new GameObject("HitFX").AddComponent<ParticleSystem>();
             go.SetActive(true);
 
-            MoveHero(hero, Vector2.zero);
+            MoveHero(hero, new Vector2(-0.4f, 0));
             Engine.Frames(3);
             Assert.Single(taker.Hits);
+            Assert.True(taker.Hits[0].AttackDirection.x < 0f);           // away from where the laser stands...
             Assert.Equal(0f, taker.Hits[0].AttackDirection.y);
             Assert.Same(laser.damageClip, go.GetComponent<AudioSource>().clip);
+            MoveHero(hero, new Vector2(10, 10));
+            Engine.Frames(3);
+            MoveHero(hero, new Vector2(0.4f, 0));
+            Engine.Frames(3);
+            Assert.True(taker.Hits[1].AttackDirection.x > 0f);           // ...at each hit
 
             MoveHero(hero, new Vector2(10, 10));
             Engine.Frames(3);
             hero.PlayerWorldPosition.SpriteHeight = 0.5f;
             MoveHero(hero, Vector2.zero);
             Engine.Frames(3);
-            Assert.Single(taker.Hits);
+            Assert.Equal(2, taker.Hits.Count);
         }
     }
 }
