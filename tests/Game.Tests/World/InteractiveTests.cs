@@ -69,7 +69,7 @@ namespace Tests.World
         }
 
         [Fact]
-        public void Using_an_object_unlocks_its_achievement_once_and_the_flag_is_registered_for_saves()
+        public void Using_an_object_unlocks_its_sibling_achievement_and_the_flag_is_registered_for_saves()
         {
             GameState(GameManager.States.Playing);
             PlayerInput();
