@@ -6,24 +6,12 @@ using UnityEngine.Events;
 using VoxelBusters.RuntimeSerialization;
 using Xunit;
 using static Tests.World.WorldKit;
+using static Tests.Levels.PassageTests;
 
 namespace Tests.World
 {
     public class InteractiveTests : EngineTest
     {
-        /// <summary>An interactive object as its prefab holds it: "Sprite", "InteractiveArea", a trigger on its root.</summary>
-        static T Interactive<T>(string name, Vector2 at) where T : InteractiveObject
-        {
-            GameObject go = Placed(name, at, new Vector2(1, 1));
-            var sprite = new GameObject("Sprite");
-            sprite.AddComponent<SpriteRenderer>().sharedMaterial = new Material(Shader.Find("Sprites/Default"));
-            sprite.transform.SetParent(go.transform, false);
-            var area = new GameObject("InteractiveArea");
-            area.AddComponent<BoxCollider2D>().isTrigger = true;
-            area.transform.SetParent(go.transform, false);
-            return go.AddComponent<T>();
-        }
-
         [Fact]
         public void Event_object_used_once_swaps_its_sprite_wakes_another_object_and_fires_its_event()
         {
