@@ -141,13 +141,7 @@ namespace Tests.Hero
             Engine.Frames(40);                                                   // a full charge of the clip
             Assert.True(joe.CharacterHealth.CurrentEnergy < 100f);
 
-            var enemy = new GameObject("Enemy");
-            enemy.SetActive(false);
-            enemy.tag = "Enemy";
-            Child(enemy, "Shadow").AddComponent<SpriteRenderer>();
-            Child(enemy, "Sprite");
-            var owp = enemy.AddComponent<ObjectWorldPosition>();
-            enemy.SetActive(true);
+            var owp = Enemy(Vector2.zero);
             joe.CharacterDamage.SendMessage("TakeDamage", new AttackInfo(owp, 1f));
             Assert.Equal(3f, joe.CharacterHealth.CurrentHealth);                 // blocked
             Assert.Equal(CharacterCombat.States.Blocking, joe.CharacterCombat.State);

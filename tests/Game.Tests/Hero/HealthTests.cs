@@ -10,19 +10,6 @@ namespace Tests.Hero
 {
     public class HealthTests : EngineTest
     {
-        static ObjectWorldPosition Enemy(Vector2 at)
-        {
-            var go = new GameObject("Enemy");
-            go.SetActive(false);
-            go.tag = "Enemy";
-            Child(go, "Shadow").AddComponent<SpriteRenderer>();
-            Child(go, "Sprite").AddComponent<SpriteRenderer>();
-            var owp = go.AddComponent<ObjectWorldPosition>();
-            go.transform.position = at;
-            go.SetActive(true);
-            return owp;
-        }
-
         [Fact]
         public void AHitTakesHealthThenTheHeroIsBrieflyInvulnerable()
         {

@@ -200,5 +200,19 @@ namespace Tests.Hero
         }
 
         public static CharacterManager Hero(Vector2 at) { return Hero<CSCharacterController, CharacterCombat>(at); }
+
+        /// <summary>An enemy ("Shadow", "Sprite", tagged Enemy) at a place: the attacker that an attack on the hero names.</summary>
+        public static ObjectWorldPosition Enemy(Vector2 at)
+        {
+            var go = new GameObject("Enemy");
+            go.SetActive(false);
+            go.tag = "Enemy";
+            Child(go, "Shadow").AddComponent<SpriteRenderer>();
+            Child(go, "Sprite").AddComponent<SpriteRenderer>();
+            var owp = go.AddComponent<ObjectWorldPosition>();
+            go.transform.position = at;
+            go.SetActive(true);
+            return owp;
+        }
     }
 }

@@ -157,13 +157,7 @@ namespace Tests.Hero
             Engine.Frames(5);
             Assert.NotEqual(Vector2.zero, hero.Parent.CSRigidbody.Velocity);
 
-            var enemy = new GameObject("Enemy");
-            enemy.SetActive(false);
-            enemy.tag = "Enemy";
-            Child(enemy, "Shadow").AddComponent<SpriteRenderer>();
-            Child(enemy, "Sprite");
-            var owp = enemy.AddComponent<ObjectWorldPosition>();
-            enemy.SetActive(true);
+            var owp = Enemy(Vector2.zero);
             hero.CharacterDamage.SendMessage("TakeDamage", new CrossingSouls.Combat.AttackInfo(owp, 1f));
 
             Assert.Equal(Vector2.zero, hero.Parent.CSRigidbody.Velocity);
