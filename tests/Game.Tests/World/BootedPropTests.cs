@@ -35,7 +35,7 @@ namespace Tests.World
             return go;
         }
 
-        static T NewItem<T>(string name, int slot) where T : Item
+        internal static T NewItem<T>(string name, int slot) where T : Item
         {
             var item = ScriptableObject.CreateInstance<T>();
             item.name = item.nameCode = name;

@@ -24,10 +24,7 @@ namespace Tests.World
         public void Pickup_adds_its_item_to_the_inventory_and_goes_away()
         {
             CharacterManager hero = PlayFirstLevel();
-            var potion = ScriptableObject.CreateInstance<HealthItem>();
-            potion.name = potion.nameCode = "Potion";
-            potion.itemPosition = new ItemPosition(ItemPosition.TabsEnum.Inventary, 0);
-            potion.stackeable = true;
+            var potion = BootedPropTests.NewItem<HealthItem>("Potion", 0);
 
             var go = new GameObject("Potion pickup");
             go.SetActive(false);
