@@ -116,16 +116,6 @@ namespace Tests.Menu
             var level = Engine.SceneBuilders[Boot.FirstLevel];
             Engine.SceneBuilders[Boot.FirstLevel] = () => { level(); new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 1; };
             NewGameToPlaying();
-            // The HUD's "saved" toast, as its prefab holds it.
-            var toast = Engine.Prefab("Notification", typeof(RectTransform));
-            Child(Child(toast, "Panel"), "Image", typeof(Image));
-            Child(toast.transform.Find("Panel").gameObject, "Text", typeof(Text));
-            var events = CrossingSouls.HUD.HUDController.EventNotification;
-            events.notificationPrefab = (RectTransform)toast.transform;
-            events.panel = events.transform;
-            // The inventory's four tabs, as the GUI prefab holds them (the host's has the items tab only).
-            var inventory = CrossingSouls.GUI.GUIController.InventaryController;
-            inventory.tabs = new[] { inventory.tabs[0], inventory.tabs[0], inventory.tabs[0], inventory.tabs[0] };
             PixelCrushers.DialogueSystem.Lua.Run("SaveSlotLua(0)");
             Engine.Frames(300); // the level's load ends
             GameManager.SceneController.LoadLevel(Boot.MainMenuScene, false, GameManager.States.MainMenu, 0, 0);
