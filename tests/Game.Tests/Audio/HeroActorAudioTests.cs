@@ -1,0 +1,48 @@
+using CrossingSouls.Entity;
+using CrossingSouls.Entity.Core;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.AudioJobs
+{
+    /// <summary>Charlie's and Big Joe's own actor sounds, from their animation events.</summary>
+    public class HeroActorAudioTests : EngineTest
+    {
+        // Each event plays its own clip of the container (the only one set) on its own source.
+        static void Plays<TAudio, TClips>(string evnt, string clip, bool onFoot, object arg = null)
+            where TAudio : ActorAudio where TClips : CharacterAudioContainer
+        {
+            var go = new GameObject("Actor");
+            go.SetActive(false);
+            var foot = new GameObject("Foot").AddComponent<AudioSource>();
+            var combat = new GameObject("Combat").AddComponent<AudioSource>();
+            var audio = go.AddComponent<TAudio>();
+            var clips = ScriptableObject.CreateInstance<TClips>();
+            typeof(TClips).GetField(clip).SetValue(clips, AudioClip.Create(clip, 4410, 1, 44100, false));
+            Inspector.Set(audio, "characterAudioContainer", clips);
+            Inspector.Set(audio, "footAudioSource", foot);
+            Inspector.Set(audio, "combatAudioSource", combat);
+            go.SetActive(true);
+
+            if (arg != null)
+            {
+                go.SendMessage(evnt, new AnimationEvent { animatorClipInfo = new AnimatorClipInfo(null, 0.2f) });
+                Assert.False(foot.isPlaying || combat.isPlaying); // its animator layer is off
+            }
+            if (arg == null) go.SendMessage(evnt); else go.SendMessage(evnt, arg);
+            Assert.True((onFoot ? foot : combat).isPlaying, evnt);
+            Assert.False((onFoot ? combat : foot).isPlaying, evnt);
+        }
+
+        [Fact]
+        public void Charlies_whip_and_dash_and_Big_Joes_block_play_their_own_clips()
+        {
+            var on = new AnimationEvent { animatorClipInfo = new AnimatorClipInfo(null, 1f) };
+            Plays<CharlieActorAudio, CharlieAudioContainer>("PlayWhipAimingAudioClip", "whipAniming", true, on);
+            Plays<CharlieActorAudio, CharlieAudioContainer>("PlayWhipReleaseAudioClip", "whipRelease", true, on);
+            Plays<CharlieActorAudio, CharlieAudioContainer>("PlayDashAudioClip", "dash", true, on);
+            Plays<BigJoeActorAudio, BigJoeAudioContainer>("PlayBlockingLoadingAudioClip", "blockingLoading", false);
+            Plays<BigJoeActorAudio, BigJoeAudioContainer>("PlayBlockingExplosionAudioClip", "blockingExplosion", false);
+        }
+    }
+}
