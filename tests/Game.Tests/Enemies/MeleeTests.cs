@@ -13,7 +13,7 @@ namespace Tests.Enemies
 
         // The enemy's "Combat/MeleeWeapon": a trigger hitbox with its area and one behaviour asset;
         // its animator controller's tagged states.
-        static EnemyMelee Weapon(EnemyManager enemy, EnemyMeleeBehaviour behaviour, float push, float time)
+        internal static EnemyMelee Weapon(EnemyManager enemy, EnemyMeleeBehaviour behaviour, float push, float time)
         {
             var controller = new RuntimeAnimatorController();
             controller.AddState("Idle");
@@ -32,7 +32,7 @@ namespace Tests.Enemies
             return melee;
         }
 
-        static HitRecorder Player(Vector2 at)
+        internal static HitRecorder Player(Vector2 at)
         {
             var go = new GameObject("DamageArea");
             go.tag = "Player";
@@ -41,7 +41,7 @@ namespace Tests.Enemies
             return go.AddComponent<HitRecorder>();
         }
 
-        static IEnumerator Then(IEnumerator routine, System.Action end) { yield return routine; end(); }
+        internal static IEnumerator Then(IEnumerator routine, System.Action end) { yield return routine; end(); }
 
         [Fact]
         public void AMeleeEnemyPreparesLungesAtThePlayerHitsItThenRecoversItsCollisions()
