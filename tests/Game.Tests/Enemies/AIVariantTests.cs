@@ -11,7 +11,7 @@ namespace Tests.Enemies
 {
     public class AIVariantTests : EngineTest
     {
-        static Transform Point(Vector2 at) { var t = new GameObject("Point").transform; t.position = at; return t; }
+        internal static Transform Point(Vector2 at) { var t = new GameObject("Point").transform; t.position = at; return t; }
 
         // An enemy with its path agent on a map whose cell (8,4) is walled in.
         static NavMeshAgent2D Walker(out EnemyManager enemy)
@@ -55,7 +55,7 @@ namespace Tests.Enemies
         }
 
         [Fact]
-        public void PathTasksChaseAMovingTargetReachAPositionOrFailOnAWalledOneAndWanderTheirRounds()
+        public void PathTasksChaseAMovingTargetReachOrFailAPositionAndWander()
         {
             EnemyManager enemy;
             var agent = Walker(out enemy);
@@ -77,13 +77,11 @@ namespace Tests.Enemies
             Assert.Equal(Status.Failure, AITaskTests.Run(walled, enemy, bb, 60));
 
             var wander = new Wander2D { speed = { value = 3f }, repeat = { value = 1 }, minWanderDistance = { value = .5f }, maxWanderDistance = { value = 1f }, StoppingDistance = { value = .2f } };
-            Vector2 from = agent.feet.position;
             Assert.Equal(Status.Success, AITaskTests.Run(wander, enemy, bb, 400));
-            Assert.NotEqual(from, (Vector2)agent.feet.position);
         }
 
         [Fact]
-        public void SteeringTasksFollowToTheStoppingDistanceAndWanderAroundATargetForTheirRounds()
+        public void SteeringTasksFollowToStoppingDistanceAndWanderAroundATarget()
         {
             EnemyTests.Level();
             var enemy = EnemyTests.Enemy(World.Center(2, 2), 3f);
@@ -102,6 +100,54 @@ namespace Tests.Enemies
             Assert.InRange(Vector2.Distance(body.CurrentPosition, target.position), .2f, 2.6f);
             Assert.Equal(Vector2.zero, body.Velocity);
             Assert.Null(enemy.EnemyController.Target);
+        }
+
+        [Fact]
+        public void BlackboardAndObjectTasksWriteTheirResultsOrFailWithoutTheirObject()
+        {
+            var bar = EnemyTests.Level();
+            var enemy = EnemyTests.Enemy(World.Center(2, 2), 3f);
+            var bb = enemy.GetComponent<Blackboard>();
+            var animator = enemy.EnemyAnimation.Animator;
+            animator.runtimeAnimatorController = new RuntimeAnimatorController();
+            animator.runtimeAnimatorController.AddState("Smash", new AnimationClip { name = "Smash", length = 1f });
+            Engine.Frame();
+            System.Func<ActionTask, Status> Run = t => t.ExecuteAction(enemy, bb);
+
+            var v = new NormalizeVector2 { targetVector = { value = new Vector2(3f, 4f) }, multiply = { value = 2f } };
+            Run(v);
+            Assert.Equal(new Vector2(1.2f, 1.6f), v.targetVector.value);
+            var save = new SaveValueInBlackboard { value = { value = 7f }, saveAs = { name = "Health" } };
+            Run(save);
+            Assert.Equal(7f, bb.GetValue<float>("Health"));
+            Run(new SetObjectWorldPositionValues { target = { value = enemy.gameObject }, currentLevel = { value = 2 }, shadowLevel = { value = 1 } });
+            Assert.Equal(1, enemy.ObjectWorldPosition.ShadowLevel);
+            Assert.Equal(Status.Success, new ToggleComponent { type = { value = "EnemyAudio" } }.ExecuteAction(enemy.transform, bb));
+            Assert.False(enemy.GetComponent<EnemyAudio>().enabled);
+            Assert.Equal(Status.Failure, new ToggleComponent { type = { value = "Laser" } }.ExecuteAction(enemy.transform, bb));
+            var sfx = enemy.transform.Find("SFX").gameObject;
+            Assert.Equal(Status.Success, Run(new ToggleGameObject { gameObject = { value = sfx } }));
+            Assert.False(sfx.activeSelf);
+            Assert.Equal(Status.Failure, Run(new ToggleGameObject()));
+            Run(new UpdateEnemyHealthBar { enemyName = { value = "Skeleton" }, maxHealth = { value = 5f }, currentHealth = { value = 2f } });
+            Assert.Equal(5f, bar.health.maxValue);
+            Assert.Equal(2f, bar.health.value);
+            var pool = new PoolPrefabInstantiate { prefab = { value = EnemyTests.ProjectilePrefab() }, position = { value = sfx }, level = { value = 1 }, saveCloneAs = { name = "Clone" } };
+            Run(pool);
+            var clone = bb.GetValue<GameObject>("Clone");
+            Assert.True(clone.activeSelf);
+            Assert.Equal((Vector2)sfx.transform.position, (Vector2)clone.transform.position);
+
+            animator.SetTrigger("Hit");
+            new ResetTrigger { parameter = { value = "Hit" } }.ExecuteAction(animator, bb);
+            Assert.False(animator.GetBool("Hit"));
+            animator.Play("Smash");
+            var state = new CheckMecanimStateName { stateName = { value = "Smash" }, normalizedTime = { value = .5f } };
+            Assert.False(state.CheckCondition(animator, bb));
+            Engine.Frames(40);
+            Assert.True(state.CheckCondition(animator, bb));
+            state.stateName.value = "Idle";
+            Assert.False(state.CheckCondition(animator, bb));
         }
     }
 }

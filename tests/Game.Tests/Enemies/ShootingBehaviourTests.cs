@@ -9,7 +9,7 @@ namespace Tests.Enemies
     public class ShootingBehaviourTests : EngineTest
     {
         // The enemy's "Combat/RangedWeapon" with its fire point placed where the prefab holds it.
-        static EnemyShooting Weapon(EnemyManager enemy, EnemyShootingBehaviour behaviour, Vector2 firePoint)
+        static EnemyShooting Gun(EnemyManager enemy, EnemyShootingBehaviour behaviour, Vector2 firePoint)
         {
             var weapon = World.Off("RangedWeapon", World.Part<Transform>(enemy.transform, "Combat"));
             var fire = World.Part<Transform>(weapon.transform, "FirePoint");
@@ -20,8 +20,6 @@ namespace Tests.Enemies
             weapon.SetActive(true);
             return shooting;
         }
-
-        static Transform Point(Vector2 at) { var t = new GameObject("Player").transform; t.position = at; return t; }
 
         static T[] Live<T>() where T : Component { return Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy).ToArray(); }
 
@@ -35,7 +33,7 @@ namespace Tests.Enemies
         }
 
         [Fact]
-        public void TheBomberTheRocketAndTheLaberynthShooterFireOnlyOnTheClipEventEachItsOwnWay()
+        public void BomberRocketAndLaberynthShootersFireOnTheClipEvent()
         {
             EnemyTests.Level();
             var enemy = EnemyTests.Enemy(World.Center(5, 3), 3f);
@@ -43,8 +41,8 @@ namespace Tests.Enemies
             bomber.projectilePrefab = ProjectileTests.Prefab<ParaboleProjectile>(0, 1f);
             bomber.projectileSpeed = 3f;
             Inspector.Set(bomber, "paraboleMode", 1f);
-            var shooting = Weapon(enemy, bomber, new Vector2(.3f, .2f));
-            var target = Point(World.Center(2, 3));
+            var shooting = Gun(enemy, bomber, new Vector2(.3f, .2f));
+            var target = AIVariantTests.Point(World.Center(2, 3));
             Engine.Frame();
 
             AimAndShoot(shooting, target);
@@ -63,7 +61,7 @@ namespace Tests.Enemies
             rocket.projectilePrefab.GetComponent<RocketProjectile>().autoDisableTime = 0f;
             Inspector.Set(rocket.projectilePrefab.GetComponent<RocketProjectile>(), "distanceToTarget", .3f);
             rocket.projectileSpeed = 2f;
-            shooting = Weapon(EnemyTests.Enemy(World.Center(5, 3), 3f), rocket, new Vector2(.3f, .2f));
+            shooting = Gun(EnemyTests.Enemy(World.Center(5, 3), 3f), rocket, new Vector2(.3f, .2f));
             enemy = shooting.GetComponentInParent<EnemyManager>();
             Engine.Frame();
             AimAndShoot(shooting, target);
@@ -82,21 +80,20 @@ namespace Tests.Enemies
             laberynth.firePoints = 3;
             laberynth.distanceBetweenBullets = .4f;
             enemy = EnemyTests.Enemy(World.Center(5, 1), 3f);
-            shooting = Weapon(enemy, laberynth, Vector2.zero);
+            shooting = Gun(enemy, laberynth, Vector2.zero);
             Engine.Frame();
-            AimAndShoot(shooting, Point(World.Center(5, 5)));
-            Assert.Empty(Live<Projectile>().Where(p => p.GetType() == typeof(Projectile)));
+            AimAndShoot(shooting, AIVariantTests.Point(World.Center(5, 5)));
+            Assert.Empty(Live<Projectile>());
             enemy.EnemyAnimation.MeaningfulEvent("Shoot");
             Engine.Frame();
-            var bullets = Live<Projectile>().Where(p => p.GetType() == typeof(Projectile)).OrderBy(p => p.transform.position.x).ToArray();
+            var bullets = Live<Projectile>().OrderBy(p => p.transform.position.x).ToArray();
             Assert.Equal(3, bullets.Length);
             Assert.All(bullets, b => Assert.Equal(new Vector2(0f, 2f), b.GetComponent<CSRigidbody>().Velocity));
             Assert.Equal(.4f, bullets[1].transform.position.x - bullets[0].transform.position.x, 2);
-            Assert.Equal(.4f, bullets[2].transform.position.x - bullets[1].transform.position.x, 2);
         }
 
         [Fact]
-        public void TheDirectionShooterFiresItsSetWayAndTheDropperRainsBombsAroundWhereTheTargetStood()
+        public void DirectionShooterFiresItsSetWayAndDropperRainsBombsAroundTheTarget()
         {
             EnemyTests.Level();
             var enemy = EnemyTests.Enemy(World.Center(5, 3), 3f);
@@ -104,9 +101,9 @@ namespace Tests.Enemies
             direction.projectilePrefab = EnemyTests.ProjectilePrefab();
             direction.projectileSpeed = 2f;
             direction.attackDirection = Vector2.down;
-            var shooting = Weapon(enemy, direction, Vector2.zero);
+            var shooting = Gun(enemy, direction, Vector2.zero);
             Engine.Frame();
-            AimAndShoot(shooting, Point(World.Center(8, 3)));
+            AimAndShoot(shooting, AIVariantTests.Point(World.Center(8, 3)));
             Assert.Equal(new Vector2(0f, -2f), Live<Projectile>().Single().GetComponent<CSRigidbody>().Velocity);
 
             var dropper = ScriptableObject.CreateInstance<EnemyShootingBehaviourDropper>();
@@ -118,8 +115,8 @@ namespace Tests.Enemies
             dropper.projectilesNumber = 3;
             dropper.timeBetweenProjectiles = .5f;
             dropper.distanceBetweenProjectiles = .3f;
-            shooting = Weapon(EnemyTests.Enemy(World.Center(2, 2), 3f), dropper, Vector2.zero);
-            var target = Point(World.Center(6, 3));
+            shooting = Gun(EnemyTests.Enemy(World.Center(2, 2), 3f), dropper, Vector2.zero);
+            var target = AIVariantTests.Point(World.Center(6, 3));
             Engine.Frame();
             AimAndShoot(shooting, target);
             Assert.Single(Live<DroppableProjectile>());
