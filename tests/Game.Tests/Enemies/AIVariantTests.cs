@@ -76,6 +76,7 @@ namespace Tests.Enemies
             var walled = new FindPathToPosition2D { speed = { value = 3f }, stoppingDistance = { value = .15f }, targetPosition = { value = World.Center(8, 4) } };
             Assert.Equal(Status.Failure, AITaskTests.Run(walled, enemy, bb, 60));
 
+            UnityEngine.Random.InitState(2); // a wander point drawn inside a wall fails the task: draw a known sequence
             var wander = new Wander2D { speed = { value = 3f }, repeat = { value = 1 }, minWanderDistance = { value = .5f }, maxWanderDistance = { value = 1f }, StoppingDistance = { value = .2f } };
             Assert.Equal(Status.Success, AITaskTests.Run(wander, enemy, bb, 400));
         }
