@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using CrossingSouls;
 using CrossingSouls.Combat;
+using CrossingSouls.Player;
 using UnityEngine;
 using Xunit;
 using static Tests.World.WorldKit;
@@ -11,7 +12,9 @@ namespace Tests.World
     public class DestructibleVariantTests : EngineTest
     {
         /// <summary>A breakable prop as its prefab holds it, with "DamageArea", "Collider", "SFX/Audio FX", the given (inactive) children and one debris set.</summary>
-        static T Prop<T>(int hits, params string[] parts) where T : DestructibleObject
+        GameObject _chip;
+
+        T Prop<T>(int hits, params string[] parts) where T : DestructibleObject
         {
             GameObject go = Placed("Prop", Vector2.zero, new Vector2(1, 1));
             Drawn(Child(go, "Sprite"));
@@ -25,7 +28,7 @@ namespace Tests.World
             Type debris = typeof(DestructibleObject).GetNestedType("HitDebris", System.Reflection.BindingFlags.NonPublic);
             var set = Array.CreateInstance(debris, 1);
             set.SetValue(Activator.CreateInstance(debris), 0);
-            Set(set.GetValue(0), "debris", new[] { Child(null, "Chip", false) });
+            Set(set.GetValue(0), "debris", new[] { _chip = _chip ?? Child(null, "Chip", false) });
             Set(prop, "hitDebris", set);
             return prop;
         }
@@ -88,6 +91,27 @@ namespace Tests.World
             Assert.True(stone.GetComponent<Animator>().GetBool("Destroy"));
             Assert.False(stone.transform.Find("Collider").gameObject.activeSelf);
             Assert.False(stone.transform.Find("DamageArea").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void Dropper_leaves_its_item_by_the_chance_of_the_heros_health_bucket()
+        {
+            GameState(GameManager.States.Playing);
+            CharacterHealth health = HeroHealth(MakeHero(new Vector2(9, 9)), 10f, 100f);
+            GameObject potion = Child(null, "Potion", false);
+            foreach (float hp in new[] { 10f, 100f })
+            {
+                Set(health, "_currentHealth", hp);
+                var prop = Prop<DestructibleObject>(1);
+                var dropper = prop.gameObject.AddComponent<ItemDropper>();
+                Set(dropper, "item", potion);
+                Set(dropper, "probability", new LifeProbability(100, 0, 0, 0, 0));
+                prop.gameObject.SetActive(true);
+                Engine.Frame();
+                prop.gameObject.SendMessageUpwards("TakeDamage", Attack("Player"));
+                Engine.Frames(10);
+            }
+            Assert.Equal(1, Active("Potion"));
         }
     }
 }
