@@ -62,7 +62,7 @@ public class ItemDropper : MonoBehaviour
 	void OnDestroyHandler(ObjectWorldPosition obj)
 	{
 		int num = UnityEngine.Random.Range(0, 100);
-		if (num < cases.First(kvp => kvp.Key(PlayerManager.Instance.ActiveCharacter.CharacterHealth.GetPercentageHealth())).Value && item != null)
+		if (num <= cases.First(kvp => kvp.Key(PlayerManager.Instance.ActiveCharacter.CharacterHealth.GetPercentageHealth())).Value && item != null)
 		{
 			Singleton<PrefabPoolingManager>.Instance.GetPooledPrefab(item, obj.CurrentPosition, obj.CurrentLevel);
 		}

@@ -99,6 +99,7 @@ namespace Tests.World
             GameState(GameManager.States.Playing);
             CharacterHealth health = HeroHealth(MakeHero(new Vector2(9, 9)), 10f, 100f);
             GameObject potion = Child(null, "Potion", false);
+            UnityEngine.Random.InitState(2); // a known draw: the 0% bucket drops on a 0 alone
             foreach (float hp in new[] { 10f, 100f })
             {
                 Set(health, "_currentHealth", hp);
