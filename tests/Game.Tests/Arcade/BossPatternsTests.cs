@@ -23,18 +23,8 @@ namespace Tests.Arcade
         {
             Managers();
             var m = PlanesTests.Scene(out var plane);
-            var go = new GameObject("OhRus");
-            go.SetActive(false);
-            go.AddComponent<Animator>();
-            go.AddComponent<AudioSource>();
-            go.transform.position = new Vector3(0f, 4f, 0f);
-            var boss = go.AddComponent<OhRusBehaviour>();
-            var circle = Child(go.transform, "ShotCircle").transform;
-            var circle2 = Child(go.transform, "ShotCircle2").transform;
-            Set(boss, "ShotCircle", circle);
-            Set(boss, "ShotCircle2", circle2);
-            foreach (var f in typeof(OhRusBehaviour).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(Transform) && f.GetValue(boss) == null))
-                f.SetValue(boss, Child(f.Name.EndsWith("2") ? circle2 : circle, f.Name).transform);
+            var boss = ShooterPiecesTests.Boss(new Vector3(0f, 4f, 0f), out var circle, out var circle2);
+            var go = boss.gameObject;
             var left = Get<Transform>(boss, "leftShotSpawn");
             go.SetActive(true);
             PlanesTests.Play(m);

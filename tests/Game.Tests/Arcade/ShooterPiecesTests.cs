@@ -131,6 +131,28 @@ namespace Tests.Arcade
     
         static GameObject Ship(string name) { return Engine.Prefab(name); }
 
+        /// <summary>The arcade boss, inactive, with its two rings and every spawn point on them (the 22° one turned 22°).</summary>
+        internal static OhRusBehaviour Boss(Vector3 position, out Transform circle, out Transform circle2)
+        {
+            var go = new GameObject("OhRus");
+            go.SetActive(false);
+            go.AddComponent<Animator>();
+            go.AddComponent<AudioSource>();
+            go.transform.position = position;
+            var boss = go.AddComponent<OhRusBehaviour>();
+            circle = Child(go.transform, "ShotCircle").transform;
+            circle2 = Child(go.transform, "ShotCircle2").transform;
+            foreach (var f in typeof(OhRusBehaviour).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(Transform)))
+            {
+                if (f.Name == "ShotCircle") { f.SetValue(boss, circle); continue; }
+                if (f.Name == "ShotCircle2") { f.SetValue(boss, circle2); continue; }
+                var point = Child(f.Name.EndsWith("2") ? circle2 : circle, f.Name).transform;
+                if (f.Name == "twentytwoShotSpawn") point.localRotation = Quaternion.Euler(0f, 0f, 22f);
+                f.SetValue(boss, point);
+            }
+            return boss;
+        }
+
         static int Live(string prefabName)
         {
             return Object.FindObjectsOfType<Transform>().Count(t => t.name == prefabName + "(Clone)" || (t.name == prefabName && t.parent != null && t.parent.name.EndsWith("Pool")));
@@ -202,21 +224,8 @@ namespace Tests.Arcade
         {
             Managers();
             var m = PlanesTests.Scene(out var plane);
-            var go = new GameObject("OhRus");
-            go.SetActive(false);
-            go.AddComponent<Animator>();
-            go.AddComponent<AudioSource>();
-            var boss = go.AddComponent<OhRusBehaviour>();
-            var circle = Child(go.transform, "ShotCircle").transform;
-            var circle2 = Child(go.transform, "ShotCircle2").transform;
-            foreach (var f in typeof(OhRusBehaviour).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(Transform)))
-            {
-                if (f.Name == "ShotCircle") { f.SetValue(boss, circle); continue; }
-                if (f.Name == "ShotCircle2") { f.SetValue(boss, circle2); continue; }
-                var point = Child(f.Name.EndsWith("2") ? circle2 : circle, f.Name).transform;
-                if (f.Name == "twentytwoShotSpawn") point.localRotation = Quaternion.Euler(0f, 0f, 22f);
-                f.SetValue(boss, point);
-            }
+            var boss = Boss(Vector3.zero, out var circle, out var circle2);
+            var go = boss.gameObject;
             Set(boss, "shotPrefab", Engine.Prefab("BossShot"));
             go.SetActive(true);
             PlanesTests.Play(m);
