@@ -42,8 +42,9 @@ namespace UnityEngine
         public AnimatorClipInfo animatorClipInfo { get; set; }
     }
 
-    // The animator's controller asset. The stand-in has no state machine: the host or a test declares the layers and
-    // states (with their clip, tag and speed) with AddLayer/AddState; the first state declared on a layer is its default.
+    // The animator's controller asset. The host or a test declares the layers and states (with their clip, tag and speed)
+    // with AddLayer/AddState, the first state declared on a layer being its default, and the transitions on a bool
+    // parameter with AddTransition (no other conditions, exit times or blending).
     public class RuntimeAnimatorController : Object
     {
         // Stand-in: one declared state of a layer.
@@ -58,6 +59,7 @@ namespace UnityEngine
 
         internal readonly List<string> layers = new List<string> { "Base Layer" };
         internal readonly List<State> states = new List<State>();
+        internal readonly List<Transition> transitions = new List<Transition>();
         private readonly List<AnimationClip> _clips = new List<AnimationClip>();
 
         // Clips of the declared states and clips added with AddClip, each once.
@@ -86,6 +88,19 @@ namespace UnityEngine
             var s = new State { name = stateName, layer = layer, clip = clip, tag = tag, speed = speed };
             states.Add(s);
             return s;
+        }
+
+        // Stand-in: a transition of a layer to a state, from a state (null: any state), when a bool parameter has a value.
+        internal class Transition
+        {
+            public string from, to, parameter;
+            public bool value;
+            public int layer;
+        }
+
+        public void AddTransition(string from, string to, string parameter, bool value, int layer = 0)
+        {
+            transitions.Add(new Transition { from = from, to = to, parameter = parameter, value = value, layer = layer });
         }
 
         // Stand-in: a clip the controller holds without a declared state (found by state name when a state is played).

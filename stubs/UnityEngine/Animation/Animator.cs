@@ -7,6 +7,8 @@ namespace UnityEngine
 {
     public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
 
+    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+
     public enum AvatarTarget { Root = 0, Body = 1, LeftFoot = 2, RightFoot = 3, LeftHand = 4, RightHand = 5 }
 
     public struct MatchTargetWeightMask
@@ -69,8 +71,8 @@ namespace UnityEngine
         public float weight { get { return _weight; } }
     }
 
-    // Parameters by name or hash, and one current state per layer, set by Play/CrossFade (no transitions, no state
-    // machine: triggers stay set until ResetTrigger). A state's time advances each frame (Engine.LateTick) at
+    // Parameters by name or hash, and one current state per layer, set by Play/CrossFade or by the controller's
+    // transitions on a bool parameter (triggers stay set until ResetTrigger). A state's time advances each frame (Engine.LateTick) at
     // speed * state speed; normalizedTime = time / clip length (1 s without a clip). States, tags and clips come from
     // the RuntimeAnimatorController (see its AddState). On a layer with no declared states any state name is accepted.
     public class Animator : Behaviour
@@ -109,6 +111,8 @@ namespace UnityEngine
 
         public float speed { get; set; }
         public bool applyRootMotion { get; set; }
+        // UnscaledTime: the state time advances with the unscaled frame time.
+        public AnimatorUpdateMode updateMode { get; set; }
         public bool keepAnimatorControllerStateOnDisable { get; set; }
 
         public RuntimeAnimatorController runtimeAnimatorController
@@ -262,10 +266,22 @@ namespace UnityEngine
         }
 
         // Advances every layer's state time by deltaTime * speed (the frame driver calls it with Time.deltaTime).
+        // A layer first takes the first of its transitions whose parameter has the value.
         public void Update(float deltaTime)
         {
-            foreach (LayerState ls in _layers)
-                if (ls.stateName != null) ls.time += deltaTime * speed * StateSpeed(ls);
+            for (int i = 0; i < _layers.Count; i++)
+            {
+                LayerState ls = _layers[i];
+                if (ls.stateName == null) continue;
+                if ((Object)_controller != null)
+                    foreach (RuntimeAnimatorController.Transition t in _controller.transitions)
+                        if (t.layer == i && (t.from == null || t.from == ls.stateName) && t.to != ls.stateName && GetBool(t.parameter) == t.value)
+                        {
+                            Enter(t.to, i, float.NegativeInfinity, "Update");
+                            break;
+                        }
+                ls.time += deltaTime * speed * StateSpeed(ls);
+            }
         }
 
         // Back to the controller's default states, parameters cleared.
@@ -421,7 +437,8 @@ namespace UnityEngine
         private static void Tick(float deltaTime)
         {
             foreach (Animator a in _all.ToArray())
-                if ((Object)a != null && a.isActiveAndEnabled) a.Update(deltaTime);
+                if ((Object)a != null && a.isActiveAndEnabled)
+                    a.Update(a.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : deltaTime);
         }
     }
 }

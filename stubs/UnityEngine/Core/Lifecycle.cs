@@ -475,7 +475,13 @@ namespace UnityEngine
             object mapped;
             if (o != null) return map.TryGetValue(o, out mapped) ? mapped : o;
             var t = v.GetType();
-            if (t.IsValueType || v is string || v is Type) return v;
+            if (t.IsValueType)
+            {
+                // A serialized struct (a fresh box here): the references in its fields are re-pointed in place.
+                if (!t.IsPrimitive && !t.IsEnum && t.IsSerializable && t.Assembly != typeof(object).Assembly) CopyFields(v, v, map);
+                return v;
+            }
+            if (v is string || v is Type) return v;
             if (v is Delegate) return Keep;
             if (map.TryGetValue(v, out mapped)) return mapped;
             if (t.IsArray)

@@ -23,6 +23,8 @@ namespace UnityEngine
         public static Vector2 gravity { get; set; }
         public static bool queriesHitTriggers { get; set; }
         public static bool queriesStartInColliders { get; set; }
+        // False: a pair whose collider was disabled or deactivated gets no exit message.
+        public static bool callbacksOnDisable { get; set; }
 
         private static readonly List<Collider2D> _colliders = new List<Collider2D>();
         private static readonly List<Rigidbody2D> _bodies = new List<Rigidbody2D>();
@@ -45,6 +47,7 @@ namespace UnityEngine
             gravity = DefaultGravity;
             queriesHitTriggers = true;
             queriesStartInColliders = true;
+            callbacksOnDisable = true;
         }
 
         internal static void Add(Collider2D c) { if (!_colliders.Contains(c)) _colliders.Add(c); }
@@ -403,7 +406,8 @@ namespace UnityEngine
             foreach (KeyValuePair<Pair, bool> e in before)
             {
                 bool isNow;
-                if (!now.TryGetValue(e.Key, out isNow) || isNow != e.Value) Dispatch(e.Key, e.Value, "Exit2D");
+                if (now.TryGetValue(e.Key, out isNow) && isNow == e.Value) continue;
+                if (callbacksOnDisable || (e.Key.a.Live && e.Key.b.Live)) Dispatch(e.Key, e.Value, "Exit2D");
             }
         }
 

@@ -18,10 +18,6 @@ namespace Tests.Cutscenes
             bat.name = "Bat";
             bat.nameCode = "_Bat";
             bat.itemPosition = new ItemPosition(ItemPosition.TabsEnum.Inventary, 1);
-            var animator = GUIController.PopupNotification.GetComponent<Animator>();
-            var controller = new RuntimeAnimatorController(); // the popup's animator as its prefab holds it
-            controller.AddState("Shown", new AnimationClip { length = 0.3f }, "Show");
-            animator.runtimeAnimatorController = controller;
             var cutscene = NewCutscene("Cutscene", 1f);
             var add = Global<AddItem>(cutscene, 0.1f);
             add.item = bat;
@@ -37,8 +33,7 @@ namespace Tests.Cutscenes
             Assert.Equal(Cutscene.CutsceneState.Paused, cutscene.State);
             Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
 
-            animator.Play("Shown", 0, 1f); // the engine's part: the popup's show animation played to its end
-            Engine.Frames(1);
+            Engine.Frames(20); // the popup's show animation
             Engine.SetKey(KeyCode.Space, true);
             Engine.Frames(1);
             Engine.SetKey(KeyCode.Space, false);

@@ -64,6 +64,11 @@ namespace Tests.World
             Assert.Equal(0, Potions);
             Engine.Frames(15);
             Assert.Equal(1, Potions);
+            // The item's popup holds play until Accept, once its show animation has played.
+            Assert.Equal(GameManager.States.IngameMenu, GameManager.State);
+            Engine.Frames(30);
+            Press(KeyCode.Space);
+            Assert.Equal(GameManager.States.Playing, GameManager.State);
         }
 
         [Fact]
