@@ -49,5 +49,18 @@ namespace Tests.Save
             Assert.Equal(CharacterNames.Chris, PlayerManager.Instance.ActiveCharacter.CharacterName);
             Assert.True(GameManager.SerializedManager.IsGameLoadedFromSave);
         }
+
+        [Fact]
+        public void A_saved_slot_reloads_the_dialogue_database_by_its_resources_path()
+        {
+            SaveKit.Boot();
+            NewGameToPlaying();
+            Lua.Run("SaveSlotLua(0)");
+            var logs = Dialogue.DialogueKit.Logs();
+            Assert.True(GameManager.SerializedManager.ExistSlot(0, out CrossingSouls.SaveSystem.Slot slot));
+            slot.RestoreLuaEnviroment();
+            Assert.Contains("Log: SerializedManager.RestoreLuaEnviroment: Restoring db: " + DialogueManager.Instance.initialDatabase.name, logs);
+            Assert.DoesNotContain(logs, l => l.StartsWith("Error"));
+        }
     }
 }

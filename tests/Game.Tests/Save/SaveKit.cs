@@ -186,7 +186,7 @@ namespace Tests.Save
 
         /// <summary>
         /// The host's boot, its assets completed where the save reaches them (the level's SceneInfo, the heroes' three
-        /// hearts, the dialogue database as a Resources asset), to the main menu.
+        /// hearts), to the main menu.
         /// </summary>
         public static void Boot(Action inLevel = null, Action prefabs = null)
         {
@@ -204,7 +204,7 @@ namespace Tests.Save
                 foreach (var hp in characters.GetComponentsInChildren<CharacterHealth>(true))
                     Set(hp, "_totalHealth", 3f);
             });
-            Engine.Assets["DialogueDatabases/Crossing Souls"] = DialogueManager.Instance.initialDatabase;
         }
+
     }
 }
