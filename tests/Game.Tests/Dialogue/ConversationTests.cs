@@ -19,7 +19,7 @@ namespace Tests.Dialogue
         public void Conversation_in_the_cutscene_window_shows_lines_offers_choices_runs_lua_and_sequence()
         {
             var controller = Game(GameManager.States.InGameCutscene);
-            var ui = Window<CSUIDialogue>("Cutscene UI");
+            var ui = Window<CSUICutsceneDialogue>();
             var selector = controller.GetComponent<DialogueSelector>();
             selector.cutscene = ui.gameObject;
             selector.Select(DialogueSelector.DialogueUIType.Cutscene);

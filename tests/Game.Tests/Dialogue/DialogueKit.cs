@@ -2,14 +2,12 @@ using System;
 using MonsterLove.StateMachine;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
-using UnityEngine.UI;
-using HyperText = Candlelight.UI.HyperText;
 
 namespace Tests.Dialogue
 {
     /// <summary>
     /// Builders for the dialogue tests: the managers' prefab (GameManager with its InControl and Dialogue Manager
-    /// children), a dialogue window as its prefab holds it, and a dialogue database as its asset holds it.
+    /// children), the host's dialogue windows, and a dialogue database as its asset holds it.
     /// </summary>
     static class DialogueKit
     {
@@ -33,49 +31,16 @@ namespace Tests.Dialogue
         }
 
         /// <summary>
-        /// A dialogue window of type T as the managers' prefab holds it, under the Dialogue Manager: panel, NPC line
-        /// with typewriter, response menu.
+        /// The dialogue window of type T under the Dialogue Manager: the booted game's own, else a copy of the host's (its
+        /// managers' prefab holds one of each kind).
         /// </summary>
-        public static T Window<T>(string name) where T : CSUIDialogue
+        public static T Window<T>() where T : CSUIDialogue
         {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            go.transform.SetParent(DialogueManager.Instance.transform, false);
-            var ui = go.AddComponent<T>();
-            ui.unityUIRoot = new UnityUIRoot();
-            ui.typewritterClip = new TypewritterClip { Default = new AudioClip(), Kevin = new AudioClip() };
-            ui.alert = new UnityUIAlertControls();
-
-            var panel = Child<Image>(go, "Panel");
-            var line = Child<HyperText>(panel.gameObject, "Line");
-            line.fontSize = 10;
-            line.rectTransform.sizeDelta = new Vector2(100, 200);
-            var typewriter = line.gameObject.AddComponent<UnityUITypewriterEffect>();
-            typewriter.charactersPerSecond = 1000f;
-            var name_ = Child<Text>(panel.gameObject, "Name");
-
-            var menu = Child<Image>(go, "Responses");
-            var template = Child<Button>(menu.gameObject, "Response");
-            var label = Child<Text>(template.gameObject, "Label");
-            var button = template.gameObject.AddComponent<UnityUIResponseButton>();
-            button.button = template;
-            button.label = label;
-
-            ui.dialogue = new UnityUIDialogueControls
-            {
-                panel = panel,
-                npcSubtitle = new UnityUISubtitleControls { panel = panel, line = line, portraitName = name_ },
-                responseMenu = new UnityUIResponseMenuControls { panel = menu, buttonTemplate = button },
-            };
-            go.SetActive(true);
-            return ui;
-        }
-
-        static C Child<C>(GameObject parent, string name) where C : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<C>();
+            var booted = DialogueManager.Instance.GetComponentInChildren<T>(true);
+            if (booted != null) return booted;
+            if (!Engine.Assets.ContainsKey("Managers/GameManager")) global::Boot.Prepare();
+            var window = ((GameObject)Engine.Assets["Managers/GameManager"]).GetComponentInChildren<T>(true);
+            return UnityEngine.Object.Instantiate(window, DialogueManager.Instance.transform);
         }
 
         // --- the dialogue database asset ---
@@ -135,7 +100,7 @@ namespace Tests.Dialogue
         /// <summary>A one-line conversation whose line runs the given sequence; started at once.</summary>
         public static CSUIDialogue Say(string sequence, string title = "Test/Sequence")
         {
-            var ui = Window<CSUIDialogue>("Cutscene UI");
+            var ui = Window<CSUICutsceneDialogue>();
             DialogueManager.UseDialogueUI(ui.gameObject);
             var db = Database("Sequences");
             var c = Conversation(db, 20, title);
@@ -145,7 +110,11 @@ namespace Tests.Dialogue
             return ui;
         }
 
-        /// <summary>Presses and releases the dialogue's Continue key (Space) over two frames.</summary>
-        public static void PressContinue() { Start.StartTests.Press(KeyCode.Space); }
+        /// <summary>Once the line shown is typed out (the windows type it), presses and releases Continue (Space) over two frames.</summary>
+        public static void PressContinue()
+        {
+            Start.StartTests.RunUntil(() => !Array.Exists(UnityEngine.Object.FindObjectsOfType<UnityUITypewriterEffect>(), t => t.IsPlaying), 5f);
+            Start.StartTests.Press(KeyCode.Space);
+        }
     }
 }

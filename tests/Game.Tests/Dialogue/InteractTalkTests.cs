@@ -28,7 +28,6 @@ namespace Tests.Dialogue
             });
             NewGameToPlaying();
             Engine.Frames(60);
-            GameManager.DialogueSystem.GetComponent<DialogueSelector>().cutscene = Window<CSUIDialogue>("Cutscene UI").gameObject;
             var db = Database("Town");
             var c = Conversation(db, 90, "Kevin/Talk");
             Entry(c, 1, 2, "Hi there!", 0);

@@ -42,7 +42,7 @@ namespace Tests.Dialogue
             var chris = Party();
             var functions = controller.GetComponent<LuaRegisterFunctionsManager>();
             functions.Registration();
-            var ui = Window<CSUIDialogue>("Cutscene UI");
+            var ui = Window<CSUICutsceneDialogue>();
             DialogueManager.UseDialogueUI(ui.gameObject);
             var db = Database("Skills");
             var c = Conversation(db, 70, "Skills/Lose");
@@ -67,7 +67,7 @@ namespace Tests.Dialogue
         /// <summary>Starts a conversation of the given NPC lines (each linked from START, first valid one spoken), in its own database.</summary>
         static CSUIDialogue Talk(int id, params (string text, string condition, string script)[] lines)
         {
-            var ui = Window<CSUIDialogue>("Cutscene UI " + id);
+            var ui = Window<CSUICutsceneDialogue>();
             DialogueManager.UseDialogueUI(ui.gameObject);
             var db = Database("Lua " + id);
             var c = Conversation(db, id, "Lua/" + id);
@@ -79,7 +79,7 @@ namespace Tests.Dialogue
             }
             DialogueManager.AddDatabase(db);
             DialogueManager.StartConversation("Lua/" + id);
-            Engine.Frames(3);
+            Engine.Frames(30);
             return ui;
         }
 

@@ -26,7 +26,7 @@ namespace Tests.Dialogue
             icons.desktopStyle_qwerty = ScriptableObject.CreateInstance<HyperTextStyles>();
             iconsGo.SetActive(true);
 
-            var ui = Window<CSUIDialogue>("Cutscene UI");
+            var ui = Window<CSUICutsceneDialogue>();
             var template = ui.dialogue.responseMenu.buttonTemplate.gameObject;
             template.SetActive(false);
             var icon = new GameObject("Icon");

@@ -24,7 +24,7 @@ namespace Tests.Dialogue
             chris.UpdateEnergy(-60f);
             kevin.SetCurrentHealth(0.5f);
 
-            DialogueManager.UseDialogueUI(Window<CSUIDialogue>("Cutscene UI").gameObject);
+            DialogueManager.UseDialogueUI(Window<CSUICutsceneDialogue>().gameObject);
             var db = Database("Nurse");
             var c = Conversation(db, 80, "Nurse/Heal");
             Entry(c, 1, 2, "There you go, good as new.", 0).userScript = "RestoreAllCharactersHealth()";

@@ -33,7 +33,7 @@ namespace Tests.Dialogue
             Game(GameManager.States.InGameCutscene);
             var kevin = new GameObject("Kevin");
             var cutscene = NewCutscene("Intro", 1f);
-            var ui = Window<CSUIDialogue>("Cutscene UI");
+            var ui = Window<CSUICutsceneDialogue>();
             DialogueManager.UseDialogueUI(ui.gameObject);
             var db = Database("Cinema");
             var c = Conversation(db, 30, "Test/Cinema");

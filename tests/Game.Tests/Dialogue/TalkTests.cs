@@ -120,7 +120,7 @@ namespace Tests.Dialogue
         public void Walking_into_an_npc_zone_starts_its_conversation_the_player_turns_and_talks()
         {
             var controller = Game(GameManager.States.Playing);
-            var ui = Window<CSUIDialogue>("Cutscene UI");
+            var ui = Window<CSUICutsceneDialogue>();
             controller.GetComponent<DialogueSelector>().cutscene = ui.gameObject;
             var db = Database("Town");
             var c = Conversation(db, 90, "Kevin/Talk");
@@ -161,15 +161,7 @@ namespace Tests.Dialogue
             cameraGo.tag = "MainCamera";
             cameraGo.AddComponent<Camera>();
             var proCamera = cameraGo.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
-            var ui = Window<CSUIBubbleDialogue>("Bubble UI");
-            ui.continueButton = new GameObject("Continue").AddComponent<UnityEngine.UI.Image>();
-            ui.dialogue.npcSubtitle.portraitName.gameObject.SetActive(true);
-            ui.dialogue.pcSubtitle = new UnityUISubtitleControls
-            {
-                line = new GameObject("PC Line").AddComponent<UnityEngine.UI.Text>(),
-                portraitName = new GameObject("PC Name").AddComponent<UnityEngine.UI.Text>(),
-            };
-            ui.dialogue.pcSubtitle.line.rectTransform.sizeDelta = new Vector2(100, 40);
+            var ui = Window<CSUIBubbleDialogue>();
             var selector = controller.GetComponent<DialogueSelector>();
             selector.bubble = ui.gameObject;
             selector.Select(DialogueSelector.DialogueUIType.Bubble);
@@ -203,7 +195,7 @@ namespace Tests.Dialogue
         public void Zone_ignores_an_airborne_player_and_a_game_not_in_play()
         {
             var controller = Game(GameManager.States.Playing);
-            var ui = Window<CSUIDialogue>("Cutscene UI");
+            var ui = Window<CSUICutsceneDialogue>();
             controller.GetComponent<DialogueSelector>().cutscene = ui.gameObject;
             var db = Database("Town");
             Entry(Conversation(db, 92, "Kevin/Talk"), 1, 2, "Hi there!", 0);

@@ -1,7 +1,6 @@
 using System;
 using PixelCrushers.DialogueSystem;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static Tests.Dialogue.DialogueKit;
 
@@ -23,8 +22,7 @@ namespace Tests.Dialogue
         public void Charlie_window_marks_the_conversation_seen_in_lua_and_calls_its_click_action_once()
         {
             var controller = Game(GameManager.States.InGameCutscene);
-            var ui = Window<CSUICharlieDialogue>("Charlie UI");
-            ui.continueImage = new GameObject("Continue").AddComponent<Image>();
+            var ui = Window<CSUICharlieDialogue>();
             var selector = controller.GetComponent<DialogueSelector>();
             selector.charlie = ui.gameObject;
             selector.Select(DialogueSelector.DialogueUIType.Charlie);
@@ -54,6 +52,29 @@ namespace Tests.Dialogue
         }
 
         [Fact]
+        public void Booted_game_starts_a_conversation_in_each_window_the_selector_picks_and_counts_it_once()
+        {
+            Start.StartTests.NewGame(); // Charlie's loading-screen line, read in his window
+            Assert.Equal(1, DialogueLua.GetConversationField(1, "Count").asInt);
+            var area = CrossingSouls.Player.PlayerManager.Instance.ActiveCharacter.Parent.InteractiveArea.transform; // a bubble sits by its speaker
+            int id = 100;
+            foreach (var type in new[] { DialogueSelector.DialogueUIType.Bubble, DialogueSelector.DialogueUIType.Cutscene, DialogueSelector.DialogueUIType.Tutorial })
+            {
+                var db = Database(type.ToString());
+                Entry(Conversation(db, ++id, type.ToString()), 1, 2, "Hello.", 0);
+                DialogueManager.AddDatabase(db);
+                DialogueManager.Instance.GetComponent<DialogueSelector>().Select(type);
+                DialogueManager.StartConversation(type.ToString(), area, area);
+                Engine.Frames(30);
+                Assert.Equal("Hello.", ((CSUIDialogue)DialogueManager.DialogueUI).dialogue.npcSubtitle.line.text);
+                PressContinue();
+                Assert.False(DialogueManager.IsConversationActive);
+                Assert.Equal(1, DialogueLua.GetConversationField(id, "Count").asInt);
+                Engine.Frames(30);
+            }
+        }
+
+        [Fact]
         public void Scene_database_adds_its_conversations_and_removes_the_other_one()
         {
             var controller = Game(GameManager.States.InGameCutscene);
@@ -80,7 +101,7 @@ namespace Tests.Dialogue
             usable.databaseName = "Kevin";
             usable.overrideName = "_kevin";
             npc.SetActive(true);
-            var ui = Window<CSUIDialogue>("Cutscene UI");
+            var ui = Window<CSUICutsceneDialogue>();
             DialogueManager.UseDialogueUI(ui.gameObject);
             DialogueManager.AddDatabase(TwoLines(60, "Kevin/Talk"));
             var table = ScriptableObject.CreateInstance<LocalizedTextTable>();
@@ -103,11 +124,8 @@ namespace Tests.Dialogue
         public void Cutscene_window_pages_long_lines_and_shows_the_entry_portrait_and_localized_names()
         {
             var controller = Game(GameManager.States.InGameCutscene);
-            var ui = Window<CSUICutsceneDialogue>("Cutscene UI");
-            ui.continueButton = new GameObject("Continue").AddComponent<Image>();
-            var portrait = new GameObject("Portrait").AddComponent<Image>();
-            portrait.transform.SetParent(ui.dialogue.panel.transform, false);
-            ui.dialogue.npcSubtitle.portraitImage = portrait;
+            var ui = Window<CSUICutsceneDialogue>();
+            var portrait = ui.dialogue.npcSubtitle.portraitImage;
             var selector = controller.GetComponent<DialogueSelector>();
             selector.cutscene = ui.gameObject;
             selector.Select(DialogueSelector.DialogueUIType.Cutscene);
@@ -119,7 +137,7 @@ namespace Tests.Dialogue
             kevin.alternatePortraits.Add(sad);
             Field.SetValue(kevin.fields, "LocalizedName", "_kevinName");
             var c = Conversation(db, 95, "Cutscene/Talk");
-            string text = "one two three four five six seven eight nine ten eleven twelve thirteen fourteen fifteen sixteen";
+            string text = string.Join(" ", System.Linq.Enumerable.Repeat("one two three four five six seven eight nine ten", 6));
             var sadLine = Entry(c, 1, 2, text, 0);
             Field.SetValue(sadLine.fields, "Pic", "2", FieldType.Number);
             Entry(c, 2, 2, "Bye.", 1);
@@ -130,7 +148,7 @@ namespace Tests.Dialogue
             Engine.Assets["Localization/NPC"] = table;
 
             DialogueManager.StartConversation("Cutscene/Talk");
-            Engine.Frames(5);
+            Engine.Frames(300); // typed out
             Assert.Equal("Little Kevin", ui.dialogue.npcSubtitle.portraitName.text);
             Assert.Same(sad, portrait.sprite.texture);
             string page1 = ui.dialogue.npcSubtitle.line.text;            // four lines of the text at most
@@ -139,19 +157,17 @@ namespace Tests.Dialogue
             Assert.True(ui.continueButton.gameObject.activeSelf);
 
             PressContinue();
-            Engine.Frames(3);
+            Engine.Frames(90);
             Assert.Equal(text.Substring(page1.Length), ui.dialogue.npcSubtitle.line.text);
             PressContinue();
-            Engine.Frames(3);
+            Engine.Frames(30);
             Assert.Equal("Bye.", ui.dialogue.npcSubtitle.line.text);
         }
         [Fact]
         public void Tutorial_window_dims_its_continue_button_for_choices_and_takes_the_new_language_font()
         {
             var controller = Game(GameManager.States.InGameCutscene);
-            var ui = Window<CSUITutorialDialogue>("Tutorial UI");
-            ui.continueButton = new GameObject("Continue").AddComponent<Image>();
-            ui.dialogue.responseMenu.subtitleReminder.line = new GameObject("Reminder").AddComponent<Text>();
+            var ui = Window<CSUITutorialDialogue>();
             var selector = controller.GetComponent<DialogueSelector>();
             selector.tutorial = ui.gameObject;
             selector.Select(DialogueSelector.DialogueUIType.Tutorial);

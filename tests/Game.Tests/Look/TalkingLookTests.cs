@@ -41,11 +41,10 @@ namespace Tests.Look
             return anim;
         }
 
-        static void Talk(CSUIDialogue ui, Transform actor, Transform conversant)
+        // A bubble conversation (the booted game's window) between the two.
+        static void Talk(Transform actor, Transform conversant)
         {
-            var selector = DialogueManager.Instance.GetComponent<DialogueSelector>();
-            selector.bubble = ui.gameObject;
-            selector.Select(DialogueSelector.DialogueUIType.Bubble);
+            DialogueManager.Instance.GetComponent<DialogueSelector>().Select(DialogueSelector.DialogueUIType.Bubble);
             var db = Database("Street");
             db.actors.Add(new Actor(3, "Joe", false));
             var c = Conversation(db, 95, "Librarian/Bike");
@@ -61,18 +60,6 @@ namespace Tests.Look
             Engine.Frames(3);
         }
 
-        static CSUIBubbleDialogue Bubble()
-        {
-            var ui = Window<CSUIBubbleDialogue>("Bubble UI");
-            ui.continueButton = new GameObject("Continue").AddComponent<UnityEngine.UI.Image>();
-            ui.dialogue.pcSubtitle = new UnityUISubtitleControls
-            {
-                line = new GameObject("PC Line").AddComponent<UnityEngine.UI.Text>(),
-                portraitName = new GameObject("PC Name").AddComponent<UnityEngine.UI.Text>(),
-            };
-            return ui;
-        }
-
         [Fact]
         public void InBubbleDialogueEachTurnsToTheOtherTalksOnItsLineAndTurnsAsTheSequenceSays()
         {
@@ -81,8 +68,7 @@ namespace Tests.Look
             var librarian = Character<NPCAnimation>("Librarian", new Vector2(3f, 0f), typeof(NPCController), "look-librarian-1");
             Engine.Frame();
 
-            var ui = Bubble();
-            Talk(ui, joe.InteractiveAreaTransform, librarian.InteractiveAreaTransform);
+            Talk(joe.InteractiveAreaTransform, librarian.InteractiveAreaTransform);
             // The librarian speaks, facing Joe; Joe listens; the line's sequence turns Joe down.
             Assert.True(librarian.Animator.GetBool("Talking"));
             Assert.True(librarian.isFacingLeft);
@@ -124,7 +110,7 @@ namespace Tests.Look
             librarian.AnimationEvent(); // its clip's event
             Assert.Equal(1, clipEvents);
 
-            var ui = Window<CSUIDialogue>("Cutscene UI");
+            var ui = Window<CSUICutsceneDialogue>();
             DialogueManager.UseDialogueUI(ui.gameObject);
             var db = Database("Street");
             Entry(Conversation(db, 96, "Librarian/Plain"), 1, 2, "Hello.", 0);
