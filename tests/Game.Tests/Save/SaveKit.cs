@@ -206,5 +206,15 @@ namespace Tests.Save
             });
         }
 
+        /// <summary>The booted game (Boot), saved in the given slots in its first level, back at the main menu.</summary>
+        public static MainMenuController SavedAtMainMenu(params int[] slots)
+        {
+            Boot();
+            Start.StartTests.NewGameToPlaying();
+            foreach (int slot in slots) Lua.Run("SaveSlotLua(" + slot + ")");
+            Engine.Frames(300); // the level's load ends
+            GameManager.SceneController.LoadLevel(global::Boot.MainMenuScene, false, GameManager.States.MainMenu);
+            return Start.StartTests.MainMenu();
+        }
     }
 }
