@@ -8,7 +8,8 @@ namespace CrossingSouls.UI
     /// <summary>
     /// A save-slot entry of the Load Game panel: selectable like a button (MainMenuController gives it the
     /// menu's select and submit sounds). It shows its slot's chapter title, date and screenshot; submit loads
-    /// the slot, the menu's DeleteSlot button asks through the modal window and deletes it.
+    /// the slot, the menu's DeleteSlot button asks through the modal window and deletes it, then selects the
+    /// next entry left or goes back.
     /// </summary>
     public class SlotMenu : Selectable, ISubmitHandler
     {
@@ -74,6 +75,9 @@ namespace CrossingSouls.UI
                 {
                     GameManager.SerializedManager.DeleteSlot(slotIndex);
                     Refresh();
+                    Selectable next = FindSelectableOnDown() ?? FindSelectableOnUp();
+                    if (next != null) EventSystem.current.SetSelectedGameObject(next.gameObject);
+                    else (FindObjectOfType(typeof(MainMenuController)) as MainMenuController).GoBack();
                 }, null);
             }
         }

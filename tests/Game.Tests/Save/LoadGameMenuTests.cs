@@ -22,7 +22,7 @@ namespace Tests.Save
         }
 
         [Fact]
-        public void The_load_game_panel_shows_each_slot_and_deletes_one_after_asking()
+        public void The_load_game_panel_shows_each_slot_deletes_one_after_asking_and_selects_the_next_or_goes_back()
         {
             var menu = SaveKit.SavedAtMainMenu(0, 1);
             menu.panels.transform.Find("Menu/Load Game").GetComponent<Button>().onClick.Invoke();
@@ -51,6 +51,11 @@ namespace Tests.Save
             Assert.False(new SerializedManager(3).ExistSlot(0, out _));
             Assert.False(saved.IsInteractable());
             Assert.Equal(SlotMenu.EmptySlotText, saved.chapterTitle.text);
+            Assert.Same(slots[1].gameObject, Selected()); // the next entry
+
+            DeleteSelected(); // none left: back to the menu
+            Assert.True(menu.firstPanel.activeSelf);
+            Assert.Equal("New Game", Selected().name);
         }
     }
 }
