@@ -266,7 +266,8 @@ namespace UnityEngine
         }
 
         // Advances every layer's state time by deltaTime * speed (the frame driver calls it with Time.deltaTime).
-        // A layer first takes the first of its transitions whose parameter has the value.
+        // A layer first follows the first of its transitions whose parameter has the value (none when it leads to the
+        // current state).
         public void Update(float deltaTime)
         {
             for (int i = 0; i < _layers.Count; i++)
@@ -275,9 +276,9 @@ namespace UnityEngine
                 if (ls.stateName == null) continue;
                 if ((Object)_controller != null)
                     foreach (RuntimeAnimatorController.Transition t in _controller.transitions)
-                        if (t.layer == i && (t.from == null || t.from == ls.stateName) && t.to != ls.stateName && GetBool(t.parameter) == t.value)
+                        if (t.layer == i && (t.from == null || t.from == ls.stateName) && GetBool(t.parameter) == t.value)
                         {
-                            Enter(t.to, i, float.NegativeInfinity, "Update");
+                            if (t.to != ls.stateName) Enter(t.to, i, float.NegativeInfinity, "Update");
                             break;
                         }
                 ls.time += deltaTime * speed * StateSpeed(ls);

@@ -66,7 +66,7 @@ namespace Tests.Cutscenes
             Assert.Equal(1.5f, chris.CharacterController.movementSpeed);
             Assert.True(chris.canEvade);
             Assert.False(chris.canAttack);
-            Assert.Equal(new Vector2(3f, 2f), (Vector2)pm.LivingCharacters.transform.position);
+            Assert.Equal(new Vector2(3f, 2f), (Vector2)pm.LivingCharacters.PlayerWorldPosition.ShadowTransform.position);
             Assert.Equal(Vector2.left, pm.LivingCharacters.LastViewDirection);
 
             Engine.Frames(8); // 0.2 s: a character added to the Duat leaves the living party

@@ -104,8 +104,6 @@ namespace Tests.Dialogue
         public void Available_character_functions_add_and_remove_a_hero_of_the_party_and_log_unknown_names()
         {
             Tests.Start.StartTests.NewGame();
-            typeof(Boot).GetMethod("Hero", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[]
-                { PlayerManager.Instance.LivingCharacters.gameObject, CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController), typeof(CharacterCombat) });
             var living = PlayerManager.Instance.LivingCharacters.AvailableCharacters;
             var logs = Logs();
 

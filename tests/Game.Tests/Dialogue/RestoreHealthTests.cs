@@ -16,7 +16,6 @@ namespace Tests.Dialogue
             NewGame();
             Engine.Frames(60);
             var pm = PlayerManager.Instance;
-            Tests.Levels.GhostTests.AddHero(pm.DuatCharacters, CharacterNames.Kevin, typeof(KevinAnimation), typeof(KevinAudio), typeof(KevinController), typeof(KevinCombat));
             pm.AddAvailableCharacter("Duat", "Kevin");
             var chris = pm.ActiveCharacter.CharacterHealth;
             var kevin = pm.DuatCharacters.GetCharacter(CharacterNames.Kevin).CharacterHealth;

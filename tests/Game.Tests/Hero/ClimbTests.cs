@@ -22,7 +22,7 @@ namespace Tests.Hero
             return Tests.World.WorldKit.ActionPrompt(Object.FindObjectOfType<HUDController>());
         }
 
-        /// <summary>A wall to climb in column 3: its foot at row 3, Climb tiles on rows 4-5, the ledge at row 6.</summary>
+        /// <summary>A wall to climb in column 3: its foot at row 3, Climb tiles on rows 4-5, the ledge at row 6, floor above.</summary>
         static TileManager ClimbWall()
         {
             var tm = Map();
@@ -30,6 +30,7 @@ namespace Tests.Hero
             tm.Map.SetTile(3, 4, 2, Climb);
             tm.Map.SetTile(3, 5, 2, Climb);
             tm.Map.SetTile(3, 6, 2, ClimbStart);
+            tm.Map.SetTile(3, 7, 2, Floor);
             return tm;
         }
 
@@ -69,7 +70,7 @@ namespace Tests.Hero
             Game();
             var tm = ClimbWall();
             Prompt();
-            var chris = Hero<ChrisController, CharacterCombat>(Cell(3, 3), animation: typeof(ChrisAnimation));
+            var chris = HeroWorld.Hero(Cell(3, 3));
             Set(chris.CharacterController, "climbEnergyCost", 10f);
             var rb = chris.Parent.CSRigidbody;
             var pwp = chris.Parent.PlayerWorldPosition;
@@ -109,7 +110,7 @@ namespace Tests.Hero
             Game();
             ClimbWall();
             Prompt();
-            var chris = Hero<ChrisController, CharacterCombat>(Cell(3, 3), animation: typeof(ChrisAnimation));
+            var chris = HeroWorld.Hero(Cell(3, 3));
             var state = (System.Func<CSCharacterController.States>)(() => chris.CharacterController.State);
             Engine.Frame();
             Engine.SetKey(KeyCode.E, true);

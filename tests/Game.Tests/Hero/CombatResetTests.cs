@@ -21,7 +21,7 @@ namespace Tests.Hero
         {
             Game();
             Map();
-            var hero = Hero<CSCharacterController, CharacterCombat>(Cell(3, 3), weapon: CombatTests.MeleeWeapon);
+            var hero = HeroWorld.Hero(Cell(3, 3));
             var melee = hero.transform.Find("Combat/Weapon").GetComponent<CharacterMelee>();
             Engine.Frame();
             Click();
@@ -34,7 +34,7 @@ namespace Tests.Hero
             Assert.False(melee.GetComponent<BoxCollider2D>().enabled);
             hero.transform.parent.gameObject.SetActive(false);
 
-            var kevin = Hero<KevinController, KevinCombat>(Cell(3, 3), CharacterNames.Kevin);
+            var kevin = HeroWorld.Hero(Cell(3, 3), CharacterNames.Kevin);
             var animator = kevin.CharacterAnimation.Animator;
             Engine.Frame();
             Click();

@@ -18,31 +18,12 @@ namespace Tests.Hero
             void TakeDamage(AttackInfo info) { hits.Add(info); }
         }
 
-        internal static void MeleeWeapon(GameObject weapon)
-        {
-            var hitbox = weapon.AddComponent<BoxCollider2D>();
-            hitbox.isTrigger = true;
-            hitbox.enabled = false;
-            var melee = weapon.AddComponent<CharacterMelee>();
-            Set(melee, "attackEnergyCost", 5f);
-            Set(melee, "maxAttacksInARow", 3);
-            Set(melee, "coolDownTimeBetweenChains", 0.3f);
-            var area = new[] { new HitboxOptions.AreaParameters { offset = Vector2.zero, size = new Vector2(0.6f, 0.6f) } };
-            foreach (var n in new[] { "first", "second", "third" })
-            {
-                Set(melee, n + "AttackHitboxOptions", new HitboxOptions { shape = hitbox, areaDirections = new[] { area[0], area[0], area[0], area[0], area[0] } });
-                var info = new AttackInfo();
-                info.DamageOptions = new DamageOptions { damageType = DamageTypes.Fixed, damageOnHit = n == "third" ? 2f : 1f };
-                Set(melee, n + "AttackInfo", info);
-            }
-        }
-
         [Fact]
         public void AttackPressesChainAlternatingHitsThenTheThirdAndHitTargets()
         {
             Game();
             Map();
-            var hero = Hero<CSCharacterController, CharacterCombat>(Cell(3, 3), weapon: MeleeWeapon);
+            var hero = HeroWorld.Hero(Cell(3, 3));
             var melee = hero.transform.Find("Combat/Weapon").GetComponent<CharacterMelee>();
             var target = new GameObject("Target");
             target.SetActive(false);
@@ -94,10 +75,8 @@ namespace Tests.Hero
         {
             Game();
             Map();
-            var kevin = Hero<KevinController, KevinCombat>(Cell(3, 3), CharacterNames.Kevin);
+            var kevin = HeroWorld.Hero(Cell(3, 3), CharacterNames.Kevin);
             var animator = kevin.CharacterAnimation.Animator;
-            foreach (var n in new[] { "Attack1", "Attack2", "Attack3" })
-                animator.runtimeAnimatorController.AddState(n, new AnimationClip { name = n, length = 0.25f });
             Engine.Frame();
             Assert.NotNull(kevin.CharacterCombat.CombatType);
             kevin.CharacterCombat.CombatType.PushCharacter();                  // an animation event on Kevin's clip
@@ -110,7 +89,7 @@ namespace Tests.Hero
                 Assert.Equal(CharacterCombat.States.Attacking, kevin.CharacterCombat.State);
                 Assert.Equal((hit - 1) % 3 + 1, animator.GetInteger("Attack"));
                 animator.Play("Attack" + ((hit - 1) % 3 + 1));
-                Engine.Frames(20);
+                Engine.Frames(35);
                 Assert.Equal(CharacterCombat.States.Idle, kevin.CharacterCombat.State);
                 Assert.Equal(0, animator.GetInteger("Attack"));
             }
@@ -121,14 +100,7 @@ namespace Tests.Hero
         {
             Game();
             Map();
-            var joe = Hero<BigJoeController, BigJoeCombat>(Cell(3, 3), CharacterNames.BigJoe, w =>
-            {
-                var melee = w.AddComponent<BigJoeMelee>();
-                Set(melee, "firstAttackInfo", new AttackInfo(null, 1f));
-                Set(melee, "blockingAttackInfo", new AttackInfo(null, 3f));
-                Set(melee, "maxAttacksInARow", 3);
-            }, animation: typeof(BigJoeAnimation));
-            Set(joe.CharacterCombat, "blockChargeEnergyCost", 10f);
+            var joe = HeroWorld.Hero(Cell(3, 3), CharacterNames.BigJoe);
             var melee0 = joe.transform.Find("Combat/Weapon").GetComponent<BigJoeMelee>();
             var animator = joe.CharacterAnimation.Animator;
             Engine.Frame();

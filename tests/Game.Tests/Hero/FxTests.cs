@@ -29,9 +29,9 @@ namespace Tests.Hero
         }
 
         /// <summary>The hero prefab's FX prefabs (set before its Awake makes their pools).</summary>
-        static void Fxs(GameObject weapon)
+        static void Fxs(GameObject hero)
         {
-            var fx = weapon.transform.parent.parent.GetComponent<CharacterFXs>();
+            var fx = hero.GetComponent<CharacterFXs>();
             foreach (var n in new[] { "walkingDust", "landingDust", "jumpingDust", "waterSplash", "strikeBall" })
                 Set(fx, n + "Prefab", Prefab(n));
         }
@@ -47,7 +47,7 @@ namespace Tests.Hero
             Game();
             var tm = Map();
             tm.Map.SetTile(5, 3, 0, Water);
-            var hero = Hero<CSCharacterController, CharacterCombat>(Cell(3, 3), weapon: Fxs);
+            var hero = HeroWorld.Hero(Cell(3, 3), prepare: Fxs);
             var anim = hero.CharacterAnimation;
             Engine.Frame();
             Assert.Equal(0, Active("walkingDust"));
@@ -120,11 +120,10 @@ namespace Tests.Hero
             var mixer = new AudioMixer("SFX");
             mixer.AddGroup("Objects");
             Inspector.Set(AudioManager.Instance, "_sfxMixer", mixer);
-            var hero = Hero<CSCharacterController, CharacterCombat>(Cell(3, 3), weapon: w =>
+            var hero = HeroWorld.Hero(Cell(3, 3), prepare: h =>
             {
-                CombatTests.MeleeWeapon(w);
-                Fxs(w);
-                var melee = w.GetComponent<CharacterMelee>();
+                Fxs(h);
+                var melee = h.transform.Find("Combat/Weapon").GetComponent<CharacterMelee>();
                 Set(melee, "canReturnProjectiles", true);
                 Set(melee, "projectileAttackAngle", 90f);
                 Set(melee, "projectileAttackMaxDistance", 2f);

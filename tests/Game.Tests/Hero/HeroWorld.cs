@@ -103,103 +103,27 @@ namespace Tests.Hero
         public static Vector2 Cell(int x, int y) { return new Vector2((x + 0.5f) * T, (y + 0.5f) * T); }
 
         /// <summary>
-        /// A RealmPlayer with one hero, as the Characters prefab holds them, initialised by RealmPlayer.Init and made the
-        /// active character; the hero stands with its shadow at <paramref name="at"/>.
+        /// The host's party prefab instantiated and initialised with one hero, as PlayerManager does it, the hero made the
+        /// active character and standing with its shadow at <paramref name="at"/>; <paramref name="prepare"/> changes
+        /// the hero before it first wakes.
         /// </summary>
-        public static CharacterManager Hero<TController, TCombat>(Vector2 at, CharacterNames name = CharacterNames.Chris,
-            Action<GameObject> weapon = null, float health = 3f, Type animation = null)
-            where TController : CSCharacterController where TCombat : CharacterCombat
+        public static CharacterManager Hero(Vector2 at, CharacterNames name = CharacterNames.Chris, float health = 3f,
+            Action<GameObject> prepare = null)
         {
-            var root = new GameObject("Living");
-            root.SetActive(false);
-            root.AddComponent<RealmPlayer>();
-            var pwp = root.AddComponent<PlayerWorldPosition>();
-            var shadow = Child(root, "Shadow");
-            shadow.AddComponent<SpriteRenderer>().sprite =
-                Sprite.Create(new Texture2D(12, 6), new Rect(0, 0, 12, 6), new Vector2(0.5f, 0.5f), 25f); // 0.48 x 0.24
-            shadow.transform.localPosition = new Vector3(0, -0.2f, 0);
-            var col = Child(shadow, "Collider").AddComponent<CircleCollider2D>();
-            col.radius = 0.15f;
-            var area = Child(root, "InteractiveArea");
-            area.AddComponent<CircleCollider2D>().isTrigger = true;
-            Child(area, "Notification");
-            var spot = Child(root, "Spotlight");
-            spot.AddComponent<SpriteRenderer>();
-            spot.AddComponent<SpotlightMovement>();
-            var rb = root.AddComponent<CSRigidbody>();
-            Set(rb, "collisionTiles", TileType.Wall);
-            root.GetComponent<Rigidbody2D>().gravityScale = 0f;   // the pseudo-3D height is CSRigidbody's own
-
-            var hero = Child(root, name.ToString());
-            hero.SetActive(false);
-            var cm = hero.AddComponent<CharacterManager>();
-            Set(cm, "name", name);
-            var animator = hero.AddComponent<Animator>();
-            var controller = new RuntimeAnimatorController();
-            foreach (var s in new[] { "Idle", "Evade", "Damaged", "Drown", "FallToVoid", "Death", "Die", "Aim", "Shoot",
-                "Attack.FirstAttack", "Attack.SecondAttack", "Attack.ThirdAttack", "Attack.ProjectileAttack",
-                "Block.Idle", "Block.Walking", "Dash", "Climbing", "ClimbingFinish" })
-                controller.AddState(s, new AnimationClip { name = s, length = 0.5f });
-            controller.AddState("Rest", new AnimationClip { name = "Rest", length = 1f }, "Rest");
-            animator.runtimeAnimatorController = controller;
-            hero.AddComponent(animation ?? typeof(CharacterAnimation));
-            var audio = hero.AddComponent<CharacterAudio>();
-            foreach (var source in new[] { "footAudioSource", "healthAudioSource", "combatAudioSource", "yieldAudioSource" })
-                Set(audio, source, Child(hero, source).AddComponent<AudioSource>());
-            var clips = ScriptableObject.CreateInstance<CrossingSouls.Entity.Core.ChrisAudioContainer>();
-            foreach (var f in clips.GetType().GetFields())
-                if (f.FieldType == typeof(AudioClip[]))
-                    f.SetValue(clips, new[] { AudioClip.Create(f.Name, 4410, 1, 44100, false) });
-            Set(audio, "characterAudioContainer", clips);
-            hero.AddComponent<CharacterFXs>();
-            var sprite = Child(hero, "Sprite");
-            sprite.AddComponent<SpriteRenderer>();
-            Child(sprite, "Sweat").AddComponent<ParticleSystem>();
-            if (name == CharacterNames.Charlie)
-            {
-                Child(sprite, "DashTrail").AddComponent<DashTrail>();
-                var hook = Child(sprite, "Slingshot Canvas").AddComponent<CharlieHook>();
-                foreach (var part in new[] { "panel", "slider", "pointer" })
-                    Set(hook, part, Child(hook.gameObject, part).AddComponent<RectTransform>());
-            }
-            var healing = Child(sprite, "Healing");
-            var hp = Child(healing, "Particles");
-            hp.AddComponent<ParticleSystem>();
-            hp.AddComponent<AudioSource>();
-            var healthGo = Child(hero, "Health");
-            var ch = healthGo.AddComponent<CharacterHealth>();
-            Set(ch, "_totalHealth", health);
-            Set(ch, "_energyRecoverRate", 10f);
-            var dmg = Child(healthGo, "DamageArea");
-            dmg.AddComponent<CircleCollider2D>().isTrigger = true;
-            dmg.AddComponent<CharacterDamage>();
-            var ctrl = Child(hero, "Controller").AddComponent<TController>();
-            Set(ctrl, "movementSpeed", 2f);
-            Set(ctrl, "inAirSpeed", 1f);
-            Set(ctrl, "jumpForce", 4f);
-            Set(ctrl, "jumpEnergyCost", 10f);
-            Set(ctrl, "evadeEnergyCost", 20f);
-            Set(ctrl, "evadeFirstDistance", 0.3f); Set(ctrl, "evadeFirstTime", 0.1f);
-            Set(ctrl, "evadeSecondDistance", 0.2f); Set(ctrl, "evadeSecondTime", 0.1f);
-            Set(ctrl, "evadeThirdDistance", 0.1f); Set(ctrl, "evadeThirdTime", 0.1f);
-            var combat = Child(hero, "Combat");
-            combat.AddComponent<TCombat>();
-            var w = Child(combat, "Weapon");
-            if (weapon != null) weapon(w);
-
-            root.transform.position = new Vector3(at.x, at.y + 0.2f, 0);
-            var rp = root.GetComponent<RealmPlayer>();
+            global::Boot.Prepare();
+            var rp = ((GameObject)UnityEngine.Object.Instantiate(Engine.Assets["Characters/Player/Characters"],
+                new Vector3(at.x, at.y + 0.2f, 0), Quaternion.identity)).GetComponent<RealmPlayer>();
             rp.Realm = Realms.Living;
-            root.SetActive(true);
+            var cm = rp.transform.Find(name.ToString()).GetComponent<CharacterManager>();
+            Set(cm.transform.Find("Health").GetComponent<CharacterHealth>(), "_totalHealth", health);
+            if (prepare != null) prepare(cm.gameObject);
             rp.Init(new List<CharacterConfig> { new CharacterConfig(name, true, true, true) });
             rp.VisibleCharacter = cm;
             Set(PlayerManager.Instance, "_activeCharacter", cm);
-            pwp.UpdateSpriteTransform(sprite.transform);
-            hero.SetActive(true);
+            rp.PlayerWorldPosition.UpdateSpriteTransform(cm.transform.Find("Sprite"));
+            cm.gameObject.SetActive(true);
             return cm;
         }
-
-        public static CharacterManager Hero(Vector2 at) { return Hero<CSCharacterController, CharacterCombat>(at); }
 
         /// <summary>An enemy ("Shadow", "Sprite", tagged Enemy) at a place: the attacker that an attack on the hero names.</summary>
         public static ObjectWorldPosition Enemy(Vector2 at)

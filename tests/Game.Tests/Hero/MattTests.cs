@@ -12,51 +12,14 @@ namespace Tests.Hero
 {
     public class MattTests : EngineTest
     {
-        const int TargetLayer = 12;
+        const int TargetLayer = 9;                                       // "Enemy", what the radar targets
 
-        /// <summary>Matt as the Characters prefab holds him: jetpack FXs, a shooting weapon with its target radar.</summary>
+        /// <summary>Matt from the host's party prefab (jetpack, gun with its target radar) and the scene's camera.</summary>
         static CharacterManager Matt()
         {
-            Camera.main.gameObject.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();       // the scene's camera
+            Camera.main.gameObject.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
             Camera.main.gameObject.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake>();
-            return Hero<MathController, CharacterCombat>(Cell(3, 3), CharacterNames.Matt, w =>
-            {
-                var hero = w.transform.parent.parent.gameObject;
-                Object.DestroyImmediate(hero.GetComponent<CharacterFXs>());
-                hero.AddComponent<AudioSource>();
-                var fx = hero.AddComponent<MattFXs>();
-                Set(fx, "_jetpackFXs", new List<ParticleSystem> { Child(hero, "Jetpack").AddComponent<ParticleSystem>() });
-                Set(fx, "_jetpackAudio", AudioClip.Create("jetpack", 44100, 1, 44100, false));
-                Set(fx, "_jetpackEndAudio", AudioClip.Create("jetpackEnd", 4410, 1, 44100, false));
-
-                w.AddComponent<SpriteRenderer>();
-                w.AddComponent<PixelArtRotation.PixelRotation>();
-                var weapon = w.AddComponent<CharacterShootingWeapon>();
-                weapon.firePoint = Child(w, "FirePoint").transform;
-                weapon.firePointDistance = 0.3f;
-                var shooting = w.AddComponent<CharacterShooting>();
-                Set(shooting, "fireRate", 4f);
-                Set(shooting, "shootingEnergyCost", 10f);
-                Set(shooting, "radarEnergyCost", 20f);
-                Set(shooting, "projectileSpeed", 5f);
-                var bullet = Tests.Enemies.World.Entity("Bullet", Vector2.zero, 0, typeof(Projectile));
-                bullet.GetComponent<Projectile>().attackInfo = new AttackInfo(null, 1f);
-                Set(bullet.GetComponent<Projectile>(), "ignoreTags", "");
-                Set(shooting, "projectilePrefab", bullet);
-
-                var radarGo = Child(w, "TargetRadar");
-                radarGo.AddComponent<AudioSource>();
-                radarGo.AddComponent<CircleCollider2D>().radius = 6f;
-                radarGo.GetComponent<CircleCollider2D>().isTrigger = true;
-                var radar = radarGo.AddComponent<TargetRadar>();
-                radar.targetableLayers = 1 << TargetLayer;
-                var marker = new GameObject("TargetHud");
-                marker.SetActive(false);
-                marker.AddComponent<Animator>();
-                marker.AddComponent<TargetHud>();
-                Set(radar, "targetHudPrefab", marker);
-                Set(radar, "radarHud", Child(radarGo, "RadarHud"));
-            }, animation: typeof(MathAnimation));
+            return HeroWorld.Hero(Cell(3, 3), CharacterNames.Matt);
         }
 
         static Vector3 Screen(Vector2 world) { return Camera.main.WorldToScreenPoint(new Vector3(world.x, world.y, 0)); }
@@ -86,7 +49,7 @@ namespace Tests.Hero
             Assert.InRange(pwp.SpriteHeight, 0.4f, 1.1f);                      // hovers near one level up
             Assert.InRange(matt.CharacterHealth.CurrentEnergy, 75f, 81f);       // 10 to launch, 10 per second held
             Assert.True(particles.isPlaying);
-            Assert.Equal("jetpack", audio.clip.name);
+            Assert.Equal("Jetpack", audio.clip.name);
             Assert.True(audio.isPlaying);
 
             Engine.SetKey(KeyCode.Space, false);

@@ -23,7 +23,7 @@ namespace Tests.Hero
 
             Engine.SetKey(KeyCode.D, true);
             Engine.Frames(10);
-            Assert.Equal(Vector2.right * 2f, rb.Velocity);               // movementSpeed
+            Assert.Equal(Vector2.right * 4f, rb.Velocity);               // movementSpeed
             Assert.True(rb.CurrentPosition.x > x0);
             Engine.Frames(60);
             Assert.Equal(6 * T - 0.24f, rb.CurrentPosition.x, 3);         // shadow's right edge against the wall tile
@@ -125,7 +125,7 @@ namespace Tests.Hero
         }
 
         [Fact]
-        public void AnIdleHeroRestsAndAnyInputWakesItOnceTheRestClipPlays()
+        public void AnIdleHeroRestsAndAnyInputWakesItFromTheRestClip()
         {
             Game();
             Map();
@@ -135,12 +135,9 @@ namespace Tests.Hero
             Assert.Equal(CSCharacterController.States.Grounded, hero.CharacterController.State);
             Engine.Frames(70);
             Assert.Equal(CSCharacterController.States.Resting, hero.CharacterController.State);
-            Assert.True(animator.GetBool("Resting"));
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsTag("Rest"));    // the animator follows "Resting"
 
             Engine.SetKey(KeyCode.D, true);
-            Engine.Frames(3);
-            Assert.Equal(CSCharacterController.States.Resting, hero.CharacterController.State);   // until the "Rest" clip
-            animator.Play("Rest");
             Engine.Frames(2);
             Assert.Equal(CSCharacterController.States.Grounded, hero.CharacterController.State);
             Assert.False(animator.GetBool("Resting"));

@@ -17,20 +17,12 @@ namespace Tests.Hero
         /// <summary>A map whose tile set has the wall tile (51) that pushable blocks stamp under themselves.</summary>
         static TileManager BlockMap()
         {
-            LayerMask.SetLayerName(Area, "InteractiveArea");
             var tm = Map();
             var infos = new TileInfo[52];
             tm.Map.data.tileInfo.CopyTo(infos, 0);
             infos[51] = new TileInfo { stringVal = "Wall", intVal = 0 };
             tm.Map.data.tileInfo = infos;
             return tm;
-        }
-
-        /// <summary>The hero's interactive area as the prefab tags it.</summary>
-        static void TagArea(CharacterManager hero)
-        {
-            hero.Parent.InteractiveArea.tag = "Player";
-            hero.Parent.InteractiveArea.gameObject.layer = Area;
         }
 
         /// <summary>A one-tile pushable block with its lower left corner on tile (x, y), as its prefab holds it.</summary>
@@ -66,8 +58,7 @@ namespace Tests.Hero
             Game();
             var tm = BlockMap();
             ClimbTests.Prompt();
-            var joe = Hero<BigJoeController, BigJoeCombat>(Cell(5, 3), CharacterNames.BigJoe, w => w.AddComponent<BigJoeMelee>(), animation: typeof(BigJoeAnimation));
-            TagArea(joe);
+            var joe = HeroWorld.Hero(Cell(5, 3), CharacterNames.BigJoe);
             var block = Block(6, 3);
             Engine.Frames(2);
             Assert.Equal(TileType.Wall, tm.GetTile(6, 3).GetTileType(0));           // the block stands on its tile
@@ -95,8 +86,7 @@ namespace Tests.Hero
             Game();
             BlockMap();
             var prompt = ClimbTests.Prompt();
-            var charlie = Hero<CharlieController, CharacterCombat>(Cell(6, 2), CharacterNames.Charlie, animation: typeof(CharlieAnimation));
-            TagArea(charlie);
+            var charlie = HeroWorld.Hero(Cell(6, 2), CharacterNames.Charlie);
             var ropes = new[] { new GameObject("Rope"), new GameObject("Rope") };
             ropes[0].SetActive(false);
             ropes[1].SetActive(false);

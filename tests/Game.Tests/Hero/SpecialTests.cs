@@ -11,9 +11,7 @@ namespace Tests.Hero
     {
         static CharacterManager Charlie(TileManager tm)
         {
-            var charlie = Hero<CharlieController, CharacterCombat>(Cell(1, 3), CharacterNames.Charlie, animation: typeof(CharlieAnimation));
-            Set(charlie.CharacterController, "dashTime", 0.2f);
-            return charlie;
+            return HeroWorld.Hero(Cell(1, 3), CharacterNames.Charlie);
         }
 
         static void Dash(CharacterManager charlie)

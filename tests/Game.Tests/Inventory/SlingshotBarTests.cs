@@ -15,7 +15,7 @@ namespace Tests.Inventory
         {
             HeroWorld.Game();
             HeroWorld.Map();
-            var charlie = HeroWorld.Hero<CharlieController, CharacterCombat>(HeroWorld.Cell(3, 3), CharacterNames.Charlie, animation: typeof(CharlieAnimation));
+            var charlie = HeroWorld.Hero(HeroWorld.Cell(3, 3), CharacterNames.Charlie);
             var controller = (CharlieController)charlie.CharacterController;
             var hook = charlie.transform.Find("Sprite/Slingshot Canvas").GetComponent<CharlieHook>();
             Engine.Frame();

@@ -68,7 +68,7 @@ namespace Tests.Levels
 
             hero.CharacterAnimation.Animator.Play("FallToVoid");                // the fall clip, to its end
             Assert.True(RunUntil(() => hero.CharacterDamage.State != CharacterDamage.States.Dissappeared, 2f));
-            Engine.Frame();
+            Engine.Frames(2);                                                   // the body's tile follows on the fixed step
             Assert.Equal(4, hero.Parent.CSRigidbody.CurrentTile.X);
             Assert.True(hero.Parent.PlayerWorldPosition.ShadowRenderer.enabled);
             Assert.False(sprite.enabled);                                       // blinking

@@ -10,20 +10,11 @@ namespace Tests.Levels
     /// <summary>The Duat side of the party: cycling ghosts, the frozen body, the camera overlay, the follower.</summary>
     public class GhostTests : EngineTest
     {
-        // A hero in one realm's instance of the party prefab, built as the host builds Chris.
-        internal static void AddHero(RealmPlayer realm, CharacterNames name, Type animation, Type audio, Type controller, Type combat)
-        {
-            typeof(Boot).GetMethod("Hero", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .Invoke(null, new object[] { realm.gameObject, name, animation, audio, controller, combat });
-        }
-
         // Booted game: living Chris and Matt, ghosts Chris and Kevin, the duat stone and the Duat camera with its clips.
         internal static DuatCamera TwoGhosts()
         {
             NewGame();
             var pm = PlayerManager.Instance;
-            AddHero(pm.LivingCharacters, CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController), typeof(CharacterCombat));
-            AddHero(pm.DuatCharacters, CharacterNames.Kevin, typeof(KevinAnimation), typeof(KevinAudio), typeof(KevinController), typeof(KevinCombat));
             pm.AddAvailableCharacter("Living", "Matt");
             pm.AddAvailableCharacter("Duat", "Chris");
             pm.AddAvailableCharacter("Duat", "Kevin");

@@ -27,7 +27,6 @@ namespace Tests.Levels
         public void ShiftCyclesToTheHeroTheStoryAdded()
         {
             NewGame();
-            GhostTests.AddHero(PlayerManager.Instance.LivingCharacters, CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController), typeof(CharacterCombat));
             PlayerManager.Instance.AddAvailableCharacter("Living", "Matt");
             var chris = PlayerManager.Instance.ActiveCharacter;
 
@@ -48,7 +47,6 @@ namespace Tests.Levels
         static CharacterManager PartyWithGhost()
         {
             NewGame();
-            GhostTests.AddHero(PlayerManager.Instance.LivingCharacters, CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController), typeof(CharacterCombat));
             PlayerManager.Instance.AddAvailableCharacter("Living", "Matt");
             PlayerManager.Instance.AddAvailableCharacter("Duat", "Chris");
             PlayerManager.Instance.HasDuatStone = true;

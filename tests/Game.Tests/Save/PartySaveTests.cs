@@ -10,17 +10,10 @@ namespace Tests.Save
     /// <summary>The party in a slot: saved at a checkpoint, quit to the main menu (the party is reset), Continue.</summary>
     public class PartySaveTests : EngineTest
     {
-        // The party prefab holds every hero; the boot's config makes only Chris available.
-        static void MattInPartyPrefab()
-        {
-            var prefab = ((GameObject)Engine.Assets["Characters/Player/Characters"]).GetComponent<RealmPlayer>();
-            Tests.Levels.GhostTests.AddHero(prefab, CharacterNames.Matt, typeof(MathAnimation), typeof(MathAudio), typeof(MathController), typeof(CharacterCombat));
-        }
-
         [Fact]
         public void Continue_brings_back_the_saved_roster_active_hero_skills_and_health()
         {
-            SaveKit.Boot(prefabs: MattInPartyPrefab);
+            SaveKit.Boot(); // the party prefab holds every hero; the boot's config makes only Chris available
             NewGameToPlaying();
             Engine.Frames(60); // the level's load ends
             var pm = PlayerManager.Instance;

@@ -94,7 +94,7 @@ namespace Tests.Start
             Assert.Equal(CharacterNames.Chris, hero.CharacterName);
             Assert.True(hero.gameObject.activeInHierarchy);
             Vector3 start = GameObject.Find("StartingPoint").transform.position;
-            Assert.True(Vector2.Distance(start, hero.Parent.PlayerWorldPosition.ShadowTransform.position) < 0.01f);
+            Assert.True(Vector2.Distance(start, hero.Parent.transform.position) < 0.01f);
 
             Engine.SetKey(KeyCode.D, true);
             Engine.Frames(30);
