@@ -185,8 +185,8 @@ namespace Tests.Save
         // ------------------------------------------------------------ the booted game (the host's start)
 
         /// <summary>
-        /// The host's boot, its assets completed where the save reaches them (the level's SceneInfo, the heroes' three
-        /// hearts), to the main menu.
+        /// The host's boot, its heroes given three hearts, to the main menu; `inLevel` adds to the first level's scene and
+        /// `prefabs` changes the prefabs.
         /// </summary>
         public static void Boot(Action inLevel = null, Action prefabs = null)
         {
@@ -196,7 +196,6 @@ namespace Tests.Save
                 Engine.SceneBuilders[global::Boot.FirstLevel] = () =>
                 {
                     level();
-                    new GameObject("SceneInfo").AddComponent<SceneInfo>().chapterNum = 1;
                     if (inLevel != null) inLevel();
                 };
                 if (prefabs != null) prefabs();
