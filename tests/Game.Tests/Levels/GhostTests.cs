@@ -17,7 +17,7 @@ namespace Tests.Levels
                 .Invoke(null, new object[] { realm.gameObject, name, animation, audio, controller, combat });
         }
 
-        // Booted game: living Chris and Matt, ghosts Chris and Kevin, the duat stone and the Duat camera with its clips.
+        // Booted game: living Chris and Matt, ghosts Chris and Kevin, the duat stone; the level's Duat camera.
         internal static DuatCamera TwoGhosts()
         {
             NewGame();
@@ -28,11 +28,7 @@ namespace Tests.Levels
             pm.AddAvailableCharacter("Duat", "Chris");
             pm.AddAvailableCharacter("Duat", "Kevin");
             pm.HasDuatStone = true;
-            var cam = LevelTests.AddDuatCamera();
-            cam.duatOn = new AudioClip { name = "on" };
-            cam.duatOff = new AudioClip { name = "off" };
-            cam.onDuatBloqued = new AudioClip { name = "blocked" };
-            return cam;
+            return GameManager.RealmManager.DuatCamera;
         }
 
         // World's booted tests press keys through it.

@@ -15,23 +15,6 @@ namespace Tests.Levels
     {
         internal const string Second = "lv02";
 
-        // The Main Camera's Duat overlay, as the level's camera prefab holds it, in its idle state.
-        internal static DuatCamera AddDuatCamera()
-        {
-            var go = new GameObject("DuatCamera");
-            go.SetActive(false);
-            go.transform.SetParent(Camera.main.transform, false);
-            var animator = go.AddComponent<Animator>();
-            var controller = new RuntimeAnimatorController();
-            controller.AddState("Duat OFF", new AnimationClip { name = "Duat OFF", length = 0.5f });
-            animator.runtimeAnimatorController = controller;
-            go.AddComponent<AudioSource>();
-            var cam = go.AddComponent<DuatCamera>();
-            go.SetActive(true);
-            animator.Play("Duat OFF");
-            return cam;
-        }
-
         // The second level: a door (TeleportObject) whose origin is "fromFirst", with its exit point.
         internal static void AddSecondLevel()
         {
@@ -79,18 +62,18 @@ namespace Tests.Levels
         public void ToggleDuatSwitchesRealmAndWaitsForTheCameraClip()
         {
             NewGame();
-            var cam = AddDuatCamera();
+            var cam = GameManager.RealmManager.DuatCamera; // the level's main camera holds it
             PlayerManager.Instance.HasDuatStone = true;
 
             Press(KeyCode.Tab);
             Assert.Equal(Realms.Duat, GameManager.RealmManager.ActiveRealm);
-            Assert.True(cam.Animator.GetBool("IsDuat"));
+            Assert.True(cam.Animator.GetCurrentAnimatorStateInfo(0).IsName("Duat ON"));
             Press(KeyCode.Tab); // the camera's clip still runs: no switch
             Assert.Equal(Realms.Duat, GameManager.RealmManager.ActiveRealm);
             Engine.Frames(60);
             Press(KeyCode.Tab);
             Assert.Equal(Realms.Living, GameManager.RealmManager.ActiveRealm);
-            Assert.False(cam.Animator.GetBool("IsDuat"));
+            Assert.True(cam.Animator.GetCurrentAnimatorStateInfo(0).IsName("Duat OFF"));
         }
 
         [Fact]

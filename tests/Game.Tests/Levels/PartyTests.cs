@@ -52,7 +52,6 @@ namespace Tests.Levels
             PlayerManager.Instance.AddAvailableCharacter("Living", "Matt");
             PlayerManager.Instance.AddAvailableCharacter("Duat", "Chris");
             PlayerManager.Instance.HasDuatStone = true;
-            LevelTests.AddDuatCamera();
             return PlayerManager.Instance.ActiveCharacter;
         }
 
