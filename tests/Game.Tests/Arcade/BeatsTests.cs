@@ -20,18 +20,10 @@ namespace Tests.Arcade
         {
             var gm = Managers(arcade: false);
             Set(gm, "_GameConfigured", true); // the brawler is reached in the middle of the game
-            // The game's HUD and GUI, which the arcade state hides and the playing state shows again.
-            var hud = new GameObject("HUD").AddComponent<HUDController>();
-            var enemyHealth = Child(hud.transform, "EnemyHealth").AddComponent<EnemyHealth>();
-            var players = Child(hud.transform, "Players").AddComponent<PlayersHUD>();
-            Set(hud, "_enemyHealth", enemyHealth);
-            Set(hud, "_playerHUD", players);
-            var gui = new GameObject("GUI").AddComponent<GUIController>();
-            var dpadGo = Child(gui.transform, "Dpad");
-            dpadGo.SetActive(false);
-            var panel = Child(dpadGo.transform, "Panel");
-            Set(gui, "_dpad", dpadGo.AddComponent<DpadManager>());
-            dpadGo.SetActive(true);
+            // The host's HUD and GUI, which the arcade state hides and the playing state shows again.
+            Boot.Prepare();
+            var enemyHealth = HUDController.EnemyHealth;
+            var panel = GUIController.Dpad.transform.Find("Panel").gameObject;
             new GameObject("PlayerManager").AddComponent<PlayerManager>();
 
             var go = new GameObject("ArcadeManager");

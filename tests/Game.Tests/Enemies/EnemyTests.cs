@@ -7,7 +7,6 @@ using CrossingSouls.HUD;
 using NodeCanvas.Framework;
 using NodeCanvas.StateMachines;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Enemies
@@ -16,7 +15,7 @@ namespace Tests.Enemies
     {
         const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
-        // The scene's part: the game playing in the Living realm, the HUD with its enemy health bar.
+        // The scene's part: the game playing in the Living realm, the host's HUD with its enemy health bar.
         internal static EnemyHealth Level()
         {
             var gm = World.Playing();
@@ -24,14 +23,8 @@ namespace Tests.Enemies
             realm.transform.SetParent(gm.transform);
             typeof(GameManager).GetField("_realmManager", Private).SetValue(gm, realm);
             World.Map(10, 6);
-            var hud = new GameObject("HUD").AddComponent<HUDController>();
-            var bar = new GameObject("EnemyHealth").AddComponent<EnemyHealth>();
-            bar.transform.SetParent(hud.transform);
-            bar.panel = new GameObject("Panel").AddComponent<RectTransform>();
-            bar.name = new GameObject("Name").AddComponent<Text>();
-            bar.health = new GameObject("Slider").AddComponent<Slider>();
-            typeof(HUDController).GetField("_enemyHealth", Private).SetValue(hud, bar);
-            return bar;
+            Boot.Prepare();
+            return HUDController.EnemyHealth;
         }
 
         // An enemy prefab's hierarchy as the level holds it, with its FSM graph and blackboard.

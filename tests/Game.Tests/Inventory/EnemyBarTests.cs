@@ -1,19 +1,22 @@
+using CrossingSouls.HUD;
 using Tests.Enemies;
 using UnityEngine;
 using Xunit;
+using static Tests.Start.StartTests;
 
 namespace Tests.Inventory
 {
-    /// <summary>The HUD's enemy health bar.</summary>
+    /// <summary>The HUD's enemy health bar in the booted game.</summary>
     public class EnemyBarTests : EngineTest
     {
         [Fact]
         public void A_hit_enemy_shows_its_name_and_health_for_three_seconds_after_the_last_hit()
         {
-            var bar = EnemyTests.Level();
-            var enemy = EnemyTests.Enemy(Tests.Enemies.World.Center(4, 2), 3f);
+            NewGame();
+            var bar = HUDController.EnemyHealth;
+            var enemy = EnemyTests.Enemy(HeroAt() + Vector2.right * 2f, 3f);
             Engine.Frames(2);
-            bar.panel.gameObject.SetActive(false);
+            Assert.False(bar.panel.gameObject.activeSelf);
 
             EnemyTests.Hit(enemy, 1f);
             Assert.True(bar.panel.gameObject.activeSelf);
