@@ -10,7 +10,7 @@ namespace Tests.Levels
     /// <summary>The Duat side of the party: cycling ghosts, the frozen body, the camera overlay, the follower.</summary>
     public class GhostTests : EngineTest
     {
-        // Booted game: living Chris and Matt, ghosts Chris and Kevin, the duat stone and the Duat camera with its clips.
+        // Booted game: living Chris and Matt, ghosts Chris and Kevin, the duat stone; the level's Duat camera.
         internal static DuatCamera TwoGhosts()
         {
             NewGame();
@@ -19,11 +19,7 @@ namespace Tests.Levels
             pm.AddAvailableCharacter("Duat", "Chris");
             pm.AddAvailableCharacter("Duat", "Kevin");
             pm.HasDuatStone = true;
-            var cam = LevelTests.AddDuatCamera();
-            cam.duatOn = new AudioClip { name = "on" };
-            cam.duatOff = new AudioClip { name = "off" };
-            cam.onDuatBloqued = new AudioClip { name = "blocked" };
-            return cam;
+            return GameManager.RealmManager.DuatCamera;
         }
 
         // World's booted tests press keys through it.
