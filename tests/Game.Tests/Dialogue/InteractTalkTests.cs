@@ -1,4 +1,3 @@
-using System;
 using CrossingSouls;
 using CrossingSouls.Entity;
 using CrossingSouls.Player;
@@ -14,18 +13,10 @@ namespace Tests.Dialogue
     /// <summary>Talking by the Interact press (CSProximitySelector) and the player's turn and talk (CSPlayerEvents), booted.</summary>
     public class InteractTalkTests : EngineTest
     {
-        /// <summary>
-        /// The booted game, in play, whose hero's interactive area holds the given dialogue part (as the player prefab
-        /// does) and whose heroes' animator has the talking layer; a cutscene window and Kevin's conversation.
-        /// </summary>
-        static CharacterManager Play(Type part)
+        /// <summary>The booted game, in play (the hero's interactive area holds the dialogue parts), and Kevin's conversation.</summary>
+        static CharacterManager Play()
         {
-            Save.SaveKit.Boot(prefabs: () =>
-            {
-                var characters = (GameObject)Engine.Assets["Characters/Player/Characters"];
-                characters.transform.Find("InteractiveArea").gameObject.AddComponent(part);
-                characters.GetComponentInChildren<Animator>(true).runtimeAnimatorController.AddState("Talking", layer: 1);
-            });
+            Save.SaveKit.Boot();
             NewGameToPlaying();
             Engine.Frames(60);
             var db = Database("Town");
@@ -65,7 +56,7 @@ namespace Tests.Dialogue
         [Fact]
         public void Pressing_interact_next_to_an_npc_talks_to_him_through_his_controller()
         {
-            var chris = Play(typeof(CSProximitySelector));
+            var chris = Play();
             var area = chris.Parent.InteractiveArea.transform;
             var kevin = Kevin((Vector2)area.position + new Vector2(6f, 0f), false);  // no talk zone: only the selector reaches him
             Engine.Frames(2);
@@ -87,7 +78,7 @@ namespace Tests.Dialogue
         [Fact]
         public void The_player_turns_to_the_speaker_and_talks_on_his_own_lines()
         {
-            var chris = Play(typeof(CSPlayerEvents));
+            var chris = Play();
             var area = chris.Parent.InteractiveArea.transform;
             chris.Parent.SetLastViewDirection(Vector2.right);
             var kevin = Kevin((Vector2)area.position + new Vector2(-6f, 0f), true);

@@ -1,6 +1,4 @@
-using System.Reflection;
 using CrossingSouls;
-using CrossingSouls.HUD;
 using CrossingSouls.HUD.Notifications;
 using CrossingSouls.Player;
 using CrossingSouls.TileDev;
@@ -13,14 +11,7 @@ namespace Tests.Hero
 {
     public class ClimbTests : EngineTest
     {
-        /// <summary>The HUD prefab's action prompt (and what it asks: the scene controller, the input images).</summary>
-        internal static ActionNotification Prompt()
-        {
-            Set(GameManager.Instance, "_sceneController", new GameObject("SceneController").AddComponent<SceneController>());
-            typeof(InputImageController).GetField("_currentInputImageObject", BindingFlags.Static | BindingFlags.NonPublic)
-                .SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
-            return Tests.World.WorldKit.ActionPrompt(Object.FindObjectOfType<HUDController>());
-        }
+        internal static ActionNotification Prompt() { return Tests.World.WorldKit.Hud(); }
 
         /// <summary>A wall to climb in column 3: its foot at row 3, Climb tiles on rows 4-5, the ledge at row 6, floor above.</summary>
         static TileManager ClimbWall()

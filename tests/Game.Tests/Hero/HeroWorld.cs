@@ -27,7 +27,10 @@ namespace Tests.Hero
 
         public static T Get<T>(object target, string name) { return (T)Inspector.Get(target, name); }
 
-        /// <summary>The game manager in a state (as its state machine would hold it) with the player's controls attached.</summary>
+        /// <summary>
+        /// The game manager in a state (as its state machine would hold it) with the player's controls attached; the HUD
+        /// and GUI come from the host's prefabs when the game asks for them.
+        /// </summary>
         public static GameManager Game(GameManager.States state = GameManager.States.Playing)
         {
             var go = new GameObject("GameManager");
@@ -39,28 +42,9 @@ namespace Tests.Hero
             var settings = (SettingsController)RuntimeHelpers.GetUninitializedObject(typeof(SettingsController));
             Set(settings, "_currentSetting", new Settings());
             Set(gm, "_settingsController", settings);
-            // The HUD prefab's damage flash.
-            var hud = new GameObject("HUD").AddComponent<CrossingSouls.HUD.HUDController>();
-            var effectGo = Child(hud.gameObject, "DamageEffect");
-            effectGo.SetActive(false);
-            var effect = effectGo.AddComponent<DamageEffect>();
-            Set(effect, "damageImage", Child(effectGo, "Image").AddComponent<UnityEngine.UI.Image>());
-            Set(effect, "blinkIntensity", AnimationCurve.Linear(0, 0.1f, 1, 0.1f));
-            Set(effect, "keepIntensity", AnimationCurve.Linear(0, 0.1f, 1, 0.1f));
-            effectGo.SetActive(true);
-            Set(hud, "_damageEffect", effect);
             Set(input, "_incontrolInputModule", module);
             Set(gm, "_realmManager", Child(go, "RealmManager").AddComponent<RealmManager>());
-            Set(hud, "_enemyHealth", Child(hud.gameObject, "EnemyHealth").AddComponent<global::EnemyHealth>());
-            Set(hud, "_playerHUD", Child(hud.gameObject, "PlayersHUD").AddComponent<CrossingSouls.HUD.PlayersHUD>());
-            var gui = new GameObject("GUI");
-            gui.SetActive(false);
-            var dpadGo = Child(gui, "Dpad");
-            Child(dpadGo, "Panel");
-            var dpad = dpadGo.AddComponent<CrossingSouls.GUI.DpadManager>();
-            Set(gui.AddComponent<CrossingSouls.GUI.GUIController>(), "_dpad", dpad);
-            gui.SetActive(true);
-            dpadGo.SetActive(false);                                  // shown only with the gameplay HUD
+            global::Boot.Prepare();                                   // the host's HUD, GUI and party prefabs
             var cam = new GameObject("Main Camera");
             cam.tag = "MainCamera";
             cam.AddComponent<Camera>().orthographic = true;

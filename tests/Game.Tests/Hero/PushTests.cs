@@ -53,7 +53,7 @@ namespace Tests.Hero
         }
 
         [Fact]
-        public void BigJoeGrabsABlockAndPushesItOneTile()
+        public void BigJoeGrabsABlockPushesItOneTileAndLetsGo()
         {
             Game();
             var tm = BlockMap();
@@ -78,6 +78,11 @@ namespace Tests.Hero
             Assert.Equal(TileType.Wall, tm.GetTile(7, 3).GetTileType(0));
             Assert.Equal(TileType.Floor, tm.GetTile(6, 3).GetTileType(0));
             Assert.Equal(7 * T - 0.24f + 0.08f, joe.Parent.CSRigidbody.CurrentPosition.x, 2);
+
+            Engine.SetKey(KeyCode.E, false);                                   // lets go
+            Engine.Frames(2);
+            Assert.Equal(CSCharacterController.States.Grounded, joe.CharacterController.State);
+            Assert.False(joe.CharacterAnimation.Animator.GetBool("Pushing"));
         }
 
         [Fact]

@@ -19,12 +19,19 @@ namespace Tests.Inventory
             var red = ((Image)Inspector.Get(effect, "damageImage")).canvasRenderer;
             Assert.Equal(0f, red.GetAlpha());
 
-            // The hit's loss of half the health, then the flash that CharacterDamage.HandleDamage runs for it.
-            hero.CharacterHealth.UpdateHealth(-hero.CharacterHealth.TotalHealth / 2f);
-            effect.Blink(hero);
+            // A hit of half the health (its sounds play, then the flash and the invulnerability after it).
+            var enemy = Tests.Hero.HeroWorld.Enemy(hero.Parent.PlayerWorldPosition.CurrentPosition + Vector2.right);
+            hero.CharacterDamage.SendMessage("TakeDamage", new CrossingSouls.Combat.AttackInfo(enemy, hero.CharacterHealth.TotalHealth / 2f));
             float peak = 0f;
-            for (int i = 0; i < 10; i++) { Engine.Frame(); peak = Mathf.Max(peak, red.GetAlpha()); }
+            bool invulnerable = false;
+            for (int i = 0; i < 20; i++)
+            {
+                Engine.Frame();
+                peak = Mathf.Max(peak, red.GetAlpha());
+                invulnerable |= hero.CharacterDamage.Invulnerability;        // once the hit-stop ends
+            }
             Assert.Equal(((AnimationCurve)Inspector.Get(effect, "blinkIntensity")).Evaluate(0.5f), peak, 2);
+            Assert.True(invulnerable);
             Engine.Frames(60);
             Assert.Equal(0f, red.GetAlpha());
         }

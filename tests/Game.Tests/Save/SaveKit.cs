@@ -185,10 +185,9 @@ namespace Tests.Save
         // ------------------------------------------------------------ the booted game (the host's start)
 
         /// <summary>
-        /// The host's boot, its heroes given three hearts, to the main menu; `inLevel` adds to the first level's scene and
-        /// `prefabs` changes the prefabs.
+        /// The host's boot, its heroes given three hearts, to the main menu; `inLevel` adds to the first level's scene.
         /// </summary>
-        public static void Boot(Action inLevel = null, Action prefabs = null)
+        public static void Boot(Action inLevel = null)
         {
             Start.StartTests.BootToMainMenu(() =>
             {
@@ -198,7 +197,6 @@ namespace Tests.Save
                     level();
                     if (inLevel != null) inLevel();
                 };
-                if (prefabs != null) prefabs();
                 var characters = (GameObject)Engine.Assets["Characters/Player/Characters"];
                 foreach (var hp in characters.GetComponentsInChildren<CharacterHealth>(true))
                     Set(hp, "_totalHealth", 3f);

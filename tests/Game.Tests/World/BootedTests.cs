@@ -67,18 +67,21 @@ namespace Tests.World
             Assert.Same(saved, Get(manager, "_tempAutosaveSlot"));
         }
     
-        /// <summary>The database's save conversations and the selector's bubble and tutorial windows (the host's has only Charlie's).</summary>
+        /// <summary>The database's save conversations.</summary>
         internal static void CheckpointDialogues()
         {
             var db = ScriptableObject.CreateInstance<DialogueDatabase>();
+            db.actors.Add(new Actor(1, "Player", true));
             int id = 100;
             foreach (string title in new[] { "Misc/CheckPoint", "Misc/CharacterDuatCantDoIt", "Misc/LockedDoor" })
             {
                 var c = new Conversation { id = ++id };
                 c.Name = c.Title = title;
+                Field.SetValue(c.fields, "Count", "0", FieldType.Number);
                 c.ActorID = 1;
                 c.ConversantID = 1;
                 var start = new DialogueEntry { id = 0, conversationID = id, isRoot = true };
+                start.ActorID = 1;
                 var line = new DialogueEntry { id = 1, conversationID = id };
                 line.ActorID = 1;
                 line.DialogueText = title;
@@ -88,8 +91,6 @@ namespace Tests.World
                 db.conversations.Add(c);
             }
             DialogueManager.AddDatabase(db);
-            var selector = DialogueManager.Instance.GetComponent<DialogueSelector>();
-            selector.bubble = selector.tutorial = selector.charlie;
         }
 
         [Fact]
@@ -108,6 +109,24 @@ namespace Tests.World
             Engine.Frame();
             Assert.True(DialogueManager.IsConversationActive);
             Assert.Equal("Misc/CheckPoint", DialogueManager.LastConversationStarted);
+        }
+
+        [Fact]
+        public void A_laser_finds_the_hero_by_its_damage_area_and_hurts_him()
+        {
+            CharacterManager hero = PlayFirstLevel();
+            float health = hero.CharacterHealth.CurrentHealth;
+            var rail = new GameObject("Laser Horizontal");
+            GameObject go = Placed("Laser", hero.Parent.PlayerWorldPosition.CurrentPosition, new Vector2(1, 1));
+            go.transform.SetParent(rail.transform);
+            go.AddComponent<AudioSource>();
+            var laser = go.AddComponent<Laser>();
+            laser.pointA = laser.pointB = hero.Parent.PlayerWorldPosition.ShadowTransform;
+            laser.attackInfo = new CrossingSouls.Combat.AttackInfo(null, 1f);
+            laser.hitFX = new GameObject("HitFX").AddComponent<ParticleSystem>();
+            go.SetActive(true);
+            Engine.Frames(3);
+            Assert.Equal(health - 1f, hero.CharacterHealth.CurrentHealth);
         }
     }
 }

@@ -6,7 +6,6 @@ using CrossingSouls.HazardsV2;
 using CrossingSouls.Player;
 using MonsterLove.StateMachine;
 using UnityEngine;
-using UnityEngine.UI;
 using CrossingSouls.HUD;
 using CrossingSouls.HUD.Notifications;
 using Activator = CrossingSouls.HazardsV2.Activator;
@@ -145,35 +144,14 @@ namespace Tests.World
             Engine.Frame();
         }
 
-        /// <summary>The HUD's action prompt (what the "UI/HUD" prefab holds for it) and the scene controller it asks.</summary>
+        /// <summary>The host's HUD's action prompt (the "UI/HUD" prefab), the scene controller and input images it asks.</summary>
         public static ActionNotification Hud()
         {
+            global::Boot.Prepare();
             GameManager gm = GameManager.Instance;
             Set(gm, "_sceneController", new GameObject("SceneController").AddComponent<SceneController>());
             typeof(InputImageController).GetField("_currentInputImageObject", Any).SetValue(null, ScriptableObject.CreateInstance<InputImageObject>());
-            var hudGo = new GameObject("HUD");
-            var hud = hudGo.AddComponent<HUDController>();
-            return ActionPrompt(hud);
-        }
-
-        /// <summary>The action prompt as the "UI/HUD" prefab holds it: panel, icon, button image, text.</summary>
-        public static ActionNotification ActionPrompt(HUDController hud)
-        {
-            var anGo = new GameObject("ActionNotification");
-            anGo.SetActive(false);
-            anGo.transform.SetParent(hud.transform);
-            anGo.AddComponent<AudioSource>();
-            var panel = new GameObject("Panel");
-            panel.AddComponent<RectTransform>();
-            panel.transform.SetParent(anGo.transform);
-            var an = anGo.AddComponent<ActionNotification>();
-            Set(an, "panel", panel);
-            Set(an, "iconImage", new GameObject("Icon").AddComponent<Image>());
-            Set(an, "buttonAction", new GameObject("Button").AddComponent<InputImage>());
-            Set(an, "actionText", new GameObject("Text").AddComponent<Text>());
-            Set(hud, "_actionNotification", an);
-            anGo.SetActive(true);
-            return an;
+            return HUDController.ActionNotification;
         }
 
         /// <summary>Puts a behaviour with states (kept inactive: its messages need the whole character) in a state.</summary>
