@@ -72,9 +72,10 @@ namespace UnityEngine
     }
 
     // Parameters by name or hash, and one current state per layer, set by Play/CrossFade or by the controller's
-    // transitions on a bool parameter (triggers stay set until ResetTrigger). A state's time advances each frame (Engine.LateTick) at
-    // speed * state speed; normalizedTime = time / clip length (1 s without a clip). States, tags and clips come from
-    // the RuntimeAnimatorController (see its AddState). On a layer with no declared states any state name is accepted.
+    // transitions on a bool parameter (triggers stay set until ResetTrigger). A state's time advances each frame
+    // (Engine.LateTick) at speed * state speed; normalizedTime = time / clip length (1 s without a clip). States, tags
+    // and clips come from the RuntimeAnimatorController (see its AddState). On a layer with no declared states any state
+    // name is accepted.
     public class Animator : Behaviour
     {
         private class LayerState
