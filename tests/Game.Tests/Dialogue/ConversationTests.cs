@@ -20,9 +20,7 @@ namespace Tests.Dialogue
         {
             var controller = Game(GameManager.States.InGameCutscene);
             var ui = Window<CSUICutsceneDialogue>();
-            var selector = controller.GetComponent<DialogueSelector>();
-            selector.cutscene = ui.gameObject;
-            selector.Select(DialogueSelector.DialogueUIType.Cutscene);
+            controller.GetComponent<DialogueSelector>().Select(DialogueSelector.DialogueUIType.Cutscene);
 
             var db = Database("Test");
             var c = Conversation(db, 7, "Test/Talk");

@@ -6,15 +6,15 @@ using UnityEngine;
 namespace Tests.Dialogue
 {
     /// <summary>
-    /// Builders for the dialogue tests: the managers' prefab (GameManager with its InControl and Dialogue Manager
-    /// children), the host's dialogue windows, and a dialogue database as its asset holds it.
+    /// Builders for the dialogue tests: the host's managers' prefab with its dialogue windows, and a dialogue database
+    /// as its asset holds it.
     /// </summary>
     static class DialogueKit
     {
         public static void Set(object target, string name, object value) { Inspector.Set(target, name, value); }
 
         /// <summary>
-        /// The managers' object tree (SaveKit's) with the dialogue selector, initialised (Init with Initializing), then
+        /// The host's managers' prefab (SaveKit's) without its own database, initialised (Init with Initializing), then
         /// put in the given state the way the game enters it, or, for a state whose Enter needs a running game,
         /// as it stands once entered.
         /// </summary>
@@ -22,7 +22,7 @@ namespace Tests.Dialogue
         {
             Save.SaveKit.Managers();
             var controller = DialogueManager.Instance;
-            controller.gameObject.AddComponent<DialogueSelector>();
+            DialogueManager.RemoveDatabase(controller.initialDatabase);   // the tests' databases stand alone
             if (state == GameManager.States.InGameCutscene || state == GameManager.States.MainMenu)
                 GameManager.ChangeState(state);
             else
@@ -30,17 +30,10 @@ namespace Tests.Dialogue
             return controller;
         }
 
-        /// <summary>
-        /// The dialogue window of type T under the Dialogue Manager: the booted game's own, else a copy of the host's (its
-        /// managers' prefab holds one of each kind).
-        /// </summary>
+        /// <summary>The dialogue window of type T that the host's managers' prefab holds under the Dialogue Manager.</summary>
         public static T Window<T>() where T : CSUIDialogue
         {
-            var booted = DialogueManager.Instance.GetComponentInChildren<T>(true);
-            if (booted != null) return booted;
-            if (!Engine.Assets.ContainsKey("Managers/GameManager")) global::Boot.Prepare();
-            var window = ((GameObject)Engine.Assets["Managers/GameManager"]).GetComponentInChildren<T>(true);
-            return UnityEngine.Object.Instantiate(window, DialogueManager.Instance.transform);
+            return DialogueManager.Instance.GetComponentInChildren<T>(true);
         }
 
         // --- the dialogue database asset ---

@@ -23,9 +23,7 @@ namespace Tests.Dialogue
         {
             var controller = Game(GameManager.States.InGameCutscene);
             var ui = Window<CSUICharlieDialogue>();
-            var selector = controller.GetComponent<DialogueSelector>();
-            selector.charlie = ui.gameObject;
-            selector.Select(DialogueSelector.DialogueUIType.Charlie);
+            controller.GetComponent<DialogueSelector>().Select(DialogueSelector.DialogueUIType.Charlie);
             DialogueManager.AddDatabase(TwoLines(40, "Charlie/Intro"));
             DialogueManager.AddDatabase(TwoLines(41, "Charlie/Later"));
 
@@ -126,9 +124,7 @@ namespace Tests.Dialogue
             var controller = Game(GameManager.States.InGameCutscene);
             var ui = Window<CSUICutsceneDialogue>();
             var portrait = ui.dialogue.npcSubtitle.portraitImage;
-            var selector = controller.GetComponent<DialogueSelector>();
-            selector.cutscene = ui.gameObject;
-            selector.Select(DialogueSelector.DialogueUIType.Cutscene);
+            controller.GetComponent<DialogueSelector>().Select(DialogueSelector.DialogueUIType.Cutscene);
 
             var db = Database("Cutscene");
             var kevin = db.GetActor(2);
@@ -168,9 +164,7 @@ namespace Tests.Dialogue
         {
             var controller = Game(GameManager.States.InGameCutscene);
             var ui = Window<CSUITutorialDialogue>();
-            var selector = controller.GetComponent<DialogueSelector>();
-            selector.tutorial = ui.gameObject;
-            selector.Select(DialogueSelector.DialogueUIType.Tutorial);
+            controller.GetComponent<DialogueSelector>().Select(DialogueSelector.DialogueUIType.Tutorial);
             var db = Database("Tutorial");
             var c = Conversation(db, 96, "Tutorial/Sign");
             Entry(c, 1, 2, "Press E to read signs.", 0);

@@ -15,8 +15,8 @@ namespace Tests.Inventory
             var pm = SaveKit.Game(Vector2.zero);
             var hud = HUDController.PlayersHUD;
             var chris = pm.ActiveCharacter;
-            var kevin = SaveKit.Character(pm.DuatCharacters, CharacterNames.Kevin, 3f);
-            pm.DuatCharacters.AvailableCharacters.Add(kevin);
+            pm.AddAvailableCharacter("Duat", "Kevin");
+            var kevin = pm.DuatCharacters.GetCharacter(CharacterNames.Kevin);
             SaveKit.Set(pm, "_activeCharacter", kevin);
 
             hud.Init(pm);

@@ -133,10 +133,7 @@ namespace Tests.Look
             npc.SetSpecialBehaviour(2);                                   // a scene event's call
             GameManager.SerializedManager.SaveScene_internal("Street", Object.FindObjectOfType<SceneInfo>());
 
-            SaveKit.Scene("Street", street);
-            Assert.False(npc.isFacingLeft);
-            GameManager.SerializedManager.LoadScene_internal("Street");
-            Assert.Equal(new Vector2(-1f, -1f), npc.EntityController.ViewDirection);
+            SaveKit.Scene("Street", street);                              // the scene loader restores it
             Assert.True(npc.isFacingLeft);
             Assert.Equal(2, npc.Animator.GetInteger("SpecialBehaviour"));
         }

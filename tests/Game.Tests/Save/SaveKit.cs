@@ -12,8 +12,8 @@ using static Parts;
 namespace Tests.Save
 {
     /// <summary>
-    /// Small builders for the save tests: the managers' object tree as the GameManager prefab holds it,
-    /// the scene's SceneInfo and main camera.
+    /// Small builders for the save tests: the host's managers and party, the scene's SceneInfo and main camera, and
+    /// the booted game.
     /// </summary>
     static class SaveKit
     {
@@ -22,31 +22,12 @@ namespace Tests.Save
 
         public static object Get(object target, string name) { return Inspector.Get(target, name); }
 
-        /// <summary>
-        /// The "Managers/GameManager" prefab's tree (input, camera effects, realm, scenes, dialogue manager with its
-        /// Lua registration), booted as the Starter does: Init into the Initializing state.
-        /// </summary>
+        /// <summary>The host's "Managers/GameManager" prefab, booted as the Starter does: Init into the Initializing state.</summary>
         public static GameManager Managers()
         {
-            var root = new GameObject("GameManager");
-            Object.DontDestroyOnLoad(root);
-            root.SetActive(false);
-            root.AddComponent<StateEngine>();
-            var gm = root.AddComponent<GameManager>();
-            var input = Child(root, "InControl");
-            input.AddComponent<UnityEngine.EventSystems.EventSystem>();
-            input.AddComponent<InControlManager>();
-            input.AddComponent<InControlInputModule>();
-            Child(root, "Effects").AddComponent<Colorful.BrightnessContrastGamma>();
-            Child(root, "RealmManager").AddComponent<RealmManager>();
-            Child(root, "SceneController").AddComponent<SceneController>();
-            var dialogue = Child(root, "DialogueManager");
-            dialogue.AddComponent<DialogueSystemController>();
-            dialogue.AddComponent<CrossingSouls.Quest.QuestTrackerController>();
-            dialogue.AddComponent<LuaRegisterFunctionsManager>();
-            root.SetActive(true);
-            gm.Init(false, GameManager.States.Initializing);
-            return gm;
+            global::Boot.Prepare();
+            GameManager.Instance.Init(false, GameManager.States.Initializing);
+            return GameManager.Instance;
         }
 
         /// <summary>The scene's SceneInfo and its main camera.</summary>
@@ -69,81 +50,24 @@ namespace Tests.Save
         }
 
         /// <summary>
-        /// The party as PlayerManager.Init leaves it, built plainly: a living and a duat RealmPlayer (world position
-        /// with "Shadow", an "InteractiveArea" tagged Player), the living one holding Chris, active. Only the parts the
-        /// save code reads are linked; the behaviours that need the rest of the hero are left disabled.
+        /// The host's party as PlayerManager.Init builds it from a config of Chris alone, his shadow at `at`, 2.5 of
+        /// his 3 hearts left.
         /// </summary>
-        public static PlayerManager Hero(Vector2 at, int level = 0)
+        public static PlayerManager Hero(Vector2 at)
         {
-            LayerMask.SetLayerName(9, "InteractiveArea");
-            var pmGo = new GameObject("PlayerManager");
-            Object.DontDestroyOnLoad(pmGo);
-            var pm = pmGo.AddComponent<PlayerManager>();
-            pm.enabled = false;
-            var living = Realm(pmGo, "LivingCharacter", Realms.Living, at, level);
-            var duat = Realm(pmGo, "DuatCharacters", Realms.Duat, at, level);
-            Set(pm, "_livingCharacters", living);
-            Set(pm, "_duatCharacters", duat);
-
-            var ch = Character(living, CharacterNames.Chris);
-            Set(living, "_availableCharacters", new List<CharacterManager> { ch });
-            Set(duat, "_availableCharacters", new List<CharacterManager>());
-            Set(pm, "_activeCharacter", ch);
+            global::Boot.Prepare();
+            var config = ScriptableObject.CreateInstance<PlayerManagerConfig>();
+            config.livingCharacters = new List<CharacterConfig> { new CharacterConfig(CharacterNames.Chris, true, true, true) };
+            config.duatCharacters = new List<CharacterConfig>();
+            var pm = PlayerManager.Instance;
+            pm.Init(config);
+            pm.ActiveCharacter.Parent.transform.position = new Vector3(at.x, at.y + 0.2f, 0f);
+            Set(pm.ActiveCharacter.CharacterHealth, "_currentHealth", 2.5f);
             return pm;
         }
 
-        /// <summary>A hero of the realm's party: its animator, controller and health (3 hearts, 75 of them left... as set).</summary>
-        public static CharacterManager Character(RealmPlayer realm, CharacterNames name, float health = 2.5f)
-        {
-            var chGo = Child(realm.gameObject, name.ToString());
-            chGo.SetActive(false);
-            var ch = chGo.AddComponent<CharacterManager>();
-            Set(ch, "name", name);
-            var animator = chGo.AddComponent<Animator>();
-            var controller = new RuntimeAnimatorController();
-            controller.name = name + " AC";
-            animator.runtimeAnimatorController = controller;
-            var anim = chGo.AddComponent<ChrisAnimation>();
-            anim.enabled = false;
-            var move = Child(chGo, "Controller").AddComponent<ChrisController>();
-            move.enabled = false;
-            move.movementSpeed = 4f;
-            var hp = Child(chGo, "Health").AddComponent<CharacterHealth>();
-            hp.enabled = false;
-            Set(hp, "_totalHealth", 3f);
-            Set(hp, "_currentHealth", health);
-            Set(ch, "Parent", realm);
-            Set(ch, "CharacterController", move);
-            Set(ch, "CharacterHealth", hp);
-            Set(ch, "CharacterAnimation", anim);
-            chGo.SetActive(true);
-            return ch;
-        }
-
-        static RealmPlayer Realm(GameObject pm, string name, Realms realm, Vector2 at, int level)
-        {
-            var go = Child(pm, name);
-            go.transform.position = at;
-            Child(go, "Shadow");
-            var area = Child(go, "InteractiveArea");
-            area.tag = "Player";
-            area.layer = LayerMask.NameToLayer("InteractiveArea");
-            var box = area.AddComponent<BoxCollider2D>();
-            box.isTrigger = true;
-            box.size = new Vector2(0.5f, 0.5f);
-            var pwp = go.AddComponent<PlayerWorldPosition>();
-            Set(pwp, "_currentLevel", level);
-            Set(pwp, "_shadowLevel", level);
-            var rp = go.AddComponent<RealmPlayer>();
-            rp.enabled = false;
-            rp.Realm = realm;
-            Set(rp, "PlayerWorldPosition", pwp);
-            Set(rp, "InteractiveArea", box);
-            return rp;
-        }
-
         /// <summary>
-        /// A game in play in scene "Street" (chapter 1): the managers, the party at `at`, the host's GUI and HUD, a loaded
+        /// A game in play in scene "Street" (chapter 1, a tile map): the managers, the party at `at`, the host's GUI and HUD, a loaded
         /// dialogue database "Chapter1" (a variable, a quest, a conversation), and the game's Lua functions registered
         /// as ConfigureGame does.
         /// </summary>
@@ -152,7 +76,7 @@ namespace Tests.Save
             global::Boot.Prepare(); // the host's GUI and HUD prefabs
             Managers();
             var hero = Hero(at);
-            Scene("Street", () => SceneObjects(1));
+            Scene("Street", () => { SceneObjects(1); Tests.Hero.HeroWorld.Map(); });
             var db = ScriptableObject.CreateInstance<DialogueDatabase>();
             db.name = "Chapter1";
             db.variables.Add(new Variable(1, "MetKevin", "false", FieldType.Boolean));

@@ -39,9 +39,7 @@ namespace Tests.Save
             SaveKit.Set(Find("cp-used"), "_isUsed", true);
             Leave();
 
-            SaveKit.Scene("Street", () => Street(false));
-            Assert.False(Used("cp-used"));
-            GameManager.SerializedManager.LoadScene_internal("Street");
+            SaveKit.Scene("Street", () => Street(false));                 // the scene loader restores it
             Assert.True(Used("cp-used"));
             Assert.False(Used("cp-fresh"));
         }
@@ -57,7 +55,6 @@ namespace Tests.Save
             SaveKit.Scene("Forest", () => SaveKit.SceneObjects(2));
             Leave();
             SaveKit.Scene("Street", () => Street(true));
-            GameManager.SerializedManager.LoadScene_internal("Street");
             Assert.False(Used("cp-used"));
         }
     }

@@ -41,6 +41,7 @@ namespace Tests.Save
         {
             SaveKit.Game(new Vector2(0, 0));
             SaveKit.State(GameManager.States.Playing);
+            CrossingSouls.Player.PlayerManager.SetActive(true);              // as Playing's Enter left it
             var go = new GameObject("AutoCheckPoint");
             go.SetActive(false);
             var cp = go.AddComponent<CrossingSouls.AutoCheckPoint>();
