@@ -24,35 +24,12 @@ namespace Tests.Arcade
         public static T Get<T>(object target, string name) { return (T)Inspector.Get(target, name); }
 
         /// <summary>
-        /// The managers' prefab (input, realm, scene controller with its loader and movie screen, dialogue), booted,
-        /// then the GameManager in state Arcade with the arcade input profile attached, as a retry reload leaves it.
-        /// An audio manager with an empty scene-audio table, and the countdown texts of the Menu table.
+        /// The host's managers' prefab, booted, then the GameManager in state Arcade with the arcade input profile
+        /// attached, as a retry reload leaves it; and the countdown texts of the Menu table.
         /// </summary>
         public static GameManager Managers(bool arcade = true)
         {
-            var root = new GameObject("GameManager");
-            root.SetActive(false);
-            var gm = root.AddComponent<GameManager>();
-            var input = Child(root.transform, "InControl");
-            input.AddComponent<InControlManager>();
-            input.AddComponent<InControlInputModule>();
-            Child(root.transform, "RealmManager").AddComponent<RealmManager>();
-            Child(root.transform, "Camera Effects").AddComponent<Colorful.BrightnessContrastGamma>();
-            var sc = Child(root.transform, "SceneController").AddComponent<SceneController>();
-            var loaderGo = Child(sc.transform, "SceneLoader");
-            loaderGo.AddComponent<Canvas>();
-            Child(loaderGo.transform, "Fade").AddComponent<Image>();
-            var loader = loaderGo.AddComponent<SceneLoader>();
-            loader.loadingPiramid = Child(root.transform, "Piramid").AddComponent<Image>();
-            Set(sc, "sceneLoader", loader);
-            var movieGo = Child(sc.transform, "MovieScreen");
-            movieGo.AddComponent<AudioSource>();
-            Set(sc, "movieScreen", movieGo.AddComponent<MovieScreen>());
-            var dialogue = Child(root.transform, "DialogueManager");
-            dialogue.AddComponent<DialogueSystemController>();
-            dialogue.AddComponent<QuestTrackerController>();
-            root.SetActive(true);
-            gm.Init(false, GameManager.States.Initializing);
+            GameManager gm = Save.SaveKit.Managers();
 
             // The arcade state as the reload into the minigame leaves it: arcade input attached; or the game in play.
             var engine = Get<StateEngine>(gm, "_stateEngine");
@@ -62,23 +39,8 @@ namespace Tests.Arcade
             else
                 GameManager.InputDeviceController.AttachPlayerInputProfile();
 
-            Audio();
             Texts();
             return gm;
-        }
-
-        static void Audio()
-        {
-            var go = new GameObject("AudioManager");
-            go.SetActive(false);
-            var audio = go.AddComponent<AudioManager>();
-            Set(audio, "sceneAudiosData", ScriptableObject.CreateInstance<SceneAudiosData>());
-            Set(audio, "_musicAudioSource", Child(go.transform, "Music").AddComponent<AudioSource>());
-            Set(audio, "_ambientAudioSource", Child(go.transform, "Ambience").AddComponent<AudioSource>());
-            Set(audio, "_musicAmbienceMixer", Cutscenes.CutsceneBuild.Mixer("MusicAmbience", "Default", AudioManager.MUSICAMBIENCE_MUTE_ALL));
-            Set(audio, "_sfxMixer", Cutscenes.CutsceneBuild.Mixer("SFX", "Default", "Mute"));
-            Set(audio, "_moviesMixer", Cutscenes.CutsceneBuild.Mixer("Movies", "Default", "Mute"));
-            go.SetActive(true);
         }
 
         public static readonly Dictionary<string, string> Words = new Dictionary<string, string>

@@ -24,7 +24,7 @@ namespace Tests.Arcade
             Boot.Prepare();
             var enemyHealth = HUDController.EnemyHealth;
             var panel = GUIController.Dpad.transform.Find("Panel").gameObject;
-            new GameObject("PlayerManager").AddComponent<PlayerManager>();
+            Save.SaveKit.Hero(Vector2.zero);
 
             var go = new GameObject("ArcadeManager");
             go.SetActive(false);
@@ -53,27 +53,7 @@ namespace Tests.Arcade
         public void The_brawler_turns_the_party_into_arcade_fighters_during_its_intro_and_back_when_a_non_arcade_scene_loads()
         {
             Managers(arcade: false);
-            var pmGo = new GameObject("PlayerManager");
-            Object.DontDestroyOnLoad(pmGo);
-            var pm = pmGo.AddComponent<PlayerManager>();
-            RealmPlayer Realm(string name, params CharacterManager[] characters)
-            {
-                var go = Child(pmGo.transform, name);
-                go.SetActive(false);
-                var rp = go.AddComponent<RealmPlayer>();
-                Set(rp, "_availableCharacters", new List<CharacterManager>(characters));
-                return rp;
-            }
-            var chrisGo = Child(pmGo.transform, "Chris");
-            chrisGo.SetActive(false);
-            var controller = new RuntimeAnimatorController();
-            controller.AddState("Idle");
-            chrisGo.AddComponent<Animator>().runtimeAnimatorController = controller;
-            chrisGo.AddComponent<ChrisAnimation>();
-            var chris = chrisGo.AddComponent<CharacterManager>();
-            Set(chris, "name", CharacterNames.Chris);
-            Set(pm, "_livingCharacters", Realm("Living", chris));
-            Set(pm, "_duatCharacters", Realm("Duat"));
+            var chrisGo = Save.SaveKit.Hero(Vector2.zero).ActiveCharacter.gameObject;   // the host's party
 
             var intro = new GameObject("Intro").AddComponent<Cutscene>();
             intro.Duration = 1f;
@@ -88,6 +68,7 @@ namespace Tests.Arcade
             Assert.IsType<ArcadeBeatsChrisAnimation>(Assert.Single(chrisGo.GetComponents<ChrisAnimation>())); // the plain one destroyed
             Assert.Equal(ArcadeManager.States.Tutorial, m.State);
 
+            Engine.SceneBuilders["lv05_town"] = () => new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
             UnityEngine.SceneManagement.SceneManager.LoadScene("lv05_town");
             Engine.Frames(2);
             Assert.IsType<ChrisAnimation>(Assert.Single(chrisGo.GetComponents<ChrisAnimation>()));

@@ -14,32 +14,11 @@ namespace Tests.Dialogue
     /// <summary>The game's methods that LuaRegisterFunctionsManager makes Lua functions, called from a conversation's Lua.</summary>
     public class LuaFunctionTests : EngineTest
     {
-        /// <summary>The party as far as the character-skill functions look: the living RealmPlayer with Chris available.</summary>
-        static CharacterManager Party()
-        {
-            var pmGo = new GameObject("PlayerManager");
-            var pm = pmGo.AddComponent<PlayerManager>();
-            pm.enabled = false;
-            var living = new GameObject("Living");
-            living.transform.SetParent(pmGo.transform);
-            var rp = living.AddComponent<RealmPlayer>();
-            rp.enabled = false;
-            var chris = new GameObject("Chris");
-            chris.transform.SetParent(living.transform);
-            var ch = chris.AddComponent<CharacterManager>();
-            Set(ch, "name", CharacterNames.Chris);
-            ch.canAttack = true;
-            Set(rp, "_availableCharacters", new List<CharacterManager> { ch });
-            Set(pm, "_livingCharacters", rp);
-            return ch;
-        }
-
         [Fact]
         public void Conversation_script_calls_the_registered_character_skill_function_until_unregistered()
         {
             var controller = Game(GameManager.States.InGameCutscene);
-            new GameObject("GUI").AddComponent<GUIController>();
-            var chris = Party();
+            var chris = Save.SaveKit.Hero(Vector2.one).ActiveCharacter;       // the host's party
             var functions = controller.GetComponent<LuaRegisterFunctionsManager>();
             functions.Registration();
             var ui = Window<CSUICutsceneDialogue>();
