@@ -22,7 +22,6 @@ namespace Tests.Enemies
         public void TheStunItemBlinksTheScreenAndStunsTheEnemiesAroundThePlayerForItsTime()
         {
             EnemyTests.Level();
-            World.Scenes(GameManager.Instance);
             Tests.World.WorldKit.MakeHero(World.Center(3, 3));
             var near = Stunnable(World.Center(4, 3));
             var far = Stunnable(World.Center(9, 3));

@@ -16,7 +16,7 @@ namespace Tests.Enemies
         [Fact]
         public void ARocketTurnsTowardItsTargetBlowsUpWhenCloseAndItsImpactEffectSoundsThenLeavesADecal()
         {
-            World.Pads(World.Playing());
+            World.Playing();
             World.Map(12, 8);
             var decal = World.Off("Decal");
             var fx = Tests.World.WorldKit.Placed("Blast", Vector2.zero, Vector2.one * .1f);

@@ -18,15 +18,12 @@ namespace Tests.Enemies
         public const float Tile = 0.64f;
         public const int FloorId = 0, WallId = 1;
 
-        // The boot's part: the GameManager object, its state machine standing in the state the game is in.
+        // The boot's part: the host's managers, the GameManager's state machine standing in the state the game is in.
         public static GameManager Playing(GameManager.States state = GameManager.States.Playing)
         {
             var gm = UnityEngine.Object.FindObjectOfType<GameManager>();
-            if (gm == null) gm = new GameObject("GameManager").AddComponent<GameManager>();
+            if (gm == null) gm = Tests.Save.SaveKit.Managers();
             var engine = gm.GetComponent<StateEngine>();
-            if (!gm.IsInitialize)
-                typeof(StateBehaviour).GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .MakeGenericMethod(typeof(GameManager.States)).Invoke(gm, null);
             typeof(StateEngine).GetField("_current", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(engine, state);
             return gm;
         }
@@ -90,35 +87,6 @@ namespace Tests.Enemies
             root.GetComponent<Rigidbody2D>().isKinematic = true; // CSRigidbody does the moving
             foreach (var t in components) root.AddComponent(t);
             return root;
-        }
-
-        // The GameManager's "SceneController" child with its loader and fade image (blinks, fades).
-        public static SceneController Scenes(GameManager gm)
-        {
-            var sc = new GameObject("SceneController").AddComponent<SceneController>();
-            sc.transform.SetParent(gm.transform, false);
-            var loader = new GameObject("SceneLoader");
-            loader.SetActive(false);
-            loader.transform.SetParent(sc.transform, false);
-            loader.AddComponent<Canvas>();
-            var fade = new GameObject("Fade");
-            fade.transform.SetParent(loader.transform, false);
-            fade.AddComponent<UnityEngine.UI.Image>();
-            var sl = loader.AddComponent<SceneLoader>();
-            sl.loadingPiramid = new GameObject("Piramid").AddComponent<UnityEngine.UI.Image>();
-            Inspector.Set(sc, "sceneLoader", sl);
-            loader.SetActive(true);
-            Inspector.Set(gm, "_sceneController", sc);
-            return sc;
-        }
-
-        // The GameManager's input and settings as Init leaves them, for the pad vibration calls (keyboard: no pad).
-        public static void Pads(GameManager gm)
-        {
-            var settings = (SettingsController)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SettingsController));
-            Inspector.Set(settings, "_currentSetting", new Settings());
-            Inspector.Set(gm, "_settingsController", settings);
-            Inspector.Set(gm, "_inputDeviceController", System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(InputProfileController)));
         }
 
         // A new inactive object (a prefab template, or a part set up before it wakes), under `parent` if given.

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using CrossingSouls;
 using CrossingSouls.Player;
 using CrossingSouls.TileDev;
-using InControl;
 using MonsterLove.StateMachine;
 using tk2dRuntime.TileMap;
 using UnityEngine;
@@ -28,23 +26,13 @@ namespace Tests.Hero
         public static T Get<T>(object target, string name) { return (T)Inspector.Get(target, name); }
 
         /// <summary>
-        /// The game manager in a state (as its state machine would hold it) with the player's controls attached; the HUD
-        /// and GUI come from the host's prefabs when the game asks for them.
+        /// The host's managers with the game manager in a state (as its state machine would hold it) and the player's
+        /// controls attached; the HUD and GUI come from the host's prefabs when the game asks for them.
         /// </summary>
         public static GameManager Game(GameManager.States state = GameManager.States.Playing)
         {
-            var go = new GameObject("GameManager");
-            var gm = go.AddComponent<GameManager>();
-            var module = new GameObject("InControl").AddComponent<InControlInputModule>();
-            var input = (InputProfileController)RuntimeHelpers.GetUninitializedObject(typeof(InputProfileController));
-            input.PlayerInputProfile = new PlayerInputProfile(module, "QWERTY");
-            Set(gm, "_inputDeviceController", input);
-            var settings = (SettingsController)RuntimeHelpers.GetUninitializedObject(typeof(SettingsController));
-            Set(settings, "_currentSetting", new Settings());
-            Set(gm, "_settingsController", settings);
-            Set(input, "_incontrolInputModule", module);
-            Set(gm, "_realmManager", Child(go, "RealmManager").AddComponent<RealmManager>());
-            global::Boot.Prepare();                                   // the host's HUD, GUI and party prefabs
+            var gm = Tests.Save.SaveKit.Managers();
+            GameManager.InputDeviceController.AttachPlayerInputProfile();
             var cam = new GameObject("Main Camera");
             cam.tag = "MainCamera";
             cam.AddComponent<Camera>().orthographic = true;
