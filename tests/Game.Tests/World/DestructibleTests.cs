@@ -79,7 +79,6 @@ namespace Tests.World
         public void Prop_destroyed_by_its_hook_plays_its_sound_and_goes_after_its_time()
         {
             GameState(GameManager.States.Playing);
-            Audio();
             var go = new GameObject("Crate");
             go.SetActive(false);
             var sprite = new GameObject("Sprite");

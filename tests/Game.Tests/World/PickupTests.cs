@@ -26,7 +26,6 @@ namespace Tests.World
         public void Health_pickup_heals_a_hero_within_one_level_and_goes_away()
         {
             GameState(GameManager.States.Playing);
-            Audio();
             var hero = MakeHero(new Vector2(10, 10), level: 2);
             CharacterHealth health = HeroHealth(hero, 2, 6);
             var far = Recovery(Attributes.Health, 2, 0);

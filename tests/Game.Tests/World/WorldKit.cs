@@ -25,14 +25,11 @@ namespace Tests.World
 
         public static object Get(object target, string name) { return Inspector.Get(target, name); }
 
-        /// <summary>A GameManager in the given state, as the boot leaves it (state entered earlier).</summary>
+        /// <summary>The host's managers, the GameManager in the given state, as the boot leaves it (state entered earlier).</summary>
         public static void GameState(GameManager.States state)
         {
-            GameManager gm = GameManager.Instance;
-            if (!gm.IsInitialize)
-                typeof(StateBehaviour).GetMethod("Initialize", Any).MakeGenericMethod(typeof(GameManager.States)).Invoke(gm, null);
-            StateEngine engine = (StateEngine)Get(gm, "_stateEngine");
-            Set(engine, "_current", state);
+            GameManager gm = UnityEngine.Object.FindObjectOfType<GameManager>() ?? Tests.Save.SaveKit.Managers();
+            Set((StateEngine)Get(gm, "_stateEngine"), "_current", state);
         }
 
         /// <summary>
@@ -125,14 +122,7 @@ namespace Tests.World
         /// <summary>The player's input profile attached, as GameManager's Playing state does (Interact is key E).</summary>
         public static void PlayerInput()
         {
-            GameManager gm = GameManager.Instance;
-            Set(gm, "_settingsController", new SettingsController(new GameObject("Camera Effects").AddComponent<Colorful.BrightnessContrastGamma>()));
-            var ic = new GameObject("InControl");
-            ic.AddComponent<InControl.InControlManager>();
-            var module = ic.AddComponent<InControl.InControlInputModule>();
-            var controller = new InputProfileController(module);
-            Set(gm, "_inputDeviceController", controller);
-            controller.AttachPlayerInputProfile();
+            GameManager.InputDeviceController.AttachPlayerInputProfile();
         }
 
         /// <summary>Presses Interact for one frame.</summary>
@@ -181,18 +171,6 @@ namespace Tests.World
             Set(ch, "CharacterHealth", health);
             Set(ch, "CharacterDamage", dmg);
             return health;
-        }
-
-        /// <summary>The audio manager's SFX mixer with its "Objects" group (what the "Managers" prefab holds).</summary>
-        public static void Audio()
-        {
-            var go = new GameObject("AudioManager");
-            go.SetActive(false);
-            var am = go.AddComponent<CrossingSouls.Audio.AudioManager>();
-            var sfx = new UnityEngine.Audio.AudioMixer("SFX");
-            sfx.AddGroup("Objects");
-            Set(am, "_sfxMixer", sfx);
-            typeof(Singleton<CrossingSouls.Audio.AudioManager>).GetField("_instance", Any).SetValue(null, am);
         }
 
         /// <summary>A child (inactive when asked) with the given components.</summary>
