@@ -11,7 +11,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void TheGamesCameraIsLinkedToTheMainCameraAndSetsTargetsAndInfluences()
         {
-            BootedManagers();
+            Save.SaveKit.Managers();
             var camera = MainCamera();
             var a = Point("A", 4f, 0f);
             var b = Point("B", 0f, 4f);
@@ -43,7 +43,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void ConstantShakeItemShakesTheCameraOverItsSpanAndStopsAtTheEnd()
         {
-            BootedManagers();
+            Save.SaveKit.Managers();
             var camera = MainCamera();
             camera.enabled = false; // hold the camera still: only the shake moves it
             var cutscene = NewCutscene("Cutscene", 2f);

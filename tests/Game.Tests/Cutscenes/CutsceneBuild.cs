@@ -26,17 +26,9 @@ namespace Tests.Cutscenes
         // The audio manager's prefab: music and ambience sources and the three mixers with their snapshots.
         public static AudioManager Audio()
         {
-            var go = new GameObject("AudioManager");
-            go.SetActive(false);
-            var audio = go.AddComponent<AudioManager>();
-            Set(audio, "_musicAudioSource", Child(go.transform, "Music").AddComponent<AudioSource>());
-            Set(audio, "_ambientAudioSource", Child(go.transform, "Ambience").AddComponent<AudioSource>());
-            Set(audio, "_musicAmbienceMixer", Mixer("MusicAmbience", "Default", AudioManager.MUSICAMBIENCE_MUTE_ALL));
-            Set(audio, "_sfxMixer", Mixer("SFX", "Default", "Mute"));
-            Set(audio, "_moviesMixer", Mixer("Movies", "Default", "Mute"));
-            go.SetActive(true);
+            Save.SaveKit.Managers();
             Engine.Frames(10); // its start-up mute has run
-            return audio;
+            return Singleton<AudioManager>.Instance;
         }
 
         public static AudioMixer Mixer(string name, params string[] snapshots)
@@ -100,15 +92,6 @@ namespace Tests.Cutscenes
             gm.Init(false, GameManager.States.Initializing, config);
             GameManager.ChangeState(GameManager.States.Playing);
             Engine.Frames(2);
-            return gm;
-        }
-
-        // The managers from the host's prefab, started in state Initializing.
-        public static GameManager BootedManagers()
-        {
-            Boot.Prepare();
-            var gm = GameManager.Instance;
-            gm.Init(false, GameManager.States.Initializing);
             return gm;
         }
 

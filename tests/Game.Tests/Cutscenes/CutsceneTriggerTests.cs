@@ -48,7 +48,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void LivingPlayerEnteringTheZonePlaysTheCutsceneOnceAndFinishesInItsState()
         {
-            BootedManagers();
+            Save.SaveKit.Managers();
             Zone<CutsceneTrigger2D>(out var cutscene, out var actor);
             var player = Player(Realms.Living);
             Engine.Frames(2);
@@ -78,7 +78,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void EachZonePlaysForItsOwnRealmOnly()
         {
-            BootedManagers();
+            Save.SaveKit.Managers();
             Zone<CutsceneTrigger2D>(out var living, out _);
             var duatPlayer = Player(Realms.Duat);
             Engine.Frames(2);
@@ -125,7 +125,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void AnOnStartTriggerPlaysWhenItStartsAndOneNotOnlyOnceReplaysOnEachEntry()
         {
-            BootedManagers();
+            Save.SaveKit.Managers();
             var cutscene = NewCutscene("Intro", 0.2f);
             cutscene.gameObject.AddComponent<CutsceneCrossingSouls>();
             var onStart = cutscene.gameObject.AddComponent<CutsceneTrigger2D>();

@@ -12,7 +12,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void StartConversationPausesTheCutsceneUntilCharliesLineIsClosed()
         {
-            BootedManagers();
+            Save.SaveKit.Managers();
             GameManager.ChangeState(GameManager.States.InGameCutscene);
             var cutscene = NewCutscene("Cutscene", 1f);
             var talk = Global<StartConversationEvent>(cutscene, 0.1f);
@@ -37,7 +37,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void StopConversationStopsTheRunningConversation()
         {
-            BootedManagers();
+            Save.SaveKit.Managers();
             GameManager.ChangeState(GameManager.States.InGameCutscene);
             Engine.Frames(2);
             DialogueManager.Instance.GetComponent<DialogueSelector>().Select(DialogueSelector.DialogueUIType.Charlie);

@@ -11,7 +11,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void FadeAndBarItemsFadeTheScreenAndSlideTheLetterboxBars()
         {
-            BootedManagers();
+            Save.SaveKit.Managers();
             var fade = Get<SceneLoader>(GameManager.SceneController, "sceneLoader").GetComponentInChildren<Image>().canvasRenderer;
             var bars = Get<CinematicBars>(GameManager.SceneController, "cinematicsBars");
             var up = Get<Image>(bars, "up").rectTransform;

@@ -14,7 +14,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void QuestAndAchievementItemsSetTheQuestStateAndUnlockTheAchievement()
         {
-            BootedManagers();
+            Save.SaveKit.Managers();
             var cutscene = NewCutscene("Cutscene", 0.5f);
             var quest = Global<SetQuestState>(cutscene, 0.1f);
             quest.questName = "Find the Duat stone";
@@ -31,7 +31,7 @@ namespace Tests.Cutscenes
         [Fact]
         public void PlayVideoPausesTheCutsceneWhileTheMoviesPlay()
         {
-            BootedManagers();
+            Save.SaveKit.Managers();
             var cutscene = NewCutscene("Cutscene", 1f);
             Global<PlayVideo>(cutscene, 0.1f).videoName = new[] { new CrossPlatformMovie { movieTexture = new MovieTexture("Flashback", 1f) } };
             cutscene.gameObject.SetActive(true);

@@ -22,7 +22,7 @@ namespace Tests.Inventory
         [Fact]
         public void The_action_prompt_serves_the_highest_priority_object_slides_in_and_out_and_waits_out_a_fade()
         {
-            Cutscenes.CutsceneBuild.BootedManagers();
+            Save.SaveKit.Managers();
             var prompt = HUDController.ActionNotification;
             var panel = ((GameObject)Inspector.Get(prompt, "panel")).GetComponent<RectTransform>();
             panel.sizeDelta = new Vector2(100, 20);
