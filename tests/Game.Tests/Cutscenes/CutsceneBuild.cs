@@ -23,19 +23,12 @@ namespace Tests.Cutscenes
 
         public static T Get<T>(object target, string name) { return (T)Inspector.Get(target, name); }
 
-        // The audio manager's prefab: music and ambience sources and the three mixers with their snapshots.
+        // The audio manager of the host's managers: music and ambience sources and the mixers with their snapshots.
         public static AudioManager Audio()
         {
             Save.SaveKit.Managers();
             Engine.Frames(10); // its start-up mute has run
             return Singleton<AudioManager>.Instance;
-        }
-
-        public static AudioMixer Mixer(string name, params string[] snapshots)
-        {
-            var mixer = new AudioMixer(name);
-            foreach (var s in snapshots) mixer.AddSnapshot(s);
-            return mixer;
         }
 
         public static AudioClip Clip(string name, float seconds = 10f)
