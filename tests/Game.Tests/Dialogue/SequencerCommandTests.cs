@@ -94,9 +94,7 @@ namespace Tests.Dialogue
             Game(GameManager.States.InGameCutscene);
             var clip = AudioClip.Create("elevator", 44100, 1, 44100, false);
             Engine.Assets["Sound/(mansion)elevator_mechanism_002_wide_EDIT"] = clip;
-            var mixer = new UnityEngine.Audio.AudioMixer("SFX");
-            var objects = mixer.AddGroup("Master/Objects");
-            Set(CrossingSouls.Audio.AudioManager.Instance, "_sfxMixer", mixer);
+            var objects = CrossingSouls.Audio.AudioManager.Instance.SFXMixer.FindMatchingGroups("Objects")[0];
 
             Say("MansionTeleportClip()");
             Engine.Frames(3);

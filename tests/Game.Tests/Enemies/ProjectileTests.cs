@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Reflection;
-using CrossingSouls.Audio;
-using UnityEngine.Audio;
 using CrossingSouls;
 using CrossingSouls.Combat;
 using UnityEngine;
@@ -68,9 +66,6 @@ namespace Tests.Enemies
             int wallMask = LayerMask.GetMask("Wall");
             var prefab = Prefab<Projectile>(wallMask);
             prefab.GetComponent<Projectile>().returnable = true;
-            var mixer = new AudioMixer("SFX");
-            mixer.AddGroup("Objects");
-            typeof(AudioManager).GetField("_sfxMixer", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(AudioManager.Instance, mixer);
             var shot = Projectile.Instantiate(prefab, World.Center(5, 1), new Vector2(-2f, 0f), 0f, 0);
             var body = shot.GetComponent<CSRigidbody>();
             var swing = new AttackInfo(null, 1f) { AttackDirection = Vector2.right };

@@ -1,13 +1,11 @@
 using System.Linq;
 using CrossingSouls;
-using CrossingSouls.Audio;
 using CrossingSouls.Combat;
 using CrossingSouls.Entity.Core;
 using CrossingSouls.Player;
 using CrossingSouls.TileDev;
 using tk2dRuntime.TileMap;
 using UnityEngine;
-using UnityEngine.Audio;
 using Xunit;
 using static Tests.Hero.HeroWorld;
 
@@ -117,9 +115,6 @@ namespace Tests.Hero
             Game();
             Map();
             Camera.main.gameObject.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake>();
-            var mixer = new AudioMixer("SFX");
-            mixer.AddGroup("Objects");
-            Inspector.Set(AudioManager.Instance, "_sfxMixer", mixer);
             var hero = HeroWorld.Hero(Cell(3, 3), prepare: h =>
             {
                 Fxs(h);
