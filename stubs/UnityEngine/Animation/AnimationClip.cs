@@ -1,12 +1,22 @@
 // Stand-in for the engine (UnityEngine): animation clips, animation events and animator controllers (data holders).
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    // A clip: the stand-in has no curves, so its length and looping are plain values that the host or a test sets.
+    // A clip: its length and looping are plain values that the host or a test sets; its events (fired by the Animator
+    // as the clip plays) and its curves on objects' active and enabled flags (applied by the Animator).
     public class AnimationClip : Object
     {
         private readonly List<AnimationEvent> _events = new List<AnimationEvent>();
+        internal readonly List<Curve> curves = new List<Curve>();
+
+        internal class Curve
+        {
+            public string path, property;
+            public Type type;
+            public AnimationCurve curve;
+        }
 
         public AnimationClip() { frameRate = 60f; length = 1f; }
 
@@ -24,10 +34,19 @@ namespace UnityEngine
         }
 
         public void AddEvent(AnimationEvent evt) { _events.Add(evt); }
+
+        // A curve on a property of the object at relativePath ("" is the animator's own): "m_IsActive" of a GameObject,
+        // "m_Enabled" of a component of the type (a Behaviour, Collider2D or Renderer); above 0.5 is true.
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            curves.RemoveAll(c => c.path == relativePath && c.type == type && c.property == propertyName);
+            if (curve != null)
+                curves.Add(new Curve { path = relativePath ?? "", type = type, property = propertyName, curve = curve });
+        }
     }
 
-    // What a clip's event hands to the method it calls. The stand-in never fires events itself: the host or a test
-    // calls the method, and may fill animatorClipInfo / animatorStateInfo (settable here, read-only in the engine).
+    // What a clip's event hands to the method it calls (the Animator fills animatorClipInfo and animatorStateInfo; they
+    // are settable here, read-only in the engine).
     public class AnimationEvent
     {
         public AnimationEvent() { functionName = ""; stringParameter = ""; }
@@ -42,12 +61,16 @@ namespace UnityEngine
         public AnimatorClipInfo animatorClipInfo { get; set; }
     }
 
+    // The conditions of a transition (the engine's editor API).
+    public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
+
     // The animator's controller asset. The host or a test declares the layers and states (with their clip, tag and speed)
-    // with AddLayer/AddState, the first state declared on a layer being its default, and the transitions on a bool
-    // parameter with AddTransition (no other conditions, exit times or blending).
+    // with AddLayer/AddState, the first state declared on a layer being its default; a state's 2D blend with
+    // blendParameter/blendParameterY and AddChild; and the transitions with AddTransition (conditions, exit time).
     public class RuntimeAnimatorController : Object
     {
-        // Stand-in: one declared state of a layer.
+        // Stand-in: one declared state of a layer. With children (a 2D blend), the clip that plays is the child nearest
+        // the point of the two float parameters.
         public class State
         {
             public string name;
@@ -55,6 +78,14 @@ namespace UnityEngine
             public AnimationClip clip;
             public string tag;
             public float speed = 1f;
+            public string blendParameter, blendParameterY;
+            internal readonly List<KeyValuePair<AnimationClip, Vector2>> children = new List<KeyValuePair<AnimationClip, Vector2>>();
+
+            public State AddChild(AnimationClip motion, Vector2 position)
+            {
+                children.Add(new KeyValuePair<AnimationClip, Vector2>(motion, position));
+                return this;
+            }
         }
 
         internal readonly List<string> layers = new List<string> { "Base Layer" };
@@ -69,7 +100,11 @@ namespace UnityEngine
             {
                 var all = new List<AnimationClip>(_clips);
                 foreach (State s in states)
+                {
                     if (s.clip != null && !all.Contains(s.clip)) all.Add(s.clip);
+                    foreach (KeyValuePair<AnimationClip, Vector2> c in s.children)
+                        if (c.Key != null && !all.Contains(c.Key)) all.Add(c.Key);
+                }
                 return all.ToArray();
             }
         }
@@ -90,17 +125,52 @@ namespace UnityEngine
             return s;
         }
 
-        // Stand-in: a transition of a layer to a state, from a state (null: any state), when a bool parameter has a value.
-        internal class Transition
+        // Stand-in: a transition of a layer to a state, from a state (null: any state, which goes first), taken when all its
+        // conditions hold and, with hasExitTime, once the state's normalized time reaches exitTime.
+        public class Transition
         {
-            public string from, to, parameter;
-            public bool value;
+            public string from, to;
             public int layer;
+            public bool hasExitTime;
+            public float exitTime = 1f;
+            internal readonly List<Condition> conditions = new List<Condition>();
+
+            // If/IfNot on a bool or trigger (a trigger is consumed when the transition is taken); Greater, Less, Equals,
+            // NotEqual on an int or float.
+            public Transition AddCondition(AnimatorConditionMode mode, float threshold, string parameter)
+            {
+                conditions.Add(new Condition { mode = mode, threshold = threshold, parameter = parameter });
+                return this;
+            }
         }
 
-        public void AddTransition(string from, string to, string parameter, bool value, int layer = 0)
+        internal class Condition
         {
-            transitions.Add(new Transition { from = from, to = to, parameter = parameter, value = value, layer = layer });
+            public AnimatorConditionMode mode;
+            public float threshold;
+            public string parameter;
+        }
+
+        public Transition AddTransition(string from, string to, int layer = 0)
+        {
+            var t = new Transition { from = from, to = to, layer = layer };
+            transitions.Add(t);
+            return t;
+        }
+
+        // A transition on a bool parameter's value.
+        public Transition AddTransition(string from, string to, string parameter, bool value, int layer = 0)
+        {
+            return AddTransition(from, to, layer).AddCondition(value ? AnimatorConditionMode.If : AnimatorConditionMode.IfNot, 0f, parameter);
+        }
+
+        // A transition taken when the state's clip ends (exit time 1), or at the given normalized time.
+        public Transition AddExitTransition(string from, string to, float exitTime = 1f, int layer = 0)
+        {
+            Transition t = AddTransition(from, to, layer);
+            t.hasExitTime = true;
+            t.exitTime = exitTime;
+            return t;
         }
 
         // Stand-in: a clip the controller holds without a declared state (found by state name when a state is played).

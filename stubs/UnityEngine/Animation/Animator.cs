@@ -1,6 +1,7 @@
 // Stand-in for the engine (UnityEngine): Animator (parameters, current state per layer, time), its state and clip info.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine
@@ -72,10 +73,11 @@ namespace UnityEngine
     }
 
     // Parameters by name or hash, and one current state per layer, set by Play/CrossFade or by the controller's
-    // transitions on a bool parameter (triggers stay set until ResetTrigger). A state's time advances each frame
-    // (Engine.LateTick) at speed * state speed; normalizedTime = time / clip length (1 s without a clip). States, tags
-    // and clips come from the RuntimeAnimatorController (see its AddState). On a layer with no declared states any state
-    // name is accepted.
+    // transitions (a trigger stays set until a transition takes it or ResetTrigger). Each frame (Engine.LateTick) a layer
+    // takes at most one transition, then its state's time advances at speed * state speed (normalizedTime = time / clip
+    // length, 1 s without a clip); the events of the playing clip whose time is passed are sent to the animator's object,
+    // and the clip's curves set the active and enabled flags they animate. States, tags and clips come from the
+    // RuntimeAnimatorController (see its AddState). On a layer with no declared states any state name is accepted.
     public class Animator : Behaviour
     {
         private class LayerState
@@ -96,6 +98,7 @@ namespace UnityEngine
         [NonSerialized] private Dictionary<int, float> _floats = new Dictionary<int, float>();
         [NonSerialized] private Dictionary<int, int> _ints = new Dictionary<int, int>();
         [NonSerialized] private Dictionary<int, bool> _bools = new Dictionary<int, bool>();
+        [NonSerialized] private HashSet<int> _triggers = new HashSet<int>();
         [NonSerialized] private Dictionary<AvatarIKGoal, Vector3> _ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
         [NonSerialized] private Dictionary<AvatarIKGoal, Quaternion> _ikRotations = new Dictionary<AvatarIKGoal, Quaternion>();
         [NonSerialized] private Dictionary<AvatarIKGoal, float> _ikPositionWeights = new Dictionary<AvatarIKGoal, float>();
@@ -150,10 +153,10 @@ namespace UnityEngine
         public bool GetBool(string name) { return GetBool(StringToHash(name)); }
         public bool GetBool(int id) { bool v; return _bools.TryGetValue(id, out v) && v; }
 
-        public void SetTrigger(string name) { _bools[StringToHash(name)] = true; }
-        public void SetTrigger(int id) { _bools[id] = true; }
-        public void ResetTrigger(string name) { _bools[StringToHash(name)] = false; }
-        public void ResetTrigger(int id) { _bools[id] = false; }
+        public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+        public void SetTrigger(int id) { _bools[id] = true; _triggers.Add(id); }
+        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+        public void ResetTrigger(int id) { _bools[id] = false; _triggers.Remove(id); }
 
         public void SetFloat(string name, float value) { _floats[StringToHash(name)] = value; }
         public void SetFloat(int id, float value) { _floats[id] = value; }
@@ -267,22 +270,130 @@ namespace UnityEngine
         }
 
         // Advances every layer's state time by deltaTime * speed (the frame driver calls it with Time.deltaTime).
-        // A layer first follows the first of its transitions whose parameter has the value (none when it leads to the
-        // current state).
+        // A layer first follows the first of its transitions that holds, those from any state first (one that leads to
+        // the current state is taken only on a trigger, and then starts the state again).
         public void Update(float deltaTime)
         {
             for (int i = 0; i < _layers.Count; i++)
             {
                 LayerState ls = _layers[i];
                 if (ls.stateName == null) continue;
-                if ((Object)_controller != null)
-                    foreach (RuntimeAnimatorController.Transition t in _controller.transitions)
-                        if (t.layer == i && (t.from == null || t.from == ls.stateName) && GetBool(t.parameter) == t.value)
-                        {
-                            if (t.to != ls.stateName) Enter(t.to, i, float.NegativeInfinity, "Update");
-                            break;
-                        }
+                if ((Object)_controller != null) Transit(ls, i);
+                string state = ls.stateName;
+                float from = ls.time;
                 ls.time += deltaTime * speed * StateSpeed(ls);
+                AnimationClip clip = StateClip(ls);
+                if (clip == null) continue;
+                FireEvents(ls, i, clip, from);
+                if ((Object)this == null || ls.stateName != state) continue;
+                ApplyCurves(clip, clip.isLooping && clip.length > 0f ? ls.time % clip.length : Math.Min(ls.time, clip.length));
+            }
+        }
+
+        private void Transit(LayerState ls, int layer)
+        {
+            for (int pass = 0; pass < 2; pass++)
+                foreach (RuntimeAnimatorController.Transition t in _controller.transitions)
+                {
+                    if (t.layer != layer || (pass == 0 ? t.from != null : t.from != ls.stateName) || !Holds(t, ls)) continue;
+                    bool trigger = false;
+                    foreach (RuntimeAnimatorController.Condition c in t.conditions)
+                        if (c.mode == AnimatorConditionMode.If && _triggers.Remove(StringToHash(c.parameter)))
+                        {
+                            _bools[StringToHash(c.parameter)] = false;
+                            trigger = true;
+                        }
+                    if (t.to != ls.stateName) Enter(t.to, layer, float.NegativeInfinity, "Update");
+                    else if (trigger) ls.time = 0f;
+                    return;
+                }
+        }
+
+        private bool Holds(RuntimeAnimatorController.Transition t, LayerState ls)
+        {
+            if (t.hasExitTime && ls.time / StateLength(ls) < t.exitTime) return false;
+            foreach (RuntimeAnimatorController.Condition c in t.conditions)
+            {
+                int id = StringToHash(c.parameter);
+                int n;
+                float v = _ints.TryGetValue(id, out n) ? n : GetFloat(id);
+                switch (c.mode)
+                {
+                    case AnimatorConditionMode.If: if (!GetBool(id)) return false; break;
+                    case AnimatorConditionMode.IfNot: if (GetBool(id)) return false; break;
+                    case AnimatorConditionMode.Greater: if (!(v > c.threshold)) return false; break;
+                    case AnimatorConditionMode.Less: if (!(v < c.threshold)) return false; break;
+                    case AnimatorConditionMode.Equals: if (v != c.threshold) return false; break;
+                    case AnimatorConditionMode.NotEqual: if (v == c.threshold) return false; break;
+                }
+            }
+            return true;
+        }
+
+        // Sends the events of the clip whose time lies in [from, the state's time), on each loop of a looping clip, to
+        // the animator's object; stops when a receiver changes the state.
+        private void FireEvents(LayerState ls, int layer, AnimationClip clip, float from)
+        {
+            AnimationEvent[] events = clip.events;
+            if (events.Length == 0) return;
+            string state = ls.stateName;
+            float length = clip.length > 0f ? clip.length : 1f;
+            int first = clip.isLooping ? (int)Math.Floor(from / length) : 0, last = clip.isLooping ? (int)Math.Floor(ls.time / length) : 0;
+            for (int loop = first; loop <= last; loop++)
+                foreach (AnimationEvent e in events)
+                {
+                    float at = loop * length + e.time;
+                    if (at < from || at >= ls.time) continue;
+                    e.animatorClipInfo = new AnimatorClipInfo(clip, 1f);
+                    e.animatorStateInfo = GetCurrentAnimatorStateInfo(layer);
+                    SendEvent(e);
+                    if ((Object)this == null || ls.stateName != state) return;
+                }
+        }
+
+        // The engine's event call: every MonoBehaviour of the object with a method of the name (any access level) gets
+        // the event, its parameter of the method's type, or nothing.
+        private void SendEvent(AnimationEvent e)
+        {
+            if (!gameObject.activeInHierarchy) return;
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (Component c in GetComponents<MonoBehaviour>())
+            {
+                MethodInfo m = null;
+                for (Type t = c.GetType(); m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                    foreach (MethodInfo mi in t.GetMethods(flags | BindingFlags.DeclaredOnly))
+                        if (mi.Name == e.functionName && mi.GetParameters().Length <= 1) { m = mi; break; }
+                if (m == null) continue;
+                ParameterInfo[] ps = m.GetParameters();
+                object[] args = null;
+                if (ps.Length == 1)
+                {
+                    Type pt = ps[0].ParameterType;
+                    object arg = pt == typeof(AnimationEvent) ? e : pt == typeof(int) ? e.intParameter : pt == typeof(float)
+                        ? e.floatParameter : pt == typeof(string) ? e.stringParameter : pt.IsEnum
+                        ? Enum.ToObject(pt, e.intParameter) : (object)e.objectReferenceParameter;
+                    args = new[] { arg };
+                }
+                try { m.Invoke(c, args); }
+                catch (TargetInvocationException x) { Debug.LogException(x.InnerException ?? x); }
+            }
+        }
+
+        // The clip's curves at its time: a child's (or the object's own) active flag, a component's enabled flag.
+        private void ApplyCurves(AnimationClip clip, float time)
+        {
+            foreach (AnimationClip.Curve c in clip.curves)
+            {
+                Transform t = c.path.Length == 0 ? transform : transform.Find(c.path);
+                if ((Object)t == null) continue;
+                bool on = c.curve.Evaluate(time) > 0.5f;
+                if (c.property == "m_IsActive") { if (t.gameObject.activeSelf != on) t.gameObject.SetActive(on); }
+                else if (c.property == "m_Enabled")
+                {
+                    Component target = t.GetComponent(c.type);
+                    PropertyInfo p = (Object)target != null ? target.GetType().GetProperty("enabled") : null;
+                    if (p != null && (bool)p.GetValue(target, null) != on) p.SetValue(target, on, null);
+                }
             }
         }
 
@@ -290,7 +401,7 @@ namespace UnityEngine
         public void Rebind()
         {
             _layers.Clear();
-            _floats.Clear(); _ints.Clear(); _bools.Clear();
+            _floats.Clear(); _ints.Clear(); _bools.Clear(); _triggers.Clear();
             Bind();
         }
 
@@ -416,6 +527,15 @@ namespace UnityEngine
 
         private AnimationClip StateClip(LayerState ls)
         {
+            if (ls.decl != null && ls.decl.children.Count > 0)
+            {
+                var at = new Vector2(GetFloat(ls.decl.blendParameter), GetFloat(ls.decl.blendParameterY));
+                AnimationClip nearest = null;
+                float best = float.MaxValue;
+                foreach (KeyValuePair<AnimationClip, Vector2> c in ls.decl.children)
+                    if ((c.Value - at).sqrMagnitude < best) { best = (c.Value - at).sqrMagnitude; nearest = c.Key; }
+                return nearest;
+            }
             if (ls.decl != null && ls.decl.clip != null) return ls.decl.clip;
             return (Object)_controller != null ? _controller.ClipNamed(ls.stateName) : null;
         }

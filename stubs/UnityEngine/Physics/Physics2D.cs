@@ -10,7 +10,8 @@ namespace UnityEngine
     // cast that starts inside a collider hits it at distance 0. Each fixed step (Engine.PhysicsStep) the rigidbodies move,
     // then pairs of overlapping colliders get their messages: OnTriggerEnter2D/Stay2D/Exit2D when at least one is a
     // trigger, OnCollisionEnter2D/Stay2D/Exit2D when neither is and one has a Dynamic rigidbody. Colliders on the same
-    // object or the same rigidbody, and pairs given to IgnoreCollision, get none. Messages reach every MonoBehaviour of
+    // object or the same rigidbody, pairs given to IgnoreCollision and pairs of layers that ignore each other
+    // (IgnoreLayerCollision, the project's layer collision matrix) get none. Messages reach every MonoBehaviour of
     // the collider's object and of its rigidbody's object, at any access level.
     public static class Physics2D
     {
@@ -29,6 +30,7 @@ namespace UnityEngine
         private static readonly List<Collider2D> _colliders = new List<Collider2D>();
         private static readonly List<Rigidbody2D> _bodies = new List<Rigidbody2D>();
         private static readonly HashSet<Pair> _ignored = new HashSet<Pair>();
+        private static readonly HashSet<int> _ignoredLayers = new HashSet<int>();
         private static Dictionary<Pair, bool> _contacts = new Dictionary<Pair, bool>();
 
         static Physics2D()
@@ -37,7 +39,7 @@ namespace UnityEngine
             Engine.PhysicsStep += Step;
             Engine.Resetting += () =>
             {
-                _colliders.Clear(); _bodies.Clear(); _ignored.Clear(); _contacts.Clear();
+                _colliders.Clear(); _bodies.Clear(); _ignored.Clear(); _ignoredLayers.Clear(); _contacts.Clear();
                 Defaults();
             };
         }
@@ -65,6 +67,17 @@ namespace UnityEngine
         public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2)
         {
             return _ignored.Contains(new Pair(collider1, collider2));
+        }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
+            if (ignore) _ignoredLayers.Add(key); else _ignoredLayers.Remove(key);
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+        {
+            return _ignoredLayers.Contains(Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2));
         }
 
         // ---- overlaps ----
@@ -383,7 +396,7 @@ namespace UnityEngine
                 {
                     if (min[i].x > max[j].x || min[j].x > max[i].x || min[i].y > max[j].y || min[j].y > max[i].y) continue;
                     Collider2D b = live[j];
-                    if (a.gameObject == b.gameObject) continue;
+                    if (a.gameObject == b.gameObject || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
                     if (!raKnown) { ra = a.attachedRigidbody; raKnown = true; }
                     Rigidbody2D rb = b.attachedRigidbody;
                     if ((Object)ra != null && ra == rb) continue;
