@@ -25,7 +25,7 @@ namespace Tests.Hero
             var melee = hero.transform.Find("Combat/Weapon").GetComponent<CharacterMelee>();
             Engine.Frame();
             Click();
-            hero.CharacterCombat.CombatType.AttackAnimationStatus(1, ViewingDirections.Right); // the clip's hit frame
+            Engine.Frames(7);                                                               // the clip's hit frame
             Assert.Equal(CharacterCombat.States.Attacking, hero.CharacterCombat.State);
             Assert.True(melee.GetComponent<BoxCollider2D>().enabled);
             hero.CharacterDamage.SendMessage("TakeDamage", new AttackInfo(Enemy(Cell(4, 3)), 1f));

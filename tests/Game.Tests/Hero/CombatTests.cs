@@ -18,13 +18,22 @@ namespace Tests.Hero
             void TakeDamage(AttackInfo info) { hits.Add(info); }
         }
 
-        [Fact]
-        public void AttackPressesChainAlternatingHitsThenTheThirdAndHitTargets()
+        static void Click()
         {
-            Game();
-            Map();
-            var hero = HeroWorld.Hero(Cell(3, 3));
+            Engine.SetMouseButton(0, true);
+            Engine.Frame();
+            Engine.SetMouseButton(0, false);
+        }
+
+        static bool In(Animator animator, string state) { return animator.GetCurrentAnimatorStateInfo(0).IsName(state); }
+
+        [Fact]
+        public void A_click_swings_Chris_at_the_mouse_hits_ahead_chains_on_a_second_click_and_comes_back_to_idle()
+        {
+            var hero = PlayAs(CharacterNames.Chris);
             var melee = hero.transform.Find("Combat/Weapon").GetComponent<CharacterMelee>();
+            var animator = hero.CharacterAnimation.Animator;
+            Vector2 at = hero.Parent.PlayerWorldPosition.CurrentPosition;
             var target = new GameObject("Target");
             target.SetActive(false);
             Child(target, "Shadow").AddComponent<SpriteRenderer>();
@@ -32,66 +41,50 @@ namespace Tests.Hero
             target.AddComponent<ObjectWorldPosition>();
             var received = target.AddComponent<Target>();
             target.AddComponent<CircleCollider2D>().radius = 0.2f;
-            target.transform.position = hero.Parent.PlayerWorldPosition.CurrentPosition;
+            target.transform.position = at + new Vector2(0.4f, 0f);           // ahead, on the right
             target.SetActive(true);
+            Engine.SetMousePosition(Camera.main.WorldToScreenPoint(at + Vector2.right));
             Engine.Frame();
 
-            Engine.SetMouseButton(0, true);
-            Engine.Frame();
-            Engine.SetMouseButton(0, false);
+            Click();
             Assert.Equal(CharacterMelee.States.SecondAttack, melee.State);
             Assert.Equal(CharacterCombat.States.Attacking, hero.CharacterCombat.State);
-
-            hero.CharacterCombat.CombatType.PushCharacter();                          // animation events of the clip
-            hero.CharacterCombat.CombatType.AttackAnimationStatus(1, ViewingDirections.Right);
-            Engine.Frames(2);
+            Assert.True(In(animator, "Attack.SecondAttack"));
+            Assert.Equal("SecondAttack Right", animator.GetCurrentAnimatorClipInfo(0)[0].clip.name);
+            Assert.Empty(received.hits);
+            Engine.Frames(8);                                                  // the clip's push, then its hit frame
             Assert.Equal(95f, hero.CharacterHealth.CurrentEnergy);
             Assert.Single(received.hits);
             Assert.Equal(1f, received.hits[0].DamageOptions.damageOnHit);
+            Assert.True(melee.GetComponent<BoxCollider2D>().enabled);
+            Engine.Frames(5);
+            Assert.False(melee.GetComponent<BoxCollider2D>().enabled);         // the clip closes its hit window
 
-            hero.CharacterCombat.CombatType.AttackAnimationStatus(2, ViewingDirections.Right);
-            Engine.SetMouseButton(0, true);
-            Engine.Frame();
-            Engine.SetMouseButton(0, false);
-            hero.CharacterCombat.CombatType.AttackAnimationStatus(3, ViewingDirections.Right);
-            Engine.Frame();
-            Assert.Equal(CharacterMelee.States.FirstAttack, melee.State);
-
-            Engine.SetMouseButton(0, true);
-            Engine.Frame();
-            Engine.SetMouseButton(0, false);
-            hero.CharacterCombat.CombatType.AttackAnimationStatus(3, ViewingDirections.Right);
-            hero.CharacterAnimation.Animator.Play("Attack.ThirdAttack");             // the animator follows "Attack" = 4
-            Engine.Frame();
-            Assert.Equal(CharacterMelee.States.ThirdAttack, melee.State);
-
-            Engine.Frames(40);                                                        // the clip runs to its end
+            Click();                                                           // chained at the clip's chain frame
+            Assert.True(Tests.Start.StartTests.RunUntil(() => melee.State == CharacterMelee.States.FirstAttack, 1f));
+            Assert.True(In(animator, "Attack.FirstAttack"));
+            Assert.True(Tests.Start.StartTests.RunUntil(() => In(animator, "Idle"), 2f));
             Assert.Equal(CharacterMelee.States.Idle, melee.State);
             Assert.Equal(CharacterCombat.States.Idle, hero.CharacterCombat.State);
+            Assert.Equal(2, received.hits.Count);
         }
 
         [Fact]
-        public void KevinCyclesHisThreeAttacksWithItsCombatTypeReady()
+        public void Kevins_combo_plays_his_three_attacks_and_comes_back_to_idle_after_each()
         {
-            Game();
-            Map();
-            var kevin = HeroWorld.Hero(Cell(3, 3), CharacterNames.Kevin);
+            var kevin = PlayAs(CharacterNames.Kevin);
             var animator = kevin.CharacterAnimation.Animator;
-            Engine.Frame();
             Assert.NotNull(kevin.CharacterCombat.CombatType);
-            kevin.CharacterCombat.CombatType.PushCharacter();                  // an animation event on Kevin's clip
 
             for (int hit = 1; hit <= 4; hit++)
             {
-                Engine.SetMouseButton(0, true);
-                Engine.Frame();
-                Engine.SetMouseButton(0, false);
+                Click();
                 Assert.Equal(CharacterCombat.States.Attacking, kevin.CharacterCombat.State);
-                Assert.Equal((hit - 1) % 3 + 1, animator.GetInteger("Attack"));
-                animator.Play("Attack" + ((hit - 1) % 3 + 1));
-                Engine.Frames(35);
+                Assert.True(In(animator, "Attack" + ((hit - 1) % 3 + 1)));
+                Engine.Frames(30);
                 Assert.Equal(CharacterCombat.States.Idle, kevin.CharacterCombat.State);
                 Assert.Equal(0, animator.GetInteger("Attack"));
+                Assert.True(In(animator, "Idle"));
             }
         }
 
@@ -106,7 +99,6 @@ namespace Tests.Hero
             Engine.Frame();
 
             Engine.SetKey(KeyCode.Space, true);
-            animator.Play("Block.Idle");                                         // the animator follows "Blocking"
             Engine.Frame();
             Assert.Equal(CharacterCombat.States.Blocking, joe.CharacterCombat.State);
             Assert.True(animator.GetBool("Blocking"));

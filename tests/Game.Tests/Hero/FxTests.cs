@@ -13,57 +13,35 @@ namespace Tests.Hero
 {
     public class FxTests : EngineTest
     {
-        static AnimationEvent Event(float weight, int param = 0)
-        {
-            return new AnimationEvent { intParameter = param, animatorClipInfo = new AnimatorClipInfo(null, weight) };
-        }
-
-        static GameObject Prefab(string name)
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            go.AddComponent<SpriteRenderer>();
-            return go;
-        }
-
-        /// <summary>The hero prefab's FX prefabs (set before its Awake makes their pools).</summary>
-        static void Fxs(GameObject hero)
-        {
-            var fx = hero.GetComponent<CharacterFXs>();
-            foreach (var n in new[] { "walkingDust", "landingDust", "jumpingDust", "waterSplash", "strikeBall" })
-                Set(fx, n + "Prefab", Prefab(n));
-        }
-
         static int Active(string name)
         {
             return Object.FindObjectsOfType<Transform>().Count(t => t.name == name && t.gameObject.activeInHierarchy);
         }
 
         [Fact]
-        public void DustAndSplashComeFromTheirPoolsOnAnimationEventsAndDrowning()
+        public void WalkingJumpingLandingAndDrowningRaiseTheirDustAndSplashFromThePools()
         {
             Game();
             var tm = Map();
             tm.Map.SetTile(5, 3, 0, Water);
-            var hero = HeroWorld.Hero(Cell(3, 3), prepare: Fxs);
-            var anim = hero.CharacterAnimation;
+            var hero = HeroWorld.Hero(Cell(3, 3));
             Engine.Frame();
             Assert.Equal(0, Active("walkingDust"));
 
-            anim.RaiseWalkingDust(Event(1f));
-            anim.RaiseLandingDust(Event(1f));
-            anim.RaiseJumpingDust(Event(0.3f));                                   // a fading layer's event
-            Assert.Equal(1, Active("walkingDust"));
-            Assert.Equal(1, Active("landingDust"));
-            Assert.Equal(0, Active("jumpingDust"));
-            var dust = Object.FindObjectsOfType<Transform>().First(t => t.name == "walkingDust");
-            Assert.True(Vector2.Distance(hero.Parent.PlayerWorldPosition.CurrentPosition, dust.position) < 1e-3f);
+            Engine.SetKey(KeyCode.A, true);
+            Engine.Frames(20);                                                     // the walk clip's steps
+            Engine.SetKey(KeyCode.A, false);
+            Assert.InRange(Active("walkingDust"), 2, 3);
+            Engine.Frames(40);                                                     // the placeholders switch off
+            Assert.Equal(0, Active("walkingDust"));
 
             Engine.SetKey(KeyCode.Space, true);
             Engine.Frames(3);
             Engine.SetKey(KeyCode.Space, false);
-            anim.RaiseWalkingDust(Event(1f));                                     // no dust in the air
-            Assert.Equal(1, Active("walkingDust"));
+            Assert.Equal(1, Active("jumpingDust"));
+            Assert.Equal(0, Active("landingDust"));
+            Assert.True(Tests.Start.StartTests.RunUntil(() => Active("landingDust") == 1, 2f));
+            Assert.Equal(0, Active("walkingDust"));                               // no steps in the air
 
             Engine.Frames(60);
             hero.Parent.CSRigidbody.TraslateTo(Cell(5, 3), 0);
@@ -73,12 +51,29 @@ namespace Tests.Hero
         }
 
         [Fact]
-        public void StepsLandingsAndAttacksSoundByEventAndFloor()
+        public void Walking_in_the_first_level_sounds_the_heros_steps()
+        {
+            var hero = PlayAs(CharacterNames.Chris);
+            var foot = Get<AudioSource>(hero.CharacterAudio, "footAudioSource");
+            Engine.Frames(20);
+            Assert.False(foot.isPlaying);
+            Engine.SetKey(KeyCode.D, true);
+            Engine.Frames(3);
+            Assert.True(foot.isPlaying);                                           // the walk clip's left foot
+            Engine.Frames(10);
+            Assert.False(foot.isPlaying);
+            Engine.Frames(5);
+            Assert.True(foot.isPlaying);                                           // and its right foot
+            Engine.SetKey(KeyCode.D, false);
+        }
+
+        [Fact]
+        public void StepsLandingsAndAttacksSoundFromTheirClipsByTheFloor()
         {
             Game();
             var tm = Map();
             tm.Map.data.tileInfo = tm.Map.data.tileInfo.Concat(new[] { new TileInfo { stringVal = "Floor", intVal = 0, floatVal = 3 } }).ToArray();
-            tm.Map.SetTile(4, 3, 0, 6);                                            // a metal platform
+            for (int x = 5; x < 10; x++) tm.Map.SetTile(x, 3, 0, 6);             // a metal platform
             var hero = HeroWorld.Hero(Cell(3, 3));
             var audio = hero.CharacterAudio;
             var clips = Get<ChrisAudioContainer>(audio, "characterAudioContainer");
@@ -91,20 +86,30 @@ namespace Tests.Hero
                 yield = Get<AudioSource>(audio, "yieldAudioSource");
             Engine.Frame();
 
-            audio.PlayWalkingStepAudioClip(Event(1f, 1));                          // wood: no wood steps in the set
-            audio.PlayLandingAudioClip(Event(1f));                                 // wood: no generic landing
-            audio.PlayAttackAudioClip(Event(0.2f, 1));
-            Assert.False(foot.isPlaying || combat.isPlaying || yield.isPlaying);
+            Engine.SetKey(KeyCode.A, true);                                        // wood: no wood steps in the set
+            Engine.Frames(20);
+            Engine.SetKey(KeyCode.A, false);
+            Assert.False(foot.isPlaying);
 
-            hero.Parent.CSRigidbody.TraslateTo(Cell(4, 3), 0);
+            hero.Parent.CSRigidbody.TraslateTo(Cell(7, 3), 0);
+            Engine.Frames(2);
+            Engine.SetKey(KeyCode.D, true);                                        // the platform's value 3 is metal
+            Engine.Frames(3);
+            Engine.SetKey(KeyCode.D, false);
+            Assert.True(foot.isPlaying);
+            Engine.Frames(10);
+            Assert.False(foot.isPlaying);
+            Engine.SetKey(KeyCode.Space, true);
+            Engine.Frames(3);
+            Engine.SetKey(KeyCode.Space, false);
+            Assert.True(Tests.Start.StartTests.RunUntil(() => foot.isPlaying, 2f)); // its landing
+            Assert.Equal(CSCharacterController.States.Grounded, hero.CharacterController.State);
+
+            Engine.Frames(10);
+            Engine.SetMouseButton(0, true);
             Engine.Frame();
-            audio.PlayWalkingStepAudioClip(Event(1f, 1));                          // the platform's value 3 is metal
-            Assert.True(foot.isPlaying);
-            foot.Stop();
-            audio.PlayLandingAudioClip(Event(1f));
-            Assert.True(foot.isPlaying);
-
-            audio.PlayAttackAudioClip(Event(1f, 2));
+            Engine.SetMouseButton(0, false);
+            Engine.Frame();
             Assert.True(combat.isPlaying && yield.isPlaying);
         }
 
@@ -117,7 +122,6 @@ namespace Tests.Hero
             Camera.main.gameObject.AddComponent<Com.LuisPedroFonseca.ProCamera2D.ProCamera2DShake>();
             var hero = HeroWorld.Hero(Cell(3, 3), prepare: h =>
             {
-                Fxs(h);
                 var melee = h.transform.Find("Combat/Weapon").GetComponent<CharacterMelee>();
                 Set(melee, "canReturnProjectiles", true);
                 Set(melee, "projectileAttackAngle", 90f);

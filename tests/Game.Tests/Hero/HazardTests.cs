@@ -31,8 +31,7 @@ namespace Tests.Hero
             rb.TraslateTo(Cell(6, 3), 0);                                    // onto the lava
             Engine.Frames(2);
             Assert.Equal(CharacterDamage.States.Drown, hero.CharacterDamage.State);
-            Assert.True(animator.GetBool("Drown"));
-            animator.Play("Drown");
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Drown"));   // the trigger's transition
             Engine.Frames(40);
             Assert.Equal(5, rb.CurrentTile.X);                               // back on the last floor tile
             Assert.Equal(2.75f, hero.CharacterHealth.CurrentHealth);
@@ -53,9 +52,8 @@ namespace Tests.Hero
             Engine.Frame();
             Assert.Equal(6, rb.CurrentTile.Y);                               // ...and land in it
             Assert.Equal(CharacterDamage.States.Dissappeared, hero.CharacterDamage.State);
-            Assert.True(animator.GetBool("FallToVoid"));
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("FallToVoid"));
             Assert.False(hero.Parent.PlayerWorldPosition.ShadowRenderer.enabled);
-            animator.Play("FallToVoid");
             Engine.Frames(40);
             Assert.Equal(5, rb.CurrentTile.Y);
             Assert.True(hero.Parent.PlayerWorldPosition.ShadowRenderer.enabled);

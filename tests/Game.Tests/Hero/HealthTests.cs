@@ -22,16 +22,15 @@ namespace Tests.Hero
             var hit = new AttackInfo(Enemy(Cell(4, 3)), 1f);
 
             hero.CharacterDamage.SendMessage("TakeDamage", hit);
-            hero.CharacterAnimation.Animator.Play("Damaged");            // the "Damaged" trigger's transition
             Assert.Equal(2f, hero.CharacterHealth.CurrentHealth);
             Assert.Equal(CharacterDamage.States.Damaged, hero.CharacterDamage.State);
             Assert.Equal(1, damaged);
 
             hero.CharacterDamage.SendMessage("TakeDamage", hit);          // the same attack counts once
-            Engine.Frames(30);                                            // hit freeze, then invulnerability
+            Engine.Frame();
+            Assert.True(hero.CharacterAnimation.Animator.GetCurrentAnimatorStateInfo(0).IsName("Damaged"));
+            Engine.Frames(30);                                            // hit freeze, the clip's end, then invulnerability
             Assert.True(hero.CharacterDamage.Invulnerability);
-            hero.CharacterAnimation.Animator.Play("Idle");
-            Engine.Frames(2);
             Assert.Equal(CharacterDamage.States.Normal, hero.CharacterDamage.State);
             hero.CharacterDamage.SendMessage("TakeDamage", new AttackInfo(Enemy(Cell(4, 3)), 1f));
             Assert.Equal(2f, hero.CharacterHealth.CurrentHealth);
@@ -66,8 +65,7 @@ namespace Tests.Hero
                 Assert.Equal(5, tm.GetTile(drownedAt.Value).X);
                 Assert.False(hero.Parent.PlayerWorldPosition.ShadowRenderer.enabled);
 
-                hero.CharacterAnimation.Animator.Play("Drown");          // the "Drown" trigger's transition
-                Engine.Frames(40);                                        // the clip plays to its end
+                Engine.Frames(40);                                        // the drown clip plays to its end
                 Assert.Equal(4, hero.Parent.CSRigidbody.CurrentTile.X);   // back on the last floor tile
                 Assert.True(hero.Parent.PlayerWorldPosition.ShadowRenderer.enabled);
                 Assert.Equal(2.75f, hero.CharacterHealth.CurrentHealth);  // the water's own hit

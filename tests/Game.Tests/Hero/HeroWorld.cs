@@ -5,6 +5,7 @@ using CrossingSouls;
 using CrossingSouls.Player;
 using CrossingSouls.TileDev;
 using MonsterLove.StateMachine;
+using Xunit;
 using tk2dRuntime.TileMap;
 using UnityEngine;
 using static Parts;
@@ -95,6 +96,34 @@ namespace Tests.Hero
             rp.PlayerWorldPosition.UpdateSpriteTransform(cm.transform.Find("Sprite"));
             cm.gameObject.SetActive(true);
             return cm;
+        }
+
+        /// <summary>
+        /// The booted game's first level, played as <paramref name="name"/>: a cutscene's global events add the hero to
+        /// the living party, make it the active one and give it attacks, specials and evades with its own controller.
+        /// </summary>
+        public static CharacterManager PlayAs(CharacterNames name)
+        {
+            Tests.Start.StartTests.NewGame();
+            Transform hero = PlayerManager.Instance.LivingCharacters.transform.Find(name.ToString());
+            var cutscene = Tests.Cutscenes.CutsceneBuild.NewCutscene("Party", 0.2f);
+            var add = Tests.Cutscenes.CutsceneBuild.Global<CinemaDirector.AddCharacter>(cutscene, 0f);
+            add.realm = Realms.Living;
+            add.character = name;
+            var change = Tests.Cutscenes.CutsceneBuild.Global<CinemaDirector.ChangeCharacter>(cutscene, 0.05f);
+            change.realm = Realms.Living;
+            change.character = name;
+            var skills = Tests.Cutscenes.CutsceneBuild.Global<CinemaDirector.SetCharacterBehaviour>(cutscene, 0.1f);
+            skills.realm = Realms.Living;
+            skills.characterName = name;
+            skills.animator = hero.GetComponent<Animator>().runtimeAnimatorController;
+            skills.speed = hero.GetComponentInChildren<CSCharacterController>(true).movementSpeed;
+            skills.canAttack = skills.canSpecial = skills.canEvade = true;
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+            Engine.Frames(30);
+            Assert.Equal(name, PlayerManager.Instance.ActiveCharacter.CharacterName);
+            return PlayerManager.Instance.ActiveCharacter;
         }
 
         /// <summary>An enemy ("Shadow", "Sprite", tagged Enemy) at a place: the attacker that an attack on the hero names.</summary>

@@ -61,15 +61,12 @@ namespace Tests.Hero
         }
 
         [Fact]
-        public void AttackShootsAPooledProjectileTowardTheMouseOncePerFireRate()
+        public void AttackShootsAPooledProjectileTowardTheMouseOncePerFireRateThenMattComesBackToIdle()
         {
-            Game();
-            Map();
-            var matt = Matt();
+            var matt = PlayAs(CharacterNames.Matt);
             var rb = matt.Parent.CSRigidbody;
-            Engine.Frame();
-            Engine.SetMousePosition(Screen(Cell(8, 3)));
             float x0 = rb.CurrentPosition.x;
+            Engine.SetMousePosition(Screen(rb.CurrentPosition + new Vector2(3f, 0f)));
 
             Engine.SetMouseButton(0, true);
             Engine.Frames(3);
@@ -84,10 +81,12 @@ namespace Tests.Hero
             Engine.Frames(12);
             Assert.Equal(80f, matt.CharacterHealth.CurrentEnergy, 0);           // held: once per 1/fireRate
 
+            Assert.True(matt.CharacterAnimation.Animator.GetCurrentAnimatorStateInfo(0).IsName("Shoot"));
+
             Engine.SetMouseButton(0, false);
-            matt.CharacterAnimation.Animator.Play("Shoot");                      // the animator follows "Attack" = 2
             Engine.Frames(40);
             Assert.Equal(CharacterCombat.States.Idle, matt.CharacterCombat.State);
+            Assert.True(matt.CharacterAnimation.Animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
         }
 
         [Fact]

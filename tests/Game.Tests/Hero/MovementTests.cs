@@ -57,13 +57,9 @@ namespace Tests.Hero
         [Fact]
         public void EvadeDashesInvulnerableAndEndsWithItsAnimation()
         {
-            LayerMask.SetLayerName(9, "Enemy");
-            Game();
-            Map();
-            var hero = HeroWorld.Hero(Cell(3, 3));
+            var hero = PlayAs(CharacterNames.Chris);
             var rb = hero.Parent.CSRigidbody;
-            rb.collisionLayer = 1 << 9;
-            Engine.Frame();
+            rb.collisionLayer = 1 << LayerMask.NameToLayer("Enemy");
             float x0 = rb.CurrentPosition.x;
 
             Engine.SetKey(KeyCode.LeftAlt, true);
@@ -76,14 +72,15 @@ namespace Tests.Hero
             Assert.True(hero.CharacterDamage.Invulnerability);
             Assert.Equal(0, rb.collisionLayer.value);
 
-            Engine.Frames(30);                                          // past 70% of the 0.5 s "Evade" clip
+            Engine.Frames(24);                                          // past 70% of the 0.5 s "Evade" clip
             Assert.Equal(0.6f, rb.CurrentPosition.x - x0, 2);           // the three chained pushes
             Assert.False(hero.CharacterDamage.Invulnerability);
             Assert.Equal(1 << 9, rb.collisionLayer.value);
+            Assert.Equal(CSCharacterController.States.Evade, hero.CharacterController.State);
 
-            hero.CharacterAnimation.Animator.Play("Idle");              // the animator leaves "Evade"
-            Engine.Frames(2);
+            Engine.Frames(8);                                           // the clip ends: back to Idle by its exit time
             Assert.Equal(CSCharacterController.States.Grounded, hero.CharacterController.State);
+            Assert.True(hero.CharacterAnimation.Animator.GetCurrentAnimatorStateInfo(0).IsName("Idle"));
         }
 
         [Fact]

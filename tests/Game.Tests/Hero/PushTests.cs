@@ -125,9 +125,9 @@ namespace Tests.Hero
             Engine.SetKey(KeyCode.Space, true);
             Engine.Frame();
             Engine.SetKey(KeyCode.Space, false);
-            Assert.True(charlie.CharacterAnimation.Animator.GetBool("Slingshot"));
-
-            ((CharlieAnimation)charlie.CharacterAnimation).SlingshotTakeOff();  // the clip's event
+            Assert.True(charlie.CharacterAnimation.Animator.GetCurrentAnimatorStateInfo(0).IsName("Slingshot"));
+            Assert.True(ropes[0].activeSelf);
+            Engine.Frames(10);                                               // the clip's take-off event
             Assert.False(ropes[0].activeSelf);
             for (int i = 0; i < 120 && charlie.CharacterController.State == CSCharacterController.States.Special; i++)
                 Engine.Frame();

@@ -22,7 +22,7 @@ namespace Tests.Hero
             Engine.Frame();
             Engine.SetKey(KeyCode.D, false);
             Engine.SetKey(KeyCode.Space, false);
-            Assert.True(charlie.CharacterAnimation.Animator.GetBool("Dash"));
+            Assert.True(charlie.CharacterAnimation.Animator.GetCurrentAnimatorStateInfo(0).IsName("Dash.Dashing Start"));
             Assert.Equal(0f, charlie.Parent.CSRigidbody.gravityScale);
             Engine.Frames(30);
         }

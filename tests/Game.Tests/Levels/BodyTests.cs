@@ -66,7 +66,6 @@ namespace Tests.Levels
             Assert.True(RunUntil(() => hero.CharacterDamage.State == CharacterDamage.States.Dissappeared, 2f));
             Engine.SetKey(KeyCode.D, false);
 
-            hero.CharacterAnimation.Animator.Play("FallToVoid");                // the fall clip, to its end
             Assert.True(RunUntil(() => hero.CharacterDamage.State != CharacterDamage.States.Dissappeared, 2f));
             Engine.Frames(2);                                                   // the body's tile follows on the fixed step
             Assert.Equal(4, hero.Parent.CSRigidbody.CurrentTile.X);

@@ -81,7 +81,6 @@ namespace Tests.Levels
 
             ghost.CharacterHealth.UpdateHealth(-100f);
             Assert.Equal(CharacterHealth.States.Dead, ghost.CharacterHealth.State);
-            ghost.CharacterAnimation.Animator.Play("Death"); // the animator's transition into the death clip
             Assert.True(RunUntil(() => GameManager.RealmManager.ActiveRealm == Realms.Living, 5f));
             Assert.Same(body, PlayerManager.Instance.ActiveCharacter);
             Assert.Equal(0.5f, ghost.CharacterHealth.CurrentHealth);
