@@ -132,19 +132,28 @@ namespace Tests.Hero
         }
 
         [Fact]
-        public void ALivingHerosDeathEndsTheGame()
+        public void ALivingHerosDeathEndsTheGameAndItsDeathClipRaisesOnCharacterDeath()
         {
-            Game();
-            Map();
-            var hero = HeroWorld.Hero(Cell(3, 3));
-            Engine.Frame();
+            var hero = PlayAs(CharacterNames.Chris);
+            var animator = hero.CharacterAnimation.Animator;
+            CharacterManager dead = null;
+            System.Action<CharacterManager> onDeath = c => dead = c;
+            CharacterHealth.OnCharacterDeath += onDeath;
+            try
+            {
+                hero.CharacterDamage.SendMessage("TakeDamage", new AttackInfo(Enemy(hero.Parent.PlayerWorldPosition.CurrentPosition), 20f));
+                Assert.Equal(0f, hero.CharacterHealth.CurrentHealth);
+                Assert.Equal(CharacterHealth.States.Dead, hero.CharacterHealth.State);
+                Assert.Equal(GameManager.States.GameOver, GameManager.State);
+                Assert.False(hero.CharacterController.CharacterCanMove());
 
-            hero.CharacterDamage.SendMessage("TakeDamage", new AttackInfo(Enemy(Cell(4, 3)), 5f));
-
-            Assert.Equal(0f, hero.CharacterHealth.CurrentHealth);
-            Assert.Equal(CharacterHealth.States.Dead, hero.CharacterHealth.State);
-            Assert.Equal(GameManager.States.GameOver, GameManager.State);
-            Assert.False(hero.CharacterController.CharacterCanMove());
+                Assert.True(Tests.Start.StartTests.RunUntil(() => animator.GetCurrentAnimatorStateInfo(0).IsName("Death"), 2f)); // the hit's clip ends
+                Assert.Null(dead);
+                Assert.True(Tests.Start.StartTests.RunUntil(() => dead != null, 2f));  // three quarters of the death clip
+                Assert.Same(hero, dead);
+                Assert.True(animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 0.75f);
+            }
+            finally { CharacterHealth.OnCharacterDeath -= onDeath; }
         }
     }
 }

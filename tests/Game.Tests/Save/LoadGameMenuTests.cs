@@ -14,7 +14,7 @@ namespace Tests.Save
         static GameObject Selected() { return EventSystem.current.currentSelectedGameObject; }
 
         // Delete asks through the modal window, whose Cancel is selected; Left then Return accepts.
-        static void DeleteSelected()
+        internal static void DeleteSelected()
         {
             Press(KeyCode.Delete);
             Press(KeyCode.LeftArrow);

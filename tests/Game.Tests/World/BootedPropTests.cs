@@ -72,6 +72,38 @@ namespace Tests.World
         }
 
         [Fact]
+        public void A_closed_item_popup_turns_its_buttons_off_and_leaves_the_menus_selection_to_their_own_entries()
+        {
+            PlayFirstLevel();
+            GameObject go = Prop("Chest");
+            go.AddComponent<Coffer>().item = NewItem<HealthItem>("Potion", 0);
+            go.SetActive(true);
+            Engine.Frames(2);
+            Near(go);
+            Press(KeyCode.E);
+            Engine.Frames(55);
+            PopupNotification popup = GUIController.PopupNotification;
+            Assert.True(popup.acceptBtn.gameObject.activeInHierarchy);
+            Press(KeyCode.Space);
+            Engine.Frames(30);                                           // its Hidden clip
+            Assert.False(popup.acceptBtn.gameObject.activeSelf);
+            Assert.False(popup.inventoryBtn.gameObject.activeSelf);
+
+            Lua.Run("SaveSlotLua(0); SaveSlotLua(1)");
+            Engine.Frames(300);
+            GameManager.SceneController.LoadLevel(Boot.MainMenuScene, false, GameManager.States.MainMenu);
+            var menu = MainMenu();
+            menu.panels.transform.Find("Menu/Load Game").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            var slots = menu.panels.GetComponentsInChildren<CrossingSouls.UI.SlotMenu>();
+            Tests.Save.LoadGameMenuTests.DeleteSelected();
+            Assert.Same(slots[1].gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+            Tests.Save.LoadGameMenuTests.DeleteSelected();
+            Assert.Equal("New Game", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
+            Tests.Start.StartTests.Press(KeyCode.UpArrow);               // Continue is off with no save: nothing above
+            Assert.Equal("New Game", UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.name);
+        }
+
+        [Fact]
         public void Locked_door_spends_a_key_and_relocked_asks_for_one()
         {
             PlayFirstLevel();

@@ -21,23 +21,32 @@ namespace Tests.World
             go.transform.Find("InteractiveArea").gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
             go.transform.Find("AttackArea").gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
             go.transform.Find("Spikes").gameObject.AddComponent<AudioSource>();
+            // Its controller's spikes layer: each trigger plays its clip, whose curve turns the attack area on or off.
             var controller = new RuntimeAnimatorController();
-            controller.AddLayer("Base Layer");
             controller.AddLayer("Spikes");
-            controller.AddState("Deactive", new AnimationClip { length = 0.25f }, null, 1);
+            foreach (var state in new[] { "Deactive", "Activation", "Spike_Activation", "Spike_Deactivation" })
+            {
+                var clip = new AnimationClip { name = state, length = 0.25f };
+                clip.SetCurve("AttackArea", typeof(BoxCollider2D), "m_Enabled", AnimationCurve.Constant(0f, 0.25f, state == "Spike_Activation" ? 1f : 0f));
+                controller.AddState(state, clip, null, 1);
+                if (state != "Deactive") controller.AddTransition(null, state, state, true, 1);
+            }
+            controller.AddExitTransition("Spike_Deactivation", "Deactive", 1f, 1);
             var animator = go.AddComponent<Animator>();
             animator.runtimeAnimatorController = controller;
-            animator.Play("Deactive", 1, 0);
             go.AddComponent<Spikes>();
             go.SetActive(true);
             Engine.Frame();
+            var attack = go.transform.Find("AttackArea").GetComponent<BoxCollider2D>();
+            Assert.False(attack.enabled);
 
             MoveHero(hero, Vector2.zero);
-            Engine.Frames(30);
-            Assert.True(animator.GetBool("Activation"));
-            Assert.True(animator.GetBool("Spike_Activation"));
-            Engine.Frames(30);
-            Assert.True(animator.GetBool("Spike_Deactivation"));
+            Engine.Frames(30);                                                      // the click, then the spikes
+            Assert.True(animator.GetCurrentAnimatorStateInfo(1).IsName("Spike_Activation"));
+            Assert.True(attack.enabled);
+            Engine.Frames(10);
+            Assert.True(animator.GetCurrentAnimatorStateInfo(1).IsName("Spike_Deactivation"));
+            Assert.False(attack.enabled);
         }
 
         [Fact]

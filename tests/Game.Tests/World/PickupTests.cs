@@ -44,6 +44,32 @@ namespace Tests.World
         }
 
         [Fact]
+        public void A_health_pickup_heals_the_booted_hero_by_its_amount_once()
+        {
+            CharacterManager hero = BootedTests.PlayFirstLevel();
+            hero.CharacterHealth.SetCurrentHealth(5f);
+            // As its prefab holds it: a body, and the trigger on its interactive area, that both of the hero's areas
+            // tagged Player overlap.
+            GameObject go = Body(Child(null, "Heart", false, typeof(ObjectWorldPosition)));
+            go.transform.position = hero.CharacterDamage.transform.position;
+            Child(go, "Shadow");
+            Child(go, "Sprite");
+            var area = Child(go, "InteractiveArea", true, typeof(BoxCollider2D));
+            area.layer = LayerMask.NameToLayer("InteractiveArea");
+            area.GetComponent<BoxCollider2D>().isTrigger = true;
+            area.GetComponent<BoxCollider2D>().size = new Vector2(2, 2);
+            var item = go.AddComponent<RecoveryItem>();
+            Set(item, "recoveredAttribute", Attributes.Health);
+            Set(item, "amountRecovered", 2f);
+            Set(item, "sfx", new AudioClip());
+            go.SetActive(true);
+            Engine.Frames(3);
+
+            Assert.True(go == null);
+            Assert.Equal(7f, hero.CharacterHealth.CurrentHealth);
+        }
+
+        [Fact]
         public void Health_potion_is_spent_only_when_it_heals()
         {
             GameState(GameManager.States.Playing);
