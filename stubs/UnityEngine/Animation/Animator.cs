@@ -271,7 +271,7 @@ namespace UnityEngine
 
         // Advances every layer's state time by deltaTime * speed (the frame driver calls it with Time.deltaTime).
         // A layer first follows the first of its transitions that holds, those from any state first (one that leads to
-        // the current state is taken only on a trigger, and then starts the state again).
+        // the current state is passed over, but on a trigger, which starts the state again).
         public void Update(float deltaTime)
         {
             for (int i = 0; i < _layers.Count; i++)
@@ -296,15 +296,13 @@ namespace UnityEngine
                 foreach (RuntimeAnimatorController.Transition t in _controller.transitions)
                 {
                     if (t.layer != layer || (pass == 0 ? t.from != null : t.from != ls.stateName) || !Holds(t, ls)) continue;
-                    bool trigger = false;
+                    bool trigger = t.conditions.Exists(c => c.mode == AnimatorConditionMode.If && _triggers.Contains(StringToHash(c.parameter)));
+                    if (t.to == ls.stateName && !trigger) continue;
                     foreach (RuntimeAnimatorController.Condition c in t.conditions)
                         if (c.mode == AnimatorConditionMode.If && _triggers.Remove(StringToHash(c.parameter)))
-                        {
                             _bools[StringToHash(c.parameter)] = false;
-                            trigger = true;
-                        }
                     if (t.to != ls.stateName) Enter(t.to, layer, float.NegativeInfinity, "Update");
-                    else if (trigger) ls.time = 0f;
+                    else ls.time = 0f;
                     return;
                 }
         }
