@@ -110,8 +110,11 @@ namespace Tests.Enemies
             var enemy = EnemyTests.Enemy(World.Center(2, 2), 3f);
             var bb = enemy.GetComponent<Blackboard>();
             var animator = enemy.EnemyAnimation.Animator;
-            animator.runtimeAnimatorController = new RuntimeAnimatorController();
-            animator.runtimeAnimatorController.AddState("Smash", new AnimationClip { name = "Smash", length = 1f });
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Idle");
+            controller.AddState("Smash", new AnimationClip { name = "Smash", length = 1f });
+            controller.AddTransition(null, "Smash", "Smash", true);
+            animator.runtimeAnimatorController = controller;
             Engine.Frame();
             System.Func<ActionTask, Status> Run = t => t.ExecuteAction(enemy, bb);
 
@@ -142,10 +145,11 @@ namespace Tests.Enemies
             animator.SetTrigger("Hit");
             new ResetTrigger { parameter = { value = "Hit" } }.ExecuteAction(animator, bb);
             Assert.False(animator.GetBool("Hit"));
-            animator.Play("Smash");
+            enemy.EnemyAnimation.Attack("Smash"); // its trigger: the controller goes to Smash
+            Engine.Frame();
             var state = new CheckMecanimStateName { stateName = { value = "Smash" }, normalizedTime = { value = .5f } };
             Assert.False(state.CheckCondition(animator, bb));
-            Engine.Frames(40);
+            Engine.Frames(39);
             Assert.True(state.CheckCondition(animator, bb));
             state.stateName.value = "Idle";
             Assert.False(state.CheckCondition(animator, bb));

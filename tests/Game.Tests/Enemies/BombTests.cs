@@ -6,10 +6,18 @@ namespace Tests.Enemies
 {
     public class BombTests : EngineTest
     {
-        // A bomb prefab: the entity with its Animator and the "VFX" sprite it shows when it blows.
+        // A bomb prefab: the entity with its Animator and the "VFX" sprite it shows when it blows. Its controller: Idle,
+        // Warning (a 1 s clip) on the "Warning" trigger, then Explode on the "Explode" trigger.
         static T Bomb<T>(Vector2 at, float distance, float warning, GameObject explosion = null) where T : Bomb
         {
             var go = World.Entity("Bomb", at, 0, typeof(Animator));
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Idle");
+            controller.AddState("Warning", new AnimationClip { name = "Warning", length = 1f });
+            controller.AddState("Explode", new AnimationClip { name = "Explode", length = .5f });
+            controller.AddTransition("Idle", "Warning", "Warning", true);
+            controller.AddTransition("Warning", "Explode", "Explode", true);
+            go.GetComponent<Animator>().runtimeAnimatorController = controller;
             World.Off("VFX", go.transform).AddComponent<SpriteRenderer>();
             var bomb = go.AddComponent<T>();
             Inspector.Set(bomb, "distanceToExplode", distance);
@@ -31,10 +39,9 @@ namespace Tests.Enemies
 
             hero.transform.position = World.Center(4, 1);
             Engine.Frames(2);
-            Assert.True(bomb.animator.GetBool("Warning"));
+            Assert.True(bomb.animator.GetCurrentAnimatorStateInfo(0).IsName("Warning")); // the trigger's transition
 
-            bomb.animator.Play("Warning"); // the animator's part: the trigger's transition, then the clip runs out
-            Engine.Frames(65);
+            Engine.Frames(60); // the clip runs out
             Assert.False(bomb.transform.Find("Shadow").gameObject.activeSelf);
             Assert.True(bomb.transform.Find("VFX").gameObject.activeSelf);
             Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("Explosion") && t.gameObject.activeInHierarchy);
@@ -50,7 +57,7 @@ namespace Tests.Enemies
             Tests.World.WorldKit.MakeHero(World.Center(8, 1));
             var bomb = Bomb<PlayerBomb>(World.Center(3, 1), 0f, .5f);
             Engine.Frames(40);
-            Assert.True(bomb.animator.GetBool("Warning"));
+            Assert.True(bomb.animator.GetCurrentAnimatorStateInfo(0).IsName("Warning"));
 
             typeof(GameManager).GetMethod("StateChanged", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .Invoke(GameManager.Instance, new object[] { GameManager.States.InGameCutscene });

@@ -50,6 +50,15 @@ namespace Tests.Enemies
             EnemyTests.Level();
             var enemy = EnemyTests.Enemy(World.Center(4, 2), 2f);
             var animator = enemy.EnemyAnimation.Animator;
+            // Its controller: Hit on the "Damage" trigger from any state, back to Idle at its clip's end; Death once "Dead".
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Idle");
+            controller.AddState("Hit", new AnimationClip { name = "Hit", length = .3f });
+            controller.AddState("Death", new AnimationClip { name = "Death", length = .5f });
+            controller.AddTransition(null, "Death", "Dead", true);
+            controller.AddTransition(null, "Hit", "Damage", true);
+            controller.AddExitTransition("Hit", "Idle");
+            animator.runtimeAnimatorController = controller;
             var sprite = enemy.transform.Find("Sprite");
             var body = enemy.GetComponent<CSRigidbody>();
             Engine.Frames(2);
@@ -58,12 +67,11 @@ namespace Tests.Enemies
             Assert.False(animator.GetBool("Idle"));
             Assert.True(sprite.localScale.x < 0f);
 
-            animator.Play("Hit"); // the animator's Damage transition
+            EnemyTests.Hit(enemy, 1f); // from its left: it turns there
             body.SetVelocity(new Vector2(1f, 0f));
             Engine.Frame();
             Assert.True(sprite.localScale.x < 0f);
-            animator.Play("Idle");
-            Engine.Frame();
+            Engine.Frames(18); // the Hit clip ends
             Assert.True(sprite.localScale.x > 0f);
 
             body.SetVelocity(new Vector2(-1f, 0f));

@@ -32,7 +32,6 @@ namespace Tests.Enemies
             Engine.Frames(60);
             Assert.True(Vector2.Distance(dash.enemy.ObjectWorldPosition.CurrentPosition, dash.player.position) < .2f);
             Assert.Equal(0f, dash.enemy.ObjectWorldPosition.SpriteHeight);
-            dash.enemy.EnemyAnimation.Animator.Play("Recover");
             Engine.Frames(20);
             Assert.True(done);
 
@@ -42,7 +41,6 @@ namespace Tests.Enemies
             Engine.Frames(60);
             Assert.Equal(World.Center(2, 2).x + 1f, chase.enemy.ObjectWorldPosition.CurrentPosition.x, 1);
             Assert.Equal(0f, chase.enemy.ObjectWorldPosition.SpriteHeight);
-            chase.enemy.EnemyAnimation.Animator.Play("Recover");
             Engine.Frames(20);
             Assert.True(done);
         }
@@ -60,11 +58,10 @@ namespace Tests.Enemies
             camera.enabled = false; // only the shake moves it
             Engine.Frames(2);
 
-            enemy.EnemyAnimation.MeaningfulEvent("Attack");
-            Engine.Frames(5);
+            enemy.EnemyAnimation.Attack(); // the melee's attack: the attack clip's events, "Attack" at 0.05 s
+            Engine.Frames(10);
             Assert.Equal(Vector2.zero, (Vector2)camera.transform.position);
-            enemy.EnemyAnimation.MeaningfulEvent("Shake Camera");
-            Engine.Frames(5);
+            Engine.Frames(12); // "Shake Camera" at 0.25 s
             Assert.NotEqual(Vector2.zero, (Vector2)camera.transform.position);
         }
     }

@@ -12,13 +12,24 @@ namespace Tests.Enemies
         static int Mask(params string[] layers) { return LayerMask.GetMask(layers); }
 
         // The enemy's "Combat/MeleeWeapon": a trigger hitbox with its area and one behaviour asset;
-        // its animator controller's tagged states.
+        // its animator controller: Prepare (tagged Preparation) while "Attacking", Attack (tagged Attack) on the
+        // "Attack" trigger from any state, whose clip tells of the strike and of the camera shake, then Recover
+        // (tagged Recuperation) at its end or on "Interrupt Attack", back to Idle at Recover's end.
         internal static EnemyMelee Weapon(EnemyManager enemy, EnemyMeleeBehaviour behaviour, float push, float time)
         {
+            var attack = new AnimationClip { name = "Attack", length = .4f };
+            attack.AddEvent(new AnimationEvent { functionName = "MeaningfulEvent", stringParameter = "Attack", time = .05f });
+            attack.AddEvent(new AnimationEvent { functionName = "MeaningfulEvent", stringParameter = "Shake Camera", time = .25f });
             var controller = new RuntimeAnimatorController();
             controller.AddState("Idle");
             controller.AddState("Prepare", null, "Preparation");
+            controller.AddState("Attack", attack, "Attack");
             controller.AddState("Recover", new AnimationClip { name = "Recover", length = .2f }, "Recuperation");
+            controller.AddTransition("Idle", "Prepare", "Attacking", true);
+            controller.AddTransition(null, "Attack", "Attack", true);
+            controller.AddExitTransition("Attack", "Recover");
+            controller.AddTransition("Attack", "Recover", "Interrupt Attack", true);
+            controller.AddExitTransition("Recover", "Idle");
             enemy.EnemyAnimation.Animator.runtimeAnimatorController = controller;
             enemy.GetComponent<CSRigidbody>().collisionLayer = Mask("Wall", "Enemy", "EnemyWall");
             var weapon = World.Off("MeleeWeapon", World.Part<Transform>(enemy.transform, "Combat"));
@@ -55,14 +66,13 @@ namespace Tests.Enemies
             var body = enemy.GetComponent<CSRigidbody>();
             var animator = enemy.EnemyAnimation.Animator;
 
-            // The FSM graph's calls, the animator's states played as its transitions would.
+            // The FSM graph's calls.
             melee.ConfigureAttack(player.transform, 0);
             Assert.Equal(new Vector2(.4f, .4f), box.size);
             int step = 0;
             melee.StartCoroutine(Then(melee.PrepareAttack(player.transform, .5f), () => step = 1));
             Assert.True(animator.GetBool("Attacking"));
-            animator.Play("Prepare");
-            Engine.Frames(70);
+            Engine.Frames(70); // Prepare's 1 s
             Assert.Equal(1, step);
 
             melee.StartCoroutine(Then(melee.Attack(player.transform, CSRigidbody.CollisionTypes.Everything, .1f), () => step = 2));
@@ -72,8 +82,7 @@ namespace Tests.Enemies
             Assert.Single(player.hits);
             Assert.True(player.hits[0].AttackDirection.x > 0f);
             Assert.Equal(1, step);
-            animator.Play("Recover");
-            Engine.Frames(20);
+            Engine.Frames(20); // the attack clip ends, then Recover's
             Assert.Equal(2, step);
             Assert.False(animator.GetBool("Attacking"));
             Assert.Equal(Mask("Wall", "Enemy", "EnemyWall"), body.collisionLayer.value);

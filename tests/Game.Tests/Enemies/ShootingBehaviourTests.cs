@@ -8,9 +8,10 @@ namespace Tests.Enemies
 {
     public class ShootingBehaviourTests : EngineTest
     {
-        // The enemy's "Combat/RangedWeapon" with its fire point placed where the prefab holds it.
+        // The enemy's "Combat/RangedWeapon" with its fire point placed where the prefab holds it; its shooter's controller.
         static EnemyShooting Gun(EnemyManager enemy, EnemyShootingBehaviour behaviour, Vector2 firePoint)
         {
+            enemy.EnemyAnimation.Animator.runtimeAnimatorController = World.ShooterController();
             var weapon = World.Off("RangedWeapon", World.Part<Transform>(enemy.transform, "Combat"));
             var fire = World.Part<Transform>(weapon.transform, "FirePoint");
             fire.localPosition = firePoint;
@@ -48,8 +49,7 @@ namespace Tests.Enemies
             AimAndShoot(shooting, target);
             Assert.True(shooting.transform.Find("FirePoint").localPosition.x < 0f); // turned to the side it faces
             Assert.Empty(Live<ParaboleProjectile>());
-            enemy.EnemyAnimation.MeaningfulEvent("Shoot");
-            Engine.Frame();
+            Engine.Frames(10); // the Shoot clip's event at 0.2 s
             var ball = Live<ParaboleProjectile>().Single();
             Engine.Frames(120);
             Assert.False(ball.gameObject.activeSelf);
@@ -66,8 +66,7 @@ namespace Tests.Enemies
             Engine.Frame();
             AimAndShoot(shooting, target);
             Assert.Empty(Live<RocketProjectile>());
-            enemy.EnemyAnimation.MeaningfulEvent("Shoot");
-            Engine.Frames(3);
+            Engine.Frames(12);
             var fired = Live<RocketProjectile>().Single();
             Assert.True(fired.GetComponent<CSRigidbody>().Velocity.x < -1f); // toward the side the enemy faces
             for (int i = 0; i < 300 && fired.gameObject.activeSelf; i++) Engine.Frame();
@@ -84,8 +83,7 @@ namespace Tests.Enemies
             Engine.Frame();
             AimAndShoot(shooting, AIVariantTests.Point(World.Center(5, 5)));
             Assert.Empty(Live<Projectile>());
-            enemy.EnemyAnimation.MeaningfulEvent("Shoot");
-            Engine.Frame();
+            Engine.Frames(10);
             var bullets = Live<Projectile>().OrderBy(p => p.transform.position.x).ToArray();
             Assert.Equal(3, bullets.Length);
             Assert.All(bullets, b => Assert.Equal(new Vector2(0f, 2f), b.GetComponent<CSRigidbody>().Velocity));

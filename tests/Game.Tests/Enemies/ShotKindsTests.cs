@@ -81,13 +81,13 @@ namespace Tests.Enemies
             spread.minAngle = 0;
             spread.maxAngle = 90;
             var shooting = EnemyTests.RangedWeapon(enemy, spread);
+            enemy.EnemyAnimation.Animator.runtimeAnimatorController = World.ShooterController();
             Engine.Frame();
 
             shooting.StartCoroutine(shooting.Shoot());
             Engine.Frames(10);
             Assert.Empty(Object.FindObjectsOfType<Projectile>());
-            enemy.EnemyAnimation.MeaningfulEvent("Shoot"); // the clip's event
-            Engine.Frames(30);
+            Engine.Frames(30); // the Shoot clip's event at 0.2 s, then a bullet each 0.05 s
             var bullets = Object.FindObjectsOfType<Projectile>();
             Assert.Equal(5, bullets.Length);
             Assert.All(bullets, b => Assert.True(b.GetComponent<CSRigidbody>().Velocity.x >= -.01f && b.GetComponent<CSRigidbody>().Velocity.y <= .01f));

@@ -89,6 +89,25 @@ namespace Tests.Enemies
             return root;
         }
 
+        // A shooting enemy prefab's animator controller: Idle, Aim (tagged Preparation) while "Attacking", Shoot on the
+        // "Attack" trigger from any state, its clip's "Shoot" event at 0.2 s, then Recover (tagged Recuperation) at its end,
+        // back to Idle once "Attacking" is off.
+        public static RuntimeAnimatorController ShooterController()
+        {
+            var shoot = new AnimationClip { name = "Shoot", length = .5f };
+            shoot.AddEvent(new AnimationEvent { functionName = "MeaningfulEvent", stringParameter = "Shoot", time = .2f });
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Idle");
+            controller.AddState("Aim", new AnimationClip { name = "Aim", length = .3f }, "Preparation");
+            controller.AddState("Shoot", shoot);
+            controller.AddState("Recover", new AnimationClip { name = "Recover", length = .2f }, "Recuperation");
+            controller.AddTransition("Idle", "Aim", "Attacking", true);
+            controller.AddTransition(null, "Shoot", "Attack", true);
+            controller.AddExitTransition("Shoot", "Recover");
+            controller.AddTransition("Recover", "Idle", "Attacking", false);
+            return controller;
+        }
+
         // A new inactive object (a prefab template, or a part set up before it wakes), under `parent` if given.
         public static GameObject Off(string name, Transform parent = null)
         {

@@ -82,17 +82,22 @@ namespace Tests.Look
             var fx = fxs.AddComponent<EntityFXs>();
             Inspector.Set(fx, "walkingDustPrefab", walkDust);
             Inspector.Set(fx, "landingDustPrefab", landDust);
+            // Its controller plays the Walk loop, whose clip raises the walking dust at 0.2 s.
+            var walk = new AnimationClip { name = "Walk", length = .4f, isLooping = true };
+            walk.AddEvent(new AnimationEvent { functionName = "RaiseWalkingDust", time = .2f });
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Walk", walk);
+            kid.AddComponent<Animator>().runtimeAnimatorController = controller;
             kid.SetActive(true);
             Engine.Frame();
             GameObject[] walkPool = Pooled("WalkDust");
             Assert.Equal(3, walkPool.Length); // pre-pooled on Awake
             var anim = kid.GetComponent<EntityAnimation>();
 
-            // The engine's part: the walk clip's event, fired by a clip blended at 0.3, then at 0.9.
-            var clip = new AnimationClip { name = "Walk" };
-            anim.RaiseWalkingDust(new AnimationEvent { animatorClipInfo = new AnimatorClipInfo(clip, 0.3f) });
+            // The receiver's own filter: the walk clip's event from a blend weighing 0.3 raises no dust.
+            anim.RaiseWalkingDust(new AnimationEvent { animatorClipInfo = new AnimatorClipInfo(walk, 0.3f) });
             Assert.DoesNotContain(walkPool, d => d.activeSelf);
-            anim.RaiseWalkingDust(new AnimationEvent { animatorClipInfo = new AnimatorClipInfo(clip, 0.9f) });
+            Engine.Frames(12); // the animator sends it at 0.2 s, its clip playing alone
             GameObject puff = walkPool.Single(d => d.activeSelf);
             Assert.Equal(new Vector2(3f, 2f), (Vector2)puff.transform.position);
             Assert.Equal(2, puff.GetComponent<ObjectWorldPosition>().ShadowLevel);
@@ -128,14 +133,14 @@ namespace Tests.Look
             shooting.ignoreAnimation = true;
             shooting.shootBehaviours = new System.Collections.Generic.List<ShootBehaviour> { new ShootBehaviour { behaviour = aim, firePoint = fire } };
             weapon.SetActive(true);
+            enemy.EnemyAnimation.Animator.runtimeAnimatorController = EnemyWorld.ShooterController();
             Engine.Frame();
 
             shooting.StartCoroutine(shooting.Shoot()); // the AI graph's call
             Engine.Frames(10);
             Assert.Empty(Object.FindObjectsOfType<Projectile>());
 
-            enemy.EnemyAnimation.MeaningfulEvent("Shoot"); // the attack clip's event
-            Engine.Frame();
+            Engine.Frames(5); // the Shoot clip's event at 0.2 s
             Assert.Single(Object.FindObjectsOfType<Projectile>());
         }
     }
