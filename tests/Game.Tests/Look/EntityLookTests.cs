@@ -85,8 +85,11 @@ namespace Tests.Look
             // Its controller plays the Walk loop, whose clip raises the walking dust at 0.2 s.
             var walk = new AnimationClip { name = "Walk", length = .4f, isLooping = true };
             walk.AddEvent(new AnimationEvent { functionName = "RaiseWalkingDust", time = .2f });
+            var land = new AnimationClip { name = "Land", length = .2f };
+            land.AddEvent(new AnimationEvent { functionName = "RaiseLandingDust" });
             var controller = new RuntimeAnimatorController();
             controller.AddState("Walk", walk);
+            controller.AddState("Land", land);
             kid.AddComponent<Animator>().runtimeAnimatorController = controller;
             kid.SetActive(true);
             Engine.Frame();
@@ -102,7 +105,12 @@ namespace Tests.Look
             Assert.Equal(new Vector2(3f, 2f), (Vector2)puff.transform.position);
             Assert.Equal(2, puff.GetComponent<ObjectWorldPosition>().ShadowLevel);
 
-            anim.RaiseLandingDust();
+            // A cutscene plays its landing, whose clip raises the landing dust.
+            var cutscene = Tests.Cutscenes.CutsceneBuild.NewCutscene("Jump down", 0.5f);
+            Tests.Cutscenes.CutsceneBuild.ForActor<PlayAnimatorStateWeight>(cutscene, kid.transform, 0f).stateName = "Land";
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+            Engine.Frames(2);
             Assert.Single(Pooled("LandDust"), d => d.activeSelf);
         }
 
