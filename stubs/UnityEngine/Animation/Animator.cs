@@ -328,8 +328,8 @@ namespace UnityEngine
             return true;
         }
 
-        // Sends the events of the clip whose time lies in [from, the state's time), on each loop of a looping clip, to
-        // the animator's object; stops when a receiver changes the state.
+        // Sends the events of the clip whose time lies in (from, the state's time], or at 0 as the state starts, on each
+        // loop of a looping clip, to the animator's object; stops when a receiver changes the state.
         private void FireEvents(LayerState ls, int layer, AnimationClip clip, float from)
         {
             AnimationEvent[] events = clip.events;
@@ -341,7 +341,7 @@ namespace UnityEngine
                 foreach (AnimationEvent e in events)
                 {
                     float at = loop * length + e.time;
-                    if (at < from || at >= ls.time) continue;
+                    if ((at <= from && !(at == 0f && from == 0f)) || at > ls.time) continue;
                     e.animatorClipInfo = new AnimatorClipInfo(clip, 1f);
                     e.animatorStateInfo = GetCurrentAnimatorStateInfo(layer);
                     SendEvent(e);
