@@ -45,7 +45,9 @@ namespace Tests.Arcade
             go.tag = "ArcadePlayer";
             var controller = new RuntimeAnimatorController();
             controller.AddState("Flying");
-            controller.AddState("Hit");
+            controller.AddState("Hit", new AnimationClip { length = 0.25f });
+            controller.AddTransition("Flying", "Hit", "Hit", true);
+            controller.AddExitTransition("Hit", "Flying");
             go.AddComponent<Animator>().runtimeAnimatorController = controller;
             go.AddComponent<Rigidbody2D>().gravityScale = 0f;
             Child(go.transform, "Sprite").AddComponent<SpriteRenderer>().sprite =
@@ -130,19 +132,17 @@ namespace Tests.Arcade
             plane.gameObject.SendMessage("TakeDamage", 4f);
             Assert.Equal(ChrisArcadePlanesController.States.Hit, plane.State);
             Assert.True(animator.GetBool("Hit"));
-            animator.Play("Hit"); // the trigger's transition
             Engine.Frame();
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Hit")); // the trigger's transition
             plane.gameObject.SendMessage("TakeDamage", 4f); // during the hit animation: ignored
             Assert.Equal(6f, Get<float>(plane, "health"));
-            animator.Play("Flying"); // the hit clip ends
-            Engine.Frame();
+            Seconds(0.3f); // the hit clip ends
             Assert.Equal(ChrisArcadePlanesController.States.Flying, plane.State);
 
             var smoke = Get<ParticleSystem>(plane, "blacksmoke");
             plane.gameObject.SendMessage("TakeDamage", 3f);
             Assert.True(smoke.isPlaying && smoke.main.loop);
-            animator.Play("Flying");
-            Engine.Frame();
+            Seconds(0.3f); // this hit's clip ends too
             plane.gameObject.SendMessage("TakeDamage", 5f);
             Assert.Equal(ChrisArcadePlanesController.States.Death, plane.State);
             Assert.Equal(ArcadeManager.States.GameOver, m.State);

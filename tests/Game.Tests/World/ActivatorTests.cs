@@ -213,7 +213,14 @@ namespace Tests.World
         {
             var go = new GameObject("Altar");
             go.SetActive(false);
-            go.AddComponent<Animator>();
+            // Its controller: InitPlatform plays the clip whose last frame's event arms the next item.
+            var init = new AnimationClip { length = 0.25f };
+            init.AddEvent(new AnimationEvent { functionName = "Next", time = 0.25f });
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("PlatformIdle");
+            controller.AddState("InitPlatform", init);
+            controller.AddTransition("PlatformIdle", "InitPlatform", "InitPlatform", true);
+            go.AddComponent<Animator>().runtimeAnimatorController = controller;
             go.AddComponent<AudioSource>();
             var altar = go.AddComponent<MainPlatformActivator>();
             Wire(altar, new Activable[0]);
@@ -245,16 +252,16 @@ namespace Tests.World
             var altar = Altar(2);
             altar.InitPlatform();
             string beforeFirst = VoxelBusters.RuntimeSerialization.RSManager.Serialize(altar);
-            altar.SendMessage("Next");
+            Engine.Frames(20);
             Assert.True(Armed(altar.itemsToActivate[0]));
-            altar.SendMessage("Next");
+            altar.itemsToActivate[0].OnFinish();                          // its offering made
             Assert.True(Armed(altar.itemsToActivate[1]));
             string lastPending = VoxelBusters.RuntimeSerialization.RSManager.Serialize(altar);
 
             var loaded = Altar(2);
             VoxelBusters.RuntimeSerialization.RSManager.DeserializeData(beforeFirst, null, loaded);
             Assert.False(Armed(loaded.itemsToActivate[0]));
-            loaded.SendMessage("Next");
+            Engine.Frames(20);
             Assert.True(Armed(loaded.itemsToActivate[0]));
 
             var pending = Altar(2);

@@ -70,6 +70,7 @@ namespace Tests.World
             RealmPlayer hero = HeroWithBody(new Vector2(10, 10));
             GameObject go = Field("Stun", new Vector2(3, 3));
             Animator animator = Animated(go, 0.2f, "Idle", "Disappearing");
+            animator.runtimeAnimatorController.AddTransition("Idle", "Disappearing", "Disappear", true);
             var stun = go.AddComponent<AreaOfEffectStun>();
             Set(stun, "effectTime", 1f);
             go.SetActive(true);
@@ -86,8 +87,8 @@ namespace Tests.World
 
             Assert.False(animator.GetBool("Disappear"));
             Engine.Frames(60);
-            Assert.True(animator.GetBool("Disappear"));
-            animator.Play("Disappearing");                            // the controller's transition
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Disappearing"));   // the trigger's transition
+            Assert.True(go.activeSelf);
             Engine.Frames(20);
             Assert.False(go.activeSelf);
         }

@@ -113,13 +113,11 @@ namespace Tests.World
             var controller = new RuntimeAnimatorController();
             for (int i = 0; i < layers; i++)
             {
-                controller.AddLayer("Layer" + i);
+                if (i > 0) controller.AddLayer("Layer" + i);
                 controller.AddState("Idle" + i, new AnimationClip { length = length }, null, i);
             }
             var animator = go.AddComponent<Animator>();
             animator.runtimeAnimatorController = controller;
-            for (int i = 0; i < layers; i++)
-                animator.Play("Idle" + i, i, 0);
             return animator;
         }
 

@@ -24,6 +24,14 @@ namespace Tests.World
             go.GetComponent<BoxCollider2D>().isTrigger = true;
             W.Child(go, "MechaFireFloor3x3", false);
             W.Drawn(W.Child(go, "Sprite"));
+            // Its controller: Destroy plays the breaking clip, whose last frame's event tells the platform.
+            var breaking = new AnimationClip { length = 1f };
+            breaking.AddEvent(new AnimationEvent { functionName = "AnimationFinished", time = 1f });
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Idle");
+            controller.AddState("Destroy", breaking);
+            controller.AddTransition("Idle", "Destroy", "Destroy", true);
+            go.GetComponent<Animator>().runtimeAnimatorController = controller;
             var platform = go.AddComponent<MechaPlaforms>();
             go.SetActive(active);
             return platform;
@@ -46,9 +54,8 @@ namespace Tests.World
             platform.Appear(0.2f, false);
             Engine.Frames(60);
             Assert.True(platform.Destroyed && platform.GetComponent<Animator>().GetBool("Destroy"));
-            Assert.Equal(52, tiles.GetTile(5, 5).GetID(1));
-            platform.AnimationFinished();
-            Engine.Frame();
+            Assert.Equal(52, tiles.GetTile(5, 5).GetID(1));                  // until the breaking clip ends
+            Engine.Frames(20);
             Assert.Equal(-1, tiles.GetTile(5, 5).GetID(1));
             Assert.Equal(37, tiles.GetTile(5, 4).GetID(0));
             Assert.False(fire.activeSelf);

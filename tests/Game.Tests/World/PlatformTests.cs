@@ -36,11 +36,13 @@ namespace Tests.World
             var tiles = Lake();
             var hero = MakeHero(new Vector2(7, 7), level: 1);
             var raft = Raft<LivingPlatform>(new Vector2(5 * T, 5 * T), "Idle", "OverPlatform");
+            var animator = raft.GetComponent<Animator>();
+            animator.runtimeAnimatorController.AddTransition("Idle", "OverPlatform", "OverPlatform", true);
+            animator.runtimeAnimatorController.AddTransition("OverPlatform", "Idle", "OverPlatform", false);
             raft.wouldSink = true;
             Set(raft, "destructionDelay", 0.5f);
             Set(raft, "reapearDelay", 0.5f);
             raft.gameObject.SetActive(true);
-            var animator = raft.GetComponent<Animator>();
             Assert.Equal(Wood, tiles.GetTile(4, 5).GetID(1));
             Assert.Equal(Wall, tiles.GetTile(5, 3).GetID(0));
             Assert.Equal(-1, tiles.GetTile(6, 5).GetID(1));
@@ -49,7 +51,7 @@ namespace Tests.World
             MoveHero(hero, new Vector2(5 * T, 5 * T));
             Engine.Frames(3);
             Assert.True(animator.GetBool("OverPlatform"));
-            animator.Play("OverPlatform");
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("OverPlatform"));
             Engine.Frames(20);
             Assert.False(animator.GetBool("Destroy"));
             Engine.Frames(15);

@@ -64,10 +64,14 @@ namespace Tests.World
             go.transform.position = new Vector2(3, 6);
             go.GetComponent<BoxCollider2D>().isTrigger = true;
             var dad = go.AddComponent<ChrisTutorial>();
+            // Its controller's reactions layer: the pitch clip's event throws the ball, then the layer is back to none.
+            var pitch = new AnimationClip { length = 0.05f };
+            pitch.AddEvent(new AnimationEvent { functionName = "Shoot", time = 0.025f });
             var states = new RuntimeAnimatorController();
-            states.AddLayer("Base Layer");
             states.AddLayer("Reactions");
-            states.AddState("Reaction 01", null, null, 1);
+            states.AddState("None", null, null, 1);
+            states.AddState("Reaction 01", pitch, null, 1);
+            states.AddExitTransition("Reaction 01", "None", 1f, 1);
             dad.animator = go.AddComponent<Animator>();
             dad.animator.runtimeAnimatorController = states;
             dad.delay = dad.timeBetweenBalls = 0.1f;
@@ -78,12 +82,10 @@ namespace Tests.World
             shooter.GetComponent<StaticShooter>().projectilePrefab = ball;
             go.SetActive(true);
 
-            Engine.Frames(10);
+            Engine.Frames(8);
             Assert.True(dad.animator.GetCurrentAnimatorStateInfo(1).IsName("Reaction 01"));
             var pitched = new List<Projectile>();
-            for (int i = 0; i < 5; i++, Engine.Frames(5))
-                dad.Shoot();
-            Engine.Frames(5);
+            Engine.Frames(57);                                            // a wave of three pitches, its pause, two more
             pitched.AddRange(System.Array.FindAll(Object.FindObjectsOfType<Projectile>(), p => p.gameObject.activeInHierarchy && p.transform.position.y < 4));
             Assert.Equal(5, pitched.Count);
             foreach (Projectile p in pitched)

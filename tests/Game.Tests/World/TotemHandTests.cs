@@ -12,8 +12,8 @@ namespace Tests.World
         {
             var totem = Tests.Levels.PassageTests.Interactive<TotemHand>(name, Vector2.zero);
             var controller = new RuntimeAnimatorController();
-            controller.AddLayer("Base Layer");
             foreach (string s in new[] { "Closed", "Open" }) controller.AddState(s, new AnimationClip { length = 1f });
+            controller.AddExitTransition("Closed", "Open");                       // the hand opens after its closed clip
             totem.GetComponent<Animator>().runtimeAnimatorController = controller;
             totem.useSprite = true;
             totem.sprite = used;
@@ -28,8 +28,8 @@ namespace Tests.World
             Hud();
             Sprite used = Picture();
             var first = Totem("Totem1", used);
-            first.GetComponent<Animator>().Play("Open");
-            Engine.Frame();
+            Engine.Frames(65);                                            // its closed clip, then its open pose
+            Assert.True(first.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Open"));
 
             var second = Totem("Totem2", used);
             RSManager.DeserializeData(RSManager.Serialize(first), null, second);

@@ -13,12 +13,11 @@ namespace Tests.World
             var controller = new RuntimeAnimatorController();
             for (int i = 0; i < layers; i++)
             {
-                controller.AddLayer("Layer" + i);
+                if (i > 0) controller.AddLayer("Layer" + i);
                 controller.AddState("Idle" + i, new AnimationClip { length = 0.2f }, null, i);
             }
             var animator = go.AddComponent<Animator>();
             animator.runtimeAnimatorController = controller;
-            for (int i = 0; i < layers; i++) animator.Play("Idle" + i, i, 0);
             return animator;
         }
 
@@ -32,7 +31,18 @@ namespace Tests.World
             Child(go, "InteractiveArea", true, typeof(BoxCollider2D));
             Child(go, "Muzzle").transform.localPosition = new Vector2(0, -0.5f);
             var sfx = go.AddComponent<AudioSource>();
-            Animator animator = Clips(go, 1);
+            // Its controller: each trigger plays its clip; the load clip's event shoots, then the trap is idle again.
+            var load = new AnimationClip { length = 0.2f };
+            load.AddEvent(new AnimationEvent { functionName = "Shoot", time = 0.1f });
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Idle", new AnimationClip { length = 0.2f });
+            controller.AddState("Activation", new AnimationClip { length = 0.2f });
+            controller.AddState("Load", load);
+            controller.AddTransition("Idle", "Activation", "Activation", true);
+            controller.AddTransition("Activation", "Load", "Load", true);
+            controller.AddExitTransition("Load", "Idle");
+            var animator = go.AddComponent<Animator>();
+            animator.runtimeAnimatorController = controller;
             var trap = go.AddComponent<Arrows>();
             trap.arrowType = Arrows.ArrowsType.Loop;
             trap.arrowAnticipation = Clip();
@@ -45,22 +55,20 @@ namespace Tests.World
             trap.Active();
             Engine.Frame();
             Assert.Null(go.transform.Find("InteractiveArea"));
-            Engine.Frames(60);
-            Assert.True(animator.GetBool("Load"));
-            Assert.Same(trap.arrowAnticipation, sfx.clip);
-
-            trap.Shoot();                                                 // the animation's event
-            Assert.True(trap.arrowShotVFX.isPlaying);
+            Engine.Frames(47);                                            // half a second, the activation clip, half the load clip
+            Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("Load"));
+            Assert.True(trap.arrowShotVFX.isPlaying);                     // the load clip's event
             Transform arrow = GameObject.Find("Bullet").transform;
             Assert.Equal(new Vector2(3, 5.5f), (Vector2)arrow.position);
             Engine.Frames(10);
             Assert.True(arrow.position.y < 5.4f);
             Assert.Equal(3f, arrow.position.x, 3);
+            Assert.Same(trap.arrowAnticipation, sfx.clip);
 
             trap.Disable();
-            animator.ResetTrigger("Load");
             Engine.Frames(60);
-            Assert.False(animator.GetBool("Load"));
+            AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+            Assert.True(state.IsName("Activation") && state.normalizedTime > 2f);  // no load after the next activation
         }
 
         [Fact]

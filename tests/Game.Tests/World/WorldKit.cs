@@ -196,7 +196,6 @@ namespace Tests.World
         public static Animator Animated(GameObject go, float clip, params string[] states)
         {
             var controller = new RuntimeAnimatorController();
-            controller.AddLayer("Base Layer");
             foreach (string s in states) controller.AddState(s, new AnimationClip { length = clip });
             var animator = go.AddComponent<Animator>();
             animator.runtimeAnimatorController = controller;
