@@ -17,6 +17,31 @@ namespace Tests.AudioJobs
             return new AnimationEvent { intParameter = side, animatorClipInfo = new AnimatorClipInfo(null, weight) };
         }
 
+        /// <summary>The actor's controller: an idle state, then a state per clip (named by its event and int), each clip
+        /// sending its events as it plays.</summary>
+        internal static void Clips(GameObject actor, params AnimationEvent[] events)
+        {
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Idle");
+            foreach (var e in events)
+            {
+                var clip = new AnimationClip { name = e.functionName + e.intParameter, length = 0.5f };
+                clip.AddEvent(e);
+                controller.AddState(clip.name, clip);
+            }
+            actor.AddComponent<Animator>().runtimeAnimatorController = controller;
+        }
+
+        /// <summary>A cutscene's item plays the state on the actor, as its cutscenes do.</summary>
+        internal static void Play(GameObject actor, string state)
+        {
+            var cutscene = Tests.Cutscenes.CutsceneBuild.NewCutscene(state, 0.2f);
+            Tests.Cutscenes.CutsceneBuild.ForActor<PlayAnimatorStateWeight>(cutscene, actor.transform, 0f).stateName = state;
+            cutscene.gameObject.SetActive(true);
+            cutscene.Play();
+            Engine.Frames(2);
+        }
+
         [Fact]
         public void ActorStepsAndSplashesSoundByTheTileUnderItsShadow()
         {
@@ -43,23 +68,25 @@ namespace Tests.AudioJobs
             Inspector.Set(audio, "footAudioSource", foot);
             Inspector.Set(audio, "actorAudioSource", foot);
             go.transform.position = Cell(1, 1);
+            Clips(go, new AnimationEvent { functionName = "PlayWalkingStepAudioClip", intParameter = 1 },
+                new AnimationEvent { functionName = "PlaySplashAudioClip" }, new AnimationEvent { functionName = "PlayEndClimbingAudioClip" });
             go.SetActive(true);
 
             audio.PlayWalkingStepAudioClip(Event(0.2f)); // its animator layer is off
             Assert.False(foot.isPlaying);
-            audio.PlayWalkingStepAudioClip(Event(1f, 1));
+            Play(go, "PlayWalkingStepAudioClip1");
             Assert.True(foot.isPlaying);
             foot.Stop();
-            audio.PlaySplashAudioClip(Event(1f)); // no splash on a floor
+            Play(go, "PlaySplashAudioClip0"); // no splash on a floor
             Assert.False(foot.isPlaying);
-            audio.PlayEndClimbingAudioClip(Event(1f)); // Chris's own sounds
+            Play(go, "PlayEndClimbingAudioClip0"); // Chris's own sounds
             Assert.True(foot.isPlaying);
             foot.Stop();
 
             go.transform.position = Cell(3, 3);
-            audio.PlayWalkingStepAudioClip(Event(1f)); // no steps in water
+            Play(go, "PlayWalkingStepAudioClip1"); // no steps in water
             Assert.False(foot.isPlaying);
-            audio.PlaySplashAudioClip(Event(1f));
+            Play(go, "PlaySplashAudioClip0");
             Assert.True(foot.isPlaying);
         }
 
@@ -71,10 +98,17 @@ namespace Tests.AudioJobs
             sfx.transform.SetParent(go.transform, false);
             go.AddComponent<NPCAudio>();
             var source = sfx.GetComponent<AudioSource>();
+            // Its idle loop's events: a sound of no chance, then a sure one.
+            var idle = new AnimationClip { name = "Idle", length = 1f, isLooping = true };
+            idle.AddEvent(new AnimationEvent { functionName = "PlayRandom", objectReferenceParameter = Clip("never"), floatParameter = -1f });
+            idle.AddEvent(new AnimationEvent { functionName = "PlayRandom", objectReferenceParameter = Clip("hum"), floatParameter = 1f, time = 0.1f });
+            var controller = new RuntimeAnimatorController();
+            controller.AddState("Idle", idle);
+            go.AddComponent<Animator>().runtimeAnimatorController = controller;
 
-            go.SendMessage("PlayRandom", new AnimationEvent { objectReferenceParameter = Clip("never"), floatParameter = -1f });
+            Engine.Frames(3);
             Assert.False(source.isPlaying);
-            go.SendMessage("PlayRandom", new AnimationEvent { objectReferenceParameter = Clip("hum"), floatParameter = 1f });
+            Engine.Frames(6);
             Assert.True(source.isPlaying);
             Assert.Equal("hum", source.clip.name);
         }

@@ -8,8 +8,8 @@ namespace Tests.AudioJobs
     /// <summary>Charlie's and Big Joe's own actor sounds, from their animation events.</summary>
     public class HeroActorAudioTests : EngineTest
     {
-        // Each event plays its own clip of the container (the only one set) on its own source.
-        static void Plays<TAudio, TClips>(string evnt, string clip, bool onFoot, object arg = null)
+        // Each clip's event plays its own clip of the container (the only one set) on its own source.
+        static void Plays<TAudio, TClips>(string evnt, string clip, bool onFoot, bool weighed = false)
             where TAudio : ActorAudio where TClips : CharacterAudioContainer
         {
             var go = new GameObject("Actor");
@@ -22,14 +22,15 @@ namespace Tests.AudioJobs
             Inspector.Set(audio, "characterAudioContainer", clips);
             Inspector.Set(audio, "footAudioSource", foot);
             Inspector.Set(audio, "combatAudioSource", combat);
+            ActorAudioTests.Clips(go, new AnimationEvent { functionName = evnt });
             go.SetActive(true);
 
-            if (arg != null)
+            if (weighed)
             {
                 go.SendMessage(evnt, new AnimationEvent { animatorClipInfo = new AnimatorClipInfo(null, 0.2f) });
                 Assert.False(foot.isPlaying || combat.isPlaying); // its animator layer is off
             }
-            if (arg == null) go.SendMessage(evnt); else go.SendMessage(evnt, arg);
+            ActorAudioTests.Play(go, evnt + "0");
             Assert.True((onFoot ? foot : combat).isPlaying, evnt);
             Assert.False((onFoot ? combat : foot).isPlaying, evnt);
         }
@@ -37,10 +38,9 @@ namespace Tests.AudioJobs
         [Fact]
         public void Charlies_whip_and_dash_and_Big_Joes_block_play_their_own_clips()
         {
-            var on = new AnimationEvent { animatorClipInfo = new AnimatorClipInfo(null, 1f) };
-            Plays<CharlieActorAudio, CharlieAudioContainer>("PlayWhipAimingAudioClip", "whipAniming", true, on);
-            Plays<CharlieActorAudio, CharlieAudioContainer>("PlayWhipReleaseAudioClip", "whipRelease", true, on);
-            Plays<CharlieActorAudio, CharlieAudioContainer>("PlayDashAudioClip", "dash", true, on);
+            Plays<CharlieActorAudio, CharlieAudioContainer>("PlayWhipAimingAudioClip", "whipAniming", true, true);
+            Plays<CharlieActorAudio, CharlieAudioContainer>("PlayWhipReleaseAudioClip", "whipRelease", true, true);
+            Plays<CharlieActorAudio, CharlieAudioContainer>("PlayDashAudioClip", "dash", true, true);
             Plays<BigJoeActorAudio, BigJoeAudioContainer>("PlayBlockingLoadingAudioClip", "blockingLoading", false);
             Plays<BigJoeActorAudio, BigJoeAudioContainer>("PlayBlockingExplosionAudioClip", "blockingExplosion", false);
         }
