@@ -139,7 +139,7 @@ namespace UnityEngine
             // NotEqual on an int or float.
             public Transition AddCondition(AnimatorConditionMode mode, float threshold, string parameter)
             {
-                conditions.Add(new Condition { mode = mode, threshold = threshold, parameter = parameter });
+                conditions.Add(new Condition { mode = mode, threshold = threshold, id = Animator.StringToHash(parameter) });
                 return this;
             }
         }
@@ -148,7 +148,7 @@ namespace UnityEngine
         {
             public AnimatorConditionMode mode;
             public float threshold;
-            public string parameter;
+            public int id; // the parameter's hash
         }
 
         public Transition AddTransition(string from, string to, int layer = 0)

@@ -296,11 +296,11 @@ namespace UnityEngine
                 foreach (RuntimeAnimatorController.Transition t in _controller.transitions)
                 {
                     if (t.layer != layer || (pass == 0 ? t.from != null : t.from != ls.stateName) || !Holds(t, ls)) continue;
-                    bool trigger = t.conditions.Exists(c => c.mode == AnimatorConditionMode.If && _triggers.Contains(StringToHash(c.parameter)));
+                    bool trigger = t.conditions.Exists(c => c.mode == AnimatorConditionMode.If && _triggers.Contains(c.id));
                     if (t.to == ls.stateName && !trigger) continue;
                     foreach (RuntimeAnimatorController.Condition c in t.conditions)
-                        if (c.mode == AnimatorConditionMode.If && _triggers.Remove(StringToHash(c.parameter)))
-                            _bools[StringToHash(c.parameter)] = false;
+                        if (c.mode == AnimatorConditionMode.If && _triggers.Remove(c.id))
+                            _bools[c.id] = false;
                     if (t.to != ls.stateName) Enter(t.to, layer, float.NegativeInfinity, "Update");
                     else ls.time = 0f;
                     return;
@@ -312,7 +312,7 @@ namespace UnityEngine
             if (t.hasExitTime && ls.time / StateLength(ls) < t.exitTime) return false;
             foreach (RuntimeAnimatorController.Condition c in t.conditions)
             {
-                int id = StringToHash(c.parameter);
+                int id = c.id;
                 int n;
                 float v = _ints.TryGetValue(id, out n) ? n : GetFloat(id);
                 switch (c.mode)
@@ -354,14 +354,11 @@ namespace UnityEngine
         private void SendEvent(AnimationEvent e)
         {
             if (!gameObject.activeInHierarchy) return;
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             foreach (Component c in GetComponents<MonoBehaviour>())
             {
-                MethodInfo m = null;
-                for (Type t = c.GetType(); m == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                    foreach (MethodInfo mi in t.GetMethods(flags | BindingFlags.DeclaredOnly))
-                        if (mi.Name == e.functionName && mi.GetParameters().Length <= 1) { m = mi; break; }
-                if (m == null) continue;
+                List<MethodInfo> found = Messages.Candidates(c.GetType(), e.functionName);
+                if (found.Count == 0) continue;
+                MethodInfo m = found[0];
                 ParameterInfo[] ps = m.GetParameters();
                 object[] args = null;
                 if (ps.Length == 1)
@@ -389,8 +386,8 @@ namespace UnityEngine
                 else if (c.property == "m_Enabled")
                 {
                     Component target = t.GetComponent(c.type);
-                    PropertyInfo p = (Object)target != null ? target.GetType().GetProperty("enabled") : null;
-                    if (p != null && (bool)p.GetValue(target, null) != on) p.SetValue(target, on, null);
+                    if (target is Behaviour) ((Behaviour)target).enabled = on;
+                    else if (target is Renderer) ((Renderer)target).enabled = on;
                 }
             }
         }

@@ -282,7 +282,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<KeyValuePair<Type, string>, List<MethodInfo>> s_cache = new Dictionary<KeyValuePair<Type, string>, List<MethodInfo>>();
 
-        static List<MethodInfo> Candidates(Type t, string name)
+        internal static List<MethodInfo> Candidates(Type t, string name)
         {
             List<MethodInfo> list;
             var key = new KeyValuePair<Type, string>(t, name);
