@@ -214,13 +214,7 @@ namespace Tests.World
             var go = new GameObject("Altar");
             go.SetActive(false);
             // Its controller: InitPlatform plays the clip whose last frame's event arms the next item.
-            var init = new AnimationClip { length = 0.25f };
-            init.AddEvent(new AnimationEvent { functionName = "Next", time = 0.25f });
-            var controller = new RuntimeAnimatorController();
-            controller.AddState("PlatformIdle");
-            controller.AddState("InitPlatform", init);
-            controller.AddTransition("PlatformIdle", "InitPlatform", "InitPlatform", true);
-            go.AddComponent<Animator>().runtimeAnimatorController = controller;
+            go.AddComponent<Animator>().runtimeAnimatorController = EndsWithEvent("PlatformIdle", "InitPlatform", 0.25f, "Next");
             go.AddComponent<AudioSource>();
             var altar = go.AddComponent<MainPlatformActivator>();
             Wire(altar, new Activable[0]);

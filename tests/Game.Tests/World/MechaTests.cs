@@ -25,13 +25,7 @@ namespace Tests.World
             W.Child(go, "MechaFireFloor3x3", false);
             W.Drawn(W.Child(go, "Sprite"));
             // Its controller: Destroy plays the breaking clip, whose last frame's event tells the platform.
-            var breaking = new AnimationClip { length = 1f };
-            breaking.AddEvent(new AnimationEvent { functionName = "AnimationFinished", time = 1f });
-            var controller = new RuntimeAnimatorController();
-            controller.AddState("Idle");
-            controller.AddState("Destroy", breaking);
-            controller.AddTransition("Idle", "Destroy", "Destroy", true);
-            go.GetComponent<Animator>().runtimeAnimatorController = controller;
+            go.GetComponent<Animator>().runtimeAnimatorController = W.EndsWithEvent("Idle", "Destroy", 1f, "AnimationFinished");
             var platform = go.AddComponent<MechaPlaforms>();
             go.SetActive(active);
             return platform;

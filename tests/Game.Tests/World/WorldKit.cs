@@ -202,6 +202,21 @@ namespace Tests.World
             return animator;
         }
 
+        /// <summary>
+        /// A controller: the idle state, and the state that a bool or trigger of its name plays, whose clip of the given
+        /// length sends the event at its last frame.
+        /// </summary>
+        public static RuntimeAnimatorController EndsWithEvent(string idle, string state, float length, string function)
+        {
+            var clip = new AnimationClip { length = length };
+            clip.AddEvent(new AnimationEvent { functionName = function, time = length });
+            var controller = new RuntimeAnimatorController();
+            controller.AddState(idle);
+            controller.AddState(state, clip);
+            controller.AddTransition(idle, state, state, true);
+            return controller;
+        }
+
         public static Sprite Picture(int px = 2) { return Sprite.Create(new Texture2D(px, px), new Rect(0, 0, px, px), Vector2.zero); }
 
         public static AudioClip Clip(float seconds = 1f) { return AudioClip.Create("Clip", (int)(44100 * seconds), 1, 44100, false); }
