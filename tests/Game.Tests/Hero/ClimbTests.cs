@@ -65,6 +65,8 @@ namespace Tests.Hero
             Set(chris.CharacterController, "climbEnergyCost", 10f);
             var rb = chris.Parent.CSRigidbody;
             var pwp = chris.Parent.PlayerWorldPosition;
+            var foot = Get<AudioSource>(chris.CharacterAudio, "footAudioSource");
+            var exceptions = Exceptions();
             Engine.Frame();
 
             Engine.SetKey(KeyCode.E, true);
@@ -81,6 +83,7 @@ namespace Tests.Hero
             Assert.Equal(4 * T - 0.12f, rb.CurrentPosition.y, 3);           // the body stays, the sprite rises
             Assert.True(chris.CharacterHealth.CurrentEnergy < 100f);
             Assert.True(chris.CharacterAnimation.Animator.GetBool("Climbing"));
+            Assert.True(foot.isPlaying);                                    // the climbing clip's steps
             for (int i = 0; i < 300 && chris.CharacterController.State == CSCharacterController.States.Special; i++)
             Engine.Frame();
             Engine.SetKey(KeyCode.W, false);
@@ -93,6 +96,7 @@ namespace Tests.Hero
             Assert.False(chris.CharacterDamage.Invulnerability);
             Assert.Equal(Vector2.up, chris.Parent.LastViewDirection);
             Assert.False(chris.CharacterController.MovementForbidden);
+            Assert.Empty(exceptions);
         }
 
         [Fact]
