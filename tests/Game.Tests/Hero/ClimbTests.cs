@@ -66,7 +66,7 @@ namespace Tests.Hero
             var rb = chris.Parent.CSRigidbody;
             var pwp = chris.Parent.PlayerWorldPosition;
             var foot = Get<AudioSource>(chris.CharacterAudio, "footAudioSource");
-            var exceptions = Exceptions();
+            var logs = Tests.Dialogue.DialogueKit.Logs();
             Engine.Frame();
 
             Engine.SetKey(KeyCode.E, true);
@@ -96,7 +96,7 @@ namespace Tests.Hero
             Assert.False(chris.CharacterDamage.Invulnerability);
             Assert.Equal(Vector2.up, chris.Parent.LastViewDirection);
             Assert.False(chris.CharacterController.MovementForbidden);
-            Assert.Empty(exceptions);
+            Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));  // a message or a clip event that throws is logged
         }
 
         [Fact]

@@ -137,7 +137,7 @@ namespace Tests.Hero
             Engine.Frame();
             var shot = Projectile.Instantiate(ball, Cell(5, 3), new Vector2(-1f, 0f), 0f, 0);
             Engine.SetMousePosition(Camera.main.WorldToScreenPoint(Cell(8, 3)));
-            var exceptions = Exceptions();
+            var logs = Tests.Dialogue.DialogueKit.Logs();
 
             Engine.SetMouseButton(0, true);
             Engine.Frame();
@@ -148,7 +148,7 @@ namespace Tests.Hero
             Assert.True(Vector2.Distance(new Vector2(1.75f, 0f), shot.GetComponent<CSRigidbody>().Velocity) < 1e-3f);   // back, 1.75 times as fast
             Assert.Equal(1, Active("strikeBall"));
             Engine.Frames(30);                                                   // the deflection's clip plays out
-            Assert.Empty(exceptions);
+            Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));  // a message or a clip event that throws is logged
         }
     }
 }

@@ -73,14 +73,6 @@ namespace Tests.Hero
             return tm;
         }
 
-        /// <summary>The exceptions logged from now on (a message or a clip event that throws is logged, not thrown).</summary>
-        public static List<string> Exceptions()
-        {
-            var logged = new List<string>();
-            Application.logMessageReceived += (condition, stack, type) => { if (type == LogType.Exception) logged.Add(condition); };
-            return logged;
-        }
-
         public static Vector2 Cell(int x, int y) { return new Vector2((x + 0.5f) * T, (y + 0.5f) * T); }
 
         /// <summary>
