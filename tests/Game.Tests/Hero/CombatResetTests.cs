@@ -9,7 +9,7 @@ namespace Tests.Hero
     /// <summary>A hit on the hero breaks off its attack (CharacterCombat and Kevin's own reset).</summary>
     public class CombatResetTests : EngineTest
     {
-        static void Click()
+        internal static void Click()
         {
             Engine.SetMouseButton(0, true);
             Engine.Frame();

@@ -6,6 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Tests.Hero.HeroWorld;
 using static Parts;
+using static Tests.Save.SceneSaveTests;
 
 namespace Tests.Hero
 {
@@ -17,15 +18,6 @@ namespace Tests.Hero
             public List<AttackInfo> hits = new List<AttackInfo>();
             void TakeDamage(AttackInfo info) { hits.Add(info); }
         }
-
-        static void Click()
-        {
-            Engine.SetMouseButton(0, true);
-            Engine.Frame();
-            Engine.SetMouseButton(0, false);
-        }
-
-        static bool In(Animator animator, string state) { return animator.GetCurrentAnimatorStateInfo(0).IsName(state); }
 
         [Fact]
         public void A_click_swings_Chris_at_the_mouse_hits_ahead_chains_on_a_second_click_and_comes_back_to_idle()
@@ -46,7 +38,7 @@ namespace Tests.Hero
             Engine.SetMousePosition(Camera.main.WorldToScreenPoint(at + Vector2.right));
             Engine.Frame();
 
-            Click();
+            CombatResetTests.Click();
             Assert.Equal(CharacterMelee.States.SecondAttack, melee.State);
             Assert.Equal(CharacterCombat.States.Attacking, hero.CharacterCombat.State);
             Assert.True(In(animator, "Attack.SecondAttack"));
@@ -60,7 +52,7 @@ namespace Tests.Hero
             Engine.Frames(5);
             Assert.False(melee.GetComponent<BoxCollider2D>().enabled);         // the clip closes its hit window
 
-            Click();                                                           // chained at the clip's chain frame
+            CombatResetTests.Click();                                                           // chained at the clip's chain frame
             Assert.True(Tests.Start.StartTests.RunUntil(() => melee.State == CharacterMelee.States.FirstAttack, 1f));
             Assert.True(In(animator, "Attack.FirstAttack"));
             Assert.True(Tests.Start.StartTests.RunUntil(() => In(animator, "Idle"), 2f));
@@ -78,7 +70,7 @@ namespace Tests.Hero
 
             for (int hit = 1; hit <= 4; hit++)
             {
-                Click();
+                CombatResetTests.Click();
                 Assert.Equal(CharacterCombat.States.Attacking, kevin.CharacterCombat.State);
                 Assert.True(In(animator, "Attack" + ((hit - 1) % 3 + 1)));
                 Engine.Frames(30);

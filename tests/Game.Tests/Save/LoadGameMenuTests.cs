@@ -6,13 +6,12 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static Tests.Start.StartTests;
+using static Tests.Inventory.WindowTests;
 
 namespace Tests.Save
 {
     public class LoadGameMenuTests : EngineTest
     {
-        static GameObject Selected() { return EventSystem.current.currentSelectedGameObject; }
-
         // Delete asks through the modal window, whose Cancel is selected; Left then Return accepts.
         internal static void DeleteSelected()
         {
@@ -30,7 +29,7 @@ namespace Tests.Save
             var modal = Object.FindObjectOfType<ModalWindowMenu>();
 
             var saved = slots[0];
-            Assert.Same(saved.gameObject, Selected());
+            Assert.Same(saved.gameObject, Selected);
             Assert.Equal("_Chapter1", saved.chapterTitle.text);
             Assert.False(string.IsNullOrEmpty(saved.date.text));
             Assert.Equal(240, saved.screenshot.sprite.texture.width);
@@ -41,21 +40,21 @@ namespace Tests.Save
 
             Press(KeyCode.Delete);
             Assert.True(modal.panel.activeSelf);
-            Assert.Same(modal.cancel.gameObject, Selected());
+            Assert.Same(modal.cancel.gameObject, Selected);
             Press(KeyCode.Return);
             Assert.False(modal.panel.activeSelf);
             Assert.True(new SerializedManager(3).ExistSlot(0, out _));
-            Assert.Same(saved.gameObject, Selected());
+            Assert.Same(saved.gameObject, Selected);
 
             DeleteSelected();
             Assert.False(new SerializedManager(3).ExistSlot(0, out _));
             Assert.False(saved.IsInteractable());
             Assert.Equal(SlotMenu.EmptySlotText, saved.chapterTitle.text);
-            Assert.Same(slots[1].gameObject, Selected()); // the next entry
+            Assert.Same(slots[1].gameObject, Selected); // the next entry
 
             DeleteSelected(); // none left: back to the menu
             Assert.True(menu.firstPanel.activeSelf);
-            Assert.Equal("New Game", Selected().name);
+            Assert.Equal("New Game", Selected.name);
         }
     }
 }

@@ -84,7 +84,7 @@ namespace Tests.Save
 
         static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
-        static bool In(Component c, string state) { return c.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state); }
+        internal static bool In(Component c, string state) { return c.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state); }
 
         [Fact]
         public void Continue_gives_back_the_scene_objects_as_they_were_when_saved()
