@@ -78,7 +78,9 @@ namespace AssemblyCSharp
             foreach (LocalizedTextTable.LocalizedTextField f in database.fields)
             {
                 var builder = new StringBuilder();
-                builder.AppendFormat("{0},{1},{2}", WrapValue(f.name), WrapValue(f.values[0]), WrapValue(f.values[langIndex]));
+                string original = f.values.Count > 0 ? f.values[0] : string.Empty;
+                string translated = (langIndex >= 0 && langIndex < f.values.Count) ? f.values[langIndex] : string.Empty;
+                builder.AppendFormat("{0},{1},{2}", WrapValue(f.name), WrapValue(original), WrapValue(translated));
                 file.WriteLine(builder);
             }
 
@@ -94,7 +96,7 @@ namespace AssemblyCSharp
 
             string rValue = s;
 
-            if (rValue.Contains(",") || rValue.Contains("\""))
+            if (rValue.Contains(",") || rValue.Contains("\"") || rValue.Contains("\n") || rValue.Contains("\r"))
             {
                 rValue = "\"" + rValue.Replace("\"", "\"\"") + "\"";
             }
