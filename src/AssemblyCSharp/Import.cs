@@ -78,6 +78,7 @@ namespace AssemblyCSharp
 							field.values.Add (string.Empty);
 						}
 					}
+					try{
 					pos = database.languages.IndexOf ("en");
 					field.values [pos] = UnwrapValue (parameters [1]);
 					pos = database.languages.IndexOf ("es");
@@ -98,6 +99,9 @@ namespace AssemblyCSharp
 					field.values [pos] = UnwrapValue (parameters [9]);
 					pos = database.languages.IndexOf ("zh-TW");
 					field.values [pos] = UnwrapValue (parameters [10]);
+					} catch {
+						Debug.LogError ("Error Import: no se pudo actualizar el campo " + key + " (index: " + pos + ")");
+					}
 				} else {
 					//en caso de no existir el campo realizaremos el insert del campo
 					//con sus respectivos valores actuales segun el idioma
@@ -164,6 +168,7 @@ namespace AssemblyCSharp
 					numpralPos = int.Parse (conversationNodeSplitted [1]);
 				} catch (Exception){
 					Debug.LogError ("Int.Parse Error: El id " + parameters [0] + " no tiene el formato correcto.");
+					continue;
 				}
 
 				Conversation dialogueConversation = database.GetConversation (conversationNP);
@@ -177,6 +182,11 @@ namespace AssemblyCSharp
 
 				if (dialogueEntry == null) {
 					Debug.LogWarningFormat ("Import.ImportFromCSV_DialogueDatabase: No existe el nodo con id: " + numpralPos + " en Conversation[" + conversationNP + "]");
+					continue;
+				}
+
+				if (parameters.Length < 21) {
+					Debug.LogError ("Error al importar en la conversacion " + conversationNP + " del nodo " + numpralPos + ": columnas insuficientes");
 					continue;
 				}
 
