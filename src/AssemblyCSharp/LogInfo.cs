@@ -51,10 +51,10 @@ namespace AssemblyCSharp
             // the type name, such as Warning, which is the class the header buttons filter on.
             return "<div data-hash=\"" + this.GetHashCode() + "\" class=\"StackTrace " + logType.ToString() + "\">" +
                         "<div onclick=\"Hide(this)\">" +
-                            "<span class=\"" + logType.ToString() + "Icon\">" + title + "</span>" +
+                            "<span class=\"" + logType.ToString() + "Icon\">" + System.Security.SecurityElement.Escape(title) + "</span>" +
                             "<span class=\"Collapse\">" + counter + "</span>" +
                         "</div>" +
-                        "<pre>" + stackTrace + "</pre>" +
+                        "<pre>" + System.Security.SecurityElement.Escape(stackTrace) + "</pre>" +
                     "</div>";
         }
     }
