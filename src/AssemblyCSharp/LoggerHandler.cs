@@ -17,6 +17,7 @@ namespace AssemblyCSharp
         // Save Logs
         FileStream m_FileStream;
         StreamWriter m_StreamWriter;
+        readonly object m_Lock = new object();
 
         void Awake()
         {
@@ -25,7 +26,7 @@ namespace AssemblyCSharp
             // The name has the form ddMMyyyy_hhmmss.html, and hh is the 12-hour clock field.
             string path = Application.persistentDataPath + "/Logger/" + String.Format("{0:ddMMyyyy}_{0:hhmmss}.html", DateTime.Now);
 
-            m_FileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            m_FileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
             m_StreamWriter = new StreamWriter(m_FileStream);
 
             m_StreamWriter.Write(WriteHeader(String.Format("{0:dd}/{0:MM}/{0:yyyy} {0:hh}:{0:mm}:{0:ss}", DateTime.Now)));
@@ -72,8 +73,19 @@ namespace AssemblyCSharp
         {
             Application.logMessageReceivedThreaded -= HandleLogCallback;
             // Cerramos el body.
-            m_StreamWriter.WriteLine("</div></body>");
-            m_StreamWriter.Flush();
+            lock (m_Lock)
+            {
+                m_StreamWriter.WriteLine("</div></body>");
+                m_StreamWriter.Flush();
+            }
+        }
+
+        void OnDestroy()
+        {
+            lock (m_Lock)
+            {
+                m_StreamWriter.Close();
+            }
         }
 
         /// <summary>
@@ -83,9 +95,12 @@ namespace AssemblyCSharp
         void HandleLogCallback(string condition, string stackTrace, LogType type)
         {
             LogInfo info = new LogInfo(type, condition, stackTrace);
-            m_StreamWriter.WriteLine(info.ToString());
-            // Flushing after each entry keeps the file current if the process ends suddenly.
-            m_StreamWriter.Flush();
+            lock (m_Lock)
+            {
+                m_StreamWriter.WriteLine(info.ToString());
+                // Flushing after each entry keeps the file current if the process ends suddenly.
+                m_StreamWriter.Flush();
+            }
         }
     }
 }
