@@ -39,7 +39,7 @@ namespace CinemaDirector
         }
 
         public override void UpdateTime(float time, float deltaTime) {
-            if (time <= fadeIn)
+            if (time <= fadeIn || _fadeInTimer < _volumen)
             {
                 _fadeInTimer = Mathf.Clamp(_fadeInTimer + _fadeInStep * deltaTime, 0, _volumen);
                 _audioSource.volume = _fadeInTimer;
