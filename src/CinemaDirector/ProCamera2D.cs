@@ -263,11 +263,17 @@ namespace CinemaDirector
         /// before the end: with duration 5 and smoothness 1, timeToBack is 4.
         /// </summary>
         public override void Initialize() {
+            if (startScale == null)
+                startScale = influence.transform.localScale;
             influence.gameObject.SetActive(false);
             timeToBack = duration - influence.InfluenceSmoothness;
         }
         public override void Trigger()
         {
+            StopAllCoroutines();
+            if (startScale.HasValue)
+                influence.transform.localScale = startScale.Value;
+            flag = false;
             influence.gameObject.SetActive(true);
         }        
         public override void End()
@@ -275,10 +281,11 @@ namespace CinemaDirector
             influence.gameObject.SetActive(false);        
         }
         private float timeToBack;
+        private Vector3? startScale;
 
         /// <summary>
-        /// Once set, this flag stays true, so the shrink coroutine is started at most once per
-        /// instance.
+        /// Once set, this flag stays true until the next Trigger, so the shrink coroutine is
+        /// started at most once per play.
         /// </summary>
         private bool flag;
         public override void UpdateTime(float time, float deltaTime)
