@@ -166,6 +166,10 @@ public class Coffer : EntityRealm, IRuntimeSerializable,IInteractuable {
         {
             GUIController.PopupNotification.Show(item);
         }
+        else
+        {
+            _isOpened = false;
+        }
     }
 
     public void OnTriggerEnter2D(Collider2D other)
