@@ -15,12 +15,13 @@ public class Collectible : MonoBehaviour {
 							transform.Find ("Sprite").localPosition = Vector2.zero;
 						});
 		
+		Vector3 shadowScale = transform.Find ("Shadow").localScale;
 		_shadowTween = transform.Find ("Shadow")
 						.DOScale (Vector3.one * 0.75f, 1f)
 						.SetLoops (-1, LoopType.Yoyo)
 						.SetEase (Ease.InOutSine)
 						.OnKill (delegate {
-							transform.Find ("Shadow").localPosition = Vector2.zero;
+							transform.Find ("Shadow").localScale = shadowScale;
 						});
 	}
 
