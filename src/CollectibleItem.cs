@@ -20,6 +20,10 @@ public class CollectibleItem: Collectible
             {
                 HUDController.EventNotification.ShowNotification(item.normalIcon, "x" + amount + " " + itemName);
             }
+            else
+            {
+                return;
+            }
             if (particleEffect != null)
             {
                 Instantiate(particleEffect, transform.Find("Sprite").position, transform.localRotation);
