@@ -74,6 +74,8 @@ namespace CrossingSouls.Arcade.Bikes {
 						}
 					}
 				}
+			} else if (_arcadeManager.State == ArcadeManager.States.GameOver && _state == States.Default) {
+				StopAnimation ();
 			}
 		}
 
