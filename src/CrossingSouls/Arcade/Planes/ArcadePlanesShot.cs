@@ -1,5 +1,6 @@
 using UnityEngine;
 using CrossingSouls;
+using CrossingSouls.Audio;
 
 namespace CrossingSouls.Arcade.Planes
 {
@@ -27,7 +28,7 @@ namespace CrossingSouls.Arcade.Planes
         {
             if (Utils.CompareTagAndLayer(other, "ArcadePlayer", "DamageArea"))
             {
-                _audioSource.Play();
+                AudioManager.PlayOneShotClip(_audioSource.clip, _audioSource.volume, _audioSource.outputAudioMixerGroup, _audioSource.spatialBlend);
                 other.SendMessageUpwards("TakeDamage", damage);
                 if (destroyParticles != null)
                 {
