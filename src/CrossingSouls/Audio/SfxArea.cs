@@ -83,7 +83,7 @@ namespace CrossingSouls.Audio
 					Play(Sfx);
 
 					_playerInArea = true;
-					_sfxPlayed = true;
+					_sfxPlayed = oneTimeSFX;
 
 					if (shakePreset != null)
 						GameManager.CSCamera.Shake(shakePreset);
@@ -91,6 +91,14 @@ namespace CrossingSouls.Audio
 					if (vibration.intensity > 0)
 						GameManager.InputDeviceController.Vibrate(vibration);
 				}
+			}
+		}
+
+		void OnTriggerExit2D(Collider2D other)
+		{
+			if (other.CompareTagAndLayer("Player", "InteractiveArea"))
+			{
+				_playerInArea = false;
 			}
 		}
 

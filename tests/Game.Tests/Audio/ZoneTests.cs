@@ -48,7 +48,7 @@ namespace Tests.AudioJobs
         }
 
         [Fact]
-        public void SfxAreaPlaysItsClipOnceWhenThePlayerEnters()
+        public void SfxAreaPlaysItsClipEachTimeThePlayerEnters()
         {
             var source = SfxZone();
             var other = Mover("Untagged", "Default");
@@ -64,9 +64,11 @@ namespace Tests.AudioJobs
             Assert.Equal("Thunder", source.clip.name);
 
             source.Stop();
+            MoveTo(player, Vector3.zero);
+            Assert.False(source.isPlaying); // not again while it stays
             MoveTo(player, new Vector3(10, 10, 0));
             MoveTo(player, Vector3.zero);
-            Assert.False(source.isPlaying); // once only
+            Assert.True(source.isPlaying); // again on the next entry, as it is not a one-time sound
         }
 
         [Fact]
@@ -74,12 +76,12 @@ namespace Tests.AudioJobs
         {
             Tests.Save.SaveKit.Managers();
             AudioSource source = null;
-            Tests.Save.SaveKit.Scene("Street", () => { Tests.Save.SaveKit.SceneObjects(1); source = SfxZone(); });
+            Tests.Save.SaveKit.Scene("Street", () => { Tests.Save.SaveKit.SceneObjects(1); source = SfxZone(); source.GetComponent<SfxArea>().oneTimeSFX = true; });
             MoveTo(Mover("Player", "InteractiveArea"), Vector3.zero);
             Assert.True(source.isPlaying);
             GameManager.SerializedManager.SaveScene_internal("Street", Object.FindObjectOfType<SceneInfo>());
 
-            Tests.Save.SaveKit.Scene("Street", () => { Tests.Save.SaveKit.SceneObjects(1); source = SfxZone(); });
+            Tests.Save.SaveKit.Scene("Street", () => { Tests.Save.SaveKit.SceneObjects(1); source = SfxZone(); source.GetComponent<SfxArea>().oneTimeSFX = true; });
             GameManager.SerializedManager.LoadScene_internal("Street");
             MoveTo(Mover("Player", "InteractiveArea"), Vector3.zero);
             Assert.False(source.isPlaying);
