@@ -71,6 +71,8 @@ namespace CrossingSouls
         protected bool _colliderHitIgnored;
 
         Coroutine lastCoroutine;
+        Coroutine _timedVelocityCoroutine;
+        Action _lastCallback;
         float _moveDistanceTimer;
         Vector2 [] _shadowCorners = new Vector2[4];
         #endregion
@@ -580,7 +582,8 @@ namespace CrossingSouls
                     int validCollisions = 0;
                     foreach (RaycastHit2D wall in _walls)
                     {
-                        if (Physics2D.GetIgnoreCollision(_myCollider, wall.collider)) continue;
+                        if (wall.collider == null || wall.collider == _myCollider ||
+                            Physics2D.GetIgnoreCollision(_myCollider, wall.collider)) continue;
                         validCollisions++;
                     }
                     if (validCollisions > 0)
@@ -705,8 +708,11 @@ namespace CrossingSouls
         public void SetVelocity(Vector2 velocity, float time, CollisionTypes collisions = CollisionTypes.Everything, Action<GameObject> callback = null)
         {
             SetVelocity(velocity, collisions);
-            StartCoroutine(new WaitForSecondsWithAction(time, () =>
+            if (_timedVelocityCoroutine != null)
+                StopCoroutine(_timedVelocityCoroutine);
+            _timedVelocityCoroutine = StartCoroutine(new WaitForSecondsWithAction(time, () =>
             {
+                _timedVelocityCoroutine = null;
                 SetVelocity(Vector2.zero);
                 if (callback != null)
                     callback(gameObject);
@@ -753,7 +759,18 @@ namespace CrossingSouls
                 direction =  direction.sqrMagnitude != 1 ? direction.normalized : direction;
                 float speed = distance / time;
                 Vector2 neededVelocity = direction * speed;
+                // A force still running ends here: its coroutine stops and its callback runs now.
+                while (lastCoroutine != null)
+                {
+                    StopCoroutine(lastCoroutine);
+                    lastCoroutine = null;
+                    Action superseded = _lastCallback;
+                    _lastCallback = null;
+                    if (superseded != null)
+                        superseded();
+                }
                 SetVelocity(neededVelocity, collisions);
+                _lastCallback = callback;
                 lastCoroutine = StartCoroutine(MoveDistanceCoroutine(neededVelocity, time, collisions, callback));
             }
         }
@@ -803,6 +820,13 @@ namespace CrossingSouls
         {
             if (lastCoroutine != null)
                 StopCoroutine(lastCoroutine);
+            lastCoroutine = null;
+            _lastCallback = null;
+            if (_timedVelocityCoroutine != null)
+            {
+                StopCoroutine(_timedVelocityCoroutine);
+                _timedVelocityCoroutine = null;
+            }
             SetVelocity(Vector2.zero);
             SetAccumulatedVelocity(Vector2.zero);
             _collisionType = CollisionTypes.Everything;
@@ -820,9 +844,10 @@ namespace CrossingSouls
                 yield return null;
             }
             SetVelocity(Vector2.zero);
+            lastCoroutine = null;
+            _lastCallback = null;
             if (callback != null)
                 callback();
-            lastCoroutine = null;
         #endregion
         }
 
