@@ -289,7 +289,7 @@ namespace CrossingSouls.Entity
 		{
 			if ((evnt == null) || (evnt != null && evnt.animatorClipInfo.weight > 0.5f))
 			{
-				switch (evnt.intParameter)
+				switch (evnt == null ? 0 : evnt.intParameter)
 				{
 					case 1:
 						combatAudioSource.PlayOneShot(GetRandomClip(characterAudioContainer.attack1Clips));
