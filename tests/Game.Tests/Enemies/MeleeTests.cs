@@ -110,7 +110,7 @@ namespace Tests.Enemies
             Object.Destroy(enemy.gameObject);
             var player = Player(World.Center(3, 1) + new Vector2(.3f, 0f));
             Engine.Frames(70);
-            Assert.InRange(player.hits.Count, 3, 4);
+            Assert.Equal(2, player.hits.Count); // on entry, then after a period of its own (the ignored enemy's stay counts for nothing)
             Assert.True(player.hits[0].AttackDirection.x > 0f);
             Assert.NotEqual(player.hits[0].AttackID, player.hits[1].AttackID);
 

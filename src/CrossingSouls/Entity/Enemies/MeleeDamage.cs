@@ -21,17 +21,20 @@ namespace CrossingSouls.Entity.Enemies
         private ObjectWorldPosition _objectWorldPosition;
         private List<Collider2D> _targets;
         private float timer = 0;
+        private Dictionary<Collider2D, float> _stayTimers;
 
         private void Awake()
         {
             _objectWorldPosition = GetComponentInParent(typeof(ObjectWorldPosition)) as ObjectWorldPosition;
             _targets = new List<Collider2D>();
+            _stayTimers = new Dictionary<Collider2D, float>();
         }
 
         private void OnDisable()
         {
             StopAllCoroutines();
             _targets.Clear();
+            _stayTimers.Clear();
         }
         
         
@@ -51,12 +54,15 @@ namespace CrossingSouls.Entity.Enemies
 
             if (stayDOT > 0)
             {
-                timer += Time.unscaledDeltaTime;
-                if (timer >= stayDOT)
+                float targetTimer;
+                _stayTimers.TryGetValue(other, out targetTimer);
+                targetTimer += Time.unscaledDeltaTime;
+                if (targetTimer >= stayDOT)
                 {
                     SendAttackInfo(other);
-                    timer = 0;
+                    targetTimer = 0;
                 }
+                _stayTimers[other] = targetTimer;
             }
         }
 
@@ -64,6 +70,7 @@ namespace CrossingSouls.Entity.Enemies
         {
             if (_targets.Contains(other))
                 _targets.Remove(other);
+            _stayTimers.Remove(other);
         }
 
         private void SendAttackInfo(Collider2D other)
