@@ -76,10 +76,13 @@ namespace CrossingSouls.Entity
 			if (realm == Realms.Duat)
 			{
                 Material.SetFloat("IsDuat", 1);
-                Color c = Shinning.color;
-                // The parsed colour overwrites c, replacing the value just read.
-                ColorUtility.TryParseHtmlString(duatShinning, out c);
-                Shinning.color = c;
+                if (Shinning != null)
+                {
+                    Color c = Shinning.color;
+                    // The parsed colour overwrites c, replacing the value just read.
+                    ColorUtility.TryParseHtmlString(duatShinning, out c);
+                    Shinning.color = c;
+                }
 				this.EnemyManager.DamageArea.enabled = true;
 				this.EnemyManager.ObjectWorldPosition.ShadowTransform.gameObject.SetActive(true);
 			}
@@ -90,9 +93,12 @@ namespace CrossingSouls.Entity
 			if (realm == Realms.Duat)
 			{
                 Material.SetFloat("IsDuat", 0);
-                Color c = Shinning.color;
-                ColorUtility.TryParseHtmlString(livingShinning, out c);
-                Shinning.color = c;
+                if (Shinning != null)
+                {
+                    Color c = Shinning.color;
+                    ColorUtility.TryParseHtmlString(livingShinning, out c);
+                    Shinning.color = c;
+                }
                 this.EnemyManager.DamageArea.enabled = false;
                 this.EnemyManager.ObjectWorldPosition.ShadowTransform.gameObject.SetActive(false);
 			}
