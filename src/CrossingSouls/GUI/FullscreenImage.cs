@@ -2,7 +2,7 @@
  * Modal viewer that shows one sprite and pauses play. Show sets the sprite at native size, opens
  * the panel, pushes itself onto GUIController.windows, saves the game state and switches to
  * IngameMenu. Hide, also run when Cancel is pressed while open, undoes these steps, restores the
- * saved state, then calls OnHide once and clears it. The isActive guards turn a repeated Show or
+ * saved state, then clears OnHide and calls it once. The isActive guards turn a repeated Show or
  * Hide into a no-op.
  */
 using System;
@@ -92,13 +92,14 @@ namespace CrossingSouls.GUI
             GameManager.ChangeState(_cacheState);
 
 
-            if (OnHide != null)
-            {
-                OnHide();
-            }
+            System.Action onHide = OnHide;
             // Clearing the callback makes it fire once per Show, so callers set it again each
             // time.
             OnHide = null;
+            if (onHide != null)
+            {
+                onHide();
+            }
         }
 
     }
