@@ -24,7 +24,7 @@ namespace CrossingSouls.GUI.Inventory
 
         public override int GetHashCode()
         {
-            return nameCode.GetHashCode()* descriptionCode.GetHashCode() * descriptionPopUpCode.GetHashCode() * 21;
+            return nameCode.GetHashCode()* descriptionCode.GetHashCode() * 21;
         }
 
         public override string ToString()
