@@ -38,7 +38,7 @@ namespace CrossingSouls.GUI.Inventory
             {
                 var slot = x as ProfileSlot;
                 var item = slot.profileItem as ProfileItem;
-                return item.databaseID == ID;
+                return item != null && item.databaseID == ID;
             });
         }
         #endregion
