@@ -85,8 +85,8 @@ namespace CrossingSouls.HUD {
 
             currentValue = newCurrentValue;
 
-            for (int i = _totalHearts - 1; i > (int) intPart; i--) {
-                _redHearts[i].fillAmount = 0f;
+            for (int i = _totalHearts - 1; i >= 0; i--) {
+                _redHearts[i].fillAmount = i < intPart ? 1f : 0f;
             }
             
             if (intPart < _totalHearts) {
@@ -120,7 +120,10 @@ namespace CrossingSouls.HUD {
             int intPart = (int) newCurrentValue;
             float decimalPart = newCurrentValue - intPart;
 
-            for (int i = (int) currentValue; i < _totalHearts; i++) {
+            float oldValue = currentValue;
+            currentValue = newCurrentValue;
+
+            for (int i = (int) oldValue; i < _totalHearts; i++) {
                 _whiteHearts[i].fillAmount = i < (int) newCurrentValue ? 1 : 0;
             }
 
@@ -130,7 +133,7 @@ namespace CrossingSouls.HUD {
 
             float t;
 
-            for (int i = (int) currentValue; i < (int) newCurrentValue; i++) {
+            for (int i = 0; i < (int) newCurrentValue; i++) {
                 t = 0;
 
                 while (_redHearts[i].fillAmount < 1) {
