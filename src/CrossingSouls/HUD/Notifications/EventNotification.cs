@@ -21,6 +21,7 @@ namespace CrossingSouls.HUD.Notifications
         public Sprite diaryIcon;
         public Sprite saveIcon;
         List<RectTransform> notis = new List<RectTransform>(5);
+        int skippedHides = 0;
 
         private void Awake()
         {
@@ -30,7 +31,10 @@ namespace CrossingSouls.HUD.Notifications
         public void ShowNotification(Sprite sprite, string text)
         {
             if (notis.Count >= maxNotifications)
+            {
+                skippedHides++;
                 StartCoroutine(HideCO());
+            }
 
             RectTransform noti = Instantiate(notificationPrefab, new Vector3(500, 0), Quaternion.identity);
             noti.SetParent(panel, false);
@@ -63,6 +67,11 @@ namespace CrossingSouls.HUD.Notifications
 
         void Hide()
         {
+            if (skippedHides > 0)
+            {
+                skippedHides--;
+                return;
+            }
             StartCoroutine(HideCO());
         }
 
