@@ -123,14 +123,22 @@ namespace CrossingSouls.HazardsV2
         {
             if (cinematicActivable.cinematic != null && (!cinematicActivable.IsCinemactiLaunched || !cinematicActivable.onlyOnce))
             {
-                cinematicActivable.cinematic.OnCinematicStarted.AddListener(() =>
+                UnityAction onStarted = null;
+                UnityAction onFinished = null;
+                var onTargetReached = new List<UnityAction<int>>();
+
+                cinematicActivable.cinematic.OnCinematicStarted.AddListener(onStarted = () =>
                 {
                     GameManager.ChangeState(GameManager.States.InGameCutscene);
                     PlayerManager.Instance.ActiveCharacter.CharacterController.StopPlayerImmediately();
                 });
 
-                cinematicActivable.cinematic.OnCinematicFinished.AddListener(() =>
+                cinematicActivable.cinematic.OnCinematicFinished.AddListener(onFinished = () =>
                 {
+                    cinematicActivable.cinematic.OnCinematicStarted.RemoveListener(onStarted);
+                    cinematicActivable.cinematic.OnCinematicFinished.RemoveListener(onFinished);
+                    onTargetReached.ForEach((r) => cinematicActivable.cinematic.OnCinematicTargetReached.RemoveListener(r));
+
                     cinematicActivable.IsCinemactiLaunched = true;
                     activators.ForEach((x) => { x.cinematicActivable.IsCinemactiLaunched = true; });
 
@@ -150,13 +158,15 @@ namespace CrossingSouls.HazardsV2
 
                     cinematicActivable.cinematic.CinematicTargets.Add(ct);
                     var _activables = new List<Activable>(activableObject.activables);
-                    cinematicActivable.cinematic.OnCinematicTargetReached.AddListener((i) =>
+                    UnityAction<int> onReached = null;
+                    cinematicActivable.cinematic.OnCinematicTargetReached.AddListener(onReached = (i) =>
                     {
                         if (i == cinematicActivable.cinematic.CinematicTargets.IndexOf(ct))
                         {
                             _activables.ForEach((x) => x.Active());
                         }
                     });
+                    onTargetReached.Add(onReached);
 
                 }
 

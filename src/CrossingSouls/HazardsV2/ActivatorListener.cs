@@ -33,12 +33,19 @@ namespace CrossingSouls.HazardsV2
 
                         current.cinematicActivable.cinematic.CinematicTargets.Add(ct);
                         List<Activable> _activables = new List<Activable>(information.activables);
-                        current.cinematicActivable.cinematic.OnCinematicTargetReached.AddListener((i) =>
+                        UnityEngine.Events.UnityAction<int> onReached = null;
+                        UnityEngine.Events.UnityAction onFinished = null;
+                        current.cinematicActivable.cinematic.OnCinematicTargetReached.AddListener(onReached = (i) =>
                         {
                             if (i == current.cinematicActivable.cinematic.CinematicTargets.IndexOf(ct))
                             {
                                 _activables.ForEach(x => x.Active());
                             }
+                        });
+                        current.cinematicActivable.cinematic.OnCinematicFinished.AddListener(onFinished = () =>
+                        {
+                            current.cinematicActivable.cinematic.OnCinematicTargetReached.RemoveListener(onReached);
+                            current.cinematicActivable.cinematic.OnCinematicFinished.RemoveListener(onFinished);
                         });
                     }
                 }

@@ -70,13 +70,20 @@ namespace CrossingSouls.HazardsV2
 
                 if (cinematicActivable.cinematic != null)
                 {
-                    cinematicActivable.cinematic.OnCinematicStarted.AddListener(() =>
+                    UnityEngine.Events.UnityAction onStarted = null;
+                    UnityEngine.Events.UnityAction onFinished = null;
+                    var onTargetReached = new List<UnityEngine.Events.UnityAction<int>>();
+
+                    cinematicActivable.cinematic.OnCinematicStarted.AddListener(onStarted = () =>
                     {
                         GameManager.ChangeState(GameManager.States.InGameCutscene);
                     });
           
-                    cinematicActivable.cinematic.OnCinematicFinished.AddListener(() =>
+                    cinematicActivable.cinematic.OnCinematicFinished.AddListener(onFinished = () =>
                     {
+                        cinematicActivable.cinematic.OnCinematicStarted.RemoveListener(onStarted);
+                        cinematicActivable.cinematic.OnCinematicFinished.RemoveListener(onFinished);
+                        onTargetReached.ForEach((r) => cinematicActivable.cinematic.OnCinematicTargetReached.RemoveListener(r));
                         GameManager.ChangeState(GameManager.States.Playing);
                     }
                     );
@@ -95,13 +102,15 @@ namespace CrossingSouls.HazardsV2
 
                         var _activables = new List<Activable>(item.activables);
 
-                        cinematicActivable.cinematic.OnCinematicTargetReached.AddListener((i) =>
+                        UnityEngine.Events.UnityAction<int> onReached = null;
+                        cinematicActivable.cinematic.OnCinematicTargetReached.AddListener(onReached = (i) =>
                         {
                             if (i == cinematicActivable.cinematic.CinematicTargets.IndexOf(ct))
                             {
                                 _activables.ForEach(x => { x.Active(); });
                             }
                         });
+                        onTargetReached.Add(onReached);
                     }
 
                     cinematicActivable.cinematic.Play();
