@@ -172,6 +172,7 @@ namespace CrossingSouls.HazardsV2
             {
                 isActive = false;
                 StopAllCoroutines();
+                loadArrowCoroutine = null;
             }
         }
 
@@ -179,6 +180,7 @@ namespace CrossingSouls.HazardsV2
         {
             isActive = false;
             StopAllCoroutines();
+            loadArrowCoroutine = null;
         }
         #endregion
     }
