@@ -184,6 +184,8 @@ namespace CrossingSouls.HazardsV2
                     {
                         if ((_keySlot != null) && (_keySlot.Quantity > 0) && (_keySlot.RemoveKey(1)))
                         {
+                            _interactiveArea.enabled = false;
+                            _isInside = false;
                             StartCoroutine(UnlockDoorCO());
                         }
                         else
