@@ -320,7 +320,8 @@ namespace CrossingSouls.HazardsV2
 			if (GameManager.InputDeviceController.PlayerInputProfile.Interact.IsPressed)
 			{
 				ToggleNotification(false);
-				((BigJoeController)PlayerManager.Instance.ActiveCharacter.CharacterController).FinishPushingObject();
+				BigJoeController bigJoe = PlayerManager.Instance.ActiveCharacter.CharacterController as BigJoeController;
+				if (bigJoe != null) bigJoe.FinishPushingObject();
 			}
 			transform.Find("Sprite").gameObject.SetActive(false);
 			transform.Find("InteractiveArea").gameObject.SetActive(false);
@@ -416,7 +417,7 @@ namespace CrossingSouls.HazardsV2
 					Array.Clear(colliders, 0, colliders.Length);
 					Bounds bounds = baseTilesPerPlayerPos[i].Bounds;
 					bounds.Expand(-0.05f);
-					amount = Physics2D.OverlapAreaNonAlloc(bounds.min, bounds.max, colliders, (collideWith.value + layerMask));
+					amount = Physics2D.OverlapAreaNonAlloc(bounds.min, bounds.max, colliders, (collideWith.value | layerMask));
 					if (amount > 0)
 					{
 						for (int j = 0; j < colliders.Length; j++)
