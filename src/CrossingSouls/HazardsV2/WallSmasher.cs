@@ -38,6 +38,7 @@ namespace CrossingSouls.HazardsV2
         protected bool _isInside;
         private Coroutine _init;
         private bool _interntIsActive;
+        private int _initRun;
 
         private void Awake()
         {
@@ -97,16 +98,23 @@ namespace CrossingSouls.HazardsV2
 
         private IEnumerator Init()
         {
+            int run = _initRun;
+
             if (delay > 0)
             {
                 yield return new WaitForSeconds(delay);
             }
 
-            while (_interntIsActive)
+            while (_interntIsActive && run == _initRun)
             {
                 yield return StartCoroutine(Load());
                 yield return StartCoroutine(Smash());        
                 yield return new WaitForSeconds(timeBetweenSmash);
+            }
+
+            if (run == _initRun)
+            {
+                yield return StartCoroutine(Load());
             }
         }
 
@@ -145,6 +153,7 @@ namespace CrossingSouls.HazardsV2
             if (!isActive && !_interntIsActive && _init == null)
             {
                 isActive = _interntIsActive = true;
+                _initRun++;
                 _init = StartCoroutine(Init());
 
             }
