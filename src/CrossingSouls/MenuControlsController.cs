@@ -31,6 +31,8 @@ namespace CrossingSouls
 
         void OnEnable()
         {
+            InputProfileController.OnActiveDeviceChanged -= OnDeviceChanged;
+            InputProfileController.OnActiveDeviceChanged += OnDeviceChanged;
             OnDeviceChanged(GameManager.InputDeviceController.DeviceType);
 
             _desktopImage.sprite = GameManager.SettingsController.KeyboardLayout == "AZERTY" ? AZERTY : QWERTY;
