@@ -211,7 +211,7 @@ namespace CrossingSouls
 			{
 				this.CurrentLevel = this.ShadowLevel;
 			}
-			this._entitySize = Mathf.Abs(ShadowTransform.localPosition.y);
+			if (ShadowTransform != null) this._entitySize = Mathf.Abs(ShadowTransform.localPosition.y);
 			if (ShadowTransform == null)
 			{
 				Debug.LogErrorFormat("ObjectWorldPosition Error: No se encontro un GameObject \"Shadow\" en {0} de la escena {1}", gameObject.name, SceneManager.GetActiveScene().name);
