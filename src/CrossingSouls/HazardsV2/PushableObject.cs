@@ -344,7 +344,7 @@ namespace CrossingSouls.HazardsV2
 			Tile[] baseTilesPerPlayerPos = new Tile[(int)Type];
 			Tile playerTile = _tileManager.GetTile(PlayerManager.Instance.ActiveCharacter.Parent.PlayerWorldPosition.ShadowTransform.position);
 
-			bool isPulling = (pushViewDirection == ViewingDirections.None && y < 0) ||
+			bool isPulling = ((pushViewDirection == ViewingDirections.None || pushViewDirection == ViewingDirections.Up) && y < 0) ||
 							   (pushViewDirection == ViewingDirections.Down && y > 0) ||
 							   (pushViewDirection == ViewingDirections.Left && x > 0) ||
 							   (pushViewDirection == ViewingDirections.Right && x < 0);
@@ -360,7 +360,7 @@ namespace CrossingSouls.HazardsV2
 					}
 				}
 			}
-			else if (pushViewDirection == ViewingDirections.None || pushViewDirection == ViewingDirections.Down)
+			else if (pushViewDirection == ViewingDirections.None || pushViewDirection == ViewingDirections.Up || pushViewDirection == ViewingDirections.Down)
 			{
 				for (int i = 1; i <= ((int)Type); i++)
 				{

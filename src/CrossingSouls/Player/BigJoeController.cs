@@ -261,7 +261,7 @@ namespace CrossingSouls.Player
                 ChangeState(States.Grounded);
             if (GameManager.State == GameManager.States.Playing)
             {
-                if (_pushViewDirection == ViewingDirections.None || _pushViewDirection == ViewingDirections.Down)
+                if (_pushViewDirection == ViewingDirections.None || _pushViewDirection == ViewingDirections.Up || _pushViewDirection == ViewingDirections.Down)
                 {
                     if (GameManager.InputDeviceController.PlayerInputProfile.Up.IsPressed)
                     {
