@@ -160,7 +160,7 @@ namespace CrossingSouls.Player
                     {
                         if (footAudioSource != null)
                         {
-                            footAudioSource.PlayOneShot(evnt.intParameter == 1 ? GetRandomClip(_footstep.rightFeet) : GetRandomClip(_footstep.leftFeet));
+                            footAudioSource.PlayOneShot(evnt?.intParameter == 1 ? GetRandomClip(_footstep.rightFeet) : GetRandomClip(_footstep.leftFeet));
                         }
                     }
                 }
@@ -327,7 +327,7 @@ namespace CrossingSouls.Player
         {
             if ((evnt == null) || ((evnt != null) && evnt.animatorClipInfo.weight > 0.5f))
             {
-                switch (evnt.intParameter)
+                switch (evnt?.intParameter)
                 {
                     case 1:
                         {
