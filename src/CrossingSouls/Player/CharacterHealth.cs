@@ -265,6 +265,13 @@ namespace CrossingSouls.Player
 				StopCoroutine(_heartBeat);
 				_heartBeat = null;
 			}
+
+			if(_spriteBeat != null)
+			{
+				StopCoroutine(_spriteBeat);
+				_spriteBeat = null;
+				_characterManager.Parent.PlayerWorldPosition.SpriteRenderer.color = Color.white;
+			}
 		}
 
 		private Coroutine _heartBeat;
