@@ -33,6 +33,8 @@ namespace CrossingSouls.Player
 		}
 
 		public string UniqueID { get; private set; }
+
+		private Material _characterMaterial;
 		
 		public bool canAttack, canSpecialMove, canEvade;
 
@@ -45,7 +47,10 @@ namespace CrossingSouls.Player
 				canEvade = config.canEvade;
 			}
 
+			if(_characterMaterial != null)
+				Destroy(_characterMaterial);
 			var characterMaterial = new Material(Shader.Find("CrossingSouls/Players/Player Default-Diffuse"));
+			_characterMaterial = characterMaterial;
 			characterMaterial.SetFloat("IsDuat", realm == Realms.Duat ? 1 : 0);
 			var spriteRenderer = transform.Find("Sprite").GetComponent<SpriteRenderer>();
 			spriteRenderer.sharedMaterial = characterMaterial;
