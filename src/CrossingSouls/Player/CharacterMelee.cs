@@ -634,7 +634,7 @@ namespace CrossingSouls.Player
             }
             else
             {
-                Debug.LogErrorFormat(this, "CharacterMelee.CheckHitType, Collider2D other [0] no tiene Object World Position", other.name);
+                Debug.LogErrorFormat(this, "CharacterMelee.CheckHitType, Collider2D other {0} no tiene Object World Position", other.name);
             }
         }
 
@@ -680,7 +680,7 @@ namespace CrossingSouls.Player
                         Projectile oProjectile = hit.GetComponentInParent(typeof(Projectile)) as Projectile;
                         if (!oProjectile.returnable)
                         {
-                            return false;
+                            continue;
                         }
 
                         Vector2 hitDirection = hit.bounds.center - transform.position;
