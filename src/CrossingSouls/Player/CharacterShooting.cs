@@ -241,7 +241,10 @@ namespace CrossingSouls.Player
         }
 
         if (GameManager.InputDeviceController.PlayerInputProfile.Attack.IsPressed)
+        {
           ChangeState(States.Shooting);
+          return;
+        }
 
         if (GameManager.InputDeviceController.PlayerInputProfile.Aim.IsPressed)
         {
