@@ -142,7 +142,7 @@ namespace CrossingSouls.Player
 					GameManager.RealmManager.DuatCamera.PlayDuatBloquedClip ();
 				}
 			}
-			if (_swapCharacterLatch && GameManager.InputDeviceController.PlayerInputProfile.ToggleDUAT.WasPressed && CanSwitchRealm())
+			if (_swapCharacterLatch && GameManager.InputDeviceController.PlayerInputProfile.ToggleDUAT.WasPressed)
 			{
                 if (CanSwitchRealm()) {
                     _swapCharacterLatch = false;
