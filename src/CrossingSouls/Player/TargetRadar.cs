@@ -161,7 +161,14 @@ namespace CrossingSouls.Player
             _realmPlayer.PlayerWorldPosition.OnObjectShadowLevelChanged -= OnPlayerShadowLevelChangedHandler;
             _realmPlayer.PlayerWorldPosition.OnObjectShadowLevelChanged += OnPlayerShadowLevelChangedHandler;
             if (_potentialTargets != null)
+            {
+                LoopOverTargets(ref _potentialTargets, (target) =>
+                {
+                    target.OnTargetDestroyed -= OnTargetDestroyedHandler;
+                    target.Desuscribe();
+                });
                 _potentialTargets.Clear();
+            }
             if (_availableTargets != null)
                 _availableTargets.Clear();
         }
@@ -266,6 +273,7 @@ namespace CrossingSouls.Player
 
             if (status)
             {
+                radarHud.transform.DOKill();
                 radarHud.transform.localScale = Vector3.zero;
                 radarHud.SetActive(true);
 
