@@ -13,8 +13,10 @@ namespace CrossingSouls.Quest{
 		public float delay = 2f;
 
 		private float _objectivesKilled;
+		private bool _successPending;
 
 		void OnEnable(){
+			_successPending = false;
 			List<QuestObjective> objectives = new List<QuestObjective>((FindObjectsOfType(typeof(QuestObjective)) as QuestObjective[]));
 			objectives.ForEach((e) => {
 				e.UpdateQuest -= increase;
@@ -27,8 +29,9 @@ namespace CrossingSouls.Quest{
 
 			_objectivesKilled = Mathf.Clamp(_objectivesKilled + increment, min, max);
 
-			if(_objectivesKilled >= max && QuestLog.GetQuestState(questName) == QuestState.Active) {
+			if(_objectivesKilled >= max && !_successPending && QuestLog.GetQuestState(questName) == QuestState.Active) {
 
+				_successPending = true;
 				StartCoroutine (
                     new WaitForSecondsRealtimeWithAction (delay, () =>{
 				            QuestLog.SetQuestState(questName, QuestState.Success);
