@@ -101,6 +101,7 @@ namespace CrossingSouls
                 Vector3 newScaleLaser = _laser.transform.localScale;
                 newScaleLaser.y -= 0.05f;
                 _laser.transform.localScale = newScaleLaser;
+                newScaleLaser.x = newScaleLaser.x * 8 / 100;
                 _attackArea.transform.localScale = newScaleLaser;
 
                 yield return null;
