@@ -84,6 +84,7 @@ namespace CrossingSouls.SaveSystem
             screenshotTexture.ReadPixels(new Rect(0, 0, (int)captureSize.x, (int)captureSize.y), 0, 0);
             Camera.main.targetTexture = null;
             RenderTexture.active = null;
+            UnityEngine.Object.Destroy(rt);
 
             //finally scale it to the ratio of our save gallery.
             Scale(screenshotTexture, (int)screenshotSize.x, (int)screenshotSize.y, FilterMode.Point);
@@ -98,6 +99,9 @@ namespace CrossingSouls.SaveSystem
             //Update new texture
             tex.Resize(width, height);
             tex.ReadPixels(texR, 0, 0, true);
+            RenderTexture scaledRT = RenderTexture.active;
+            RenderTexture.active = null;
+            UnityEngine.Object.Destroy(scaledRT);
             tex.Apply(true); //Remove this if you hate us applying textures for you :)  
         }
 
