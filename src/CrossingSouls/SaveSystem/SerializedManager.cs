@@ -52,7 +52,7 @@ namespace CrossingSouls.SaveSystem
 			}
 			else
 			{
-				_currentSave = new Save(3);
+				_currentSave = new Save(slots);
 			}
 			_tempSlot = new Slot();
 		}
@@ -163,7 +163,7 @@ namespace CrossingSouls.SaveSystem
 			}
 			catch (Exception e)
 			{
-				Debug.LogErrorFormat(e.ToString());
+				Debug.LogError(e.ToString());
 				result = false;
 			}
 
@@ -180,7 +180,7 @@ namespace CrossingSouls.SaveSystem
 			}
 			catch (Exception e)
 			{
-				Debug.LogErrorFormat(e.ToString());
+				Debug.LogError(e.ToString());
 				result = false;
 			}
 			return result;
@@ -195,7 +195,7 @@ namespace CrossingSouls.SaveSystem
 			}
 			catch (Exception e)
 			{
-				Debug.LogErrorFormat(e.ToString());
+				Debug.LogError(e.ToString());
 			}
 		}
 
