@@ -94,7 +94,7 @@ namespace CrossingSouls.SaveSystem
 			else
 			{
 				chapter = new Chapter(sceneInfo.chapterNum);
-				chapter.Add(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name).SerializeScene(data);
+				chapter.Add(sceneName).SerializeScene(data);
 			}
 		}
 		#endregion
@@ -114,7 +114,8 @@ namespace CrossingSouls.SaveSystem
 		public CheckPointInfo RestoreCheckPoint()
 		{
 			CheckPointInfo info = RSManager.DeserializeData<CheckPointInfo>(checkPointData);
-			Debug.LogFormat("Restoring CheckPointInfo ({0} {1}: {2}", info.chapterTitle, info.chapterNum, info.sceneName);
+			if (info != null)
+				Debug.LogFormat("Restoring CheckPointInfo ({0} {1}: {2}", info.chapterTitle, info.chapterNum, info.sceneName);
 
 			return info;
 		}
