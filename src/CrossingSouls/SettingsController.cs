@@ -248,8 +248,8 @@ namespace CrossingSouls
             
             try {
 
-              var reader = new StreamReader(uri);
-              var xmlReader = XmlReader.Create(reader);
+              using (var reader = new StreamReader(uri))
+              using (var xmlReader = XmlReader.Create(reader)) {
               
               XmlSerializer serializer = new XmlSerializer(typeof(Settings));
               value = (Settings)serializer.Deserialize(xmlReader);
@@ -257,6 +257,7 @@ namespace CrossingSouls
               reader.Close();
 
               return value;
+              }
             }
             catch (System.Exception ex) {
               throw new System.Exception("Settings.Deserialize Exception", ex);
