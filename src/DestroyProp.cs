@@ -20,6 +20,12 @@ public class DestroyProp : MonoBehaviour {
         _material = _sprite.material;
     }
 
+    private void OnDestroy() {
+        if (_material != null) {
+            Destroy(_material);
+        }
+    }
+
     public void Destroy() {
         StartCoroutine(DestroyFloorCO());
     }

@@ -45,6 +45,14 @@ public class MechaRingPlatform : MonoBehaviour
             }
         }
     }
+    private void OnDestroy()
+    {
+        if (_material != null)
+        {
+            Destroy(_material);
+        }
+    }
+
     public IEnumerator DestroyRing()
     {
         Utils.Flash(_material, this);
