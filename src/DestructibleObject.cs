@@ -261,6 +261,16 @@ public class DestructibleObject : MonoBehaviour, IDestructible, ITargetable, IRu
 
 				// Makes the object pass through - Workaround
 				StartCoroutine(new WaitForSecondsWithAction(1f, () => {
+					if(transform.Find("DamageArea")){
+						transform.Find("DamageArea").gameObject.SetActive(false);
+					}
+					if(transform.Find("AttackArea")){
+						transform.Find("AttackArea").gameObject.SetActive(false);
+					}
+					if(transform.Find("Shadow")){
+						transform.Find("Shadow").gameObject.SetActive(false);
+					}
+					EventCalling();
 
 					// Update Pathfinding grid
 					UpdateGridRequestManager.RequestUpdateGrid(this.GetHashCode(), _bounds, _worldPosition.ShadowLevel);
