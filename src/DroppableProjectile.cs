@@ -70,7 +70,7 @@ public class DroppableProjectile : Projectile {
         _bombClone._objectWorldPosition.CurrentLevel = level + 17;
         _bombClone._objectWorldPosition.ShadowLevel = level;
 
-        Vector2 localpos = Vector2.one;
+        Vector2 localpos = Vector2.zero;
         localpos.y = _bombClone._objectWorldPosition.CurrentLevel * 0.64f;
         _bombClone.transform.Find("Sprite").localPosition = localpos;
         _bombClone.attackInfo.OnAttackAccepted = OnAttackAccepted;
