@@ -18,6 +18,7 @@ public class EnemyShootingBehaviourAim : EnemyShootingBehaviour
     protected PixelRotation _pixelRotation;
     protected SpriteRenderer _weaponSpriteRenderer;
     protected Vector3 _firePointInitPosition;
+    protected Vector3 _weaponInitPosition;
     protected bool _shoot;
 
     protected int _centerAngle;
@@ -29,6 +30,7 @@ public class EnemyShootingBehaviourAim : EnemyShootingBehaviour
         _pixelRotation = enemyShooting.GetComponent(typeof(PixelRotation)) as PixelRotation;
         _weaponSpriteRenderer = enemyShooting.GetComponent(typeof(SpriteRenderer)) as SpriteRenderer;
         _firePointInitPosition = _firePoint.transform.localPosition;
+        _weaponInitPosition = _weaponSpriteRenderer.transform.localPosition;
     }
     
     protected override void ClipEventReceived(string info)
@@ -47,13 +49,14 @@ public class EnemyShootingBehaviourAim : EnemyShootingBehaviour
         if (scale.x == 1)
         {
             _weaponSpriteRenderer.transform.localScale = Vector3.one;
+            _weaponSpriteRenderer.transform.localPosition = _weaponInitPosition;
             
             _centerAngle = (int)(Mathf.Atan2(_attackDirection.y, _attackDirection.x) * Mathf.Rad2Deg );
         }
         else
         {
             _weaponSpriteRenderer.transform.localScale = new Vector3(-1, 1, 1);
-            _weaponSpriteRenderer.transform.localPosition = new Vector3(-_weaponSpriteRenderer.transform.localPosition.x, _weaponSpriteRenderer.transform.localPosition.y, _weaponSpriteRenderer.transform.localPosition.z);
+            _weaponSpriteRenderer.transform.localPosition = new Vector3(-_weaponInitPosition.x, _weaponInitPosition.y, _weaponInitPosition.z);
             _firePoint.localPosition = new Vector3(_firePointDistance, _firePoint.transform.localPosition.y, -0.1f);
                         
             _centerAngle = -(int)(Mathf.Atan2(-_attackDirection.y, -_attackDirection.x) * Mathf.Rad2Deg );
@@ -114,11 +117,11 @@ public class EnemyShootingBehaviourAim : EnemyShootingBehaviour
                 if (distanceBetweenBullets != 0)
                 {
                     Vector2 offsetViewDir = _enemyManager.EnemyController.ViewDirection;
-                    newOffset = new Vector2(-offsetViewDir.y, _enemyManager.EnemyController.ViewDirection.x);
+                    newOffset = new Vector2(-offsetViewDir.y, _enemyManager.EnemyController.ViewDirection.x) * distanceBetweenBullets * (firePointIndex - (int)(bullets / 2f));
                 }
 
 
-                Projectile.Instantiate(projectilePrefab, (_firePoint.transform.position.ToVector2() + pixelRandom),
+                Projectile.Instantiate(projectilePrefab, (_firePoint.transform.position.ToVector2() + pixelRandom + newOffset),
                     (_firePoint.transform.rotation * new Vector2(-_enemyManager.ObjectWorldPosition.SpriteRenderer.transform.localScale.x, 0) * projectileSpeed), 
                     shadowHeight, _enemyManager.ObjectWorldPosition.ShadowLevel);
 
