@@ -19,17 +19,18 @@ public class EnemyShootingBehaviourCircle : EnemyShootingBehaviour
         _targetPosition = target.position;
 
         float timeIteration = seconds / bulletNum;
+        Vector3 basePosition = _firePoint.localPosition;
         for (int i = 0; i < bulletNum; i++)
         {
             float angle = startAngle + (gapAngle * i);
             float angleInRadians = angle * Mathf.Deg2Rad;
-            float x = _firePoint.localPosition.x + offSet * Mathf.Sin (angleInRadians);
-            float y = _firePoint.localPosition.y + offSet * Mathf.Cos (angleInRadians);
-            _firePoint.localPosition = new Vector3(-x, y, 0);
+            float x = basePosition.x - offSet * Mathf.Sin (angleInRadians);
+            float y = basePosition.y + offSet * Mathf.Cos (angleInRadians);
+            _firePoint.localPosition = new Vector3(x, y, basePosition.z);
             _firePoint.localEulerAngles = new Vector3(_firePoint.localEulerAngles.x, _firePoint.localEulerAngles.y, angle);
            
             Projectile proj = Projectile.Instantiate(projectilePrefab, (Vector2)_firePoint.position, Vector2.zero, _enemyManager.ObjectWorldPosition.EntitySize + 0.2f, _enemyManager.ObjectWorldPosition.ShadowLevel);
-            _firePoint.localPosition = Vector3.zero;
+            _firePoint.localPosition = basePosition;
             proj.RotateRenderers(Quaternion.FromToRotation(Vector3.right, _firePoint.transform.rotation * Vector2.up * projectileSpeed));
             (proj.gameObject.GetComponent(typeof(DisableGameObjectAfterSeconds)) as DisableGameObjectAfterSeconds).enabled = false;
             projectiles.Add(new KeyValuePair<Projectile, Vector2>(proj,_firePoint.transform.rotation * Vector2.up * projectileSpeed));
