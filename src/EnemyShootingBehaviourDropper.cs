@@ -25,6 +25,7 @@ public class EnemyShootingBehaviourDropper : EnemyShootingBehaviour {
             while(Vector2.Distance(newPosition, position)<distanceBetweenProjectiles && distanceBetweenProjectiles!=0) {
                 newPosition = Utils.RandomPositionArroundCenter(_targetPosition, minRange, maxRange);
             }
+            position = newPosition;
             if (projectilePrefab != null) {
                 DroppableProjectile projectile = DroppableProjectile.Instantiate(projectilePrefab, newPosition, _enemyManager.ObjectWorldPosition.ShadowLevel);
                 projectile.PauseGravity(0.5f);
