@@ -79,8 +79,8 @@ namespace InControl.Area51
 
 
 		/// <summary>
-		/// Terms are kept in the order they are added, which matters both for Equals and for which
-		/// terms GetState reaches.
+		/// Terms are kept in the order they are added, which matters for Equals; GetState queries
+		/// every term on each call.
 		/// </summary>
 		public ComboBindingSource When( EventType eventType, BindingSource bindingSource )
 		{
@@ -234,20 +234,18 @@ namespace InControl.Area51
 				return false;
 			}
 
+			var result = true;
 			for (int i = 0; i < count; i++)
 			{
-				// Stops at the first failing term, so later terms are not queried that update and
-				// keep their stored states from the last update that reached them. Example: with
-				// WhenIsPressed(LeftBumper).WhenWasPressed(Action1), hold Action1 and then press
-				// the bumper. The combo reports true on the first update with both held, because
-				// the second term's lastState still dates from before Action1 was pressed.
+				// Every term is queried each update, even after one fails, so each term's stored
+				// states stay current and the edge tests compare consecutive updates.
 				if (!terms[i].Query( inputDevice ))
 				{
-					return false;
+					result = false;
 				}
 			}
 
-			return true;
+			return result;
 		}
 
 
@@ -338,7 +336,16 @@ namespace InControl.Area51
 
 		public override int GetHashCode()
 		{
-			return terms.GetHashCode();
+			unchecked
+			{
+				var hash = 17;
+				foreach (var term in terms)
+				{
+					hash = hash * 31 + (int) term.eventType;
+					hash = hash * 31 + (ReferenceEquals( term.bindingSource, null ) ? 0 : term.bindingSource.GetHashCode());
+				}
+				return hash;
+			}
 		}
 
 
