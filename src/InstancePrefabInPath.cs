@@ -80,8 +80,8 @@ public class InstancePrefabInPath : ActionTask<EnemyManager>
     public void RequestPathCallBack(Vector2[] path, bool success)
     {
 
-        // Only the length is checked; with an empty path nothing is spawned and EndAction is not
-        // called from here.
+        // Only the length is checked; with an empty path nothing is spawned, the velocity is
+        // zeroed and the action ends unsuccessfully.
         if (path.Length > 0)
         {
             List<Vector2> pathFromPosition = new List<Vector2>();
@@ -140,6 +140,11 @@ public class InstancePrefabInPath : ActionTask<EnemyManager>
             StartCoroutine(InstanciatePrefabs(pathFromPosition));
 
 
+        }
+        else
+        {
+            agent.EnemyController.CSRigidbody.SetVelocity(Vector2.zero, CSRigidbody.CollisionTypes.Everything);
+            EndAction(false);
         }
     }
 }
