@@ -79,6 +79,7 @@ public class MechaPlatformController : MonoBehaviour
             }
         }
 
+        if (nearTile == null) { return; }
         CrossingSouls.Player.PlayerManager.Instance.ActiveCharacter.Parent.LastFloorTile.tile = _tileManager.GetTile((Vector2)nearTile.position);
         CrossingSouls.Player.PlayerManager.Instance.ActiveCharacter.Parent.LastFloorTile.level = 1;
     }
