@@ -39,12 +39,12 @@ public class MovieScreen : MonoBehaviour
 				}
 				else
 				{
+					UnityEngine.Events.UnityAction action = null;
 					if (!_executingAction)
 					{
 						_executingAction = true;
 
-						if (_action != null)
-							_action ();
+						action = _action;
 
 						_crossPlatMoviePlayer.Stop ();
 						_currentMovie = null;
@@ -68,6 +68,9 @@ public class MovieScreen : MonoBehaviour
 						info.SnapshotBackground.TransitionTo(Mathf.Abs(1));
 						info.SnapshotSFX.TransitionTo(Mathf.Abs(1));
 					}
+
+					if (action != null)
+						action ();
 				}
 
 			}
