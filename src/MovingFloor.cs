@@ -115,11 +115,6 @@ public class MovingFloor : Activable
     {
         if (GameManager.State == GameManager.States.Playing || GameManager.State == GameManager.States.InGameCutscene)
         {
-            if (!isActive)
-            {
-                return;
-            }
-
             if (other.CompareTag("Projectile") || other.CompareTag("Untagged"))
             {
                 return;
@@ -128,7 +123,7 @@ public class MovingFloor : Activable
             CrossingSouls.CSRigidbody cSRigidbody = other.GetComponentInParent(typeof(CrossingSouls.CSRigidbody)) as CrossingSouls.CSRigidbody;
             if (cSRigidbody != null)
             {
-                if (cSRigidbody.ObjectWorldPosition.SpriteHeight <= 0)
+                if (isActive && cSRigidbody.ObjectWorldPosition.SpriteHeight <= 0)
                 {
                     if (cSRigidbody.AccumulatedVelocity != velocity)
                     {
@@ -150,11 +145,6 @@ public class MovingFloor : Activable
     {
         if (GameManager.State == GameManager.States.Playing || GameManager.State == GameManager.States.InGameCutscene)
         {
-            if (!isActive)
-            {
-                return;
-            }
-
             if (other.CompareTag("Projectile") || other.CompareTag("Untagged"))
             {
                 return;
