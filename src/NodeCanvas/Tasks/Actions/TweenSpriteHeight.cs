@@ -35,6 +35,8 @@ namespace NodeCanvas.Tasks.Actions {
         }
 
         protected override void OnStop() {
+            if (!waitActionFinish)
+                return;
             if (_tween.IsPlaying())
                 _tween.Complete();
             else
