@@ -70,7 +70,7 @@ namespace NodeCanvas.Tasks.Actions {
                 _tragetPositon = Utils.RandomPositionArroundCenter(target.value.transform.position, minWanderDistance.value, maxWanderDistance.value);
                 timesTried++;
             }
-            if (timesTried == 10)
+            if (timesTried == 10 && !Tk2dPhysics.SignOfView(_tileManager, agent.EnemyController.ObjectWorldPosition.ShadowTransform.position, _tragetPositon, agent.EnemyController.ObjectWorldPosition.ShadowLevel, 4096, "Wall"))
                 EndAction(false);
         }
 
