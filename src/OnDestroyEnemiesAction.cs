@@ -22,11 +22,24 @@ public class OnDestroyEnemiesAction : MonoBehaviour {
     private int _totalEnemies;
 
     private void OnEnable() {
+        _totalEnemies = 0;
         enemies.ForEach(e =>
         {
             e.GetComponent<EnemyManager>().OnEnemyKilled -= OnEnemyKilledHandler;
             e.GetComponent<EnemyManager>().OnEnemyKilled += OnEnemyKilledHandler;
-            _totalEnemies++;
+            if (!e.GetComponent<EnemyManager>().enemyKilled) {
+                _totalEnemies++;
+            }
+        }
+        );
+    }
+
+    private void OnDisable() {
+        enemies.ForEach(e =>
+        {
+            if (e != null) {
+                e.GetComponent<EnemyManager>().OnEnemyKilled -= OnEnemyKilledHandler;
+            }
         }
         );
     }
