@@ -28,6 +28,15 @@ public class OnLandingStone : MonoBehaviour
 		_csRigidbody.OnSpriteLanded += OnSpriteLanded;
 	}
 
+	private void OnEnable()
+	{
+		if (_csRigidbody != null)
+		{
+			_csRigidbody.OnSpriteLanded -= OnSpriteLanded;
+			_csRigidbody.OnSpriteLanded += OnSpriteLanded;
+		}
+	}
+
 	private void OnDisable() 
 	{
 		_csRigidbody.OnSpriteLanded -= OnSpriteLanded;
