@@ -55,6 +55,10 @@ public class PaintingTeleport : InteractiveObject
         {
             StopAllCoroutines();
             RestoreCameraAndPlayerValues();
+
+            Singleton<PlayerManager>.Instance.CanSwitchLivings = true;
+            Singleton<PlayerManager>.Instance.CanSwitchDuats = true;
+            _coroutineRunning = false;
         }
     }
 
