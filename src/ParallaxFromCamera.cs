@@ -37,9 +37,8 @@ public class ParallaxFromCamera : CacheBehaviour
 
         Vector3 parallaxPos = new Vector3(transform.position.x + parallax.x, transform.position.y + parallax.y, transform.position.z);
 
-        // Lerping by deltaTime applies only a fraction of the offset: a camera move of +1 in x at
-        // scale 0.5 targets +0.5, but about 1.6% of it lands at 60 fps.
-        transform.position = Vector3.Lerp(transform.position, parallaxPos, Time.deltaTime);
+        // The whole offset is applied: a camera move of +1 in x at scale 0.5 shifts this object by +0.5.
+        transform.position = parallaxPos;
 
         _previousCameraPos = _cameraTransform.position;
     }
