@@ -95,6 +95,7 @@ namespace PixelCrushers.DialogueSystem
         private void OnDisable()
         {
             usablesInRange.Clear();
+            _currentUsable = null;
         }
         #endregion
 
