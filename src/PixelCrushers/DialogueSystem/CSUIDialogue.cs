@@ -360,18 +360,18 @@ public class SplitTextHyperText
             
             DialogueChunks = Split(textGenerator, linesPerChunk, result);
             
+            int prevOriginal = 0;
             for (int i = 0; i < DialogueChunks.Count; i++)
             {
-                int prevOriginal = i != 0 ? DialogueChunks[i-1].Length : 0;
-                int afterOriginal = DialogueChunks[i].Length + (i != 0 ? DialogueChunks[i-1].Length + 1 : 0);
                 foreach (int find in finds)
                 {
-                    if (find >= prevOriginal && find < afterOriginal)
+                    if (find >= prevOriginal && find < prevOriginal + DialogueChunks[i].Length)
                     {
                         int calc = find - prevOriginal;
                         DialogueChunks[i] = DialogueChunks[i].Insert(calc, "\\,"); 
                     }
                 }
+                prevOriginal += DialogueChunks[i].Length;
             }
             ((UnityEngine.UI.Text) unityText).text = string.Empty;
         }
@@ -427,7 +427,8 @@ public class SplitTextHyperText
                     lastOpenColorIndex = tempChunk.LastIndexOf("<color=");
                     lastCloseColorIndex = tempChunk.LastIndexOf("</color>");
 
-                    if (lastOpenColorIndex > lastCloseColorIndex)
+                    if (lastOpenColorIndex > lastCloseColorIndex && lastOpenColorIndex > 0
+                        && originalText[lastOpenColorIndex + fromIndex - 1] != '\n')
                     {
                         originalText = originalText.Insert(lastOpenColorIndex + fromIndex - 1, "\n").Remove(lastOpenColorIndex + fromIndex, 1);
                         generator.Invalidate();
