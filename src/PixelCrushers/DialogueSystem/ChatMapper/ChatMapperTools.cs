@@ -44,7 +44,11 @@ namespace PixelCrushers.DialogueSystem.ChatMapper {
 		public static ChatMapperProject Load(string filename)
 		{
 			XmlSerializer serializer = new XmlSerializer(typeof(ChatMapperProject));
-			return serializer.Deserialize(CreateSafeReader(new StreamReader(filename))) as ChatMapperProject;
+			using (StreamReader streamReader = new StreamReader(filename))
+			using (XmlReader xmlReader = CreateSafeReader(streamReader))
+			{
+				return serializer.Deserialize(xmlReader) as ChatMapperProject;
+			}
 		}
 
 		/// <summary>
