@@ -40,6 +40,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 }
 
 
+			    Stop();
 			}
 			else
             {

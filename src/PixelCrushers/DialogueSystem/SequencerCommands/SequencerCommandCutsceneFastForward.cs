@@ -33,6 +33,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 cutscene.Play();
             }
 
+            Stop();
         }		
 					
 	}

@@ -31,6 +31,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         {			
             // Awake runs before Start, so the clip is already loaded here; volume is full.
             AudioManager.PlayOneShotClipDontDestroy (_clip, 1.0f, AudioManager.Instance.SFXMixer.FindMatchingGroups ("Objects")[0], 0.0f);
+            Stop();
         }
 
     }

@@ -38,6 +38,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 Debug.LogError("No se encontro ninguna cutscene en SequencerCommandPlayCutscene");
             }
 
+            Stop();
         }
 
     }

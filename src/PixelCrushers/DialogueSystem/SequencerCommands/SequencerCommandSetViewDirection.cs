@@ -51,6 +51,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
                 Debug.Log ("No se encontro el gameObject de nombre " + GetParameter (1));
             }
 
+            Stop();
         }
 
     }

@@ -29,6 +29,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             {
                 throw new UnityException("El ID del logro no es correcto");
             }
+            Stop();
         }
     }
 }
