@@ -47,6 +47,8 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands {
                 Debug.Log ("No se encontro el gameObject de nombre " + GetParameter (1));
             }
 
+            Stop ();
+
         }
     }
 }
