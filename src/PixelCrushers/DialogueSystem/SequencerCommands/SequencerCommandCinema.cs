@@ -159,6 +159,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
         /// </summary>
         public void OnDestroy()
         {
+            if (cutscene != null) cutscene.CutsceneFinished -= OnCutsceneFinished;
             // Only an instantiated cutscene in the "once" mode is destroyed; a cutscene found in
             // the scene is left in place.
             if (unloadWhenDone)
