@@ -18,6 +18,7 @@ public class PlayerPush : MonoBehaviour {
 	private float stayDOT;
 	private List<Collider2D> _targets;
 	private float timer;
+	private Dictionary<Collider2D, float> _timers = new Dictionary<Collider2D, float>();
 	
 	private void Awake() {
 		_targets = new List<Collider2D>();
@@ -26,6 +27,7 @@ public class PlayerPush : MonoBehaviour {
 	private void OnDisable() {
 		StopAllCoroutines();
 		_targets.Clear();
+		_timers.Clear();
 	}
 	
 	private void OnTriggerEnter2D(Collider2D other) {
@@ -37,11 +39,14 @@ public class PlayerPush : MonoBehaviour {
 	
 	private void OnTriggerStay2D(Collider2D other) {
 		if(stayDOT > 0) {
-			timer += Time.deltaTime;
-			if(timer >= stayDOT) {
+			float otherTimer;
+			_timers.TryGetValue(other, out otherTimer);
+			otherTimer += Time.deltaTime;
+			if(otherTimer >= stayDOT) {
 				ApplyPush (other);
-				timer = 0;
+				otherTimer = 0;
 			}
+			_timers[other] = otherTimer;
 		}
 	}
 	
@@ -49,6 +54,7 @@ public class PlayerPush : MonoBehaviour {
 		if (_targets.Contains(other) == true) {
 			_targets.Remove(other);
 		}
+		_timers.Remove(other);
 	}
 	
 	private void ApplyPush (Collider2D other) {
