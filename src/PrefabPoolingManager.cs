@@ -33,6 +33,7 @@ public class PrefabPoolingManager : Singleton<PrefabPoolingManager>
 
 
 			Destroy(_poolsNoPersistent.gameObject);
+			_poolsNoPersistent = null;
 		}
 	}
 
@@ -63,6 +64,12 @@ public class PrefabPoolingManager : Singleton<PrefabPoolingManager>
 		}
 
 		Transform prefabPool = persistent == false? _poolsNoPersistent.Find (prefab.name + " Pool") : _poolsPersistent.Find (prefab.name + " Pool");
+		Transform poolsParent = persistent == false? _poolsNoPersistent : _poolsPersistent;
+		GameObject pooledPrefab;
+		if (prefabPool != null && (!_prefabPoolDictonary.TryGetValue (prefabPool, out pooledPrefab) || pooledPrefab != prefab))
+		{
+			prefabPool = _prefabPoolDictonary.FirstOrDefault (x => x.Value == prefab && x.Key.parent == poolsParent).Key;
+		}
 
 
 		if (prefabPool == null)
