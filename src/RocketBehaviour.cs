@@ -98,6 +98,7 @@ public class RocketBehaviour : MonoBehaviour
     void ExplodeCrash()
     {
         CancelInvoke("ExplodeCrash");
+        CancelInvoke("Explode");
         VisualExplosion();
     }
 
