@@ -50,6 +50,7 @@ public class RocketProjectile : Projectile {
             }));            
         }
         _rotationSpeed = 1;
+        _lastTurn = 0;
         exploded = false;
     }
 
