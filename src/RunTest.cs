@@ -16,7 +16,7 @@ public class RunTest : MonoBehaviour
         AppendData(sb, "Item", "State", "Item[\"{0}\"].State = \"{1}\"; ");
         AppendVariableData(sb);
 
-        File.WriteAllText(@"C:\Users\devuser\Downloads\__.txt", sb.ToString());
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "__.txt"), sb.ToString());
 
         Lua.RunRaw(sb.ToString());
     }
@@ -89,6 +89,6 @@ public class RunTest : MonoBehaviour
             return o.ToString().ToLower();
         }
 
-        return o.ToString();
+        return System.Convert.ToString(o, System.Globalization.CultureInfo.InvariantCulture);
     }
 }

@@ -21,22 +21,16 @@ namespace Tests.Tools
             DialogueManager.AddDatabase(db);
             DialogueLua.SetVariable("Gold", 12);
             DialogueLua.SetVariable("Nick", "Big \"J\"");
-            string cwd = Directory.GetCurrentDirectory();
-            Directory.SetCurrentDirectory(DataPath); // the Windows path is a plain file name here
-            try
-            {
-                new GameObject("Dev").AddComponent<RunTest>();
-                Engine.Frames(240);
-                string file = Path.Combine(DataPath, @"C:\Users\devuser\Downloads\__.txt");
-                Assert.False(File.Exists(file));
-                Engine.Frames(70);
-                string dump = File.ReadAllText(file);
-                Assert.Contains("Conversation[90].Count = 3; ", dump);
-                Assert.Contains("Item[\"Bike\"].State = \"active\"; ", dump);
-                Assert.Contains("Variable[\"Gold\"] = 12; ", dump);
-                Assert.Contains("Variable[\"Nick\"] = \"Big \\\"J\\\"\"; ", dump);
-            }
-            finally { Directory.SetCurrentDirectory(cwd); }
+            new GameObject("Dev").AddComponent<RunTest>();
+            Engine.Frames(240);
+            string file = Path.Combine(DataPath, "__.txt");
+            Assert.False(File.Exists(file));
+            Engine.Frames(70);
+            string dump = File.ReadAllText(file);
+            Assert.Contains("Conversation[90].Count = 3; ", dump);
+            Assert.Contains("Item[\"Bike\"].State = \"active\"; ", dump);
+            Assert.Contains("Variable[\"Gold\"] = 12; ", dump);
+            Assert.Contains("Variable[\"Nick\"] = \"Big \\\"J\\\"\"; ", dump);
         }
 
         [Fact]
