@@ -191,11 +191,11 @@ public class SceneLoader : MonoBehaviour
         }
 
         // Check if music changes (player will hear that transition)
-        if ( AudioManager.Instance.MusicAudioSource.clip != _sharedInfo.NextSceneAudioInfo.Music )
+        if ( _sharedInfo.NextSceneAudioInfo != null && AudioManager.Instance.MusicAudioSource.clip != _sharedInfo.NextSceneAudioInfo.Music )
             AudioManager.Instance.ChangeMusicClip( _sharedInfo.NextSceneAudioInfo.Music, volume: 1f );
 
         // Check if ambient changes (player will hear that transition)
-        if ( AudioManager.Instance.AmbienceAudioSource.clip != _sharedInfo.NextSceneAudioInfo.Ambience )
+        if ( _sharedInfo.NextSceneAudioInfo != null && AudioManager.Instance.AmbienceAudioSource.clip != _sharedInfo.NextSceneAudioInfo.Ambience )
             AudioManager.Instance.ChangeAmbientClip( _sharedInfo.NextSceneAudioInfo.Ambience, 0, 1f );
 
         // Start changing the Inner Scene Volume
@@ -203,11 +203,11 @@ public class SceneLoader : MonoBehaviour
         float minFadeMusicAmbient = Mathf.Clamp( _sharedInfo.FadeOut*2, 0.5f, 3f );
 
         // Cambiamos el estado del SFX (para silenciar los SFX antiguos - Slienciamos de forma mas agresiva)
-        AudioManager.Instance.SFXMixer.FindSnapshot( (_sharedInfo.NextSceneAudioInfo.SnapshotSFX == null) ? "Default" :
+        AudioManager.Instance.SFXMixer.FindSnapshot( (_sharedInfo.NextSceneAudioInfo == null || _sharedInfo.NextSceneAudioInfo.SnapshotSFX == null) ? "Default" :
                                                                                                             _sharedInfo.NextSceneAudioInfo.SnapshotSFX.name ).TransitionTo( minFadeMusicAmbient );
 
         // Cambiamos el estado de la musica nueva (Crusate transition)
-        AudioManager.Instance.MusicAmbienceMixer.FindSnapshot( (_sharedInfo.NextSceneAudioInfo.SnapshotBackground == null) ? "Default" :
+        AudioManager.Instance.MusicAmbienceMixer.FindSnapshot( (_sharedInfo.NextSceneAudioInfo == null || _sharedInfo.NextSceneAudioInfo.SnapshotBackground == null) ? "Default" :
                                                                                                                              _sharedInfo.NextSceneAudioInfo.SnapshotBackground.name ).TransitionTo( minFadeMusicAmbient );
 
         // Wait before Fadeout
@@ -420,7 +420,7 @@ public class SceneLoader : MonoBehaviour
             }
             else if ( _sharedInfo.CurrentSceneAudioInfo.Music == _sharedInfo.NextSceneAudioInfo.Music ) {
                 if ( _sharedInfo.CurrentSceneAudioInfo.Ambience == _sharedInfo.NextSceneAudioInfo.Ambience ) {
-                    snapshot = _sharedInfo.CurrentSceneAudioInfo.SnapshotBackground.name;
+                    snapshot = (_sharedInfo.CurrentSceneAudioInfo.SnapshotBackground == null) ? "Default" : _sharedInfo.CurrentSceneAudioInfo.SnapshotBackground.name;
                 }
                 else {
                     snapshot = "Mute Ambience";

@@ -115,8 +115,8 @@ namespace CrossingSouls.Audio
                 ChangeAmbientClip(currentScene.Ambience, 0, 1);
                 ChangeMusicClip(currentScene.Music, 0, 1);
 
-                currentScene.SnapshotBackground.TransitionTo(1.2f);
-                currentScene.SnapshotSFX.TransitionTo(1.2f);
+                (currentScene.SnapshotBackground ? currentScene.SnapshotBackground : _musicAmbienceMixer.FindSnapshot(MUSICAMBIENCE_DEFAULT)).TransitionTo(1.2f);
+                (currentScene.SnapshotSFX ? currentScene.SnapshotSFX : _sfxMixer.FindSnapshot(SFX_DEFAULT)).TransitionTo(1.2f);
             }
 
             // Activamos los efectos del movie (si hubiese, el de pantalla negra)

@@ -188,8 +188,8 @@ namespace CrossingSouls.GUI
 			Scene scene = SceneManager.GetActiveScene();
 			info = AudioManager.GetSceneAudioInfo(scene.name);
 			
-			string snapshotBackground = (info.SnapshotBackground) ? info.SnapshotBackground.name : "Default";
-			string snapshotSFX = (info.SnapshotSFX) ? info.SnapshotSFX.name : "Default";
+			string snapshotBackground = (info != null && info.SnapshotBackground) ? info.SnapshotBackground.name : "Default";
+			string snapshotSFX = (info != null && info.SnapshotSFX) ? info.SnapshotSFX.name : "Default";
 			
 			AudioManager.Instance.MusicAmbienceMixer.FindSnapshot(snapshotBackground).TransitionTo(0.25f);
 			AudioManager.Instance.SFXMixer.FindSnapshot(snapshotSFX).TransitionTo(0.25f);

@@ -331,8 +331,8 @@ namespace CrossingSouls.GUI.Inventory
             var currScene = SceneManager.GetActiveScene();
             var sceneSnapshotInfo = AudioManager.GetSceneAudioInfo(currScene.name);
             
-            string SnapshotBackground = sceneSnapshotInfo.SnapshotBackground ? sceneSnapshotInfo.SnapshotBackground.name : "Default";
-            string SnapshotSFX = sceneSnapshotInfo.SnapshotSFX ? sceneSnapshotInfo.SnapshotSFX.name : "Default";
+            string SnapshotBackground = sceneSnapshotInfo != null && sceneSnapshotInfo.SnapshotBackground ? sceneSnapshotInfo.SnapshotBackground.name : "Default";
+            string SnapshotSFX = sceneSnapshotInfo != null && sceneSnapshotInfo.SnapshotSFX ? sceneSnapshotInfo.SnapshotSFX.name : "Default";
 
             AudioManager.Instance.MusicAmbienceMixer.FindSnapshot(SnapshotBackground).TransitionTo(0.25f);
             AudioManager.Instance.SFXMixer.FindSnapshot(SnapshotSFX).TransitionTo(0.25f);
