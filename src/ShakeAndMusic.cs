@@ -20,6 +20,7 @@ public class ShakeAndMusic : MonoBehaviour, IRuntimeSerializable,
 	public AudioClip gramofonoClip;
 	public ConstantShakePreset shake;
 	private AudioSource _audioSource;
+	private bool _isDuplicate;
 	string _uniqueID = "ShakeAndMusic";
 
 	private void Awake()
@@ -29,7 +30,10 @@ public class ShakeAndMusic : MonoBehaviour, IRuntimeSerializable,
 		// The count includes this instance, so any copy beyond the first destroys itself and a
 		// scene that already holds the object does not start a second player.
 		if(FindObjectsOfType(typeof(ShakeAndMusic)).Length > 1)
+		{
+			_isDuplicate = true;
 			Destroy(gameObject);
+		}
 	}
 
 	void Start()
@@ -72,6 +76,8 @@ public class ShakeAndMusic : MonoBehaviour, IRuntimeSerializable,
 	
 	private void OnDestroy() 
 	{
+		if (_isDuplicate)
+			return;
 		// The shake stops over a quarter of a second.
 		GameManager.CSCamera.StopShaking(0.25f);
 		_audioSource.Stop();
@@ -83,11 +89,11 @@ public class ShakeAndMusic : MonoBehaviour, IRuntimeSerializable,
 
 	public static object CreateInstance(RuntimeSerializationInfo _info)
 	{
-		GameObject _object = FindObjectOfType(typeof(ShakeAndMusic)) as GameObject;
+		ShakeAndMusic _object = FindObjectOfType(typeof(ShakeAndMusic)) as ShakeAndMusic;
 
 		if (_object == null)
 		{
-			_object = Resources.Load<GameObject>("Levels/lv04/lv04_ShakeAndMusic"); 
+			_object = Instantiate(Resources.Load<GameObject>("Levels/lv04/lv04_ShakeAndMusic")).GetComponent<ShakeAndMusic>(); 
 		}
 		
 		return _object;
