@@ -11,15 +11,15 @@ public class TeleportsData : ScriptableObject
     public List<TeleportsScene> teleportsData = new List<TeleportsScene>();
 
     /// <summary>
-    /// Matches on the last path segment with Contains and adopts the given path. For
-    /// "Levels/Town/Park", the first entry whose name contains "Park", such as "Old/Park", is
+    /// Matches on the last path segment and adopts the given path. For
+    /// "Levels/Town/Park", the first entry whose last segment is "Park", such as "Old/Park", is
     /// renamed to "Levels/Town/Park".
     /// </summary>
     public TeleportsScene GetTeleport(string level)
     {
         var strings = level.Split('/');
         var onlyScene = strings[strings.Length - 1];
-        var teleportsScene = teleportsData.Find((x) => x.sceneName.Contains(onlyScene));
+        var teleportsScene = teleportsData.Find((x) => x.sceneName == onlyScene || x.sceneName.EndsWith("/" + onlyScene));
         if (teleportsScene != null && teleportsScene.sceneName != level)
         {
             Debug.Log("Found old name: " + teleportsScene.sceneName + " updating to: " + level);
