@@ -131,6 +131,7 @@ namespace Telnoro.PathFinding
                 this.path = this._wander ? WanderPath(path) : new List<Vector2>(path);
                 this.pathState = PathState.Success;
                 this.CurrentSpeed = this.Speed;
+                this.pathToDraw.Clear();
                 this.pathToDraw.Add(this.Destination.Value);
             }
             else
@@ -211,12 +212,16 @@ namespace Telnoro.PathFinding
                 }
                 dir = newDir;
             }
+            if (path.Length > 0)
+            {
+                p.Add(path[path.Length - 1]);
+            }
             return p;
         }
         private List<Vector2> WanderPath(Vector2[] path)
         {
             List<Vector2> list = new List<Vector2>();
-            for (int i = 0; i < path.Length - 1; i++)
+            for (int i = 0; i < path.Length; i++)
             {
                 Vector2 newPos = Utils.RandomPositionArroundCenter(path[i], .5f, 1f);
                 if (Tk2dPhysics.SignOfView(this._tileManager, this.CSRigidbody.CurrentPosition, newPos, this._objectWorldPosition.ShadowLevel,
