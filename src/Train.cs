@@ -16,6 +16,7 @@ public class Train : MonoBehaviour
 
 	private Rigidbody2D _ridigbody;
 	private ConstantShakePreset _shake;
+	private bool _shaking;
 
 	private void Awake() 
 	{
@@ -46,6 +47,12 @@ public class Train : MonoBehaviour
 		{
 			_shake.Intensity = GetCameraShakeIntensity(distance);
 			ProCamera2DShake.Instance.ConstantShake(_shake);
+			_shaking = true;
+		}
+		else if (_shaking)
+		{
+			ProCamera2DShake.Instance.StopConstantShaking();
+			_shaking = false;
 		}
 	}
 

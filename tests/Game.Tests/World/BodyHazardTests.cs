@@ -214,6 +214,10 @@ namespace Tests.World
             Engine.Frames(30);
             Assert.Equal(5 + 50f / 7, shake.Intensity, 0);
             Assert.Equal(-4, go.transform.position.y, 0);
+            W.GameState(GameManager.States.Playing);
+            go.transform.position = new Vector2(0, 60);
+            Engine.Frames(30);
+            Assert.Null(W.Get(shaker, "m_constant")); // out of reach, the shake fades out and stops
         }
     }
 }
