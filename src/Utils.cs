@@ -130,12 +130,12 @@ public static class Utils {
     }
 
     public static void Blink(this SpriteRenderer renderer, int loops, float interval, System.Action action = null) {
-        DOTween.Kill(renderer.sprite);
+        DOTween.Kill(renderer);
         Sequence sequence = DOTween.Sequence();
         sequence
             .AppendCallback(() => { renderer.enabled = false; }).AppendInterval(interval)
             .AppendCallback(() => { renderer.enabled = true; }).AppendInterval(interval)
-            .SetLoops(loops).Play().OnKill(() => { renderer.enabled = true; })
+            .SetLoops(loops).SetTarget(renderer).Play().OnKill(() => { renderer.enabled = true; })
             .OnComplete(() => { action?.Invoke(); });
     }
 
@@ -146,12 +146,13 @@ public static class Utils {
         Color firstColor,
         Color secondColor,
         System.Action<SpriteRenderer> callback = null) {
-        DOTween.Kill(renderer.sprite);
+        DOTween.Kill(renderer);
         Sequence sequence = DOTween.Sequence();
         sequence
             .AppendCallback(() => { renderer.color = firstColor; }).AppendInterval(framesAlternation * Time.deltaTime)
             .AppendCallback(() => { renderer.color = secondColor; }).AppendInterval(framesAlternation * Time.deltaTime)
             .SetLoops(loops)
+            .SetTarget(renderer)
             .OnKill(() => { renderer.color = Color.white; })
             .OnComplete(() => {
                 renderer.color = Color.white;
@@ -168,14 +169,14 @@ public static class Utils {
         float deltaTime = Time.deltaTime;
 
         if (timePerFrame > deltaTime) {
-            return deltaTime;
+            return deltaTime * frames;
         } else {
             return (timePerFrame) * frames;
         }
     }
 
     public static void ClearTweens(this SpriteRenderer renderer) {
-        DOTween.Kill(renderer.sprite);
+        DOTween.Kill(renderer);
     }
 
     public static void Flash(this Material material, MonoBehaviour monobehaviour) {
@@ -220,7 +221,7 @@ public static class Utils {
             if (arrivalTarget.HasValue) {
                 targetDist = (arrivalTarget.Value - source).magnitude;
             } else {
-                targetDist = velocity.magnitude;
+                targetDist = (target - source).magnitude;
             }
 
             if (targetDist < slowingRadius) {
