@@ -65,8 +65,8 @@ public class MovieScreen : MonoBehaviour
 
 					if (info != null)
 					{
-						(info.SnapshotBackground ? info.SnapshotBackground : AudioManager.Instance.MusicAmbienceMixer.FindSnapshot("Default")).TransitionTo(Mathf.Abs(1));
-						(info.SnapshotSFX ? info.SnapshotSFX : AudioManager.Instance.SFXMixer.FindSnapshot("Default")).TransitionTo(Mathf.Abs(1));
+						(info.SnapshotBackground ? info.SnapshotBackground : AudioManager.Instance.MusicAmbienceMixer.FindSnapshot(AudioManager.MUSICAMBIENCE_DEFAULT)).TransitionTo(Mathf.Abs(1));
+						(info.SnapshotSFX ? info.SnapshotSFX : AudioManager.Instance.SFXMixer.FindSnapshot(AudioManager.SFX_DEFAULT)).TransitionTo(Mathf.Abs(1));
 					}
 
 					if (action != null)
