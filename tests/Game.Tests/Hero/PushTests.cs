@@ -86,6 +86,27 @@ namespace Tests.Hero
         }
 
         [Fact]
+        public void BigJoeBelowABlockPushesItUpOntoFloorButNotIntoAWall()
+        {
+            Game();
+            BlockMap().Map.SetTile(6, 5, 0, Wall);
+            ClimbTests.Prompt();
+            HeroWorld.Hero(Cell(6, 2), CharacterNames.BigJoe);
+            var block = Block(6, 3);
+            Engine.Frames(2);
+            Engine.SetKey(KeyCode.E, true);
+            Engine.Frames(2);
+            foreach (int y in new[] { 4, 4 })                                  // onto free floor, then not into the wall
+            {
+                Engine.SetKey(KeyCode.W, true);
+                Engine.Frames(10);
+                Engine.SetKey(KeyCode.W, false);
+                Engine.Frames(60);
+                Assert.Equal(y * T, block.transform.position.y, 3);
+            }
+        }
+
+        [Fact]
         public void CharlieHooksToTheSlingshotAndAWellTimedLaunchLandsOnTheMark()
         {
             Game();

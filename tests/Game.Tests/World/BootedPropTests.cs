@@ -69,6 +69,18 @@ namespace Tests.World
             Engine.Frames(30);
             Press(KeyCode.Space);
             Assert.Equal(GameManager.States.Playing, GameManager.State);
+
+            // A full stack (10) refuses the item: that chest stays closed, to be opened later.
+            Assert.True(GUIController.InventaryController.AddItem(chest.item, 9));
+            GameObject go2 = Prop("Chest2");
+            var full = go2.AddComponent<Coffer>();
+            full.item = chest.item;
+            go2.SetActive(true);
+            Near(go2);
+            Press(KeyCode.E);
+            Engine.Frames(25);
+            Assert.Equal(10, Potions);
+            Assert.False((bool)Get(full, "_isOpened"));
         }
 
         [Fact]
@@ -116,18 +128,19 @@ namespace Tests.World
             Set(door, "_keyType", InteractiveDoors.KeysEnum.Silver);
             go.SetActive(true);
             Engine.Frames(2);
-            Assert.True(GUIController.InventaryController.AddItem(NewItem<Item>("SilverKey", 20)));
+            Assert.True(GUIController.InventaryController.AddItem(NewItem<Item>("SilverKey", 20), 2));
             KeySlot silver = GUIController.Dpad.silver.ItemLink;
 
             Near(go);
             Press(KeyCode.E);
-            Assert.Equal(0, silver.Quantity);
+            Press(KeyCode.E);                                            // again, during the locker's clip
+            Assert.Equal(1, silver.Quantity);
             Assert.True(go.transform.Find("Locker").GetComponent<Animator>().GetBool("Unlock"));
             Engine.Frames(60);
             Assert.True(go.GetComponent<Animator>().GetBool("Open"));
             Assert.True(door.isActive && !door.locked);
 
-            door.LockDoor(20);
+            door.LockDoor(21);                                           // a gold lock now
             Engine.Frames(90);
             Assert.True(door.locked && !door.isActive && door.canInteract);
             Press(KeyCode.E);

@@ -35,11 +35,18 @@ namespace Tests.World
             var pickup = go.AddComponent<CollectibleItem>();
             Set(pickup, "item", potion);
             Set(pickup, "amount", 2);
+            var spare = GameObject.Instantiate(go);                      // a second pickup, for later
             go.SetActive(true);
             Engine.Frames(3);
 
             Assert.True(go == null);
             Assert.Equal(2, GUIController.InventaryController.GetSlot<ItemSlot>(0, 0).Quantity);
+            // A full stack (10) refuses the item: the pickup stays, to be taken later.
+            Assert.True(GUIController.InventaryController.AddItem(potion, 8));
+            spare.SetActive(true);
+            Engine.Frames(3);
+            Assert.True(spare != null);
+            Assert.Equal(10, GUIController.InventaryController.GetSlot<ItemSlot>(0, 0).Quantity);
         }
     
         [Fact]
