@@ -128,6 +128,17 @@ namespace Tests.Dialogue
             Assert.Equal(before + 1, toasts.childCount);
             Assert.Same(bat.normalIcon, toasts.GetChild(toasts.childCount - 1).Find("Panel/Image").GetComponent<UnityEngine.UI.Image>().sprite);
             Assert.Contains(logs, l => l.StartsWith("Exception") && l.Contains("La ruta del item"));
+
+            DialogueManager.StopConversation();                      // a line with no text ends with its AddItem
+            var ui = Window<CSUICutsceneDialogue>();
+            var db = Database("Gift");
+            var c = Conversation(db, 31, "Test/Gift");
+            Entry(c, 1, 2, "", 0).Sequence = "AddItem(Inventory Items/Bat)";
+            Entry(c, 2, 2, "After.", 1);
+            DialogueManager.AddDatabase(db);
+            DialogueManager.StartConversation("Test/Gift");
+            Engine.Frames(10);
+            Assert.Equal("After.", ui.dialogue.npcSubtitle.line.text);
         }
 
         [Fact]

@@ -158,6 +158,10 @@ namespace Tests.Levels
             GameManager.SceneController.LoadLevelByID("fromFirst", Second, false, 0.25f, 0.25f);
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == Second && GameManager.State == GameManager.States.Playing));
             Assert.True(first == null);
+
+            Engine.SceneBuilders["lv03"] = Engine.SceneBuilders[Second];      // the same level, with no audio entry
+            GameManager.SceneController.LoadLevel("lv03", false, GameManager.States.Playing, 0.25f, 0.25f);
+            Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "lv03" && GameManager.State == GameManager.States.Playing));
         }
     
 

@@ -52,6 +52,9 @@ namespace Tests.Tools
             Assert.Equal(new[] { "es", "ID,en,es,Notes", "_Open,\"Open, now\",Abrir" }, File.ReadAllLines(tablePath));
             Assert.Equal(new[] { "es", "ID,Original Text [en],Translated Text [es],Original Menu [en],Translate Menu [es],Notes",
                 "3_7,\"Say \"\"hi\"\"\",Di hola,Hi," }, File.ReadAllLines(dbPath));
+
+            new Export().ExportToCSV(tablePath, Table(), "fr");        // no value for "fr": written empty
+            Assert.Equal(new[] { "fr", "ID,en,fr,Notes", "_Open,\"Open, now\"," }, File.ReadAllLines(tablePath));
         }
 
         [Fact]
@@ -65,9 +68,12 @@ namespace Tests.Tools
             string dbPath = Path.Combine(DataPath, "db.csv");
             var row = new List<string> { "3_7", "Say hi", "Di hola", "Dis salut", "Sag hallo", "Привет", "Diga oi", "やあ", "안녕", "你好", "妳好",
                 "Hi", "Hola", "Salut", "Hallo", "Прив", "Oi", "や", "안", "你", "妳" };
-            File.WriteAllLines(dbPath, new[] { "es", "ID,...", string.Join(",", row), "9_1,missing" });
+            File.WriteAllLines(dbPath, new[] { "es", "ID,...", string.Join(",", row), "9_1,missing", "x_1" + string.Join(",", row).Substring(3) });
             var table = Table();
             var db = Database();
+            var start = new DialogueEntry { id = 0 };
+            start.DialogueText = "Start";
+            db.conversations.Add(new Conversation { id = 0, dialogueEntries = { start } });
 
             new Import().ImportFromCSV(tablePath, table);
             new Import().ImportFromCSV(dbPath, db);
@@ -81,6 +87,7 @@ namespace Tests.Tools
             Assert.Equal("Say hi", entry.DialogueText);
             Assert.Equal("Sag hallo", entry.fields.Find(f => f.title == "de").value);
             Assert.Equal("妳", entry.fields.Find(f => f.title == "Menu Text zh-TW").value);
+            Assert.Equal("Start", db.GetConversation(0).GetDialogueEntry(0).DialogueText);   // bad id "x_1": skipped
         }
     }
 }
