@@ -63,6 +63,8 @@ namespace Tests.Enemies
             actions.AddPersistentListener(() => cleared++);
             Inspector.Set(arena, "onAllEnemiesKilledActions", actions);
             go.SetActive(true);
+            go.SetActive(false);                                // switched off and on again: still two to kill
+            go.SetActive(true);
             Engine.Frames(2);
 
             EnemyTests.Hit(a, 5f);

@@ -73,6 +73,19 @@ namespace Tests.Levels
             Assert.Equal(0.05f, ProCamera2D.Instance.HorizontalFollowSmoothness);
             Assert.True(PlayerManager.Instance.CanSwitchDuats);
             Assert.True(PlayerManager.Instance.CanSwitchLivings);
+
+            a.transform.position = HeroAt();                          // again, but the painting goes mid-trip
+            Engine.Frames(3);
+            Press(KeyCode.E);
+            Assert.True(RunUntil(() => ProCamera2D.Instance.HorizontalFollowSmoothness == 0.1f, 2f));
+            Object.Destroy(a.gameObject);
+            Engine.Frame();
+            Assert.True(PlayerManager.Instance.CanSwitchDuats && PlayerManager.Instance.CanSwitchLivings);
+            b.transform.position = new Vector2(30f, 30f);
+            Engine.Frames(3);
+            b.transform.position = HeroAt();
+            Engine.Frames(3);
+            Assert.True(b.canInteract);
         }
 
         // A duct whose use leads to the exit point or, with a teleport, to another level.

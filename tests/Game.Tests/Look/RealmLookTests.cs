@@ -80,6 +80,8 @@ namespace Tests.Look
             ghoul.GetComponent<EnemyRealm>().realm = Realms.Duat;
             var shine = new GameObject("Shinning").AddComponent<SpriteRenderer>();
             shine.transform.SetParent(ghoul.ObjectWorldPosition.SpriteTransform, false);
+            EnemyManager bare = EnemyTests.Enemy(EnemyWorld.Center(8, 3), 3f);   // a Duat enemy without a Shinning child
+            bare.GetComponent<EnemyRealm>().realm = Realms.Duat;
             Material orbLook = orb.Material, ghoulLook = ghoul.ObjectWorldPosition.SpriteRenderer.material;
             Engine.Frame();
             Assert.False(Seen(lamp));
@@ -100,6 +102,7 @@ namespace Tests.Look
             Assert.Equal(new Color32(0xFF, 0xFF, 0xFF, 0x64), (Color32)shine.color);
             Assert.True(ghoul.DamageArea.enabled);
             Assert.True(ghoul.ObjectWorldPosition.ShadowTransform.gameObject.activeSelf);
+            Assert.True(bare.DamageArea.enabled);
         }
     }
 }

@@ -178,6 +178,9 @@ namespace Tests.World
             Assert.True(animator.GetBool("Smash"));
             Engine.Frames(20);
             Assert.True(PlayerManager.Instance.ActiveCharacter.CharacterController.MovementForbidden);
+            smasher.Disable();                                                      // the last load lets him go
+            Engine.Frames(40);
+            Assert.False(PlayerManager.Instance.ActiveCharacter.CharacterController.MovementForbidden);
         }
     
         [Fact]

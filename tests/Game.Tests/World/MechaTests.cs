@@ -166,7 +166,8 @@ namespace Tests.World
         {
             Tests.Hero.HeroWorld.Game();
             var tiles = Tests.Hero.HeroWorld.Map();
-            tiles.Map.SetTile(5, 3, 0, Tests.Hero.HeroWorld.Water);
+            foreach (int y in new[] { 2, 3 })
+                tiles.Map.SetTile(5, y, 0, Tests.Hero.HeroWorld.Water);
             var hero = Tests.Hero.HeroWorld.Hero(Center(3, 3));
             var floor = new GameObject("Floor").transform;
             foreach (int x in new[] { 6, 8, 1 })
@@ -181,6 +182,13 @@ namespace Tests.World
             Engine.SetKey(KeyCode.D, false);
             Assert.Same(tiles.GetTile(8, 3), hero.Parent.LastFloorTile.tile);
             Assert.Equal(1, hero.Parent.LastFloorTile.level);
+
+            var logs = Tests.Dialogue.DialogueKit.Logs();                      // every platform down, he walks back in
+            foreach (Transform p in floor) p.GetComponent<MechaPlaforms>().Destroyed = true;
+            Assert.True(Tests.Start.StartTests.RunUntil(() => hero.CharacterDamage.State == CrossingSouls.Player.CharacterDamage.States.Normal, 5f));
+            Engine.SetKey(KeyCode.A, true);
+            Assert.True(Tests.Start.StartTests.RunUntil(() => hero.CharacterDamage.State == CrossingSouls.Player.CharacterDamage.States.Drown, 3f));
+            Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
         }
     }
 }
