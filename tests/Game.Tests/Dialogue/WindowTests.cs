@@ -137,6 +137,7 @@ namespace Tests.Dialogue
             var sadLine = Entry(c, 1, 2, text, 0);
             Field.SetValue(sadLine.fields, "Pic", "2", FieldType.Number);
             Entry(c, 2, 2, "Bye.", 1);
+            Entry(c, 3, 2, "<color=#f00>" + text + "</color>", 2);
             DialogueManager.AddDatabase(db);
             var table = ScriptableObject.CreateInstance<LocalizedTextTable>();
             table.languages.Add("en");
@@ -158,6 +159,9 @@ namespace Tests.Dialogue
             PressContinue();
             Engine.Frames(30);
             Assert.Equal("Bye.", ui.dialogue.npcSubtitle.line.text);
+            PressContinue();   // a line coloured from its start pages the same
+            Engine.Frames(300);
+            Assert.Equal("<color=#f00>" + page1, ui.dialogue.npcSubtitle.line.text);
         }
         [Fact]
         public void Tutorial_window_dims_its_continue_button_for_choices_and_takes_the_new_language_font()

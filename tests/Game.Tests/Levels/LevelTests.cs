@@ -154,6 +154,8 @@ namespace Tests.Levels
             Assert.NotSame(first, second);
             first.SetActive(false);
             Assert.Same(first, PrefabPoolingManager.Instance.GetPooledPrefab(prefab, Vector2.zero, 1));
+            var other = new GameObject("Spark", typeof(BoxCollider2D)); // another prefab of the same name gets its own pool
+            Assert.NotNull(PrefabPoolingManager.Instance.GetPooledPrefab(other, Vector2.zero, 1).GetComponent<BoxCollider2D>());
 
             GameManager.SceneController.LoadLevelByID("fromFirst", Second, false, 0.25f, 0.25f);
             Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == Second && GameManager.State == GameManager.States.Playing));
