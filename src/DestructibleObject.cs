@@ -190,21 +190,26 @@ public class DestructibleObject : MonoBehaviour, IDestructible, ITargetable, IRu
 	{
 		GameManager.FreezeGame(destroyFreezeTime, freezeDelayTime, () => {
 			Singleton<PrefabPoolingManager>.Instance.GetPooledPrefab(destroyFxPrefab, _worldPosition.ShadowTransform.position, _worldPosition.ShadowLevel);
-			if(transform.Find("DamageArea")){
-				transform.Find("DamageArea").gameObject.SetActive(false);
-			}
-			if(transform.Find("AttackArea")){
-				transform.Find("AttackArea").gameObject.SetActive(false);
-			}
-			if(transform.Find("Shadow")){
-				transform.Find("Shadow").gameObject.SetActive(false);
-			}
-			EventCalling();
-
-			// Update Pathfinding grid
-			UpdateGridRequestManager.RequestUpdateGrid(this.GetHashCode(), _bounds, _worldPosition.ShadowLevel);
-
+			PassThrough();
 		});
+	}
+
+	// The broken object turns off its areas and shadow, raises its destroy events and frees its tiles in the grid.
+	private void PassThrough()
+	{
+		if(transform.Find("DamageArea")){
+			transform.Find("DamageArea").gameObject.SetActive(false);
+		}
+		if(transform.Find("AttackArea")){
+			transform.Find("AttackArea").gameObject.SetActive(false);
+		}
+		if(transform.Find("Shadow")){
+			transform.Find("Shadow").gameObject.SetActive(false);
+		}
+		EventCalling();
+
+		// Update Pathfinding grid
+		UpdateGridRequestManager.RequestUpdateGrid(this.GetHashCode(), _bounds, _worldPosition.ShadowLevel);
 	}
 
 	// Useful method to be inherited
@@ -260,22 +265,7 @@ public class DestructibleObject : MonoBehaviour, IDestructible, ITargetable, IRu
 				_animator.SetTrigger("Destroy");
 
 				// Makes the object pass through - Workaround
-				StartCoroutine(new WaitForSecondsWithAction(1f, () => {
-					if(transform.Find("DamageArea")){
-						transform.Find("DamageArea").gameObject.SetActive(false);
-					}
-					if(transform.Find("AttackArea")){
-						transform.Find("AttackArea").gameObject.SetActive(false);
-					}
-					if(transform.Find("Shadow")){
-						transform.Find("Shadow").gameObject.SetActive(false);
-					}
-					EventCalling();
-
-					// Update Pathfinding grid
-					UpdateGridRequestManager.RequestUpdateGrid(this.GetHashCode(), _bounds, _worldPosition.ShadowLevel);
-
-				}));
+				StartCoroutine(new WaitForSecondsWithAction(1f, PassThrough));
 			}
 		}
 
