@@ -17,7 +17,6 @@ public class PlayerPush : MonoBehaviour {
 	[SerializeField]
 	private float stayDOT;
 	private List<Collider2D> _targets;
-	private float timer;
 	private Dictionary<Collider2D, float> _timers = new Dictionary<Collider2D, float>();
 	
 	private void Awake() {

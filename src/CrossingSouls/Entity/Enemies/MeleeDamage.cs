@@ -20,7 +20,6 @@ namespace CrossingSouls.Entity.Enemies
 
         private ObjectWorldPosition _objectWorldPosition;
         private List<Collider2D> _targets;
-        private float timer = 0;
         private Dictionary<Collider2D, float> _stayTimers;
 
         private void Awake()
