@@ -355,12 +355,11 @@ public class EnemyDamage : MonoBehaviour
 
     public void StunByBomb(float time)
     {
-        _stunnedByBomb = true;
-
         if(_stunStars == null)
         {
             _stunStars = _enemyManager.ObjectWorldPosition.SpriteTransform.Find("StunStars");
         }
+        _stunnedByBomb = _stunStars != null;
 
         StartCoroutine(StunnedByBombCoroutine(time));
     }

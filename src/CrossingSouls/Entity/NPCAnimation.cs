@@ -75,16 +75,16 @@ namespace CrossingSouls.Entity
         public void SetCharacterViewDirection(ViewingDirections3_4 direction)
         {
             // Each diagonal becomes a vector of signs: DownRight gives (1, -1) and UpRight gives
-            // (-1, 1). Any other value keeps the current direction before UpdateViewDirection
+            // (1, 1). Any other value keeps the current direction before UpdateViewDirection
             // runs.
             switch (direction)
             {
                 case ViewingDirections3_4.UpRight:
-                    EntityController.ViewDirection = new Vector2(-1, 1);
+                    EntityController.ViewDirection = new Vector2(1, 1);
                     break;
 
                 case ViewingDirections3_4.UpLeft:
-                    EntityController.ViewDirection = new Vector2(1, 1);
+                    EntityController.ViewDirection = new Vector2(-1, 1);
                     break;
 
                 case ViewingDirections3_4.DownRight:

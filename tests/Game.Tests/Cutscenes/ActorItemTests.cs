@@ -40,8 +40,10 @@ namespace Tests.Cutscenes
         [Fact]
         public void SetPositionAndLevelPlacesTheActorOnItsFeetAtALevelAndSetViewDirectionTurnsIt()
         {
+            Tests.Enemies.EnemyTests.Level();
             var npc = Npc("Kevin", 20f, 20f);
             var world = npc.GetComponent<ObjectWorldPosition>();
+            var enemy = Tests.Enemies.EnemyTests.Enemy(Tests.Enemies.World.Center(2, 2), 3f);
             var cutscene = NewCutscene("Cutscene", 1f);
             var place = ForActor<SetPositionAndLevel>(cutscene, npc.transform, 0.1f);
             place.position = Point("Stairs", 2f, 3f);
@@ -51,6 +53,7 @@ namespace Tests.Cutscenes
             var turn = Child(place.TimelineTrack.transform, "Turn").AddComponent<SetViewDirection>();
             turn.Firetime = 0.2f;
             turn.viewDirection3_4 = ViewingDirections3_4.UpRight;
+            ForActor<SetViewDirection>(cutscene, enemy.transform, 0.2f).viewDirection3_4 = ViewingDirections3_4.UpLeft;
             cutscene.gameObject.SetActive(true);
             cutscene.Play();
 
@@ -59,11 +62,12 @@ namespace Tests.Cutscenes
             Assert.Equal(3.5f, npc.transform.position.y, 2);
             Assert.Equal(2, world.ShadowLevel);
             Assert.Equal(2, world.CurrentLevel);
-            Assert.Equal(new Vector2(-1f, 1f), npc.ViewDirection);
+            Assert.Equal(new Vector2(1f, 1f), npc.ViewDirection);
+            Assert.True(enemy.EnemyAnimation.isFacingLeft);
 
             Engine.Frames(60); // finished: the facing is reverted, the finalized place stays
             Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
-            Assert.NotEqual(new Vector2(-1f, 1f), npc.ViewDirection);
+            Assert.NotEqual(new Vector2(1f, 1f), npc.ViewDirection);
             Assert.Equal(2f, npc.transform.position.x, 2);
         }
     }

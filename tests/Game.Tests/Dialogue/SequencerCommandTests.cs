@@ -79,10 +79,16 @@ namespace Tests.Dialogue
             controller.AddState("Talking", layer: 1);
             animator.runtimeAnimatorController = controller;
             animator.SetLayerWeight(0, 1);
+            var lou = new GameObject("Lou").AddComponent<Animator>();
+            var walker = new RuntimeAnimatorController();
+            walker.AddState("Idle");
+            walker.AddState("Walk");
+            lou.runtimeAnimatorController = walker;
             var logs = Logs();
 
-            Say("AnimatorPlayW(Talking, Kevin, 1); AnimatorPlayW(Dancing, Kevin, 1)");
+            Say("AnimatorPlayW(Talking, Kevin, 1); AnimatorPlayW(Dancing, Kevin, 1); AnimatorPlayW(Walk, Lou)");
             Engine.Frames(2);
+            Assert.True(lou.GetCurrentAnimatorStateInfo(0).IsName("Walk")); // no layer given: the base layer
             Assert.True(animator.GetCurrentAnimatorStateInfo(1).IsName("Talking"));
             Assert.Equal(0f, animator.GetLayerWeight(0));
             Assert.Equal(1f, animator.GetLayerWeight(1));

@@ -25,6 +25,7 @@ namespace Tests.Enemies
             Tests.World.WorldKit.MakeHero(World.Center(3, 3));
             var near = Stunnable(World.Center(4, 3));
             var far = Stunnable(World.Center(9, 3));
+            var bare = EnemyTests.Enemy(World.Center(2, 3), 3f, null, null, go => go.transform.Find("Shadow/Collider").tag = "Enemy"); // no stun stars
             Engine.Frames(2);
 
             var item = World.Off("Stun");
@@ -43,6 +44,8 @@ namespace Tests.Enemies
             Assert.False(near.AI.isRunning);
             Assert.Equal(0f, near.EnemyAnimation.Animator.speed);
             Assert.True(far.AI.isRunning);
+            EnemyTests.Hit(bare, 1f);
+            Assert.Equal(2f, bare.EnemyDamage.CurrentHealth);
             Engine.Frames(70);
             Assert.False(near.transform.Find("Sprite/StunStars").gameObject.activeSelf);
             Assert.True(near.AI.isRunning);

@@ -87,6 +87,11 @@ namespace Tests.Enemies
             Assert.False(animator.GetBool("Attacking"));
             Assert.Equal(Mask("Wall", "Enemy", "EnemyWall"), body.collisionLayer.value);
             Assert.True(enemy.ObjectWorldPosition.CurrentPosition.x > World.Center(2, 2).x + .9f);
+
+            melee.StartCoroutine(melee.Attack(player.transform, CSRigidbody.CollisionTypes.Everything, .1f));
+            Engine.Frame();
+            EnemyTests.Hit(enemy, 1f); // a hit mid-strike cuts the attack short
+            Assert.Equal(Mask("Wall", "Enemy", "EnemyWall"), body.collisionLayer.value);
         }
 
         [Fact]

@@ -83,6 +83,7 @@ namespace Tests.Look
             Assert.True(joe.Animator.GetFloat("HorizontalAxis") > 0.9f);
             Assert.False(librarian.Animator.GetBool("Talking"));
             Assert.Equal(1f, librarian.Animator.GetFloat("Vertical Axis"));
+            Assert.False(librarian.isFacingLeft);
 
             PressContinue();
             Assert.False(DialogueManager.IsConversationActive);

@@ -59,10 +59,10 @@ namespace CrossingSouls.Entity.Enemies
             switch (direction)
             {
                 case ViewingDirections3_4.UpRight:
-                    this.EntityController.ViewDirection = new Vector2(-1f, 1f);
+                    this.EntityController.ViewDirection = new Vector2(1f, 1f);
                     break;
                 case ViewingDirections3_4.UpLeft:
-                    this.EntityController.ViewDirection = new Vector2(1f, 1f);
+                    this.EntityController.ViewDirection = new Vector2(-1f, 1f);
                     break;
                 case ViewingDirections3_4.DownRight:
                     this.EntityController.ViewDirection = new Vector2(1f, -1f);

@@ -129,6 +129,8 @@ namespace CrossingSouls.Entity.Enemies
             this._attackReady = true;
             this._attackFinished = true;
             this._enemyManager.EnemyAnimation.ToggleAttacking(false);
+            this._enemyManager.EnemyController.CSRigidbody.collisionLayer = (int)_enemyManager.EnemyController.CSRigidbody.collisionLayer | (1 << LayerMask.NameToLayer("Enemy"));
+            this._enemyManager.EnemyController.CSRigidbody.collisionLayer = (int)_enemyManager.EnemyController.CSRigidbody.collisionLayer | (1 << LayerMask.NameToLayer("EnemyWall"));
             this._currentBehaviour = 0;
         }
 
@@ -183,7 +185,7 @@ namespace CrossingSouls.Entity.Enemies
         {   
             this._attackFinished = false;
             // XOR flips the Enemy and EnemyWall bits of the body's collision mask for the strike;
-            // the closing lines OR them back in after recovery.
+            // the closing lines, or ResetBehaviour when the attack is cut short, OR them back in.
             this._enemyManager.EnemyController.CSRigidbody.collisionLayer = (int)_enemyManager.EnemyController.CSRigidbody.collisionLayer ^ (		1 << LayerMask.NameToLayer("Enemy")	);
             this._enemyManager.EnemyController.CSRigidbody.collisionLayer = (int)_enemyManager.EnemyController.CSRigidbody.collisionLayer ^ (	1 << LayerMask.NameToLayer("EnemyWall")	);
             this._enemyManager.EnemyAnimation.Attack("Attack");

@@ -1,7 +1,7 @@
 /*
  * Sequencer command that plays a named Animator state on a subject's child Animator and makes that
  * state's layer the only one with weight. Parameter 0 is the state name, parameter 1 the subject
- * and parameter 2 the layer index, which defaults to -1.
+ * and parameter 2 the layer index, which defaults to 0.
  */
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -13,7 +13,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands {
 
             var animationName   = GetParameter (0);
             var actor           = GetSubject (GetParameter (1, string.Empty), null);
-            int layerIndex		= GetParameterAsInt (2, -1);
+            int layerIndex		= GetParameterAsInt (2, 0);
 
             if ( actor != null ) {
 
@@ -29,8 +29,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands {
                         animator.Play(animationName, layerIndex, float.NegativeInfinity);
 
                         // The chosen layer gets weight 1 and every other layer gets 0. With 4
-                        // layers and layerIndex 2 the weights are 0,0,1,0; with -1 every layer
-                        // gets 0.
+                        // layers and layerIndex 2 the weights are 0,0,1,0.
                         for(int i = 0; i < animator.layerCount; ++i) {
                             animator.SetLayerWeight(i, (i == layerIndex) ? 1 : 0);
                         }
