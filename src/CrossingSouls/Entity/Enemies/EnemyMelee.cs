@@ -129,8 +129,7 @@ namespace CrossingSouls.Entity.Enemies
             this._attackReady = true;
             this._attackFinished = true;
             this._enemyManager.EnemyAnimation.ToggleAttacking(false);
-            this._enemyManager.EnemyController.CSRigidbody.collisionLayer = (int)_enemyManager.EnemyController.CSRigidbody.collisionLayer | (1 << LayerMask.NameToLayer("Enemy"));
-            this._enemyManager.EnemyController.CSRigidbody.collisionLayer = (int)_enemyManager.EnemyController.CSRigidbody.collisionLayer | (1 << LayerMask.NameToLayer("EnemyWall"));
+            RestoreCollisionLayers();
             this._currentBehaviour = 0;
         }
 
@@ -185,7 +184,7 @@ namespace CrossingSouls.Entity.Enemies
         {   
             this._attackFinished = false;
             // XOR flips the Enemy and EnemyWall bits of the body's collision mask for the strike;
-            // the closing lines, or ResetBehaviour when the attack is cut short, OR them back in.
+            // RestoreCollisionLayers ORs them back in after recovery, or in ResetBehaviour if cut short.
             this._enemyManager.EnemyController.CSRigidbody.collisionLayer = (int)_enemyManager.EnemyController.CSRigidbody.collisionLayer ^ (		1 << LayerMask.NameToLayer("Enemy")	);
             this._enemyManager.EnemyController.CSRigidbody.collisionLayer = (int)_enemyManager.EnemyController.CSRigidbody.collisionLayer ^ (	1 << LayerMask.NameToLayer("EnemyWall")	);
             this._enemyManager.EnemyAnimation.Attack("Attack");
@@ -204,6 +203,12 @@ namespace CrossingSouls.Entity.Enemies
                 yield return null;
             }
             this._enemyManager.EnemyAnimation.ToggleAttacking(false);
+            RestoreCollisionLayers();
+        }
+
+        // ORs the Enemy and EnemyWall bits that Attack flips off back into the body's collision mask.
+        private void RestoreCollisionLayers()
+        {
             this._enemyManager.EnemyController.CSRigidbody.collisionLayer = (int)_enemyManager.EnemyController.CSRigidbody.collisionLayer | (1 << LayerMask.NameToLayer("Enemy"));
             this._enemyManager.EnemyController.CSRigidbody.collisionLayer = (int)_enemyManager.EnemyController.CSRigidbody.collisionLayer | (1 << LayerMask.NameToLayer("EnemyWall"));
         }
